@@ -1,0 +1,26 @@
+using System;
+using Talberex.Int.Model.PPOB.Kudo.Additional;
+using Talberex.Int.Model.PPOB.Kudo.Additional.Status;
+
+namespace Talberex.Int.Model.PPOB.Kudo.Response
+{
+    /// <summary>
+    /// Prepaid cable TV status; its key format has a denomination where the postpaid one has a due
+    /// date.
+    /// </summary>
+    public class StatusCableTVPrepaidResponseModel
+    {
+        public int country_calling_code { get; set; }
+        public string product_code { get; set; }
+        public string customer_id { get; set; }
+        public string transaction_id { get; set; }
+        public DateTime transaction_date { get; set; }
+        public int transaction_status_code { get; set; }
+        public string transaction_status { get; set; }
+        public string transaction_message { get; set; }
+        public string serial_number { get; set; }
+        public string partner_transaction_id { get; set; }
+        public CableTVPrepaidReceiptKeyFormatModel receipt_key_format { get; set; }
+        public ReceiptDataModel payment_receipt { get; set; }
+    }
+}

@@ -1,0 +1,25 @@
+using Talberex.Int.Model.PPOB.Kudo.Additional;
+using Talberex.Int.Model.PPOB.Kudo.Additional.Status;
+using System;
+
+namespace Talberex.Int.Model.PPOB.Kudo.Response
+{
+    /// <summary>
+    /// Prepaid electricity status; the shared key format also carries token and kWh fields.
+    /// </summary>
+    public class StatusPLNPrepaidResponseModel
+    {
+        public int country_calling_code { get; set; }
+        public string product_code { get; set; }
+        public string customer_id { get; set; }
+        public string transaction_id { get; set; }
+        public DateTime transaction_date { get; set; }
+        public int transaction_status_code { get; set; }
+        public string transaction_status { get; set; }
+        public string transaction_message { get; set; }
+        public string serial_number { get; set; }
+        public string partner_transaction_id { get; set; }
+        public PLNReceiptKeyFormatModel receipt_key_format { get; set; }
+        public ReceiptDataModel payment_receipt { get; set; }
+    }
+}

@@ -1,0 +1,96 @@
+using System;
+using System.Text;
+using System.Net;
+using Newtonsoft.Json;
+using Talberex.Sec;
+using System.Net.Http;
+using Talberex.Int.Model.Disburse.BNI;
+using Talberex.Int.Model.Disburse.BNI.GetBalance;
+using Talberex.Int.Model.Disburse;
+using System.Net.Http.Headers;
+using Talberex.Int.Model;
+
+namespace Talberex.Int.Script.Disburse
+{
+    public class BNIAPI
+    {
+        private static HttpClient client = new HttpClient();
+
+        private static string credentials()
+        {
+            // Basic scheme value: base64 of "username:password" in ASCII, so any non-ASCII
+            // character in either part becomes '?'.
+            string svcCredentials = Convert.ToBase64String(ASCIIEncoding.ASCII.GetBytes(KeyModel.MM_USERNAME + ":" + KeyModel.MM_PASSWORD));
+            return svcCredentials;
+        }
+
+        public static BNITokenResponse GetToken() {
+            HttpClient client = new HttpClient();
+            client.BaseAddress = new Uri(KeyModel.URL_BNI_API);
+            client.Timeout.Add(new TimeSpan(0, 0, 5));
+
+            HttpContent bodytoken = new StringContent("grant_type=client_credentials");
+
+            client.DefaultRequestHeaders.Accept.Clear();
+            client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/x-www-form-urlencoded"));
+            client.DefaultRequestHeaders.Add("Authorization", "Basic " + credentials());
+
+            // This setting applies to the whole process, so every later connection is limited to
+            // TLS 1.2.
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
+            // Blocks on .Result. There is no catch here, so a network or parse failure reaches the
+            // caller.
+            var responseBody = JsonConvert.DeserializeObject<BNITokenResponse>(client.PostAsync("/api/oauth/token", bodytoken).Result.Content.ReadAsStringAsync().Result);
+
+            return responseBody;
+        }
+
+        /// <summary>
+        /// Gets a fresh token, then posts a signed balance request. Returns null on any failure.
+        /// </summary>
+        public static BNIBalanceResponse Account(string acc)
+        {
+            BNITokenResponse oauth = new BNITokenResponse();
+            BNIBalanceResponse read = new BNIBalanceResponse();
+            BNIRequest refid = new BNIRequest();
+            BNISignatureRequest request = new BNISignatureRequest();
+
+            try
+            {
+                HttpClient client = new HttpClient();
+                client.BaseAddress = new Uri(KeyModel.URL_BNI_API);
+                client.Timeout.Add(new TimeSpan(0, 0, 5));
+                client.DefaultRequestHeaders.Accept.Clear();
+                client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
+                string timestamp = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+
+                // Each balance call fetches a new token, which costs an extra round trip. It must
+                // come before the Bearer header is added.
+                oauth = GetToken();
+
+                string uri = "/H2H/v2/getbalance";
+                // The signature covers the JWT header plus the base64 JSON of refid, so changing
+                // BNIRequest's serialized fields changes the signature.
+                string signature = Secure.BNISignature(KeyModel.BNI_API_CLIENT_SECRET, KeyModel.BNI_API_JWT_HEADER + "." + Secure.Base64Encode(JsonConvert.SerializeObject(refid)));
+                client.DefaultRequestHeaders.Add("Authorization", "Bearer " + oauth.access_token);
+
+                request.signature = signature;
+
+                var content = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json");
+                var res = JsonConvert.SerializeObject(request);
+
+                var response = JsonConvert.DeserializeObject<BNIBalanceResponse>(client.PostAsync(uri, content).Result.Content.ReadAsStringAsync().Result);
+
+                return response;
+
+            }
+            catch (Exception e)
+            {
+                // Token and balance failures both end here, so callers must check for null.
+                return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,404 @@
+using Newtonsoft.Json;
+using Talberex.Int.Model;
+using Talberex.Int.Model.PaymentGateway.Indonesia.BNI;
+using Talberex.Int.Model.PaymentGateway.Indonesia.BNI.CreateInvoice;
+using Talberex.Int.Model.PaymentGateway.Indonesia.BNI.InquiryInvoice;
+using Talberex.Int.Model.PaymentGateway.Indonesia.BNI.UpdateInvoice;
+using Talberex.Int.Script.PaymentGateway.Indonesia.BNI;
+using Talberex.Sec;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Web;
+
+namespace Talberex.Int.Script.PaymentGateway.Indonesia
+{
+    /// <summary>
+    /// Static entry points that fill an e-collection create, update or inquiry request and hand it
+    /// to BNIeColl. Every method returns whatever BNIeColl returns, which can be null.
+    /// </summary>
+    public class VAIndonesia
+    {
+        /// <summary>
+        /// The transaction id sent is only the part of trxid before the first '-', so "ABC-123" is
+        /// sent as "ABC".
+        /// </summary>
+        public static eCollResponse createBNIVAbyUserID(string name, string phone, string trxid)
+        {
+            String[] request = trxid.Split('-');
+            eCollCreateRequest ePoto = new eCollCreateRequest();
+
+            ePoto.billing_type = "o";
+            // Pads the phone to 12 digits so the virtual account has a fixed length; "81234567890"
+            // (11 digits) becomes "081234567890". Lengths outside 8 to 13 leave customer_phone
+            // unset, and the account is then just the prefix.
+            if (phone.Length == 8)
+            {
+                ePoto.customer_phone = "0000" + phone;
+            }
+            else if (phone.Length == 9)
+            {
+                ePoto.customer_phone = "000" + phone;
+            }
+            else if (phone.Length == 10)
+            {
+                ePoto.customer_phone = "00" + phone;
+            }
+            else if (phone.Length == 11)
+            {
+                ePoto.customer_phone = "0" + phone;
+            }
+            else if (phone.Length == 12)
+            {
+                ePoto.customer_phone = phone;
+            }
+            else if (phone.Length == 13)
+            {
+                // A 13-digit phone loses its first two characters and gains a leading "0", so
+                // "6281234567890" becomes "081234567890", again 12 digits.
+                String modifiedPhone = phone.Remove(0, 2);
+
+                ePoto.customer_phone = "0" + modifiedPhone;
+            }
+
+            // The virtual account is the configured prefix followed by the padded phone, so two
+            // customers with the same padded phone get the same account.
+            ePoto.virtual_account = KeyModel.BNI_VA_FORMAT + ePoto.customer_phone;
+            // Open billing with amount "0" stays valid for twelve months from the local server
+            // time.
+            ePoto.datetime_expired = DateTime.Now.AddMonths(12);
+            ePoto.trx_id = request[0];
+            ePoto.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
+            ePoto.trx_amount = "0";
+            ePoto.customer_name = name;
+
+            BNIeColl newBNI = new BNIeColl();
+            eCollResponse response = newBNI.createInvoiceTest(ePoto);
+
+            return response;
+        }
+
+        /// <summary>
+        /// Same as createBNIVAbyUserID, but the raw phone is sent as trx_id and trxid is ignored.
+        /// The update methods that take a phone rely on this, because they send it back as trx_id.
+        /// </summary>
+        public static eCollResponse createBNIVA(string name, string phone, string trxid)
+        {
+            eCollCreateRequest ePoto = new eCollCreateRequest();
+
+            ePoto.billing_type = "o";
+            if (phone.Length == 8)
+            {
+                ePoto.customer_phone = "0000" + phone;
+            }
+            else if (phone.Length == 9)
+            {
+                ePoto.customer_phone = "000" + phone;
+            }
+            else if (phone.Length == 10)
+            {
+                ePoto.customer_phone = "00" + phone;
+            }
+            else if (phone.Length == 11)
+            {
+                ePoto.customer_phone = "0" + phone;
+            }
+            else if (phone.Length == 12)
+            {
+                ePoto.customer_phone = phone;
+            }
+            else if (phone.Length == 13)
+            {
+                String modifiedPhone = phone.Remove(0, 2);
+
+                ePoto.customer_phone = "0" + modifiedPhone;
+            }
+
+            ePoto.virtual_account = KeyModel.BNI_VA_FORMAT + ePoto.customer_phone;
+            ePoto.datetime_expired = DateTime.Now.AddMonths(12);
+            ePoto.trx_id = phone;
+            ePoto.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
+            ePoto.trx_amount = "0";
+            ePoto.customer_name = name;
+
+            BNIeColl newBNI = new BNIeColl();
+            eCollResponse response = newBNI.createInvoiceTest(ePoto);
+
+            return response;
+        }
+
+        /// <summary>
+        /// Builds a 12-digit account from two random six-digit blocks, with no check for an account
+        /// that already exists.
+        /// </summary>
+        public static eCollResponse createBNIVACompany(string name, string trxid)
+        {
+            String[] request = trxid.Split('-');
+            // A new Random per call is seeded from the clock, so calls in quick succession can
+            // produce the same digits.
+            Random generator = new Random();
+            int phoneDigit = generator.Next(0, 1000000);
+            // The "000000" format keeps leading zeros, so 4521 becomes "004521" and each block is
+            // always six characters.
+            String phoneRand = phoneDigit.ToString("000000");
+
+            int phoneDigit2 = generator.Next(0, 1000000);
+            String phoneRand2 = phoneDigit2.ToString("000000");
+
+            eCollCreateRequest ePoto = new eCollCreateRequest();
+
+            ePoto.billing_type = "o";
+            ePoto.customer_phone = phoneRand + phoneRand2;
+
+            ePoto.virtual_account = KeyModel.BNI_VA_FORMAT + ePoto.customer_phone;
+            ePoto.datetime_expired = DateTime.Now.AddMonths(12);
+            ePoto.trx_id = request[0];
+            ePoto.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
+            ePoto.trx_amount = "0";
+            ePoto.customer_name = name;
+
+            BNIeColl newBNI = new BNIeColl();
+            eCollResponse response = newBNI.createInvoiceTest(ePoto);
+
+            return response;
+        }
+
+        /// <summary>
+        /// Handles only 8 to 12 digit phones, and a 13-digit phone leaves customer_phone unset. The
+        /// trx_id is a random four-digit string from 0000 to 9999, so ids can repeat across calls.
+        /// </summary>
+        public static eCollResponse createBNIVATest(string name, string phone)
+        {
+            Random generator = new Random();
+            int idDigit = generator.Next(0, 10000);
+            String idRand = idDigit.ToString("0000");
+            eCollCreateRequest ePoto = new eCollCreateRequest();
+
+            ePoto.billing_type = "o";
+            if (phone.Length == 8)
+            {
+                ePoto.customer_phone = "0000" + phone;
+            }
+            else if (phone.Length == 9)
+            {
+                ePoto.customer_phone = "000" + phone;
+            }
+            else if (phone.Length == 10)
+            {
+                ePoto.customer_phone = "00" + phone;
+            }
+            else if (phone.Length == 11)
+            {
+                ePoto.customer_phone = "0" + phone;
+            }
+            else if (phone.Length == 12)
+            {
+                ePoto.customer_phone = phone;
+            }
+
+            ePoto.virtual_account = KeyModel.BNI_VA_FORMAT + ePoto.customer_phone;
+            ePoto.datetime_expired = DateTime.Now.AddDays(30);
+            ePoto.trx_id = idRand;
+            ePoto.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
+            ePoto.trx_amount = "0";
+            ePoto.customer_name = name;
+
+            BNIeColl newBNI = new BNIeColl();
+            eCollResponse response = newBNI.createInvoiceTest(ePoto);
+
+            return response;
+        }
+
+        /// <summary>
+        /// Closed billing for a fixed amount that expires after one day, using an account numbered
+        /// from the transaction table row count.
+        /// </summary>
+        public static eCollResponse createBNIVAClosePayment(string name, string phone, float amount)
+        {
+            var db = new TalberexEntities(KeyModel.DB_CONNECTION_STRING);
+
+            Random generator = new Random();
+            int idDigit = generator.Next(0, 10000);
+            String idRand = idDigit.ToString("0000");
+            eCollCreateRequest ePoto = new eCollCreateRequest();
+
+            ePoto.billing_type = "c";
+            ePoto.customer_phone = phone;
+            // float.ToString uses the current culture, so the decimal separator depends on the
+            // server locale.
+            ePoto.trx_amount = amount.ToString();
+            // The account is the row count plus one, zero-padded to 12 digits; with 41 rows it
+            // ends in "000000000042". Two calls made before a new row is saved get the same
+            // number.
+            ePoto.virtual_account = KeyModel.BNI_VA_FORMAT + (db.tblT_Transaction.Count() + 1).ToString("000000000000");
+
+            ePoto.datetime_expired = DateTime.Now.AddDays(1);
+            ePoto.trx_id = idRand;
+            ePoto.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
+            ePoto.customer_name = name;
+
+            BNIeColl newBNI = new BNIeColl();
+            eCollResponse response = newBNI.createInvoiceTest(ePoto);
+
+            return response;
+        }
+
+        /// <summary>
+        /// Extends an invoice by 60 days and sets its name. trxid is sent unsplit, unlike the
+        /// create methods.
+        /// </summary>
+        public static eCollResponse updateBNIVA(string name, string trxid)
+        {
+            eCollUpdateRequest eUpdateRequest = new eCollUpdateRequest();
+
+            eUpdateRequest.datetime_expired = DateTime.Now.AddDays(60);
+            eUpdateRequest.trx_id = trxid;
+            eUpdateRequest.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
+            eUpdateRequest.trx_amount = "0";
+            eUpdateRequest.customer_name = name;
+
+            BNIeColl newBNI = new BNIeColl();
+            eCollResponse response = newBNI.updateInvoice(eUpdateRequest);
+
+            return response;
+        }
+
+        /// <summary>
+        /// Uses the phone as trx_id, so it only matches invoices created by createBNIVA.
+        /// </summary>
+        public static eCollResponse updateBNIVAName(string name, string phone)
+        {
+            eCollUpdateRequest eUpdateRequest = new eCollUpdateRequest();
+
+            eUpdateRequest.datetime_expired = DateTime.Now.AddYears(1);
+            eUpdateRequest.trx_id = phone;
+            eUpdateRequest.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
+            eUpdateRequest.trx_amount = "0";
+            eUpdateRequest.customer_name = name;
+
+            BNIeColl newBNI = new BNIeColl();
+            eCollResponse response = newBNI.updateInvoice(eUpdateRequest);
+
+            return response;
+        }
+
+        public static eCollResponse updateBNIVAExpired(string name, string phone)
+        {
+            eCollUpdateRequest eUpdateRequest = new eCollUpdateRequest();
+
+            eUpdateRequest.datetime_expired = DateTime.Now.AddMonths(12);
+            eUpdateRequest.trx_id = phone;
+            eUpdateRequest.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
+            eUpdateRequest.trx_amount = "0";
+            eUpdateRequest.customer_name = name;
+
+            BNIeColl newBNI = new BNIeColl();
+            eCollResponse response = newBNI.updateInvoice(eUpdateRequest);
+
+            return response;
+        }
+
+        public static eCollResponse recreateBNIVA(string name, string phone, string trxid)
+        {
+            String[] request = trxid.Split('-');
+            eCollCreateRequest ePoto = new eCollCreateRequest();
+
+            ePoto.billing_type = "o";
+            if (phone.Length == 8)
+            {
+                ePoto.customer_phone = "0000" + phone;
+            }
+            else if (phone.Length == 9)
+            {
+                ePoto.customer_phone = "000" + phone;
+            }
+            else if (phone.Length == 10)
+            {
+                ePoto.customer_phone = "00" + phone;
+            }
+            else if (phone.Length == 11)
+            {
+                ePoto.customer_phone = "0" + phone;
+            }
+            else if (phone.Length == 12)
+            {
+                ePoto.customer_phone = phone;
+            }
+            else if (phone.Length == 13)
+            {
+                String modifiedPhone = phone.Remove(0, 2);
+
+                ePoto.customer_phone = "0" + modifiedPhone;
+            }
+
+            ePoto.virtual_account = KeyModel.BNI_VA_FORMAT + ePoto.customer_phone;
+            ePoto.datetime_expired = DateTime.Now.AddMonths(12);
+            ePoto.trx_id = request[0];
+            ePoto.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
+            ePoto.trx_amount = "0";
+            ePoto.customer_name = name;
+
+            BNIeColl newBNI = new BNIeColl();
+            eCollResponse response = newBNI.createInvoiceTest(ePoto);
+
+            return response;
+        }
+
+        public static eCollResponse inquiryBNIVA(string trxid)
+        {
+            eCollInquiryRequest ePoto = new eCollInquiryRequest();
+
+            ePoto.trx_id = trxid;
+            ePoto.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
+            ePoto.type = "inquiryBilling";
+
+            BNIeColl newBNI = new BNIeColl();
+            eCollResponse response = newBNI.inquiryInvoice(ePoto);
+
+            return response;
+        }
+
+        public static eCollResponse inquiryBNIVATest(string trxid)
+        {
+            eCollInquiryRequest ePoto = new eCollInquiryRequest();
+
+            ePoto.trx_id = trxid;
+            ePoto.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
+            ePoto.type = "inquiryBilling";
+
+            BNIeColl newBNI = new BNIeColl();
+            eCollResponse response = newBNI.inquiryInvoice(ePoto);
+
+            return response;
+        }
+
+        /// <summary>
+        /// Closed billing with no expiry set. The phone gets a single "0" with no length check, so
+        /// the account length depends on the input.
+        /// </summary>
+        public static eCollResponse BNIVAFixedTest(string name, string phone)
+        {
+            Random generator = new Random();
+            int idDigit = generator.Next(0, 10000);
+            String idRand = idDigit.ToString("0000");
+            eCollCreateRequest ePoto = new eCollCreateRequest();
+
+            ePoto.billing_type = "c";
+
+            ePoto.customer_phone = "0" + phone;
+
+            ePoto.virtual_account = KeyModel.BNI_VA_FORMAT + ePoto.customer_phone;
+            ePoto.trx_id = idRand;
+            ePoto.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
+            ePoto.trx_amount = "0";
+            ePoto.customer_name = name;
+
+            BNIeColl newBNI = new BNIeColl();
+            eCollResponse response = newBNI.createInvoiceTest(ePoto);
+
+            return response;
+        }
+    }
+}

@@ -1,0 +1,781 @@
+using Talberex.Int.Model;
+using Talberex.Int.Model.Service;
+using Talberex.Int.Script.Disburse;
+using Talberex.Sec;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Data;
+using System.Data.Entity;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Web;
+using System.Globalization;
+using System.Net.Mail;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json;
+
+namespace Talberex.Int.Script.Service
+{
+    public class Balance : IBalance
+    {
+        /// <summary>
+        /// One context per Balance instance. Every method shares it, so a SaveChanges anywhere also
+        /// commits changes still pending from earlier calls.
+        /// </summary>
+        private TalberexEntities db = new TalberexEntities(KeyModel.DB_CONNECTION_STRING);
+        /// <summary>
+        /// Shared across calls on this instance. refundBalance never sets Status on success, so it
+        /// returns whatever an earlier call left in op.
+        /// </summary>
+        private OutputModel op = new OutputModel();
+
+        public void refundBal(string uid, string tid)
+        {
+            tblM_User_Balance a = new tblM_User_Balance();
+            a = db.tblM_User_Balance.Where(p => p.UserID == uid)
+                                    .FirstOrDefault();
+
+            tblT_Transaction b = new tblT_Transaction();
+            b = db.tblT_Transaction.Where(p => p.TransactionID == tid)
+                                    .FirstOrDefault();
+
+            // The balance is stored as an encrypted string: decrypt, parse, add the transaction
+            // total, then re-encrypt. Example: "100" plus a Total of 25 is stored as the
+            // encryption of "125". Missing user or transaction rows make this throw.
+            a.Balance = Secure.EncryptDB(Convert.ToString(Convert.ToDouble(Secure.DecryptDB(a.Balance)) + b.Total));
+            db.SaveChanges();
+        }
+
+        public OutputModel refundBalance(string userid, string traid)
+        {
+            try
+            {
+                tblM_User_Balance a = new tblM_User_Balance();
+                a = db.tblM_User_Balance.Where(p => p.UserID == userid)
+                                        .FirstOrDefault();
+
+                tblT_Transaction b = new tblT_Transaction();
+                b = db.tblT_Transaction.Where(p => p.TransactionID == traid)
+                                        .FirstOrDefault();
+
+                // Read before the refund is added, so the history row shows the balance as it was
+                // before.
+                double balpre = Convert.ToDouble(Secure.DecryptDB(a.Balance));
+                a.Balance = Secure.EncryptDB(Convert.ToString(Convert.ToDouble(Secure.DecryptDB(a.Balance)) + b.Total));
+
+                double bal = Convert.ToDouble(Secure.DecryptDB(a.Balance));
+                double balhol = Convert.ToDouble(Secure.DecryptDB(a.BalanceHold));
+
+                // Saved before the history row is written. If addSettlement throws, the refunded
+                // balance stays committed and only op reports the error.
+                db.SaveChanges();
+
+                // An empty type would take the product name from the view; "Refund" labels this
+                // row explicitly.
+                addSettlement("Refund", traid, balpre, bal, balhol);
+            }
+            catch (Exception ex)
+            {
+                op.Message = ex.ToString();
+                op.Status = "error";
+            }
+
+            return op;
+        }
+
+        public void backupBalance()
+        {
+            try
+            {
+                // The backup is emptied before copying. If a later row fails, the exception is
+                // swallowed and the backup is left holding only the rows copied so far.
+                db.Database.ExecuteSqlCommand("TRUNCATE TABLE tblM_User_Balance_Backup");
+
+                List<tblM_User_Balance> c = db.tblM_User_Balance.ToList();
+                int zz = 0;
+                while(zz < c.Count)
+                {
+                    tblM_User_Balance_Backup dd = new tblM_User_Balance_Backup();
+                    dd.UserID = c[zz].UserID;
+                    dd.Balance = c[zz].Balance;
+                    dd.BalanceHold = c[zz].BalanceHold;
+                    dd.DateExpired = c[zz].DateExpired;
+                    dd.DateModified = c[zz].DateModified;
+                    db.tblM_User_Balance_Backup.Add(dd);
+                    // Saving per row means every row added before a failure is already committed.
+                    db.SaveChanges();
+                    zz++;
+                }
+            }
+            catch (Exception ex)
+            {
+
+            }
+        }
+
+        /// <summary>
+        /// Resets every backup row to zero so initialSettlementBackup can replay all transactions
+        /// from an empty starting state. The values are stored encrypted like the live table.
+        /// </summary>
+        public void setBackupBalanceZero()
+        {
+            try
+            {
+                List<tblM_User_Balance_Backup> c = db.tblM_User_Balance_Backup.ToList();
+                int zz = 0;
+                while (zz < c.Count)
+                {
+                    c[zz].Balance = Secure.EncryptDB("0");
+                    c[zz].BalanceHold = Secure.EncryptDB("0");
+
+                    db.SaveChanges();
+                    zz++;
+                }
+            }
+            catch (Exception ex)
+            {
+                
+            }
+        }
+
+        /// <summary>
+        /// Writes one balance history row, taking the transaction fields from vw_Transaction. An
+        /// empty type falls back to the transaction's product name. A traid missing from the view
+        /// throws on c.
+        /// </summary>
+        public void addSettlement(string type, string traid, double balpre, double bal, double balhol)
+        {
+            vw_Transaction c = new vw_Transaction();
+            c = db.vw_Transaction.Where(p => p.TransactionID == traid)
+                                .FirstOrDefault();
+
+            tblH_User_Balance d = new tblH_User_Balance();
+            d.ID = Guid.NewGuid().ToString();
+            d.TransactionID = c.TransactionID;
+            if (type == "")
+            {
+                d.Type = c.Product;
+            }
+            else
+            {
+                d.Type = type;
+            }
+            d.UserID = c.UserID;
+            d.CreatedDate = d.CreatedDate;
+            d.Amount = c.Amount;
+            d.AdminFee = c.AdminFee;
+            d.UniqCode = c.UniqCode;
+            d.Balance = bal;
+            d.BalanceHold = balhol;
+            d.BalancePrevious = balpre;
+            // The history timestamp is the transaction's creation time, not the time of writing,
+            // so rebuilt history keeps its original order.
+            d.CreatedDate = c.DateCreated;
+            db.tblH_User_Balance.Add(d);
+            db.SaveChanges();
+        }
+
+        public void addSettlementRefund(string type, string traid, double balpre, double bal, double balhol)
+        {
+            vw_Transaction c = new vw_Transaction();
+            c = db.vw_Transaction.Where(p => p.TransactionID == traid)
+                                .FirstOrDefault();
+
+            tblH_User_Balance d = new tblH_User_Balance();
+            d.ID = Guid.NewGuid().ToString();
+            d.TransactionID = c.TransactionID;
+            if (type == "")
+            {
+                d.Type = c.Product;
+            }
+            else
+            {
+                d.Type = type;
+            }
+            d.UserID = c.UserID;
+            d.CreatedDate = d.CreatedDate;
+            d.Amount = c.Amount;
+            d.AdminFee = c.AdminFee;
+            d.UniqCode = c.UniqCode;
+            d.Balance = bal;
+            d.BalanceHold = balhol;
+            d.BalancePrevious = balpre;
+            // One second after the transaction's own time, so the refund row sorts after the debit
+            // row for the same TransactionID.
+            d.CreatedDate = c.DateCreated.Value.AddSeconds(1);
+            db.tblH_User_Balance.Add(d);
+            db.SaveChanges();
+        }
+
+        /// <summary>
+        /// History row not tied to a transaction; used for hold and release adjustments at a time
+        /// the caller chooses.
+        /// </summary>
+        public void adjustBalanceSettlement(string userid, string type, double amount, double balpre, double bal, double balhol, DateTime createdDate)
+        {
+            tblH_User_Balance d = new tblH_User_Balance();
+            d.ID = Guid.NewGuid().ToString();
+            d.Type = type;
+            d.UserID = userid;
+            d.CreatedDate = d.CreatedDate;
+            d.Amount = amount;
+            d.AdminFee = 0;
+            d.UniqCode = 0;
+            d.Balance = bal;
+            d.BalanceHold = balhol;
+            d.BalancePrevious = balpre;
+            d.CreatedDate = createdDate;
+            db.tblH_User_Balance.Add(d);
+            db.SaveChanges();
+        }
+
+        /// <summary>
+        /// Same as adjustBalanceSettlement but linked to a transaction, used when a transfer
+        /// credits its recipient.
+        /// </summary>
+        public void adjustBalanceSettlementTransaferAccount(string traid, string userid, string type, double amount, double balpre, double bal, double balhol, DateTime createdDate)
+        {
+            tblH_User_Balance d = new tblH_User_Balance();
+            d.ID = Guid.NewGuid().ToString();
+            d.TransactionID = traid;
+            d.Type = type;
+            d.UserID = userid;
+            d.CreatedDate = d.CreatedDate;
+            d.Amount = amount;
+            d.AdminFee = 0;
+            d.UniqCode = 0;
+            d.Balance = bal;
+            d.BalanceHold = balhol;
+            d.BalancePrevious = balpre;
+            d.CreatedDate = createdDate;
+            db.tblH_User_Balance.Add(d);
+            db.SaveChanges();
+        }
+
+        /// <summary>
+        /// Rebuilds the whole balance history from scratch. It wipes tblH_User_Balance, then
+        /// replays each active, verified user's transactions in creation order, carrying balance
+        /// and hold only in local variables. The live balances are not written.
+        /// </summary>
+        public void initialSettlement()
+        {
+            db.Database.ExecuteSqlCommand("TRUNCATE TABLE tblH_User_Balance");
+            db.SaveChanges();
+            // Balance limits come from tblM_User_Balance_Limit: "Premium" applies to users with an
+            // approved, non-rejected KYC record and "Normal" to everyone else. The value is cast
+            // to float before widening to double.
+            double maxbalpre = (float)db.tblM_User_Balance_Limit.Where(p => p.Type == "Premium").Select(p => p.MaxBalance).FirstOrDefault();
+            double maxbalnor = (float)db.tblM_User_Balance_Limit.Where(p => p.Type == "Normal").Select(p => p.MaxBalance).FirstOrDefault();
+
+            // Users are processed in join order; each user's replay starts from zero balance and
+            // zero hold.
+            List<tblM_User> a = db.tblM_User.Where(p => p.isActive == 1 && p.isVerified == 1).OrderBy(p => p.DateJoin).ToList();
+            for(int z = 0; z < a.Count; z++)
+            {
+                double balpre = 0;
+                double bal = 0;
+                double balhol = 0;
+
+                string uid = a[z].UserID;
+                bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == 1 && p.isRejected == 0).Any();
+
+                List<vw_Transaction> b = db.vw_Transaction.Where(p => p.UserID == uid).OrderBy(p => p.DateCreated).ToList();
+                for (int x = 0; x < b.Count; x++)
+                {
+                    string tid = b[x].TransactionID;
+                    // Only completed topups add funds; topups in any other status are skipped
+                    // entirely.
+                    if (b[x].Product.ToLower() == "topup")
+                    {
+                        if (b[x].Status == "completed")
+                        {
+                            balpre = bal;
+                            bal += b[x].Amount.Value;
+                            addSettlement("", tid, balpre, bal, balhol);
+
+                            if (kyc)
+                            {
+                                // Capping after a topup. Example with limit 10,000,000 and balance
+                                // 12,000,000: the hold becomes 2,000,000 and the balance
+                                // 10,000,000. The hold is set to the excess, replacing the
+                                // previous hold value rather than adding to it.
+                                if (bal > maxbalpre)
+                                {
+                                    balpre = bal;
+                                    balhol = bal - maxbalpre;
+                                    bal = maxbalpre;
+                                    // Stamped one minute after the transaction so the hold row
+                                    // sorts after the topup row it follows.
+                                    adjustBalanceSettlement(uid, "Hold Balance", balhol, balpre, bal, balhol, b[x].DateCreated.Value.AddMinutes(1));
+                                }
+                            }
+                            else
+                            {
+                                if (bal > maxbalnor)
+                                {
+                                    balpre = bal;
+                                    balhol = bal - maxbalnor;
+                                    bal = maxbalnor;
+                                    adjustBalanceSettlement(uid, "Hold Balance", balhol, balpre, bal, balhol, b[x].DateCreated.Value.AddMinutes(1));
+                                }
+                            }
+                        }
+                    }
+                    else
+                    {
+                        balpre = bal;
+                        // Every non-topup transaction is debited in full (amount + admin fee +
+                        // unique code), whatever its status. A failed or rejected one is credited
+                        // back further down, so the history shows both the debit and the refund.
+                        bal -= b[x].Amount.Value + b[x].AdminFee.Value + b[x].UniqCode.Value;
+                        addSettlement("", tid, balpre, bal, balhol);
+
+                        if (kyc)
+                        {
+                            if (balhol > 0)
+                            {
+                                // Releasing held funds after a debit. Example with limit
+                                // 10,000,000, balance 7,000,000 and hold 5,000,000: require =
+                                // 3,000,000, the balance becomes 10,000,000 and the hold
+                                // 2,000,000. With a hold of only 1,000,000, the balance becomes
+                                // 8,000,000 and the hold 0. The history row records require as the
+                                // amount in both cases.
+                                if (bal < maxbalpre)
+                                {
+                                    double require = maxbalpre - bal;
+                                    if (balhol - require >= 0)
+                                    {
+                                        balpre = bal;
+                                        bal = maxbalpre;
+                                        balhol -= require;
+                                    }
+                                    else
+                                    {
+                                        balpre = bal;
+                                        bal += balhol;
+                                        balhol = 0;
+                                    }
+                                    adjustBalanceSettlement(uid, "Adjust Balance", require, balpre, bal, balhol, b[x].DateCreated.Value.AddMinutes(1));
+                                }
+                            }
+                        }
+                        else
+                        {
+                            if (balhol > 0)
+                            {
+                                if (bal < maxbalnor)
+                                {
+                                    double require = maxbalnor - bal;
+                                    if (balhol - require >= 0)
+                                    {
+                                        balpre = bal;
+                                        bal = maxbalnor;
+                                        balhol -= require;
+                                    }
+                                    else
+                                    {
+                                        bal += balhol;
+                                        balhol = 0;
+                                    }
+                                    adjustBalanceSettlement(uid, "Adjust Balance", require, balpre, bal, balhol, b[x].DateCreated.Value.AddMinutes(1));
+                                }
+                            }
+                        }
+
+                        // Only runs after the hold release above, so a release is worked out on
+                        // the debited balance before this refund is added back.
+                        if (b[x].Status == "failed" || b[x].Status == "rejected")
+                        {
+                            balpre = bal;
+                            bal += b[x].Amount.Value + b[x].AdminFee.Value + b[x].UniqCode.Value;
+                            addSettlement("Refund", tid, balpre, bal, balhol);
+                        }
+                    }
+                }
+            }
+        }
+        
+        /// <summary>
+        /// Rebuilds history across all users in one chronological pass. Each user's running balance
+        /// is carried in tblM_User_Balance_Backup, which is zeroed first, so a user whose backup
+        /// row is missing makes the pass throw.
+        /// </summary>
+        public void initialSettlementBackup()
+        {
+            setBackupBalanceZero();
+
+            db.Database.ExecuteSqlCommand("TRUNCATE TABLE tblH_User_Balance");
+            db.SaveChanges();
+            double maxbalpre = (float)db.tblM_User_Balance_Limit.Where(p => p.Type == "Premium").Select(p => p.MaxBalance).FirstOrDefault();
+            double maxbalnor = (float)db.tblM_User_Balance_Limit.Where(p => p.Type == "Normal").Select(p => p.MaxBalance).FirstOrDefault();
+
+            // A single list ordered by time, so transfers and their recipients' credits are
+            // replayed in the order they happened.
+            List<vw_Transaction> a = db.vw_Transaction.Where(p => p.isActive == 1).OrderBy(p => p.DateCreated).ToList();
+            for (int z = 0; z < a.Count; z++)
+            {
+                string uid = a[z].UserID;
+                bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == 1 && p.isRejected == 0).Any();
+                tblM_User_Balance_Backup b = db.tblM_User_Balance_Backup.Where(p => p.UserID == uid).FirstOrDefault();
+                // Parsed with the invariant culture to match the ToString values written back
+                // below.
+                double balhol = float.Parse(Secure.DecryptDB(b.BalanceHold), CultureInfo.InvariantCulture.NumberFormat);
+                double bal = float.Parse(Secure.DecryptDB(b.Balance), CultureInfo.InvariantCulture.NumberFormat);
+                double balpre = bal;
+
+                string tid = a[z].TransactionID;
+                if (a[z].Product.ToLower() == "topup")
+                {
+                    if (a[z].Status == "completed")
+                    {
+                        bal += a[z].Amount.Value;
+                        addSettlement("", tid, balpre, bal, balhol);
+
+                        if (kyc)
+                        {
+                            if (bal > maxbalpre)
+                            {
+                                balpre = bal;
+                                balhol = bal - maxbalpre;
+                                bal = maxbalpre;
+                                adjustBalanceSettlement(uid, "Hold Balance", balhol, balpre, bal, balhol, a[z].DateCreated.Value.AddMinutes(1));
+                            }
+                        }
+                        else
+                        {
+                            if (bal > maxbalnor)
+                            {
+                                balpre = bal;
+                                balhol = bal - maxbalnor;
+                                bal = maxbalnor;
+                                adjustBalanceSettlement(uid, "Hold Balance", balhol, balpre, bal, balhol, a[z].DateCreated.Value.AddMinutes(1));
+                            }
+                        }
+                        // Persisted after each transaction so the next transaction for this user
+                        // reads the updated state.
+                        b.Balance = Secure.EncryptDB(bal.ToString());
+                        b.BalanceHold = Secure.EncryptDB(balhol.ToString());
+                        b.DateModified = a[z].DateCreated;
+                        db.SaveChanges();
+                    }
+                }
+                else
+                {
+                    balpre = bal;
+                    bal -= a[z].Amount.Value + a[z].AdminFee.Value + a[z].UniqCode.Value;
+                    addSettlement("", tid, balpre, bal, balhol);
+
+                    // The sender has already been debited above; this credits the recipient's
+                    // backup row and applies the recipient's own limit.
+                    if (a[z].Product.ToLower() == "transfer account")
+                    {
+                        string TransferTo = db.vw_Transaction_Transfer_Account.Where(p => p.TransactionID == tid).Select(p => p.TransferTo).FirstOrDefault();
+                        tblM_User_Balance_Backup c = db.tblM_User_Balance_Backup.Where(p => p.UserID == TransferTo).FirstOrDefault();
+                        bool kyc2 = db.tblM_User_KYC.Where(p => p.UserID == TransferTo && p.isApproved == 1 && p.isRejected == 0).Any();
+                        double balhol2 = float.Parse(Secure.DecryptDB(c.BalanceHold), CultureInfo.InvariantCulture.NumberFormat);
+                        double bal2 = float.Parse(Secure.DecryptDB(c.Balance), CultureInfo.InvariantCulture.NumberFormat);
+                        double balpre2 = bal2;
+                        bal2 += a[z].Amount.Value;
+                        // The recipient's credit is stamped at the transaction time, and any
+                        // resulting hold one minute later.
+                        adjustBalanceSettlementTransaferAccount(tid, TransferTo, "Receive Fund", a[z].Amount.Value, balpre2, bal2, balhol2, a[z].DateCreated.Value);
+
+                        if (kyc2)
+                        {
+                            if (bal2 > maxbalpre)
+                            {
+                                balpre2 = bal2;
+                                balhol2 = bal2 - maxbalpre;
+                                bal2 = maxbalpre;
+                                adjustBalanceSettlement(TransferTo, "Hold Balance", balhol2, balpre2, bal2, balhol2, a[z].DateCreated.Value.AddMinutes(1));
+                            }
+                        }
+                        else
+                        {
+                            if (bal2 > maxbalnor)
+                            {
+                                balpre2 = bal2;
+                                balhol2 = bal2 - maxbalnor;
+                                bal2 = maxbalnor;
+                                adjustBalanceSettlement(TransferTo, "Hold Balance", balhol2, balpre2, bal2, balhol2, a[z].DateCreated.Value.AddMinutes(1));
+                            }
+                        }
+                        c.Balance = Secure.EncryptDB(bal2.ToString());
+                        c.BalanceHold = Secure.EncryptDB(balhol2.ToString());
+                        c.DateModified = a[z].DateCreated;
+                        db.SaveChanges();
+                    }
+
+                    if (kyc)
+                    {
+                        if (balhol > 0)
+                        {
+                            if (bal < maxbalpre)
+                            {
+                                double require = maxbalpre - bal;
+                                if (balhol - require >= 0)
+                                {
+                                    balpre = bal;
+                                    bal = maxbalpre;
+                                    balhol -= require;
+                                }
+                                else
+                                {
+                                    balpre = bal;
+                                    bal += balhol;
+                                    balhol = 0;
+                                }
+                                adjustBalanceSettlement(uid, "Adjust Balance", require, balpre, bal, balhol, a[z].DateCreated.Value.AddMinutes(1));
+                            }
+                        }
+                    }
+                    else
+                    {
+                        if (balhol > 0)
+                        {
+                            if (bal < maxbalnor)
+                            {
+                                double require = maxbalnor - bal;
+                                if (balhol - require >= 0)
+                                {
+                                    balpre = bal;
+                                    bal = maxbalnor;
+                                    balhol -= require;
+                                }
+                                else
+                                {
+                                    bal += balhol;
+                                    balhol = 0;
+                                }
+                                adjustBalanceSettlement(uid, "Adjust Balance", require, balpre, bal, balhol, a[z].DateCreated.Value.AddMinutes(1));
+                            }
+                        }
+                    }
+
+                    if (a[z].Status == "failed" || a[z].Status == "rejected")
+                    {
+                        balpre = bal;
+                        bal += a[z].Amount.Value + a[z].AdminFee.Value + a[z].UniqCode.Value;
+                        addSettlementRefund("Refund", tid, balpre, bal, balhol);
+                    }
+                    // Written back for every non-topup transaction, including refunded ones.
+                    b.Balance = Secure.EncryptDB(bal.ToString());
+                    b.BalanceHold = Secure.EncryptDB(balhol.ToString());
+                    b.DateModified = a[z].DateCreated;
+                    db.SaveChanges();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Scheduled release of held funds: for each user below their limit, moves as much of the
+        /// hold as fits back into the balance. History rows are stamped DateTime.Now.
+        /// </summary>
+        public OutputModel addBalanceFromPendingBalance()
+        {
+            float maxbalpre = (float)db.tblM_User_Balance_Limit.Where(p => p.Type == "Premium").Select(p => p.MaxBalance).FirstOrDefault();
+            float maxbalnor = (float)db.tblM_User_Balance_Limit.Where(p => p.Type == "Normal").Select(p => p.MaxBalance).FirstOrDefault();
+
+            try
+            {
+                int zz = 0;
+                List<tblM_User_Balance> a = db.tblM_User_Balance.ToList();
+                for (int z = 0; z < a.Count; z++)
+                {
+                    string uid = a[z].UserID;
+
+                    // Parsed with the current culture, unlike the invariant parsing used in
+                    // initialSettlementBackup.
+                    float bal = float.Parse(Secure.DecryptDB(a[z].Balance));
+                    float balpre = bal;
+                    float balhol = float.Parse(Secure.DecryptDB(a[z].BalanceHold));
+
+                    bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == 1 && p.isRejected == 0).Any();
+
+                    if (kyc)
+                    {
+                        if (balhol > 0)
+                        {
+                            if (bal < maxbalpre)
+                            {
+                                float require = maxbalpre - bal;
+                                if (balhol - require >= 0)
+                                {
+                                    a[z].Balance = Secure.EncryptDB(maxbalpre.ToString());
+                                    a[z].BalanceHold = Secure.EncryptDB((balhol - require).ToString());
+                                }
+                                else
+                                {
+                                    a[z].Balance = Secure.EncryptDB((bal + balhol).ToString());
+                                    a[z].BalanceHold = Secure.EncryptDB("0");
+                                }
+                                // The new values are decrypted back from what was just stored, so
+                                // the history row matches the persisted state.
+                                adjustBalanceSettlement(uid, "Adjust Balance", require, balpre,
+                                    float.Parse(Secure.DecryptDB(a[z].Balance)),
+                                    float.Parse(Secure.DecryptDB(a[z].BalanceHold)), DateTime.Now);
+                            }
+                        }
+                    }
+                    else
+                    {
+                        if (balhol > 0)
+                        {
+                            if (bal < maxbalnor)
+                            {
+                                float require = maxbalnor - bal;
+                                if (balhol - require >= 0)
+                                {
+                                    a[z].Balance = Secure.EncryptDB(maxbalnor.ToString());
+                                    a[z].BalanceHold = Secure.EncryptDB((balhol - require).ToString());
+                                }
+                                else
+                                {
+                                    a[z].Balance = Secure.EncryptDB((bal + balhol).ToString());
+                                    a[z].BalanceHold = Secure.EncryptDB("0");
+                                }
+                                adjustBalanceSettlement(uid, "Adjust Balance", require, balpre,
+                                    float.Parse(Secure.DecryptDB(a[z].Balance)),
+                                    float.Parse(Secure.DecryptDB(a[z].BalanceHold)), DateTime.Now);
+                            }
+                        }
+                    }
+                    db.SaveChanges();
+                    zz++;
+                }
+                // zz counts every user visited, whether or not any hold was released.
+                op.Message = "Berhasil jalankan scheduler for balance : " + zz;
+                op.Status = "success";
+            }
+            catch (Exception ex)
+            {
+                op.Data = null;
+                op.Message = ex.Message;
+                op.Status = "error";
+            }
+
+            return op;
+        }
+
+        /// <summary>
+        /// Credits a transfer to its recipient, then releases held funds if the new balance is
+        /// still below the limit. An unknown uid is skipped but still reports success with a count
+        /// of 0.
+        /// </summary>
+        public OutputModel addBalanceFromTransferAccount(string uid, float amount, string traid)
+        {
+            float maxbalpre = (float)db.tblM_User_Balance_Limit.Where(p => p.Type == "Premium").Select(p => p.MaxBalance).FirstOrDefault();
+            float maxbalnor = (float)db.tblM_User_Balance_Limit.Where(p => p.Type == "Normal").Select(p => p.MaxBalance).FirstOrDefault();
+
+            try
+            {
+                int zz = 0;
+                tblM_User_Balance a = db.tblM_User_Balance.Where(p => p.UserID == uid).FirstOrDefault();
+                if (a != null)
+                {
+                    float bal = float.Parse(Secure.DecryptDB(a.Balance));
+                    float balpre = bal;
+                    float balhol = float.Parse(Secure.DecryptDB(a.BalanceHold));
+                    float baltemp = bal + amount;
+                    a.Balance = Secure.EncryptDB(baltemp.ToString());
+                    // Saved before the history row, so the credit persists even if the transaction
+                    // lookup below fails.
+                    db.SaveChanges();
+
+                    tblT_Transaction b = db.tblT_Transaction.Where(p => p.TransactionID == traid).FirstOrDefault();
+                    // Uses the transaction's creation time for the credit row, while the release
+                    // row below uses the current time.
+                    adjustBalanceSettlementTransaferAccount(traid, uid, "Receive Fund", amount, balpre, baltemp, balhol, b.DateCreated.Value);
+
+                    // Re-reads the balance that was just saved, so the release is worked out on
+                    // the credited amount.
+                    tblM_User_Balance a2 = db.tblM_User_Balance.Where(p => p.UserID == uid).FirstOrDefault();
+                    bal = float.Parse(Secure.DecryptDB(a2.Balance));
+                    balpre = bal;
+                    balhol = float.Parse(Secure.DecryptDB(a2.BalanceHold));
+
+                    bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == 1 && p.isRejected == 0).Any();
+
+                    if (kyc)
+                    {
+                        if (balhol > 0)
+                        {
+                            if (bal < maxbalpre)
+                            {
+                                float require = maxbalpre - bal;
+                                if (balhol - require >= 0)
+                                {
+                                    a2.Balance = Secure.EncryptDB(maxbalpre.ToString());
+                                    a2.BalanceHold = Secure.EncryptDB((balhol - require).ToString());
+                                }
+                                else
+                                {
+                                    a2.Balance = Secure.EncryptDB((bal + balhol).ToString());
+                                    a2.BalanceHold = Secure.EncryptDB("0");
+                                }
+                                adjustBalanceSettlement(uid, "Adjust Balance", require, balpre,
+                                    float.Parse(Secure.DecryptDB(a2.Balance)),
+                                    float.Parse(Secure.DecryptDB(a2.BalanceHold)), DateTime.Now);
+                            }
+                        }
+                    }
+                    else
+                    {
+                        if (balhol > 0)
+                        {
+                            if (bal < maxbalnor)
+                            {
+                                float require = maxbalnor - bal;
+                                if (balhol - require >= 0)
+                                {
+                                    a2.Balance = Secure.EncryptDB(maxbalnor.ToString());
+                                    a2.BalanceHold = Secure.EncryptDB((balhol - require).ToString());
+                                }
+                                else
+                                {
+                                    a2.Balance = Secure.EncryptDB((bal + balhol).ToString());
+                                    a2.BalanceHold = Secure.EncryptDB("0");
+                                }
+                                adjustBalanceSettlement(uid, "Adjust Balance", require, balpre,
+                                    float.Parse(Secure.DecryptDB(a2.Balance)),
+                                    float.Parse(Secure.DecryptDB(a2.BalanceHold)), DateTime.Now);
+                            }
+                        }
+                    }
+                    db.SaveChanges();
+                    // zz is 1 when the user exists and 0 otherwise.
+                    zz++;
+                }
+                op.Message = "Berhasil jalankan scheduler for balance : " + zz;
+                op.Status = "success";
+            }
+            catch (Exception ex)
+            {
+                op.Data = null;
+                op.Message = ex.Message;
+                op.Status = "error";
+            }
+
+            return op;
+        }
+
+        /// <summary>
+        /// The account call's result is not kept. Failures only set op, which this void method does
+        /// not return.
+        /// </summary>
+        public void getBRIBalance()
+        {
+            try
+            {
+                BRIAPI.Account(KeyModel.BRI_API_ACCOUNT);
+            }
+            catch (Exception ex)
+            {
+                op.Data = null;
+                op.Message = ex.Message;
+                op.Status = "error";
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Talberex.Int.Script.Service
+{
+    using Talberex.Int.Model.Service;
+    using System.Data.SqlClient;
+
+    public class Callback : ICallback
+    {
+        public void DoWork()
+        {
+        }
+    }
+}

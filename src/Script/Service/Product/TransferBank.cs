@@ -1,0 +1,20 @@
+using Newtonsoft.Json;
+using Talberex.Int.Model;
+using Talberex.Int.Model.Service;
+using Talberex.Int.Script.Service.Account;
+using Talberex.Int.Script.Service.Notif;
+
+namespace Talberex.Int.Script.Service.Product
+{
+    /// <summary>
+    /// Bank-transfer service. It holds the same per-instance context and output object as the other
+    /// product services.
+    /// </summary>
+    public class TransferBank : ITransferBank
+    {
+        TalberexEntities db = new TalberexEntities(KeyModel.DB_CONNECTION_STRING);
+        OutputModel op = new OutputModel();
+
+        public void DoWork() { }
+    }
+}

@@ -1,0 +1,207 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Net.Security;
+using System.ServiceModel;
+using System.Web;
+using Newtonsoft.Json;
+using Talberex.Sec;
+using Talberex.Int.Model.Service;
+using Talberex.Int.Model;
+
+namespace Talberex.Int.Script.Service.v3
+{
+    public class MarketingV3 : IMarketingV3
+    {
+        TalberexEntities db = new TalberexEntities(KeyModel.DB_CONNECTION_STRING);
+        OutputModel op = new OutputModel();
+
+        public void promoBannerModel(vw_Promo_Banner r)
+        {
+
+        }
+
+        public void promoProductModel(vw_Promo_Product r)
+        {
+
+        }
+
+        public OutputModel getTop4ActivePromoBanner()
+        {
+            try
+            {
+                List<vw_Promo_Banner> r = db.vw_Promo_Banner.Where(p => p.isActive == Flag.ACTIVE).Take(4).ToList();
+
+                if (r.Count > 0)
+                {
+                    op.Message = "Success get 4 active promo banners";
+                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(r, Newtonsoft.Json.Formatting.None));
+                    op.Status = Message.SUCCESS;
+                }
+                else
+                {
+                    op.Message = "No active promo banners.";
+                    op.Status = Message.FAILED;
+                }
+
+            }
+            catch (Exception ex)
+            {
+                op.Message = ex.Message;
+                op.Status = Message.ERROR;
+            }
+
+            return op;
+
+        }
+
+        public OutputModel getAllActivePromoBanner()
+        {
+            try
+            {
+                List<vw_Promo_Banner> r = db.vw_Promo_Banner.Where(p => p.isActive == Flag.ACTIVE).ToList();
+
+                if (r.Count > 0)
+                {
+                    op.Message = "Success get all active promo banners";
+                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(r, Newtonsoft.Json.Formatting.None));
+                    op.Status = Message.SUCCESS;
+                }
+                else
+                {
+                    op.Message = "No active promo banners.";
+                    op.Status = Message.FAILED;
+                }
+
+            }
+            catch (Exception ex)
+            {
+                op.Message = ex.Message;
+                op.Status = Message.ERROR;
+            }
+
+            return op;
+
+        }
+
+        public OutputModel getAllPromoBanner()
+        {
+            try
+            {
+                List<vw_Promo_Banner> r = db.vw_Promo_Banner.ToList();
+
+                if (r.Count > 0)
+                {
+                    op.Message = "Success get all promo banners";
+                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(r, Newtonsoft.Json.Formatting.None));
+                    op.Status = Message.SUCCESS;
+                }
+                else
+                {
+                    op.Message = "No promo banners.";
+                    op.Status = Message.FAILED;
+                }
+
+            }
+            catch (Exception ex)
+            {
+                op.Message = ex.Message;
+                op.Status = Message.ERROR;
+            }
+
+            return op;
+
+        }
+
+        public OutputModel getTop4ActivePromoProduct()
+        {
+            try
+            {
+                List<vw_Promo_Product> r = db.vw_Promo_Product.Where(p => p.isActive == Flag.ACTIVE).Take(4).ToList();
+
+                if (r.Count > 0)
+                {
+                    op.Message = "Success get 4 active promo products";
+                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(r, Newtonsoft.Json.Formatting.None));
+                    op.Status = Message.SUCCESS;
+                }
+                else
+                {
+                    op.Message = "No active promo products.";
+                    op.Status = Message.FAILED;
+                }
+
+            }
+            catch (Exception ex)
+            {
+                op.Message = ex.Message;
+                op.Status = Message.ERROR;
+            }
+
+            return op;
+
+        }
+
+        public OutputModel getAllActivePromoProduct()
+        {
+            try
+            {
+                List<vw_Promo_Product> r = db.vw_Promo_Product.Where(p => p.isActive == Flag.ACTIVE).ToList();
+
+                if (r.Count > 0)
+                {
+                    op.Message = "Success get all active promo products";
+                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(r, Newtonsoft.Json.Formatting.None));
+                    op.Status = Message.SUCCESS;
+                }
+                else
+                {
+                    op.Message = "No active promo products.";
+                    op.Status = Message.FAILED;
+                }
+
+            }
+            catch (Exception ex)
+            {
+                op.Message = ex.Message;
+                op.Status = Message.ERROR;
+            }
+
+            return op;
+
+        }
+
+        public OutputModel getAllPromoProduct()
+        {
+            try
+            {
+                List<vw_Promo_Product> r = db.vw_Promo_Product.ToList();
+
+                if (r.Count > 0)
+                {
+                    op.Message = "Success get all promo products";
+                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(r, Newtonsoft.Json.Formatting.None));
+                    op.Status = Message.SUCCESS;
+                }
+                else
+                {
+                    op.Message = "No promo products.";
+                    op.Status = Message.FAILED;
+                }
+
+            }
+            catch (Exception ex)
+            {
+                op.Message = ex.Message;
+                op.Status = Message.ERROR;
+            }
+
+            return op;
+
+        }
+    }
+}

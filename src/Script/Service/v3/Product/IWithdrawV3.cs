@@ -1,0 +1,60 @@
+using System.Transactions;
+using System.Data.Entity;
+using Talberex.Int.Output.Account;
+using Talberex.Int.Output.Log;
+using System.Data.Entity.Infrastructure;
+using System.Data.SqlClient;
+using Talberex.Int.Output.Global;
+using Talberex.Int.Output.KUDO.Fintech.Commerce.BillInfoRecordTypes;
+using Talberex.Int.Model.View;
+using Talberex.Int.Output.Cache;
+using Talberex.Int.Model.Service;
+using Talberex.Int.Generate;
+using Talberex.Int.Schema;
+using Talberex.Int.Output;
+using System.ServiceModel;
+
+namespace Talberex.Int.Script.Service.v3.Product
+{
+    /// <summary>
+    /// Withdrawal contract; bank and bank-account lists can be filtered by a country id in the
+    /// request.
+    /// </summary>
+    [ServiceContract]
+    public interface IWithdrawV3
+    {
+        [OperationContract]
+        OutputModel getAdminFee();
+
+        [OperationContract]
+        OutputModel getBankListByCountryID(string ss);
+
+        [OperationContract]
+        OutputModel getBankAccountList(string ss);
+
+        [OperationContract]
+        OutputModel getBankAccountListByCountryID(string ss);
+
+        /// <summary>
+        /// Lists pending accounts separately from the active list above.
+        /// </summary>
+        [OperationContract]
+        OutputModel getBankAccountListPendingByCountryID(string ss);
+
+        [OperationContract]
+        OutputModel checkWithdrawEligible(string ss);
+
+        [OperationContract]
+        OutputModel checkAccount(string ss);
+
+        /// <summary>
+        /// Adding and deleting bank accounts use the same string-in, model-out shape as the
+        /// lookups.
+        /// </summary>
+        [OperationContract]
+        OutputModel addBankAccount(string ss);
+
+        [OperationContract]
+        OutputModel deleteBankAccount(string ss);
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+
+namespace Talberex.Int
+{
+    /// <summary>
+    /// A BPJS product with a customer price, a B2B price and a partner-to-customer price, plus the
+    /// admin fees for each side.
+    /// </summary>
+    public class vw_Product_BPJS
+    {
+        public vw_Product_BPJS() { }
+
+        public string BPJSID { get; set; }
+        public string ProductID { get; set; }
+        public string Product { get; set; }
+        public string PartnerID { get; set; }
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public string Code { get; set; }
+        /// <summary>
+        /// Nominal is the face value, which is kept apart from Price, the amount charged.
+        /// </summary>
+        public Nullable<double> Nominal { get; set; }
+        public Nullable<double> Price { get; set; }
+        public Nullable<double> PriceB2B { get; set; }
+        public Nullable<double> PricePartnerToCustomer { get; set; }
+        public Nullable<double> AdminFee { get; set; }
+        public Nullable<double> AdminFeePartner { get; set; }
+        public Nullable<int> isActive { get; set; }
+        public string Message { get; set; }
+        public Nullable<long> CountryID { get; set; }
+        public string CountryName { get; set; }
+        public string LongCountryName { get; set; }
+        public Nullable<System.DateTime> DateCreated { get; set; }
+        public Nullable<System.DateTime> DateModified { get; set; }
+        public string ImageURL { get; set; }
+
+    }
+}
