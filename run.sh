@@ -15,7 +15,7 @@ database() {
   as_pg "$pgbin/pg_ctl" -D "$pgdata" status >/dev/null ||
     as_pg "$pgbin/pg_ctl" -D "$pgdata" -o "-p $pgport -k /tmp" -l "$pgdata/log" -w start >/dev/null
   psql -q -h localhost -p "$pgport" -U postgres -c "DROP DATABASE IF EXISTS talberex" -c "CREATE DATABASE talberex"
-  for f in src/Database/schema.sql src/Database/seed.sql; do
+  for f in src/Database/schema.sql src/Database/data-*.sql; do
     if [ -f "$f" ]; then psql -q -v ON_ERROR_STOP=1 -h localhost -p "$pgport" -U postgres -d talberex -f "$f" >/dev/null; fi
   done
 }
@@ -25,6 +25,9 @@ standins() {
   mono --debug stubs/StandIns/bin/Debug/net48/StandIns.exe 18081 &
   trap "kill $! 2>/dev/null" EXIT
 }
+
+exec 9>/tmp/talberex-run.lock
+flock 9   # one run at a time on this machine: the database and port 18081 are shared
 
 case "${1:-}" in
   test) database && standins && dotnet test tests/Talberex.Int.Tests ;;

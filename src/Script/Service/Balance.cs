@@ -375,6 +375,7 @@ namespace Talberex.Int.Script.Service
                                     }
                                     else
                                     {
+                                        balpre = bal;
                                         bal += balhol;
                                         balhol = 0;
                                     }
@@ -545,6 +546,7 @@ namespace Talberex.Int.Script.Service
                                 }
                                 else
                                 {
+                                    balpre = bal;
                                     bal += balhol;
                                     balhol = 0;
                                 }

@@ -1,12 +1,8 @@
 namespace Talberex.Int.Script.Service {
     using System.ServiceModel;
     using Model.Service;
-    using Model.General;
     using Model.PPOB.Kudo;
-    using Model.PPOB.Kudo.Request;
     using Model.PPOB.Kudo.Response;
-
-    using Talberex.Int.DataModel.ExceptionList;
 
     /// <summary>
     /// WCF contract for transaction creation, lookup and history. Each operation name is its wire

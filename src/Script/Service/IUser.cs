@@ -1,9 +1,6 @@
 namespace Talberex.Int.Script.Service {
     using System.ServiceModel;
     using Model.Service;
-    using Model.General;
-
-    using Talberex.Int.DataModel.ExceptionList;
 
     /// <summary>
     /// WCF contract for account, login, balance and profile operations. Operation names are wire

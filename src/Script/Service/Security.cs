@@ -12,7 +12,6 @@ namespace Talberex.Int.Script.Service
     using Newtonsoft.Json;
     using Talberex.Int.Model.PaymentGateway.Indonesia.BNI;
     using Talberex.Int.Model.PaymentGateway.Indonesia.BNI.CreateInvoice;
-    using Talberex.Int.Model.Mapping.PaymentGateway.BNI;
     using Talberex.Int.Script.Disburse;
     using Talberex.Int.Model.Disburse.BRI.Transfer;
     using Talberex.Int.Script.Notifications;

@@ -1,12 +1,9 @@
 using Talberex.Int.Model;
 using Talberex.Int.Model.PaymentGateway.Indonesia.BNI.CreateInvoice;
 using Talberex.Int.Model.PaymentGateway.Indonesia.BNI;
-using Talberex.Int.Model.TalberexModule;
 using Talberex.Int.Model.Service;
-using Talberex.Int.Model.VendorModule;
 using Talberex.Int.Script.PaymentGateway.Indonesia;
 using Talberex.Int.Script.SMSGateway;
-using Talberex.Int.Script.Utility;
 using Newtonsoft.Json;
 using Talberex.Sec;
 using System;

@@ -3,7 +3,6 @@ namespace Talberex.Int.Script.Service.Product {
     using Model.Service;
     using Model.PPOB.Kudo;
     using Model.PPOB.Kudo.Response;
-    using Model.General;
 
     /// <summary>
     /// Contract for BPJS products. The void model methods exist only to publish those types to

@@ -1,9 +1,6 @@
 namespace Talberex.Int.Script.Service.Product {
     using System.ServiceModel;
     using Model.Service;
-    using Model.General;
-
-    using Talberex.Int.DataModel.ExceptionList;
 
     using Model.Disburse.Iris;
     using Model.Disburse.BRI.Transfer;

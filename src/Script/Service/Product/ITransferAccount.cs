@@ -1,9 +1,6 @@
 namespace Talberex.Int.Script.Service.Product {
     using System.ServiceModel;
     using Model.Service;
-    using Model.General;
-
-    using Talberex.Int.DataModel.ExceptionList;
 
     /// <summary>
     /// Contract for account-to-account transfers inside the service.

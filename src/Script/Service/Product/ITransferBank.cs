@@ -1,14 +1,11 @@
 namespace Talberex.Int.Script.Service.Product {
     using Model.Disburse.BRI.TransferOther;
-    using Model.Disburse.Fin;
     using Model.Disburse.Iris;
-    using Model.Disburse.Iris.Database;
     using Model.Disburse.MM;
     using Model.Disburse.Xendit;
     using Model.Service;
     using System.ServiceModel;
     using System.Data.Entity;
-    using Talberex.Int.DataModel.ExceptionList;
 
     using Model.Disburse.BRI.Transfer;
 

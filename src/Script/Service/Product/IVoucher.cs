@@ -3,7 +3,6 @@ namespace Talberex.Int.Script.Service.Product {
     using Model.Service;
     using Model.PPOB.Kudo;
     using Model.PPOB.Kudo.Response;
-    using Model.General;
 
     /// <summary>
     /// Voucher contract. The void model methods publish the product, provider and status types.

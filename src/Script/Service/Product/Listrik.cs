@@ -685,7 +685,7 @@ namespace Talberex.Int.Script.Service.Product
                         // stored before the balance is returned. If the refund throws, the loop
                         // stops and the catch reports the error for the whole run, leaving later
                         // transactions unpolled until the next call.
-                        Script.Balance bal = new Script.Balance();
+                        Talberex.Int.Script.Service.Balance bal = new Talberex.Int.Script.Service.Balance();
                         bal.refundBalance(trans.UserID, trans.TransactionID);
                     }
                 }

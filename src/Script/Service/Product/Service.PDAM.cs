@@ -7,7 +7,6 @@ namespace Talberex.Int.Script.Service.Product
     using Newtonsoft.Json;
     using Talberex.Int.Model.PPOB.Kudo.Response;
     using System.Configuration;
-    using Talberex.Int.Model.Transaction;
     /// <summary>
     /// Facade over the provider's water-bill calls; every public method reports through the shared
     /// op field, which is reused across calls, so fields set by one call (such as Data) stay

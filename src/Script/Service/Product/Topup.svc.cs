@@ -1,14 +1,12 @@
 using Talberex.Int.Model.PPOB.Kudo;
 using Talberex.Int.Model.PPOB.Kudo.Response;
 using Newtonsoft.Json;
-using Talberex.Sec.Script.Encryption;
 using Talberex.Int.Model.Service;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Talberex.Int;
 using Talberex.Int.Model;
-using Talberex.Int.Script.Service.Transaction;
 using Talberex.Int.Script.PPOB;
 
 namespace Talberex.Int.Script.Service.Product

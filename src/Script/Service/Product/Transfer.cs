@@ -8,7 +8,6 @@ using Talberex.Int.Model.Disburse.MM;
 using Talberex.Int.Model.Disburse.Xendit;
 using Talberex.Int.Model.Service;
 using Talberex.Int.Script.Disburse;
-using Talberex.Int.Script.Product;
 using System;
 using System.Collections.Generic;
 using System.Linq;

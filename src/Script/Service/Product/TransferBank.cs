@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
 using Talberex.Int.Model;
 using Talberex.Int.Model.Service;
-using Talberex.Int.Script.Service.Account;
-using Talberex.Int.Script.Service.Notif;
 
 namespace Talberex.Int.Script.Service.Product
 {

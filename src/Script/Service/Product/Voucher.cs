@@ -4,8 +4,6 @@ using Talberex.Int.Model.PPOB.Kudo;
 using Talberex.Int.Model.PPOB.Kudo.Response;
 using Talberex.Int.Model.Service;
 using Talberex.Int.Script.PPOB;
-using Talberex.Int.Script.Service.Account;
-using Talberex.Int.Script.Service.Notif;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -348,7 +346,7 @@ namespace Talberex.Int.Script.Service.Product
                         tblT_Transaction tr = db.tblT_Transaction.Where(p => p.TransactionID == traid).FirstOrDefault();
                         tr.Status = lv[x].Status;
                         db.SaveChanges();
-                        Script.Service.Account.Balance ba = new Balance();
+                        Talberex.Int.Script.Service.Balance ba = new Balance();
                         // The user's balance is refunded for this transaction. Because the row is
                         // no longer "processed", this branch runs at most once for each purchase.
                         ba.refundBalance(tr.UserID, tr.TransactionID);

@@ -1,9 +1,6 @@
 namespace Talberex.Int.Script.Service.v2 {
     using System.ServiceModel;
     using Model.Service;
-    using Model.General;
-
-    using Talberex.Int.DataModel.ExceptionList;
 
     /// <summary>
     /// Version 2 user contract. Every public call takes a single string payload.

@@ -7,7 +7,6 @@ using Talberex.Int.Model.Service;
 using Talberex.Int.Script.FraudManagement;
 using Talberex.Int.Script.PaymentGateway.Indonesia;
 using Talberex.Int.Script.SMSGateway;
-using Talberex.Int.Script.Tracking;
 using Talberex.Sec;
 using System;
 using System.Linq;

@@ -1,15 +1,7 @@
 using System.Data.SqlClient;
 using Talberex.Int.Model.Service;
-using Talberex.Int.Output.Account;
-using Talberex.Int.Model.View;
-using Talberex.Int.Output;
-using Talberex.Int.Schema;
 using Newtonsoft.Json;
-using Talberex.Bus;
 using Talberex.Int.Model;
-using Talberex.Int.Script.Provider.Digiflazz;
-using Talberex.Int.Script.Provider.Telkomsel;
-using Talberex.Int.Output.KUDO.Fintech.Commerce.BillInfoRecordTypes;
 using System.ServiceModel;
 
 namespace Talberex.Int.Script.Service.v3

@@ -1,17 +1,8 @@
 using Talberex.Int.Model.Service;
-using Talberex.Int.Output.Account;
-using Talberex.Int.Schema;
-using Talberex.Int.Generate;
 
 using Newtonsoft.Json;
-using Talberex.Sec.Service.v5;
 using System.ServiceModel;
-using Talberex.Int.Output.KUDO;
-using Talberex.Int.Model.View;
-using Talberex.Int.Output.Transaction.Beneficiary;
-using Talberex.Int.Output;
 using Talberex.Int.Model;
-using Talberex.Int.Output.Product.VA;
 
 namespace Talberex.Int.Script.Service.v3
 {

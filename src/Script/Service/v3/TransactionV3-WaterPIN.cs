@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Talberex.Int.Model;
 using Talberex.Int.Model.Service;
-using Talberex.Int.Script.Service.FraudManagement;
 using Talberex.Sec;
 using System;
 using System.Globalization;

@@ -1,9 +1,7 @@
 using Talberex.Int.Model;
 using Talberex.Int.Model.Disburse.MM;
-using Talberex.Int.Model.KYC.Sumsub;
 using Talberex.Int.Model.Service;
 using Talberex.Int.Script.Service.Product;
-using Talberex.Int.Script.Service.T;
 using Talberex.Sec;
 using System;
 using System.Globalization;

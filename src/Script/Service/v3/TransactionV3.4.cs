@@ -3,7 +3,6 @@ using System.Linq;
 using System.Transactions;
 using Newtonsoft.Json;
 using Talberex.Int.Model.Service;
-using Talberex.Int.Script.App;
 using Talberex.Int.Script.Service.v3;
 using Talberex.Sec;
 

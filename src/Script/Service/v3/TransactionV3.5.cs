@@ -1,6 +1,4 @@
 using Newtonsoft.Json;
-using Talberex.Int.Context.Services;
-using Talberex.Int.Model.Context;
 using Talberex.Int.Model.Service;
 using Talberex.Int.Model.PPOB.Kudo;
 using Talberex.Int.Model.PPOB.Kudo.Response;

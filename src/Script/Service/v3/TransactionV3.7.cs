@@ -6,14 +6,11 @@ using System.Globalization;
 using Newtonsoft.Json.Linq;
 using Talberex.Sec;
 using Talberex.Int.Model.Service;
-using Talberex.Int.Helper;
-using Talberex.Int.Script.Agent;
 using Newtonsoft.Json.Serialization;
 using System.Data;
 using System.Data.SqlClient;
 using System.Net.Http;
 using Talberex.Int.Model.PPOB.Kudo;
-using Talberex.Int.Model.PPOB.Kudo.Request;
 using Talberex.Int.Model.PPOB.Kudo.Response;
 
 namespace Talberex.Int.Script.Service.v3

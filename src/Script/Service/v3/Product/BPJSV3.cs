@@ -1,10 +1,8 @@
 using Talberex.Int.Model;
 using Talberex.Int.Model.PPOB.Kudo;
 using Talberex.Int.Model.PPOB.Kudo.Response;
-using Talberex.Int.Model.Product;
 using Talberex.Int.Model.Service;
 using Talberex.Int.Script.PPOB;
-using Talberex.Int.Script.Product.BPJS;
 using Talberex.Sec;
 using Newtonsoft.Json;
 using System;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Web;
 using Talberex.Int.Model.Service;
 using Newtonsoft.Json;
-using Talberex.Int.Model.PPOB.InHouse;
 using Newtonsoft.Json.Linq;
 using Talberex.Int.Model;
 using Talberex.Sec;

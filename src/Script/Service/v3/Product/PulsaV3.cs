@@ -1,12 +1,9 @@
 using Talberex.Int.Model;
 using Talberex.Int.Model.PPOB.Kudo;
-using Talberex.Int.Script.Service.v3.Balance;
-using Talberex.Int.Script.Service.v3.T.Transaction.General;
 using Talberex.Sec;
 using Newtonsoft.Json;
 using System;
 using System.Linq;
-using Talberex.Int.Script.Service.v3.General;
 
 namespace Talberex.Int.Script.Service.v3.Product
 {

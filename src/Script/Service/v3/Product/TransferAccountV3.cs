@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Talberex.Int.Model;
-using Talberex.Int.Model.Database;
 using Talberex.Int.Model.Service;
 using Talberex.Sec;
 using System;

@@ -1,0 +1,9 @@
+using System;
+
+namespace Talberex.Int
+{
+    public class tblM_Balance
+    {
+        public string ID { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Talberex.Int
+{
+    public class tblM_Company_VA
+    {
+        public string ID { get; set; }
+    }
+}

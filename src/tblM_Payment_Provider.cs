@@ -1,0 +1,9 @@
+using System;
+
+namespace Talberex.Int
+{
+    public class tblM_Payment_Provider
+    {
+        public string PaymentProviderID { get; set; }
+    }
+}

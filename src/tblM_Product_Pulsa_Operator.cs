@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+
+namespace Talberex.Int
+{
+    public class tblM_Product_Pulsa_Operator
+    {
+        public string ID { get; set; }
+        public string GroupID { get; set; }
+        public string Operator { get; set; }
+        public string ImageURL { get; set; }
+        public Nullable<int> isActive { get; set; }
+        public Nullable<System.DateTime> DateCreated { get; set; }
+        public List<tblM_Product_Pulsa> NominalList { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Talberex.Int
+{
+    public class tblM_Product_Topup
+    {
+        public string ID { get; set; }
+    }
+}

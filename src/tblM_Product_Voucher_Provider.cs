@@ -1,0 +1,17 @@
+using System;
+using System.Collections.Generic;
+
+namespace Talberex.Int
+{
+    public class tblM_Product_Voucher_Provider
+    {
+        public string ID { get; set; }
+        public string GroupID { get; set; }
+        public string TypeID { get; set; }
+        public string Provider { get; set; }
+        public string ImageURL { get; set; }
+        public Nullable<int> isActive { get; set; }
+        public Nullable<System.DateTime> DateCreated { get; set; }
+        public List<tblM_Product_Voucher> NominalList { get; set; }
+    }
+}

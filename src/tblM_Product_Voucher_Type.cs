@@ -1,0 +1,10 @@
+using System;
+
+namespace Talberex.Int
+{
+    public class tblM_Product_Voucher_Type
+    {
+        public string ID { get; set; }
+        public string Type { get; set; }
+    }
+}

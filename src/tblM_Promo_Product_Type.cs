@@ -1,0 +1,9 @@
+using System;
+
+namespace Talberex.Int
+{
+    public class tblM_Promo_Product_Type
+    {
+        public string ID { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace Talberex.Int
+{
+    public class tblM_Remittance_Company
+    {
+        public string ID { get; set; }
+        public string PaymentMethodID { get; set; }
+        public Nullable<long> CountryID { get; set; }
+        public Nullable<int> isActive { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Talberex.Int
+{
+    public class tblM_Tracker_Product
+    {
+        public string ID { get; set; }
+    }
+}

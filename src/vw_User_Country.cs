@@ -1,0 +1,10 @@
+using System;
+
+namespace Talberex.Int
+{
+    public class vw_User_Country
+    {
+        public string ID { get; set; }
+        public Nullable<int> isActive { get; set; }
+    }
+}
