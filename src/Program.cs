@@ -22,6 +22,8 @@ namespace Talberex.Int
                 if (contracts.Count == 0) continue;
                 var path = type.Namespace.Substring("Talberex.Int.Script.".Length).Replace('.', '/') + "/" + type.Name + ".svc";
                 var host = new ServiceHost(type, new Uri("http://localhost:" + port + "/" + path));
+                // one instance per call, as IIS gives a sessionless binding (Mono would share one instance)
+                host.Description.Behaviors.Find<ServiceBehaviorAttribute>().InstanceContextMode = InstanceContextMode.PerCall;
                 var binding = new BasicHttpBinding();
                 foreach (var contract in contracts) host.AddServiceEndpoint(contract, binding, "");
                 host.Description.Behaviors.Add(new ServiceMetadataBehavior { HttpGetEnabled = true });

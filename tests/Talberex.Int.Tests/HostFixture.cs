@@ -24,6 +24,9 @@ namespace Talberex.Int.Tests
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             hosts = Program.Open(Port);
+            // Mono's ServiceHost.Open leaves an ambient transaction on the opening thread: the tests' own
+            // EF work would enlist in it and never commit
+            System.Transactions.Transaction.Current = null;
         }
 
         public T Client<T>(string path)
