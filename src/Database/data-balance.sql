@@ -1,10 +1,10 @@
 -- Seed rows for the balance jobs (issue 6): the balance limits ("Normal" for users without an approved
--- KYC, "Premium" with one), the products the history rebuild treats apart ("Topup" adds, "Transfer
--- Account" also credits the recipient), and two wallet users with balances, held funds and transactions
--- of each product: Andi (Normal, hold to release up to the limit) and Sari (Premium, approved KYC).
--- Balances are Secure.EncryptDB values under SECURE_DB_KEY of src/App.config ("0", "1750000", "400000",
--- "9200000", "500000"); the password is EncryptDB("Balance#2024"). Shared master rows skip a row another
--- seed file already has.
+-- KYC, "Premium" with one), the "Topup" product (the history rebuild adds only top-ups; "Transfer
+-- Account", whose recipient it also credits, comes from data-transfers.sql), and two wallet users with
+-- balances, held funds and transactions of each kind: Andi (Normal, a hold to release up to the limit)
+-- and Sari (Premium, approved KYC). Balances are Secure.EncryptDB values under SECURE_DB_KEY of
+-- src/App.config ("1750000", "400000", "9200000", "500000"); the password is EncryptDB("Balance#2024").
+-- Shared master rows skip a row another seed file already has.
 
 INSERT INTO tblM_User_Balance_Limit (Type, MaxBalance, MaxTransaction, MaxTransactionInTotal) VALUES
   ('Normal', 2000000, 20000000, 5),
@@ -12,8 +12,7 @@ INSERT INTO tblM_User_Balance_Limit (Type, MaxBalance, MaxTransaction, MaxTransa
 ON CONFLICT DO NOTHING;
 
 INSERT INTO tblM_Product (ProductID, Product, isActive) VALUES
-  ('PRD-TOPUP', 'Topup', 1),
-  ('PRD-TRANSFER-ACCOUNT', 'Transfer Account', 1)
+  ('PRD-TOPUP', 'Topup', 1)
 ON CONFLICT DO NOTHING;
 
 INSERT INTO tblM_User (UserID, CountryID, Name, Phone, Email, Password, DateJoin, isActive, DateActivated, isVerified, DateVerified, isBanned) VALUES

@@ -1888,13 +1888,28 @@ LEFT JOIN tblM_Payment_Method m ON m.PaymentMethodID = t.PaymentMethodID
 LEFT JOIN tblM_Payment_Type pt ON pt.PaymentTypeID = m.PaymentTypeID
 LEFT JOIN tblM_Payment_Provider pp ON pp.PaymentProviderID = m.PaymentProviderID;
 
+-- An update of vw_Transaction changes its tblT_Transaction row, as SQL Server does for a view whose
+-- updated columns come from one base table (the burst check holds transactions through the view).
+CREATE FUNCTION vw_transaction_update() RETURNS trigger AS $$
+BEGIN
+    UPDATE tblT_Transaction SET ProductID = NEW.ProductID, UserID = NEW.UserID, DateCreated = NEW.DateCreated,
+        Amount = NEW.Amount, AdminFee = NEW.AdminFee, UniqCode = NEW.UniqCode, Total = NEW.Total, Status = NEW.Status,
+        StatusMessage = NEW.StatusMessage, DateExpired = NEW.DateExpired, isActive = NEW.isActive,
+        PaymentMethodID = NEW.PaymentMethodID, PaymentMethodParam1 = NEW.PaymentMethodParam1,
+        PaymentMethodParam2 = NEW.PaymentMethodParam2, PaymentMethodParam3 = NEW.PaymentMethodParam3
+    WHERE TransactionID = OLD.TransactionID;
+    RETURN NEW;
+END $$ LANGUAGE plpgsql;
+
+CREATE TRIGGER vw_transaction_update INSTEAD OF UPDATE ON vw_Transaction FOR EACH ROW EXECUTE FUNCTION vw_transaction_update();
+
 CREATE VIEW vw_Transaction_BPJS AS
 SELECT t.ID, t.TransactionID, t.BPJSID, t.UserID, u.Name AS Username, t.CustomerID, t.CustomerName, t.Code,
     b.Name AS BPJSName, b.Description AS BPJSDescription, t.Price, t.PriceB2B, t.PricePartnerToCustomer, t.AdminFee, t.AdminFeePartner,
     t.UniqCode, t.Total, t.Status, t.StatusMessage, t.isActive, t.isPaid, t.DateCreated, t.DateModified, t.PartnerID, t.PartnerTransactionID
 FROM tblT_Transaction_BPJS t
 LEFT JOIN tblM_User u ON u.UserID = t.UserID
-LEFT JOIN tblM_Product_BPJS b ON b.BPJSID = t.BPJSID;
+LEFT JOIN tblM_Product_BPJS b ON b.Code = t.Code;
 
 CREATE VIEW vw_Transaction_Electricity AS
 SELECT t.ID, t.TransactionID, t.ElectricityID, t.TypeID, et.Type, t.UserID, u.Name AS Username, t.CustomerID, t.CustomerName, t.Code,
@@ -1910,7 +1925,7 @@ SELECT t.ID, t.TransactionID, t.PaketDataID, t.UserID, u.Name AS Username, t.Pho
     t.UniqCode, t.Total, t.Status, t.StatusMessage, t.isActive, t.isPaid, t.DateCreated, t.DateModified, t.PartnerID, t.PartnerTransactionID
 FROM tblT_Transaction_PaketData t
 LEFT JOIN tblM_User u ON u.UserID = t.UserID
-LEFT JOIN tblM_Product_PaketData d ON d.PaketDataID = t.PaketDataID
+LEFT JOIN tblM_Product_PaketData d ON d.Code = t.Code
 LEFT JOIN tblM_Product_PaketData_Operator o ON o.ID = d.OperatorID;
 
 CREATE VIEW vw_Transaction_Pulsa AS
@@ -1920,7 +1935,7 @@ SELECT t.ID, t.TransactionID, t.PulsaID, t.TypeID, pt.Type, t.UserID, u.Name AS 
     t.PartnerID, t.PartnerTransactionID
 FROM tblT_Transaction_Pulsa t
 LEFT JOIN tblM_User u ON u.UserID = t.UserID
-LEFT JOIN tblM_Product_Pulsa p ON p.PulsaID = t.PulsaID
+LEFT JOIN tblM_Product_Pulsa p ON p.Code = t.Code
 LEFT JOIN tblM_Product_Pulsa_Type pt ON pt.ID = t.TypeID
 LEFT JOIN tblM_Product_Pulsa_Operator o ON o.ID = p.OperatorID;
 
@@ -1971,7 +1986,7 @@ SELECT t.ID, t.TransactionID, t.VoucherID, t.UserID, u.Name AS Username, t.Phone
     t.PartnerID, t.PartnerTransactionID
 FROM tblT_Transaction_Voucher t
 LEFT JOIN tblM_User u ON u.UserID = t.UserID
-LEFT JOIN tblM_Product_Voucher v ON v.VoucherID = t.VoucherID
+LEFT JOIN tblM_Product_Voucher v ON v.Code = t.Code
 LEFT JOIN tblM_Product_Voucher_Provider p ON p.ID = v.ProviderID
 LEFT JOIN tblM_Product_Voucher_Type vt ON vt.ID = p.TypeID;
 

@@ -1,11 +1,11 @@
 // Stands in for BNI e-Collection (URL_BNI_ECOLLECTION), as called by Talberex.Int's BNIeColl:
 // POST bni-ecoll with {client_id, prefix, data}, data = the request JSON encoded with the client's id
-// and secret key (the scheme of Talberex.Sec.Secure.BNIECollEncrypt/Decrypt, written
-// again below: Secure itself reads the app's settings when loaded). Keeps the
-// billings (virtual accounts) per client and answers createBilling, updateBilling and inquiryBilling
-// by trx_id as the bank does: {status "000", data = encoded reply} or {status, message} with the
-// bank's error codes (101 billing not found, 102 VA number in use, 103 billing expired, 105 duplicate
-// billing id, ...). Clients and keys: data/bni-ecoll-clients.json.
+// and secret key (the scheme of Talberex.Sec.Secure.BNIECollEncrypt/Decrypt, written again below:
+// Secure itself reads the app's settings when loaded). Keeps the billings (virtual accounts) per client
+// and answers createBilling, updateBilling and inquiryBilling by trx_id as the bank does:
+// {status "000", data = encoded reply} or {status, message} with the bank's error codes (101 billing
+// not found, 102 VA number in use, 103 billing expired, 105 duplicate billing id, ...).
+// Clients and keys: data/bni-ecoll-clients.json.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -7,6 +7,11 @@
 // its query string (the scheme of Talberex.Sec.Secure.BRISignature, written again below: Secure itself
 // reads the app's settings when loaded). Accounts with their balances are read from data/bri.json (clients and secrets
 // too) and kept in memory. Answered: GET /v2/inquiry/{account} (account and balance).
+// Also answered: account inquiry before a transfer, GET /v3/transfer/internal/accounts?sourceAccount=&beneficiaryAccount=
+// (a BRI account: "0100" with both holders) and GET /v2/transfer/external/accounts?bankcode=&beneficiaryaccount= (an
+// account at another bank, by clearing code, from Banks (data/banks.json): "0600" with its Name); and the transfers
+// that move money from a registered BRI account, POST /v3/transfer/internal (to a BRI account, "0200") and POST
+// /v2/transfer/external (to another bank, "0700"), each NoReferral once; a refused transfer moves nothing.
 // BRIAPI sets URL_BRI_API as HttpClient.BaseAddress and sends paths that start with "/", which
 // replace the base address's path, so its calls arrive at the root (/oauth/..., /v2/..., /v3/...):
 // BriOAuth, BriV2 and BriV3 below take those first segments and hand them to Bri; /bri/... works too.
@@ -69,6 +74,10 @@ namespace Talberex.Stubs
 
                 string[] parts = path.Trim('/').Split('/');
                 if (method == "GET" && parts.Length == 3 && parts[0] == "v2" && parts[1] == "inquiry") return Inquiry(parts[2]);
+                if (method == "GET" && path == "/v3/transfer/internal/accounts") return InternalAccounts(request.QueryString["sourceAccount"], request.QueryString["beneficiaryAccount"]);
+                if (method == "GET" && path == "/v2/transfer/external/accounts") return ExternalAccounts(request.QueryString["bankcode"], request.QueryString["beneficiaryaccount"]);
+                if (method == "POST" && path == "/v3/transfer/internal") return InternalTransfer(JObject.Parse(body));
+                if (method == "POST" && path == "/v2/transfer/external") return ExternalTransfer(JObject.Parse(body));
                 return Reply(404, "{\"responseCode\":\"0404\",\"responseDescription\":\"Unknown path\"}");
             }
         }
@@ -148,6 +157,108 @@ namespace Talberex.Stubs
                     ["registrationStatus"] = account.registered ? "Registered" : "Not Registered",
                 },
             }.ToString(Formatting.None));
+        }
+
+        static readonly HashSet<string> referrals = new HashSet<string>();
+        static int journal;
+
+        static Tuple<int, string> InternalAccounts(string source, string beneficiary)
+        {
+            Account from, to;
+            if (source == null || !Accounts.TryGetValue(source, out from)) return Answer("0101", "Source account not found");
+            if (!from.registered) return Answer("0102", "Source account not registered");
+            if (beneficiary == null || !Accounts.TryGetValue(beneficiary, out to)) return Answer("0103", "Beneficiary account not found");
+            if (to.status != "Active") return Answer("0104", "Beneficiary account not active");
+            var reply = Answer("0100", "Inquiry Success");
+            JObject body = JObject.Parse(reply.Item2);
+            body["Data"] = new JObject
+            {
+                ["sourceAccount"] = from.account,
+                ["sourceAccountName"] = from.name,
+                ["sourceAccountStatus"] = from.status,
+                ["sourceAccountBalace"] = from.balance.ToString("0.00", CultureInfo.InvariantCulture),
+                ["registrationStatus"] = "Registered",
+                ["beneficiaryAccount"] = to.account,
+                ["beneficiaryAccountName"] = to.name,
+                ["beneficiaryAccountStatus"] = to.status,
+            };
+            return Reply(200, body.ToString(Formatting.None));
+        }
+
+        static Tuple<int, string> ExternalAccounts(string bankcode, string beneficiary)
+        {
+            Banks.Bank bank = Banks.Find(bankcode);
+            if (bank == null || bank.code != bankcode || bank.@short == "bri") return Answer("0601", "Invalid bank code");
+            Account to = Banks.Account(bank, beneficiary);
+            if (to == null) return Answer("0602", "Beneficiary account not found");
+            if (to.status != "Active") return Answer("0603", "Beneficiary account not active");
+            JObject body = JObject.Parse(Answer("0600", "Inquiry Success").Item2);
+            body["Name"] = to.name;
+            body["Data"] = new JObject { ["beneficiaryAccount"] = to.account, ["beneficiaryAccountName"] = to.name, ["beneficiaryAccountStatus"] = to.status };
+            return Reply(200, body.ToString(Formatting.None));
+        }
+
+        static Tuple<int, string> InternalTransfer(JObject req)
+        {
+            string referral = (string)req["NoReferral"];
+            decimal amount;
+            Account from, to;
+            if (string.IsNullOrEmpty(referral) || !ParseAmount(req, out amount)) return Answer("0209", "Invalid request");
+            if (referrals.Contains(referral)) return Answer("0203", "Duplicate NoReferral");
+            if (!Accounts.TryGetValue((string)req["sourceAccount"] ?? "", out from) || !from.registered || from.status != "Active") return Answer("0204", "Source account not found");
+            if (!Accounts.TryGetValue((string)req["beneficiaryAccount"] ?? "", out to) || to.status != "Active") return Answer("0205", "Beneficiary account not found");
+            if (amount > from.balance) return Answer("0202", "Insufficient balance");
+
+            from.balance -= amount;
+            to.balance += amount;
+            referrals.Add(referral);
+            JObject body = JObject.Parse(Answer("0200", "Transfer Success").Item2);
+            body["status"] = true;
+            body["JournalSeq"] = (++journal).ToString("0000000");
+            body["data"] = new JObject
+            {
+                ["noreferral"] = referral,
+                ["noRekAsal"] = from.account,
+                ["noRekTujuan"] = to.account,
+                ["amount"] = amount.ToString("0.00", CultureInfo.InvariantCulture),
+                ["remark"] = (string)req["remark"],
+                ["namaTrx"] = to.name,
+            };
+            return Reply(200, body.ToString(Formatting.None));
+        }
+
+        static Tuple<int, string> ExternalTransfer(JObject req)
+        {
+            string referral = (string)req["NoReferral"], bankcode = (string)req["bankCode"];
+            decimal amount;
+            Account from;
+            if (string.IsNullOrEmpty(referral) || !ParseAmount(req, out amount)) return Answer("0709", "Invalid request");
+            if (referrals.Contains(referral)) return Answer("0708", "Duplicate NoReferral");
+            Banks.Bank bank = Banks.Find(bankcode);
+            if (bank == null || bank.code != bankcode || bank.@short == "bri") return Answer("0701", "Invalid bank code");
+            Account to = Banks.Account(bank, (string)req["beneficiaryAccount"]);
+            if (to == null || to.status != "Active") return Answer("0702", "Beneficiary account not found");
+            if (!string.Equals(((string)req["beneficiaryAccountName"] ?? "").Trim(), to.name, StringComparison.OrdinalIgnoreCase)) return Answer("0703", "Beneficiary name does not match");
+            if (!Accounts.TryGetValue((string)req["sourceAccount"] ?? "", out from) || !from.registered || from.status != "Active") return Answer("0704", "Source account not found");
+            if (amount > from.balance) return Answer("0705", "Insufficient balance");
+
+            from.balance -= amount;
+            to.balance += amount;
+            referrals.Add(referral);
+            JObject body = JObject.Parse(Answer("0700", "Transfer Success").Item2);
+            body["JournalSeq"] = (++journal).ToString("0000000");
+            return Reply(200, body.ToString(Formatting.None));
+        }
+
+        static bool ParseAmount(JObject req, out decimal amount)
+        {
+            return decimal.TryParse((string)req["Amount"], NumberStyles.Number, CultureInfo.InvariantCulture, out amount) && amount > 0;
+        }
+
+        /// <summary>A reply with only the response code and its description.</summary>
+        static Tuple<int, string> Answer(string code, string description)
+        {
+            return Reply(200, new JObject { ["responseCode"] = code, ["responseDescription"] = description, ["errorDescription"] = code.EndsWith("00") ? "" : description }.ToString(Formatting.None));
         }
     }
 

@@ -290,7 +290,14 @@ namespace Talberex.Stubs
         string Status(string id)
         {
             var o = orders.FirstOrDefault(x => x.transaction_id == id || x.partner_transaction_id == id);
-            if (o == null) return Envelope(9404, "Transaction not found", null);
+            if (o == null)
+                return Envelope(9404, "Transaction not found", new JObject
+                {
+                    ["transaction_id"] = id,
+                    ["transaction_status_code"] = 9404,
+                    ["transaction_status"] = "failed",
+                    ["transaction_message"] = "Transaction not found"
+                });
             int code = o.outcome == "success" ? 9000 : o.outcome == "failed" ? 9501 : 9301;
             string message = code == 9000 ? "Transaction success" : code == 9501 ? "Transaction failed" : "processing";
             string serial = code == 9000 ? "SN" + o.transaction_id.Substring(2) : null;

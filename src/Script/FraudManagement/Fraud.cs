@@ -7,8 +7,8 @@ namespace Talberex.Int.Script.FraudManagement
 {
     /// <summary>
     /// Fraud hooks of sign-up and login (a virtual device was seen): each records a suspected case in
-    /// tblT_Fraud and, when the user is already stored, locks the account as Security.fraudDetected
-    /// does (isBanned 1, password replaced by the fraud password).
+    /// tblT_Fraud and, when the user is already stored, locks the account and tells the user by e-mail
+    /// as Security.fraudDetected does (isBanned 1, password replaced by the fraud password).
     /// </summary>
     public class Fraud
     {
@@ -51,6 +51,7 @@ namespace Talberex.Int.Script.FraudManagement
                 user.isBanned = 1;
                 user.Password = fraud.CurrentPassword;
                 db.SaveChanges();
+                Notifications.Email.sendEmailFraudLoggedIn(userid);
             }
         }
     }

@@ -1079,6 +1079,8 @@ namespace Talberex.Int.Script.Service
                             wat.Price = (double?)ini.transaction_amount;
                             wat.PriceB2B = (double?)ini.partner_price;
                             wat.AdminFeePartner = (double?)ini.admin_fee;
+                            wat.AdminFee = (double?)ini.admin_fee;
+                            wat.Total = (double?)ini.total_price + (double?)ini.admin_fee;
                             wat.UniqCode = 0;
                             wat.Status = "created";
                             wat.isPaid = 0;
@@ -1116,7 +1118,7 @@ namespace Talberex.Int.Script.Service
                                 Model.Service.OutputModel cs = pd.checkWaterStatusByTransactionID(wat.PartnerTransactionID);
                                 if (cs.Status == "success")
                                 {
-                                    StatusPLNPrepaidResponseModel ss = JsonConvert.DeserializeObject<StatusPLNPrepaidResponseModel>(cs.Data.ToString());
+                                    StatusPDAMResponseModel ss = JsonConvert.DeserializeObject<StatusPDAMResponseModel>(cs.Data.ToString());
                                     wat.StatusPayload = JsonConvert.SerializeObject(ss);
                                     db.SaveChanges();
                                     op.Status = "success";
@@ -1440,6 +1442,8 @@ namespace Talberex.Int.Script.Service
                             bpj.Price = (double?)ini.transaction_amount;
                             bpj.PriceB2B = (double?)ini.partner_price;
                             bpj.AdminFeePartner = (double?)ini.admin_fee;
+                            bpj.AdminFee = (double?)ini.admin_fee;
+                            bpj.Total = (double?)ini.total_price + (double?)ini.admin_fee;
                             bpj.UniqCode = 0;
                             bpj.Status = "created";
                             bpj.isPaid = 0;
@@ -1477,7 +1481,7 @@ namespace Talberex.Int.Script.Service
                                 Model.Service.OutputModel cs = bp.checkBPJSStatusByTransactionID(bpj.PartnerTransactionID);
                                 if (cs.Status == "success")
                                 {
-                                    StatusPLNPrepaidResponseModel ss = JsonConvert.DeserializeObject<StatusPLNPrepaidResponseModel>(cs.Data.ToString());
+                                    StatusBPJSResponseModel ss = JsonConvert.DeserializeObject<StatusBPJSResponseModel>(cs.Data.ToString());
                                     bpj.StatusPayload = JsonConvert.SerializeObject(ss);
                                     db.SaveChanges();
                                     op.Status = "success";
@@ -1795,6 +1799,8 @@ namespace Talberex.Int.Script.Service
                         vou.Price = velg.Price;
                         vou.PriceB2B = velg.PriceB2B;
                         vou.AdminFeePartner = velg.AdminFeePartner;
+                        vou.AdminFee = velg.AdminFee;
+                        vou.Total = velg.Price + velg.AdminFee;
                         vou.UniqCode = 0;
                         vou.Status = "created";
                         vou.isPaid = 0;
@@ -1832,11 +1838,11 @@ namespace Talberex.Int.Script.Service
                             Model.Service.OutputModel cs = vo.checkVoucherStatusByTransactionID(vou.PartnerTransactionID);
                             if (cs.Status == "success")
                             {
-                                StatusAirtimeResponseModel ss = JsonConvert.DeserializeObject<StatusAirtimeResponseModel>(cs.Data.ToString());
+                                StatusGameVoucherResponseModel ss = JsonConvert.DeserializeObject<StatusGameVoucherResponseModel>(cs.Data.ToString());
                                 vou.StatusPayload = JsonConvert.SerializeObject(ss);
                                 db.SaveChanges();
                                 op.Status = "success";
-                                op.Message = "Success paket data transaction.";
+                                op.Message = "Success voucher transaction.";
                             }
                             else
                             {
@@ -2094,26 +2100,26 @@ namespace Talberex.Int.Script.Service
                                     pln.StatusPayload = cs.Data.ToString();
                                     db.SaveChanges();
                                     op.Status = "success";
-                                    op.Message = "Success pay your PLN postpaid transaction.";
+                                    op.Message = "Success pay your PLN prepaid transaction.";
                                 }
                                 else
                                 {
                                     op.Status = "processing";
-                                    op.Message = "Success processing your PLN postpaid transaction.";
+                                    op.Message = "Success processing your PLN prepaid transaction.";
                                 }
 
                             }
                             else
                             {
                                 op.Status = "created";
-                                op.Message = "Success created your PLN postpaid transaction.";
+                                op.Message = "Success created your PLN prepaid transaction.";
                             }
                             op.Data = JsonConvert.SerializeObject(pln);
                         }
                         else
                         {
                             op.Status = "failed";
-                            op.Message = "Failed created your PLN postpaid transaction.";
+                            op.Message = "Failed created your PLN prepaid transaction.";
                             op.Data = null;
                         }
                     }

@@ -7,6 +7,7 @@ namespace Talberex.Int.Script.Service.Product {
     using Model.Disburse.BRI.TransferOther;
     using Model.Disburse.Xendit;
     using Model.Disburse.MM;
+    using PayoutResponseModel = Model.Disburse.MM.PayoutResponseModel;
 
     /// <summary>
     /// Contract for beneficiary transfers across several disbursement models. The void model

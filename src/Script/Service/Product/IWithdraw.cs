@@ -4,6 +4,7 @@ namespace Talberex.Int.Script.Service.Product {
 
     using Model.Disburse.Iris;
     using Model.Disburse.MM;
+    using PayoutResponseModel = Model.Disburse.MM.PayoutResponseModel;
 
     /// <summary>
     /// Withdraw contract. The void model methods publish the bank and admin fee types.

@@ -5,6 +5,7 @@ using Talberex.Int.Model.Disburse.BRI.Transfer;
 using Talberex.Int.Model.Disburse.BRI.TransferOther;
 using Talberex.Int.Model.Disburse.Iris;
 using Talberex.Int.Model.Disburse.MM;
+using PayoutResponseModel = Talberex.Int.Model.Disburse.MM.PayoutResponseModel;
 using Talberex.Int.Model.Disburse.Xendit;
 using Talberex.Int.Model.Service;
 using Talberex.Int.Script.Disburse;
@@ -630,7 +631,7 @@ namespace Talberex.Int.Script.Service.Product
                     external_id = data.TransferID,
                     amount = data.Amount.Value,
                     bank_code = bank.Param1,
-                    account_holder_name = ben.Account.Trim(),
+                    account_holder_name = ben.Name.Trim(),
                     account_number = ben.Account,
                     description = data.Notes
                 });

@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using Talberex.Int.Model.Disburse.Iris;
 using Talberex.Int.Model.Disburse.MM;
+using PayoutResponseModel = Talberex.Int.Model.Disburse.MM.PayoutResponseModel;
 using Talberex.Int.Model.Service;
 using Talberex.Int.Script.Disburse;
 using System;

@@ -20,12 +20,12 @@ namespace Talberex.Int.Script.Service.v2
         OutputModel op = new OutputModel();
         OutputPaginationModel opg = new OutputPaginationModel();
         Balance ba = new Balance();
-        Product.Pulsa pu = new Product.Pulsa();
-        Product.BPJS bp = new Product.BPJS();
-        Product.PaketData pa = new Product.PaketData();
-        Product.Voucher vo = new Product.Voucher();
-        Product.Listrik li = new Product.Listrik();
-        Product.PDAM pd = new Product.PDAM();
+        Talberex.Int.Script.Service.Product.Pulsa pu = new Talberex.Int.Script.Service.Product.Pulsa();
+        Talberex.Int.Script.Service.Product.BPJS bp = new Talberex.Int.Script.Service.Product.BPJS();
+        Talberex.Int.Script.Service.Product.PaketData pa = new Talberex.Int.Script.Service.Product.PaketData();
+        Talberex.Int.Script.Service.Product.Voucher vo = new Talberex.Int.Script.Service.Product.Voucher();
+        Talberex.Int.Script.Service.Product.Listrik li = new Talberex.Int.Script.Service.Product.Listrik();
+        Talberex.Int.Script.Service.Product.PDAM pd = new Talberex.Int.Script.Service.Product.PDAM();
 
         public void viewTransactionModel(vw_Transaction r)
         {
@@ -416,7 +416,7 @@ namespace Talberex.Int.Script.Service.v2
 
                         ba.addSettlement("", tr.TransactionID, origin_b, destin_b, origin_bh);
 
-                        Product.Withdraw st = new Product.Withdraw();
+                        Talberex.Int.Script.Service.Product.Withdraw st = new Talberex.Int.Script.Service.Product.Withdraw();
                         Model.Disburse.MM.PayoutResponseModel pr = st.createPayout(wit.TransactionID);
                         if(pr != null)
                         {
@@ -1023,6 +1023,8 @@ namespace Talberex.Int.Script.Service.v2
                             bpj.Price = (Double)inqResp.transaction_amount;
                             bpj.PriceB2B = (Double)inqResp.partner_price;
                             bpj.AdminFeePartner = (Double)inqResp.admin_fee;
+                            bpj.AdminFee = (Double)inqResp.admin_fee;
+                            bpj.Total = (Double)inqResp.total_price + (Double)inqResp.admin_fee;
                             bpj.UniqCode = 0;
                             bpj.Status = "created";
                             bpj.isPaid = 0;
@@ -1068,7 +1070,7 @@ namespace Talberex.Int.Script.Service.v2
                                 var cps = bp.checkBPJSStatusByTransactionID(bpj.PartnerTransactionID);
                                 if (cps.Status == "success")
                                 {
-                                    Talberex.Int.Model.PPOB.Kudo.Response.StatusPLNPrepaidResponseModel tempr = JsonConvert.DeserializeObject<Talberex.Int.Model.PPOB.Kudo.Response.StatusPLNPrepaidResponseModel>(cps.Data.ToString());
+                                    Talberex.Int.Model.PPOB.Kudo.Response.StatusBPJSResponseModel tempr = JsonConvert.DeserializeObject<Talberex.Int.Model.PPOB.Kudo.Response.StatusBPJSResponseModel>(cps.Data.ToString());
                                     bpj.StatusPayload = JsonConvert.SerializeObject(tempr, Formatting.None);
 
                                     db.SaveChanges();
@@ -1365,6 +1367,8 @@ namespace Talberex.Int.Script.Service.v2
                         vou.Price = product.Price;
                         vou.PriceB2B = product.PriceB2B;
                         vou.AdminFeePartner = product.AdminFeePartner;
+                        vou.AdminFee = product.AdminFee;
+                        vou.Total = product.Price + product.AdminFee;
                         vou.UniqCode = 0;
                         vou.Status = "created";
                         vou.isPaid = 0;
@@ -1409,12 +1413,12 @@ namespace Talberex.Int.Script.Service.v2
                             var cps = vo.checkVoucherStatusByTransactionID(vou.PartnerTransactionID);
                             if (cps.Status == "success")
                             {
-                                Talberex.Int.Model.PPOB.Kudo.Response.StatusAirtimeResponseModel tempr = JsonConvert.DeserializeObject<Talberex.Int.Model.PPOB.Kudo.Response.StatusAirtimeResponseModel>(cps.Data.ToString());
+                                Talberex.Int.Model.PPOB.Kudo.Response.StatusGameVoucherResponseModel tempr = JsonConvert.DeserializeObject<Talberex.Int.Model.PPOB.Kudo.Response.StatusGameVoucherResponseModel>(cps.Data.ToString());
                                 vou.StatusPayload = JsonConvert.SerializeObject(tempr, Formatting.None);
 
                                 db.SaveChanges();
                                 op.Status = "success";
-                                op.Message = "Success paket data transaction.";
+                                op.Message = "Success voucher transaction.";
                             }
                             else
                             {
@@ -1736,6 +1740,8 @@ namespace Talberex.Int.Script.Service.v2
                             wat.Price = (Double)inqResp.transaction_amount;
                             wat.PriceB2B = (Double)inqResp.partner_price;
                             wat.AdminFeePartner = (Double)inqResp.admin_fee;
+                            wat.AdminFee = (Double)inqResp.admin_fee;
+                            wat.Total = (Double)inqResp.total_price + (Double)inqResp.admin_fee;
                             wat.UniqCode = 0;
                             wat.Status = "created";
                             wat.isPaid = 0;
@@ -1781,7 +1787,7 @@ namespace Talberex.Int.Script.Service.v2
                                 var cps = pd.checkWaterStatusByTransactionID(wat.PartnerTransactionID);
                                 if (cps.Status == "success")
                                 {
-                                    Talberex.Int.Model.PPOB.Kudo.Response.StatusPLNPrepaidResponseModel tempr = JsonConvert.DeserializeObject<Talberex.Int.Model.PPOB.Kudo.Response.StatusPLNPrepaidResponseModel>(cps.Data.ToString());
+                                    Talberex.Int.Model.PPOB.Kudo.Response.StatusPDAMResponseModel tempr = JsonConvert.DeserializeObject<Talberex.Int.Model.PPOB.Kudo.Response.StatusPDAMResponseModel>(cps.Data.ToString());
                                     wat.StatusPayload = JsonConvert.SerializeObject(tempr, Formatting.None);
 
                                     db.SaveChanges();

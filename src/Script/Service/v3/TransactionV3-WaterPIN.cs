@@ -112,6 +112,8 @@ namespace Talberex.Int.Script.Service.v3
                             dt.Price = dtInquiry.transaction_amount;
                             dt.PriceB2B = dtInquiry.partner_price;
                             dt.AdminFeePartner = dtInquiry.admin_fee;
+                            dt.AdminFee = dtInquiry.admin_fee;
+                            dt.Total = dtInquiry.total_price + dtInquiry.admin_fee;
                             dt.UniqCode = 0;
                             dt.Status = "created";
                             dt.isPaid = 0;
@@ -168,7 +170,7 @@ namespace Talberex.Int.Script.Service.v3
 
                                 if (opPaymentStatus.Status == "success")
                                 {
-                                    Talberex.Int.Model.PPOB.Kudo.Response.StatusPLNPrepaidResponseModel dtStatus = JsonConvert.DeserializeObject<Talberex.Int.Model.PPOB.Kudo.Response.StatusPLNPrepaidResponseModel>(opPaymentStatus.Data.ToString());
+                                    Talberex.Int.Model.PPOB.Kudo.Response.StatusPDAMResponseModel dtStatus = JsonConvert.DeserializeObject<Talberex.Int.Model.PPOB.Kudo.Response.StatusPDAMResponseModel>(opPaymentStatus.Data.ToString());
                                     dt.StatusPayload = JsonConvert.SerializeObject(dtStatus, Formatting.None);
 
                                     // update status

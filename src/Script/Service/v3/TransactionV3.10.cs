@@ -365,6 +365,8 @@ namespace Talberex.Int.Script.Service.v3
                                 wat.Price = k.transaction_amount;
                                 wat.PriceB2B = k.partner_price;
                                 wat.AdminFeePartner = k.admin_fee;
+                                wat.AdminFee = k.admin_fee;
+                                wat.Total = k.total_price + k.admin_fee;
                                 wat.UniqCode = 0;
                                 wat.Status = "created";
                                 wat.isPaid = 0;
@@ -409,7 +411,7 @@ namespace Talberex.Int.Script.Service.v3
                                     OutputModel op3 = pd.checkWaterStatusByTransactionID(wat.PartnerTransactionID);
                                     if (op3.Status == "success")
                                     {
-                                        StatusPLNPrepaidResponseModel s = JsonConvert.DeserializeObject<StatusPLNPrepaidResponseModel>(op3.Data.ToString());
+                                        StatusPDAMResponseModel s = JsonConvert.DeserializeObject<StatusPDAMResponseModel>(op3.Data.ToString());
                                         wat.StatusPayload = JsonConvert.SerializeObject(s);
 
                                         db.SaveChanges();

@@ -362,6 +362,8 @@ namespace Talberex.Int.Script.Service.v3
                             trx.Price = (double?)ivm.transaction_amount;
                             trx.PriceB2B = (double?)ivm.partner_price;
                             trx.AdminFeePartner = (double?)ivm.admin_fee;
+                            trx.AdminFee = (double?)ivm.admin_fee;
+                            trx.Total = (double?)ivm.total_price + (double?)ivm.admin_fee;
                             trx.UniqCode = 0;
                             trx.Status = "created";
                             trx.isPaid = 0;
@@ -406,7 +408,7 @@ namespace Talberex.Int.Script.Service.v3
                                 var ob = bp.checkBPJSStatusByTransactionID(trx.PartnerTransactionID);
                                 if (ob.Status == "success")
                                 {
-                                    StatusPLNPrepaidResponseModel spr = JsonConvert.DeserializeObject<StatusPLNPrepaidResponseModel>(ob.Data.ToString());
+                                    StatusBPJSResponseModel spr = JsonConvert.DeserializeObject<StatusBPJSResponseModel>(ob.Data.ToString());
                                     trx.StatusPayload = JsonConvert.SerializeObject(spr);
                                     db.SaveChanges();
 

@@ -102,6 +102,8 @@ namespace Talberex.Int.Script.Service.v3
                                 bpj.Price = inq.transaction_amount;
                                 bpj.PriceB2B = inq.partner_price;
                                 bpj.AdminFeePartner = inq.admin_fee;
+                                bpj.AdminFee = inq.admin_fee;
+                                bpj.Total = inq.total_price + inq.admin_fee;
                                 bpj.UniqCode = 0;
 
                                 bpj.Status = "created";
@@ -152,7 +154,7 @@ namespace Talberex.Int.Script.Service.v3
                                     OutputModel stat = bp.checkBPJSStatusByTransactionID(bpj.PartnerTransactionID);
                                     if(stat.Status == "success")
                                     {
-                                        StatusPLNPrepaidResponseModel status = JsonConvert.DeserializeObject<StatusPLNPrepaidResponseModel>(stat.Data.ToString());
+                                        StatusBPJSResponseModel status = JsonConvert.DeserializeObject<StatusBPJSResponseModel>(stat.Data.ToString());
                                         bpj.StatusPayload = JsonConvert.SerializeObject(status);
 
                                         db.SaveChanges();

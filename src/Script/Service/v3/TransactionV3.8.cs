@@ -336,6 +336,8 @@ namespace Talberex.Int.Script.Service.v3
                         trVoucher.Price = pr.Price;
                         trVoucher.PriceB2B = pr.PriceB2B;
                         trVoucher.AdminFeePartner = pr.AdminFeePartner;
+                        trVoucher.AdminFee = pr.AdminFee;
+                        trVoucher.Total = pr.Price + pr.AdminFee;
                         trVoucher.UniqCode = 0;
                         trVoucher.Status = "created";
                         trVoucher.isPaid = 0;
@@ -381,12 +383,12 @@ namespace Talberex.Int.Script.Service.v3
 
                             if (detail.Status == "success")
                             {   
-                                StatusAirtimeResponseModel sar = JsonConvert.DeserializeObject<StatusAirtimeResponseModel>(detail.Data.ToString());
+                                StatusGameVoucherResponseModel sar = JsonConvert.DeserializeObject<StatusGameVoucherResponseModel>(detail.Data.ToString());
                                 trVoucher.StatusPayload = JsonConvert.SerializeObject(sar, Formatting.None);
                                 db.SaveChanges();
 
                                 op.Status = "success";
-                                op.Message = "Success paket data transaction.";
+                                op.Message = "Success voucher transaction.";
                             }
                             else
                             {

@@ -95,6 +95,8 @@ namespace Talberex.Int.Script.Service.v3
                         vou.Price = voucher.Price;
                         vou.PriceB2B = voucher.PriceB2B;
                         vou.AdminFeePartner = voucher.AdminFeePartner;
+                        vou.AdminFee = voucher.AdminFee;
+                        vou.Total = voucher.Price + voucher.AdminFee;
                         vou.UniqCode = 0;
                         vou.Status = "created";
                         vou.isPaid = 0;
@@ -142,12 +144,12 @@ namespace Talberex.Int.Script.Service.v3
 
                             if (trx.Status == "success")
                             {
-                                StatusAirtimeResponseModel sModel = JsonConvert.DeserializeObject<StatusAirtimeResponseModel>(trx.Data.ToString());
+                                StatusGameVoucherResponseModel sModel = JsonConvert.DeserializeObject<StatusGameVoucherResponseModel>(trx.Data.ToString());
                                 vou.StatusPayload = JsonConvert.SerializeObject(sModel, Formatting.None);
                                 db.SaveChanges();
 
                                 op.Status = "success";
-                                op.Message = "Success paket data transaction.";
+                                op.Message = "Success voucher transaction.";
                             }
                             else
                             {

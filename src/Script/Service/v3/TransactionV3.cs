@@ -34,7 +34,7 @@ namespace Talberex.Int.Script.Service.v3
                 var limitPremium = db.tblM_User_Balance_Limit.Where(p => p.Type == "Premium").FirstOrDefault();
                 if (checker == null)
                 {
-                    if (totalAmountInMonth >= limitNormal.MaxTransactionInTotal && limitNormal.MaxTransactionInTotal != null)
+                    if (totalAmountInMonth >= limitNormal.MaxTransaction && limitNormal.MaxTransaction != null)
                     {
                         return false;
                     }
@@ -42,7 +42,7 @@ namespace Talberex.Int.Script.Service.v3
                 }
                 else
                 {
-                    if (totalAmountInMonth >= limitPremium.MaxTransactionInTotal && limitPremium.MaxTransactionInTotal != null)
+                    if (totalAmountInMonth >= limitPremium.MaxTransaction && limitPremium.MaxTransaction != null)
                     {
                         return false;
                     }
@@ -98,7 +98,6 @@ namespace Talberex.Int.Script.Service.v3
                 {
                     vw_Transaction_Topup data = db.vw_Transaction_Topup.Where(p => p.TransactionID == uid).FirstOrDefault();
                     data.PaymentMethod = db.tblM_Payment_Method.Where(p => p.PaymentMethodID == data.PaymentMethodID).FirstOrDefault();
-                    tra[i].TransactionDetail = JsonConvert.SerializeObject(data);
                     data.PaymentMethod.HowToPay = new List<tblM_Payment_Method_Instruction_Header>();
                     var header = db.tblM_Payment_Method_Instruction_Header.Where(p => p.PaymentMethodID == data.PaymentMethodID).ToList();
                     if (header.Count > 0)
@@ -118,6 +117,7 @@ namespace Talberex.Int.Script.Service.v3
                             data.PaymentMethod.HowToPay.Add(c);
                         }
                     }
+                    tra[i].TransactionDetail = JsonConvert.SerializeObject(data);
                 }
                 if (tra[i].Product.ToUpper() == "WITHDRAW")
                 {

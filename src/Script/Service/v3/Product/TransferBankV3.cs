@@ -4,6 +4,7 @@ using Talberex.Int.Model.Disburse.BRI.Transfer;
 using Talberex.Int.Model.Disburse.BRI.TransferOther;
 using Talberex.Int.Model.Disburse.Iris;
 using Talberex.Int.Model.Disburse.MM;
+using PayoutResponseModel = Talberex.Int.Model.Disburse.MM.PayoutResponseModel;
 using Talberex.Int.Model.Service;
 using Talberex.Int.Script.Disburse;
 using Talberex.Sec;
@@ -282,9 +283,9 @@ namespace Talberex.Int.Script.Service.v3.Product
 
         public OutputModel checkAccountBRIOther(string code, string account)
         {
-            var bankcode = db.tblM_Bank.Where(p => p.Code == code).FirstOrDefault();
+            var bankcode = db.tblM_Bank.Where(p => p.BankCode == code).FirstOrDefault();
             BRIValidationResponse result = new BRIValidationResponse();
-            result = BRIAPI.AccountValidationOther(bankcode.BankCode, account);
+            result = BRIAPI.AccountValidationOther(bankcode.Code, account);
             if (result != null)
             {
                 if (result.responseCode == "0600")

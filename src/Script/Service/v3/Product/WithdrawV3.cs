@@ -1,6 +1,7 @@
 using Talberex.Int.Model.Service;
 using Newtonsoft.Json;
 using Talberex.Int.Model.Disburse.MM;
+using PayoutResponseModel = Talberex.Int.Model.Disburse.MM.PayoutResponseModel;
 using Talberex.Sec;
 using System;
 using System.Linq;
