@@ -938,7 +938,6 @@ CREATE TABLE tblM_User_Beneficiary (
     Account text,
     isActive integer,
     CreatedDate timestamp,
-    -- not in the entity class: read by the views
     Name text,
     Alias text,
     Address text,
