@@ -34,6 +34,8 @@ namespace Talberex.Int.Model
         public static readonly string KUDO_CLIENT_ID = ConfigurationManager.AppSettings["KUDO_CLIENT_ID"];
         public static readonly string KUDO_API_KEY = ConfigurationManager.AppSettings["KUDO_API_KEY"];
         public static readonly string URL_SMS_GATEWAY = ConfigurationManager.AppSettings["URL_SMS_GATEWAY"];
+        public static readonly string URL_PUSH_NOTIFICATION = ConfigurationManager.AppSettings["URL_PUSH_NOTIFICATION"];
+        public static readonly string PUSH_NOTIFICATION_KEY = ConfigurationManager.AppSettings["PUSH_NOTIFICATION_KEY"];
         public static readonly string URL_XENDIT = ConfigurationManager.AppSettings["URL_XENDIT"];
         public static readonly string XENDIT_SECRET_KEY = ConfigurationManager.AppSettings["XENDIT_SECRET_KEY"];
     }

@@ -1979,6 +1979,11 @@ namespace Talberex.Int.Script.Service
                             pln.isActive = 1;
                             pln.DateCreated = System.DateTime.Now;
                             pln.DateModified = System.DateTime.Now;
+                            tra.Amount = pln.Amount;
+                            tra.AdminFee = pln.AdminFee;
+                            tra.UniqCode = pln.UniqCode;
+                            tra.Total = pln.Total;
+                            tra.PaymentMethodID = db.tblM_Payment_Method.Where(p => p.Name.ToUpper() == "BALANCE").Select(p => p.PaymentMethodID).FirstOrDefault();
 
                             db.tblT_Transaction_PLN_Postpaid.Add(pln);
                             db.SaveChanges();
@@ -2083,6 +2088,11 @@ namespace Talberex.Int.Script.Service
                             pln.isActive = 1;
                             pln.DateCreated = System.DateTime.Now;
                             pln.DateModified = System.DateTime.Now;
+                            tra.Amount = pln.Amount;
+                            tra.AdminFee = pln.AdminFee;
+                            tra.UniqCode = pln.UniqCode;
+                            tra.Total = pln.Total;
+                            tra.PaymentMethodID = db.tblM_Payment_Method.Where(p => p.Name.ToUpper() == "BALANCE").Select(p => p.PaymentMethodID).FirstOrDefault();
 
                             db.tblT_Transaction_PLN_Prepaid.Add(pln);
                             db.SaveChanges();

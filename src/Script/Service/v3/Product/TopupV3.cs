@@ -461,7 +461,8 @@ namespace Talberex.Int.Script.Service.v3.Product
                     }
                     else
                     {
-                        remit = db.tblM_Remittance.Where(p => p.FromCountryID == WebConfigurationManager.AppSettings["ID_COUNTRY_INDONESIA"].ToLong()).FirstOrDefault();
+                        var idCountryIndonesia = WebConfigurationManager.AppSettings["ID_COUNTRY_INDONESIA"].ToLong();
+                        remit = db.tblM_Remittance.Where(p => p.FromCountryID == idCountryIndonesia).FirstOrDefault();
                         remit.isHaveCurrencyExchange = 0;
                     }
                     remit.Rate = db.tblM_Remittance_Rate.Where(p => p.RemittanceID == remit.ID).FirstOrDefault();
@@ -660,11 +661,13 @@ namespace Talberex.Int.Script.Service.v3.Product
         public GoldExchangeAmountCalculateModel calculateAmountGoldExchangeInt(double amount)
         {
             #region gold
-            var remit = db.tblM_Remittance.Where(p => p.FromCountryID == WebConfigurationManager.AppSettings["ID_COUNTRY_GOLD_CREDIT"].ToLong() && p.ToCountryID == WebConfigurationManager.AppSettings["ID_COUNTRY_INDONESIA"].ToLong()).FirstOrDefault();
+            var idCountryGoldCredit = WebConfigurationManager.AppSettings["ID_COUNTRY_GOLD_CREDIT"].ToLong();
+            var idCountryIndonesia = WebConfigurationManager.AppSettings["ID_COUNTRY_INDONESIA"].ToLong();
+            var remit = db.tblM_Remittance.Where(p => p.FromCountryID == idCountryGoldCredit && p.ToCountryID == idCountryIndonesia).FirstOrDefault();
             remit.Rate = db.tblM_Remittance_Rate.Where(p => p.RemittanceID == remit.ID).FirstOrDefault();
             remit.Fee = db.tblM_Remittance_Fee.Where(p => p.RemittanceID == remit.ID).FirstOrDefault();
 
-            var gold = db.tblM_Gold_Exchange.Where(p => p.CountryID == WebConfigurationManager.AppSettings["ID_COUNTRY_INDONESIA"].ToLong()).FirstOrDefault();
+            var gold = db.tblM_Gold_Exchange.Where(p => p.CountryID == idCountryIndonesia).FirstOrDefault();
             gold.Price = db.tblM_Gold_Exchange_Price.Where(p => p.GoldExchangeID == gold.ID).FirstOrDefault();
             gold.Fee = db.tblM_Gold_Exchange_Fee.Where(p => p.GoldExchangeID == gold.ID).FirstOrDefault();
             #endregion remit
