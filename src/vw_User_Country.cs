@@ -6,5 +6,8 @@ namespace Talberex.Int
     {
         public string ID { get; set; }
         public Nullable<int> isActive { get; set; }
+        public Nullable<long> CountryID { get; set; }
+        public string CountryName { get; set; }
+        public string CallingCode { get; set; }
     }
 }

@@ -2035,8 +2035,9 @@ FROM tblM_User_Beneficiary b
 LEFT JOIN tblM_Bank bk ON bk.BankID = b.BankID;
 
 CREATE VIEW vw_User_Country AS
-SELECT uc.ID, uc.isActive
-FROM tblM_User_Country uc;
+SELECT uc.ID, uc.isActive, uc.CountryID, c.CountryName, c.CallingCode
+FROM tblM_User_Country uc
+LEFT JOIN tblM_Country c ON c.CountryID = uc.CountryID;
 
 CREATE VIEW vw_User_KYC AS
 SELECT k.ID

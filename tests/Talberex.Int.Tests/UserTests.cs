@@ -198,6 +198,7 @@ namespace Talberex.Int.Tests
             var list3 = JsonConvert.DeserializeObject<vw_User_Country[]>(Secure.DecryptAPP((string)v3.countryAvailable().Data));
             Assert.NotEmpty(list1);
             Assert.All(list1, c => Assert.Equal(1, c.isActive));
+            Assert.Contains(list1, c => c.CountryName == "Indonesia" && c.CallingCode == "62");
             Assert.Equal(list1.Select(c => c.ID).OrderBy(x => x), list3.Select(c => c.ID).OrderBy(x => x));
         }
 
