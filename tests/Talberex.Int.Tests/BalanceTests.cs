@@ -11,6 +11,7 @@ using Talberex.Int.Script.Service.v2;
 using Talberex.Int.Script.Service.v3;
 using Talberex.Sec;
 using Xunit;
+using static Talberex.Int.Tests.Shared;
 
 namespace Talberex.Int.Tests
 {
@@ -238,11 +239,6 @@ namespace Talberex.Int.Tests
             Assert.Equal("0100", reply.responseCode);
             Assert.Equal(KeyModel.BRI_API_ACCOUNT, reply.data.sourceAccount);
             Assert.NotEmpty(reply.data.sourceAccountBalace);
-        }
-
-        static TalberexEntities Db()
-        {
-            return new TalberexEntities(KeyModel.DB_CONNECTION_STRING);
         }
 
         /// <summary>An active, verified user with a wallet balance and hold, and an approved KYC when kyc is set.</summary>

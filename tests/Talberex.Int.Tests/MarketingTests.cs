@@ -6,6 +6,7 @@ using Talberex.Int.Script.Service;
 using Talberex.Int.Script.Service.v3;
 using Talberex.Sec;
 using Xunit;
+using static Talberex.Int.Tests.Shared;
 
 namespace Talberex.Int.Tests
 {
@@ -92,7 +93,7 @@ namespace Talberex.Int.Tests
             var click = tracker.addTrackerURL("promo-token");
             Assert.Equal("success", click.Status);
             Assert.Equal("https://www.example.com/promo", click.Data);
-            using (var db = new TalberexEntities(Model.KeyModel.DB_CONNECTION_STRING))
+            using (var db = Db())
             {
                 Assert.True(db.tblT_Tracker_URL.Single(p => p.ID == "TRK-1").Count >= 1);
                 Assert.Contains(db.tblH_Tracker_URL, h => h.TrackerID == "TRK-1" && h.IPAddress == "127.0.0.1");
@@ -120,7 +121,7 @@ namespace Talberex.Int.Tests
             kyc.UserID = "USR-NONE";
             Assert.Equal("User is not found", v3.addKYC(Secure.EncryptAPP(JsonConvert.SerializeObject(kyc))).Message);
             Assert.Equal("failed", v3.addKYC("").Status);
-            using (var db = new TalberexEntities(Model.KeyModel.DB_CONNECTION_STRING))
+            using (var db = Db())
                 Assert.Equal(2, db.tblM_User_KYC.Count(p => p.UserID == "USR-MKT-1" && p.isApproved == 0));
         }
     }

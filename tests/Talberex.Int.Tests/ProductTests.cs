@@ -11,6 +11,7 @@ using Talberex.Int.Script.Service.Product;
 using Talberex.Int.Script.Service.v3.Product;
 using Talberex.Sec;
 using Xunit;
+using static Talberex.Int.Tests.Shared;
 
 namespace Talberex.Int.Tests
 {
@@ -32,14 +33,6 @@ namespace Talberex.Int.Tests
 
         T V1<T>(string name) { return host.Client<T>("Service/Product/" + name); }
         T V3<T>(string name) { return host.Client<T>("Service/v3/Product/" + name); }
-
-        static TalberexEntities Db() { return new TalberexEntities(KeyModel.DB_CONNECTION_STRING); }
-
-        static JToken Json(object data) { return JToken.Parse((string)data); }
-
-        static JToken Plain(object data) { return JToken.Parse(Secure.DecryptAPP((string)data)); }
-
-        static string Enc(object value) { return Secure.EncryptAPP(JsonConvert.SerializeObject(value)); }
 
         static string Phone(char last) { return "0812" + (DateTime.Now.Ticks % 10000000).ToString("0000000") + last; }
 

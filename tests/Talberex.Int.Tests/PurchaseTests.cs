@@ -15,6 +15,7 @@ using Talberex.Int.Script.Service.v2;
 using Talberex.Int.Script.Service.v3;
 using Talberex.Sec;
 using Xunit;
+using static Talberex.Int.Tests.Shared;
 
 namespace Talberex.Int.Tests
 {
@@ -508,14 +509,6 @@ namespace Talberex.Int.Tests
 
         // ---- helpers ----
 
-        static TalberexEntities Db() { return new TalberexEntities(KeyModel.DB_CONNECTION_STRING); }
-
-        static JToken Json(object data) { return JToken.Parse((string)data); }
-
-        static JToken Plain(object data) { return JToken.Parse(Secure.DecryptAPP((string)data)); }
-
-        static string Enc(object value) { return Secure.EncryptAPP(JsonConvert.SerializeObject(value)); }
-
         /// <summary>A Telkomsel number; the last digit decides Kudo's outcome (7 processing, 9 failed).</summary>
         static string Phone(char last) { return "0812" + (DateTime.Now.Ticks / 10 % 10000000).ToString("0000000") + last; }
 
@@ -589,11 +582,6 @@ namespace Talberex.Int.Tests
                 db.SaveChanges();
             }
             return tid;
-        }
-
-        static double Balance(string uid)
-        {
-            using (var db = Db()) return double.Parse(Secure.DecryptDB(db.tblM_User_Balance.Single(b => b.UserID == uid).Balance), CultureInfo.InvariantCulture);
         }
 
         static double ProductPrice(string code)

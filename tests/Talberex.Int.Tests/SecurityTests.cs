@@ -15,6 +15,7 @@ using Talberex.Int.Script.PaymentGateway.Indonesia;
 using Talberex.Int.Script.Service;
 using Talberex.Sec;
 using Xunit;
+using static Talberex.Int.Tests.Shared;
 
 namespace Talberex.Int.Tests
 {
@@ -240,11 +241,6 @@ namespace Talberex.Int.Tests
 
         // ---- helpers ----
 
-        static TalberexEntities Db()
-        {
-            return new TalberexEntities(KeyModel.DB_CONNECTION_STRING);
-        }
-
         /// <summary>An Indonesian number with its calling code (13 digits), unique in this run.</summary>
         static string NewPhone()
         {
@@ -351,9 +347,5 @@ namespace Talberex.Int.Tests
             return decimal.Parse(reply.data.sourceAccountBalace, CultureInfo.InvariantCulture);
         }
 
-        static string Download(string url)
-        {
-            using (var web = new WebClient()) return web.DownloadString(url);
-        }
     }
 }

@@ -13,6 +13,7 @@ using Talberex.Int.Script.Service.v3;
 using Talberex.Int.Script.Service.v3.Product;
 using Talberex.Sec;
 using Xunit;
+using static Talberex.Int.Tests.Shared;
 
 namespace Talberex.Int.Tests
 {
@@ -323,19 +324,6 @@ namespace Talberex.Int.Tests
         }
 
         // ---- helpers ----
-
-        static TalberexEntities Db() { return new TalberexEntities(KeyModel.DB_CONNECTION_STRING); }
-
-        static JToken Json(object data) { return JToken.Parse((string)data); }
-
-        static JToken Plain(object data) { return JToken.Parse(Secure.DecryptAPP((string)data)); }
-
-        static string Enc(object value) { return Secure.EncryptAPP(JsonConvert.SerializeObject(value)); }
-
-        static double Balance(string uid)
-        {
-            using (var db = Db()) return double.Parse(Secure.DecryptDB(db.tblM_User_Balance.Single(b => b.UserID == uid).Balance), CultureInfo.InvariantCulture);
-        }
 
         static string Rp(double amount) { return string.Format(new CultureInfo("id-ID"), "{0:n}", amount); }
 

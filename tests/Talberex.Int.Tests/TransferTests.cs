@@ -14,6 +14,7 @@ using Talberex.Int.Script.Service.v3;
 using Talberex.Int.Script.Service.v3.Product;
 using Talberex.Sec;
 using Xunit;
+using static Talberex.Int.Tests.Shared;
 
 namespace Talberex.Int.Tests
 {
@@ -736,17 +737,10 @@ namespace Talberex.Int.Tests
             Assert.Equal(80000, Balance(to));
         }
 
-        static TalberexEntities Db() { return new TalberexEntities(KeyModel.DB_CONNECTION_STRING); }
-
         /// <summary>Hash as the app sends it: the encrypted geolocation with the encrypted password in PW.</summary>
         static string Hash(string password)
         {
             return Enc(new { Longitude = "106.8272", Latitude = "-6.1751", Altitude = "8", IPAddress = "10.0.0.9", PW = Secure.EncryptAPP(password) });
-        }
-
-        static double Balance(string uid)
-        {
-            using (var db = Db()) return double.Parse(Secure.DecryptDB(db.tblM_User_Balance.Single(b => b.UserID == uid).Balance), CultureInfo.InvariantCulture);
         }
 
         static string Status(string tid)
@@ -763,10 +757,6 @@ namespace Talberex.Int.Tests
         {
             using (var db = Db()) return db.tblT_Transaction_Transfer.Where(t => t.UserID == uid).OrderBy(t => t.DateCreated).ToList();
         }
-
-        static JToken Plain(object data) { return JToken.Parse(Secure.DecryptAPP((string)data)); }
-
-        static string Enc(object value) { return Secure.EncryptAPP(JsonConvert.SerializeObject(value)); }
 
         static string Unique(int digits)
         {

@@ -14,6 +14,7 @@ using Talberex.Int.Script.Service.v2;
 using Talberex.Int.Script.Service.v3;
 using Talberex.Sec;
 using Xunit;
+using static Talberex.Int.Tests.Shared;
 
 namespace Talberex.Int.Tests
 {
@@ -603,16 +604,6 @@ namespace Talberex.Int.Tests
             }
         }
 
-        static TalberexEntities Db()
-        {
-            return new TalberexEntities(KeyModel.DB_CONNECTION_STRING);
-        }
-
-        static string Enc(object value)
-        {
-            return Secure.EncryptAPP(JsonConvert.SerializeObject(value));
-        }
-
         static string Device(string type)
         {
             return Enc(new tblH_User_Register { DeviceType = type, DeviceName = "Test Phone", Manufacturer = "Test", Brand = "test", Model = "T1", AdvertiserID = Guid.NewGuid().ToString(), Param3 = Guid.NewGuid().ToString() });
@@ -641,9 +632,5 @@ namespace Talberex.Int.Tests
             return code == "000000" ? "000001" : "000000";
         }
 
-        static string Download(string url)
-        {
-            using (var web = new WebClient()) return web.DownloadString(url);
-        }
     }
 }
