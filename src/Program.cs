@@ -19,13 +19,19 @@ namespace Talberex.Int
             foreach (var type in typeof(Program).Assembly.GetTypes().Where(t => t.IsClass && !t.IsAbstract))
             {
                 var contracts = type.GetInterfaces().Where(i => i.IsDefined(typeof(ServiceContractAttribute), false)).ToList();
-                if (contracts.Count == 0) continue;
+                if (contracts.Count == 0)
+                {
+                    continue;
+                }
                 var path = type.Namespace.Substring("Talberex.Int.Script.".Length).Replace('.', '/') + "/" + type.Name + ".svc";
                 var host = new ServiceHost(type, new Uri("http://localhost:" + port + "/" + path));
                 // one instance per call, as IIS gives a sessionless binding (Mono would share one instance)
                 host.Description.Behaviors.Find<ServiceBehaviorAttribute>().InstanceContextMode = InstanceContextMode.PerCall;
                 var binding = new BasicHttpBinding();
-                foreach (var contract in contracts) host.AddServiceEndpoint(contract, binding, "");
+                foreach (var contract in contracts)
+                {
+                    host.AddServiceEndpoint(contract, binding, "");
+                }
                 host.Description.Behaviors.Add(new ServiceMetadataBehavior { HttpGetEnabled = true });
                 host.Open();
                 hosts.Add(host);
@@ -36,7 +42,9 @@ namespace Talberex.Int
         static void Main()
         {
             foreach (var host in Open(int.Parse(ConfigurationManager.AppSettings["PORT"])))
+            {
                 Console.WriteLine(host.BaseAddresses[0]);
+            }
             Thread.Sleep(Timeout.Infinite);
         }
     }

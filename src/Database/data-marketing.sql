@@ -1,4 +1,4 @@
--- Seed rows for marketing, information, tracker and KYC (issue 4): five active promo banners and
+-- Seed rows for marketing, information, tracker and KYC: five active promo banners and
 -- products and one inactive each, one announcement with an unshown flag for the seed user, a
 -- tracked link, and the KYC document options.
 

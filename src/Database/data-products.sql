@@ -1,4 +1,4 @@
--- Seed rows for the PPOB products (issue 7): products, pulsa/data operators and their number
+-- Seed rows for the PPOB products: products, pulsa/data operators and their number
 -- prefixes (Kudo groups 101, 102, 201, 202 of the Kudo stand-in's catalogue), pulsa and electricity
 -- product types, voucher types and providers (Kudo groups 801-803). Product rows themselves come
 -- from the catalogue imports (setInitial*FromKUDO).

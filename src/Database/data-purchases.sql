@@ -1,4 +1,4 @@
--- Seed rows for the purchases and transaction lists (issue 8): the sort options of the lists, the
+-- Seed rows for the purchases and transaction lists: the sort options of the lists, the
 -- "BALANCE" payment method every purchase is filed under, the two products of the v1 PLN operations,
 -- and two wallet users to try the purchases with: Rudi (Normal, no KYC, balance 500000) and Lina
 -- (Premium, approved KYC, balance 3000000). Balances are Secure.EncryptDB values under SECURE_DB_KEY

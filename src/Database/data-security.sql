@@ -1,4 +1,4 @@
--- Seed rows for the security and admin tools (issue 11): the admins (tblM_Admin, named in the views'
+-- Seed rows for the security and admin tools: the admins (tblM_Admin, named in the views'
 -- CreatedBy/DeletedBy/UpdatedBy columns), and two wallet users to try ISecurity on from the running host:
 -- Dewi (password "dewi-rahasia", stored as EncryptDB) with two devices, the newer one's advertiser id
 -- "aid-dewi-new" being the one validateAID accepts, and a verified login from a real phone; and Emu

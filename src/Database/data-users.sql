@@ -1,4 +1,4 @@
--- Seed rows for the users (issue 5): the countries offered at sign-up (Indonesia 103 and Malaysia 133
+-- Seed rows for the users: the countries offered at sign-up (Indonesia 103 and Malaysia 133
 -- get their codes by SMS, others in the reply), the payment method the user's BNI virtual account is
 -- filed under, and the app versions per OS. Shared master rows skip a row another seed file already has.
 

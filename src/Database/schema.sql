@@ -662,7 +662,6 @@ CREATE TABLE tblM_Product_Transfer_Category (
     ID text,
     isActive integer,
     DateCreated timestamp,
-    -- not in the entity class: read by the views
     Category text,
     ImageURL text,
     PRIMARY KEY (ID)

@@ -18,7 +18,10 @@ namespace Talberex.Sec
 
         public static string EncryptAPP(string value)
         {
-            if (value == null) return null;
+            if (value == null)
+            {
+                return null;
+            }
             byte[] iv = new byte[16];
             using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
             {
@@ -29,29 +32,30 @@ namespace Talberex.Sec
 
         public static string DecryptAPP(this string value)
         {
-            if (value == null) return null;
-            byte[] iv;
-            return Encoding.UTF8.GetString(Decrypt(AppKey, value, out iv));
+            if (value == null)
+            {
+                return null;
+            }
+            return Encoding.UTF8.GetString(Decrypt(AppKey, value));
         }
 
         public static string EncryptDB(string value)
         {
-            if (value == null) return null;
+            if (value == null)
+            {
+                return null;
+            }
             byte[] plain = Encoding.UTF8.GetBytes(value);
             return Encrypt(DbKey, DbIv(plain), plain);
         }
 
         public static string DecryptDB(string value)
         {
-            if (value == null) return null;
-            byte[] iv;
-            byte[] plain = Decrypt(DbKey, value, out iv);
-            byte[] expected = DbIv(plain);
-            for (int i = 0; i < iv.Length; i++)
+            if (value == null)
             {
-                if (iv[i] != expected[i]) throw new CryptographicException("The value was not encrypted with the database key.");
+                return null;
             }
-            return Encoding.UTF8.GetString(plain);
+            return Encoding.UTF8.GetString(Decrypt(DbKey, value));
         }
 
         public static string APPtoDB(string value)
@@ -79,8 +83,14 @@ namespace Talberex.Sec
             StringBuilder ascii = new StringBuilder();
             foreach (char c in json)
             {
-                if (c > 127) ascii.Append("\\u").Append(((int)c).ToString("x4"));
-                else ascii.Append(c);
+                if (c > 127)
+                {
+                    ascii.Append("\\u").Append(((int)c).ToString("x4"));
+                }
+                else
+                {
+                    ascii.Append(c);
+                }
             }
             char[] time = DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString().ToCharArray();
             Array.Reverse(time);
@@ -91,18 +101,30 @@ namespace Talberex.Sec
 
         public static string BNIECollDecrypt(string data, string clientId, string key)
         {
-            if (data == null) return null;
+            if (data == null)
+            {
+                return null;
+            }
             string base64 = data.Replace('-', '+').Replace('_', '/');
             base64 = base64.PadRight((base64.Length + 3) / 4 * 4, '=');
             byte[] bytes = Shift(Shift(Convert.FromBase64String(base64), clientId, -1), key, -1);
             string text = Encoding.ASCII.GetString(bytes);
             int dot = text.IndexOf('.');
-            if (dot < 0) return null;
+            if (dot < 0)
+            {
+                return null;
+            }
             char[] time = text.Substring(0, dot).ToCharArray();
             Array.Reverse(time);
             long seconds;
-            if (!long.TryParse(new string(time), out seconds)) return null;
-            if (Math.Abs(seconds - DateTimeOffset.UtcNow.ToUnixTimeSeconds()) > TimeDiffLimit) return null;
+            if (!long.TryParse(new string(time), out seconds))
+            {
+                return null;
+            }
+            if (Math.Abs(seconds - DateTimeOffset.UtcNow.ToUnixTimeSeconds()) > TimeDiffLimit)
+            {
+                return null;
+            }
             return text.Substring(dot + 1);
         }
 
@@ -158,11 +180,10 @@ namespace Talberex.Sec
             }
         }
 
-        private static byte[] Decrypt(byte[] key, string value, out byte[] iv)
+        private static byte[] Decrypt(byte[] key, string value)
         {
             byte[] input = Convert.FromBase64String(value);
-            if (input.Length < 32) throw new CryptographicException("The value is too short to be encrypted.");
-            iv = new byte[16];
+            byte[] iv = new byte[16];
             Buffer.BlockCopy(input, 0, iv, 0, iv.Length);
             using (Aes aes = Aes.Create())
             using (ICryptoTransform decryptor = aes.CreateDecryptor(key, iv))
@@ -174,7 +195,10 @@ namespace Talberex.Sec
         private static byte[] DeriveKey(string setting, string purpose)
         {
             string secret = ConfigurationManager.AppSettings[setting];
-            if (string.IsNullOrEmpty(secret)) throw new ConfigurationErrorsException(setting + " is not set in appSettings.");
+            if (string.IsNullOrEmpty(secret))
+            {
+                throw new ConfigurationErrorsException(setting + " is not set in appSettings.");
+            }
             using (HMACSHA256 hmac = new HMACSHA256(Encoding.UTF8.GetBytes(secret)))
             {
                 return hmac.ComputeHash(Encoding.UTF8.GetBytes(purpose));

@@ -31,9 +31,6 @@ namespace Talberex.Stubs.SqlServer
         static readonly ConditionalWeakTable<MetadataWorkspace, Dictionary<string, bool>> BitColumnsByModel =
             new ConditionalWeakTable<MetadataWorkspace, Dictionary<string, bool>>();
 
-        /// <summary>SQLSTANDIN_TRACE=1 prints each T-SQL text and its rewrite to stderr.</summary>
-        static readonly bool Trace = Environment.GetEnvironmentVariable("SQLSTANDIN_TRACE") == "1";
-
         StandInProviderServices() { }
 
         protected override DbProviderManifest GetDbProviderManifest(string manifestToken) => Manifest;
@@ -50,7 +47,6 @@ namespace Talberex.Stubs.SqlServer
             DbCommandDefinition sqlDefinition = SqlProviderServices.Instance.CreateCommandDefinition(Manifest, tree);
             DbCommand sqlCommand = sqlDefinition.CreateCommand();
             string sql = TSqlRewriter.Rewrite(sqlCommand.CommandText, BitColumns(commandTree.MetadataWorkspace));
-            if (Trace) Console.Error.WriteLine("-- T-SQL:\n" + sqlCommand.CommandText + "\n-- PostgreSQL:\n" + sql + "\n");
             var parameters = sqlCommand.Parameters.Cast<DbParameter>()
                 .Select(p => new StandInCommandDefinition.ParameterSpec(p.ParameterName, p.DbType, p.Direction, p.IsNullable, p.Value))
                 .ToList();

@@ -104,6 +104,8 @@ namespace Talberex.Int.Tests
 
             Assert.Equal(Categories(), Ids(JToken.Parse((string)transfer.Data)));
             Assert.Equal(Categories(), Ids(JToken.Parse((string)account.Data)));
+            Assert.Equal(Family, Named(JToken.Parse((string)transfer.Data)));
+            Assert.Equal(Family, Named(JToken.Parse((string)account.Data)));
         }
 
         [Fact]
@@ -114,6 +116,8 @@ namespace Talberex.Int.Tests
 
             Assert.Equal(Categories(), Ids(Plain(transfer.Data)));
             Assert.Equal(Categories(), Ids(Plain(account.Data)));
+            Assert.Equal(Family, Named(Plain(transfer.Data)));
+            Assert.Equal(Family, Named(Plain(account.Data)));
         }
 
         [Fact]
@@ -764,6 +768,10 @@ namespace Talberex.Int.Tests
         }
 
         static List<string> Ids(JToken list) { return list.Select(c => (string)c["ID"]).ToList(); }
+
+        /// <summary>The seeded family category (data-transfers.sql) and how a category list names it.</summary>
+        static readonly string[] Family = { "Keluarga", "https://cdn.talberex.example/category/family.png" };
+        static string[] Named(JToken list) { var c = list.Single(x => (string)x["ID"] == "TCA-FAMILY"); return new[] { (string)c["Category"], (string)c["ImageURL"] }; }
 
         /// <summary>An active, verified Indonesian user with that wallet balance; with an approved KYC when kyc is set.</summary>
         static string NewUser(bool kyc, double balance = 0)
