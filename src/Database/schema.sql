@@ -1669,6 +1669,22 @@ CREATE TABLE tblM_Admin (
     PRIMARY KEY (ID)
 );
 
+-- the running numbers of the transaction IDs and virtual accounts
+CREATE SEQUENCE seq_TransactionID;
+CREATE SEQUENCE seq_TopupID;
+CREATE SEQUENCE seq_WithdrawID;
+CREATE SEQUENCE seq_TransferID;
+CREATE SEQUENCE seq_TransferAccountID;
+CREATE SEQUENCE seq_PulsaID;
+CREATE SEQUENCE seq_BPJSID;
+CREATE SEQUENCE seq_PaketDataID;
+CREATE SEQUENCE seq_VoucherID;
+CREATE SEQUENCE seq_ElectricityID;
+CREATE SEQUENCE seq_WaterID;
+CREATE SEQUENCE seq_PLNPostpaidID;
+CREATE SEQUENCE seq_PLNPrepaidID;
+CREATE SEQUENCE seq_VirtualAccount;
+
 CREATE VIEW vw_Bank AS
 SELECT b.BankID, b.CountryID, c.CountryName, b.Name, b.Code, b.BankCode, b.DateCreated, b.CreatedBy,
     ac.Name AS CreatedByName, b.isRealtime, b.isActive

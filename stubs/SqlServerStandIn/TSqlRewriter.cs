@@ -25,6 +25,7 @@ namespace Talberex.Stubs.SqlServer
             var t = Tokenize(tsql);
             DropDboSchema(t);
             RewriteFunctions(t);
+            RewriteNextValue(t);
             RewriteBitComparisons(t, bitColumns);
             RewriteApply(t);
             RewriteTop(t);
@@ -499,6 +500,20 @@ namespace Talberex.Stubs.SqlServer
                     t.Insert(at, new Tok(K.Word, " LIMIT " + count));
                 }
                 // the LIMIT's count may hold tokens to rewrite again: keep as is (a number or a parameter)
+            }
+        }
+
+        // ------------------------------------------------------------------ sequences
+
+        /// <summary>NEXT VALUE FOR seq → nextval('seq').</summary>
+        static void RewriteNextValue(List<Tok> t)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (!t[i].Is("NEXT")) continue;
+                int value = Next(t, i), tor = Next(t, value), name = Next(t, tor);
+                if (name < t.Count && t[value].Is("VALUE") && t[tor].Is("FOR"))
+                    Replace(t, i, name, "nextval('" + t[name].Text.Trim('"') + "')");
             }
         }
 

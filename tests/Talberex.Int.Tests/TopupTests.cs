@@ -81,6 +81,26 @@ namespace Talberex.Int.Tests
             Located((string)t["TransactionID"]);
         }
 
+        // O1 (v3): the top-up and transaction numbers are new even after an earlier request's rows were deleted
+        [Fact]
+        public void TopupAndTransactionIdsAreNotReusedAfterADeletedRequestV3()
+        {
+            string uid = User(out string va);
+            Func<JToken> request = () => Created(v3.createTransactionTopup(Enc(new { UserID = uid, Amount = 100000, PaymentTypeID = "PTY-VA", PaymentMethodID = "PME-BNI-VA", RemittanceID = "REM-ID-ID", Hash = Hash() })));
+            var first = request();
+            var second = request();
+            string tid = (string)first["TransactionID"];
+            using (var db = Db())
+            {
+                db.tblT_Transaction_Topup.Remove(db.tblT_Transaction_Topup.Single(x => x.TransactionID == tid));
+                db.tblT_Transaction.Remove(db.tblT_Transaction.Single(x => x.TransactionID == tid));
+                db.SaveChanges();
+            }
+            var third = request();
+            Assert.NotEqual((string)second["TopupID"], (string)third["TopupID"]);
+            Assert.NotEqual((string)second["TransactionID"], (string)third["TransactionID"]);
+        }
+
         // O1 (v3, bank transfer): the company account of the method, expiry at 09:00/16:00, the
         // fixed Param4 and the "Q" reference, the method's how-to-pay instructions
         [Fact]

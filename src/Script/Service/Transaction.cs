@@ -303,7 +303,7 @@ namespace Talberex.Int.Script.Service
                 tra.isActive = 1;
                 tra.DateCreated = DateTime.Now;
                 tra.DateExpired = DateTime.Now.AddDays(1);
-                tra.TransactionID = "QEL/TRA/" + DateTime.Today.ToString("yyyyMMdd") + "/" + (db.tblT_Transaction.Count() + 1).ToString("0000000");
+                tra.TransactionID = "QEL/TRA/" + DateTime.Today.ToString("yyyyMMdd") + "/" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_TransactionID").Single().ToString("0000000");
                 db.tblT_Transaction.Add(tra);
                 db.SaveChanges();
 
@@ -379,7 +379,7 @@ namespace Talberex.Int.Script.Service
                     {
 
                         wit.ID = Guid.NewGuid().ToString();
-                        wit.WithdrawID = "WTD-" + (db.tblT_Transaction_Withdraw.Count() + 1).ToString("0000000");
+                        wit.WithdrawID = "WTD-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_WithdrawID").Single().ToString("0000000");
                         wit.TransactionID = tra.TransactionID;
                         wit.UserBankID = wit.UserBankID;
                         wit.Status = "created";
@@ -493,7 +493,7 @@ namespace Talberex.Int.Script.Service
                     {
 
                         trf.ID = Guid.NewGuid().ToString();
-                        trf.TransferID = "TRF-" + (db.tblT_Transaction_Transfer.Count() + 1).ToString("0000000");
+                        trf.TransferID = "TRF-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_TransferID").Single().ToString("0000000");
                         trf.TransactionID = tra.TransactionID;
                         trf.BeneficiaryID = trf.BeneficiaryID;
                         trf.Status = "created";
@@ -608,7 +608,7 @@ namespace Talberex.Int.Script.Service
                     if (tra != null)
                     {
                         trf.ID = Guid.NewGuid().ToString();
-                        trf.TransferAccountID = "TRA-" + (db.tblT_Transaction_Transfer_Account.Count() + 1).ToString("0000000");
+                        trf.TransferAccountID = "TRA-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_TransferAccountID").Single().ToString("0000000");
                         trf.TransactionID = tra.TransactionID;
                         trf.TransferFrom = trf.TransferFrom;
                         trf.TransferTo = trf.TransferTo;
@@ -717,7 +717,7 @@ namespace Talberex.Int.Script.Service
                     {
 
                         trf.ID = Guid.NewGuid().ToString();
-                        trf.TransferID = "TRF-" + (db.tblT_Transaction_Transfer.Count() + 1).ToString("0000000");
+                        trf.TransferID = "TRF-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_TransferID").Single().ToString("0000000");
                         trf.TransactionID = tra.TransactionID;
                         trf.BeneficiaryID = trf.BeneficiaryID;
                         trf.Status = "created";
@@ -882,7 +882,7 @@ namespace Talberex.Int.Script.Service
                         {
 
                             pln.ID = Guid.NewGuid().ToString();
-                            pln.ElectricityID = "ELE-" + (db.tblT_Transaction_Electricity.Count() + 1).ToString("0000000");
+                            pln.ElectricityID = "ELE-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_ElectricityID").Single().ToString("0000000");
                             pln.TypeID = type.ID;
                             pln.TransactionID = tra.TransactionID;
                             pln.CustomerID = pln.CustomerID;
@@ -1072,7 +1072,7 @@ namespace Talberex.Int.Script.Service
                         {
 
                             wat.ID = Guid.NewGuid().ToString();
-                            wat.WaterID = "WAT-" + (db.tblT_Transaction_Water.Count() + 1).ToString("0000000");
+                            wat.WaterID = "WAT-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_WaterID").Single().ToString("0000000");
                             wat.TransactionID = tra.TransactionID;
                             wat.CustomerID = wat.CustomerID;
                             wat.PricePartnerToCustomer = (double?)ini.transaction_amount;
@@ -1254,7 +1254,7 @@ namespace Talberex.Int.Script.Service
                     {
 
                         pul.ID = Guid.NewGuid().ToString();
-                        pul.PulsaID = "PUL-" + (db.tblT_Transaction_Pulsa.Count() + 1).ToString("0000000");
+                        pul.PulsaID = "PUL-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_PulsaID").Single().ToString("0000000");
                         pul.TransactionID = tra.TransactionID;
                         pul.Phone = pul.Phone;
                         pul.TypeID = pla.TypeID;
@@ -1435,7 +1435,7 @@ namespace Talberex.Int.Script.Service
                         {
 
                             bpj.ID = Guid.NewGuid().ToString();
-                            bpj.BPJSID = "BPJ-" + (db.tblT_Transaction_BPJS.Count() + 1).ToString("0000000");
+                            bpj.BPJSID = "BPJ-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_BPJSID").Single().ToString("0000000");
                             bpj.TransactionID = tra.TransactionID;
                             bpj.CustomerID = bpj.CustomerID;
                             bpj.PricePartnerToCustomer = (double?)ini.transaction_amount;
@@ -1618,7 +1618,7 @@ namespace Talberex.Int.Script.Service
                     {
 
                         pak.ID = Guid.NewGuid().ToString();
-                        pak.PaketDataID = "PDT-" + (db.tblT_Transaction_PaketData.Count() + 1).ToString("0000000");
+                        pak.PaketDataID = "PDT-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_PaketDataID").Single().ToString("0000000");
                         pak.TransactionID = tra.TransactionID;
                         pak.Phone = pak.Phone;
                         pak.PricePartnerToCustomer = paka.PricePartnerToCustomer;
@@ -1792,7 +1792,7 @@ namespace Talberex.Int.Script.Service
                     {
 
                         vou.ID = Guid.NewGuid().ToString();
-                        vou.VoucherID = "VOU-" + (db.tblT_Transaction_Voucher.Count() + 1).ToString("0000000");
+                        vou.VoucherID = "VOU-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_VoucherID").Single().ToString("0000000");
                         vou.TransactionID = tra.TransactionID;
                         vou.Phone = vou.Phone;
                         vou.PricePartnerToCustomer = velg.PricePartnerToCustomer;
@@ -1971,7 +1971,7 @@ namespace Talberex.Int.Script.Service
                         if (tra != null)
                         {
                             pln.ID = Guid.NewGuid().ToString();
-                            pln.PLNPostpaidID = "LPO-" + (db.tblT_Transaction_PLN_Postpaid.Count() + 1).ToString("0000000");
+                            pln.PLNPostpaidID = "LPO-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_PLNPostpaidID").Single().ToString("0000000");
                             pln.TransactionID = tra.TransactionID;
                             pln.CustomerID = pln.CustomerID;
                             pln.Status = "created";
@@ -2080,7 +2080,7 @@ namespace Talberex.Int.Script.Service
                         if (tra != null)
                         {
                             pln.ID = Guid.NewGuid().ToString();
-                            pln.PLNPrepaidID = "LPR-" + (db.tblT_Transaction_PLN_Prepaid.Count() + 1).ToString("0000000");
+                            pln.PLNPrepaidID = "LPR-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_PLNPrepaidID").Single().ToString("0000000");
                             pln.TransactionID = tra.TransactionID;
                             pln.CustomerID = pln.CustomerID;
                             pln.Status = "created";
@@ -2162,7 +2162,7 @@ namespace Talberex.Int.Script.Service
                 {
 
                     top.ID = Guid.NewGuid().ToString();
-                    top.TopupID = "TUP-" + (db.tblT_Transaction_Topup.Count() + 1).ToString("0000000");
+                    top.TopupID = "TUP-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_TopupID").Single().ToString("0000000");
                     top.TransactionID = tra.TransactionID;
                     top.Status = "created";
                     top.isPaid = 0;

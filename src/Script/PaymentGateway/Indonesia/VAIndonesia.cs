@@ -213,7 +213,7 @@ namespace Talberex.Int.Script.PaymentGateway.Indonesia
 
         /// <summary>
         /// Closed billing for a fixed amount that expires after one day, using an account numbered
-        /// from the transaction table row count.
+        /// from the seq_VirtualAccount sequence.
         /// </summary>
         public static eCollResponse createBNIVAClosePayment(string name, string phone, float amount)
         {
@@ -229,10 +229,8 @@ namespace Talberex.Int.Script.PaymentGateway.Indonesia
             // float.ToString uses the current culture, so the decimal separator depends on the
             // server locale.
             ePoto.trx_amount = amount.ToString();
-            // The account is the row count plus one, zero-padded to 12 digits; with 41 rows it
-            // ends in "000000000042". Two calls made before a new row is saved get the same
-            // number.
-            ePoto.virtual_account = KeyModel.BNI_VA_FORMAT + (db.tblT_Transaction.Count() + 1).ToString("000000000000");
+            // The account is the next number of the seq_VirtualAccount sequence, zero-padded to 12 digits.
+            ePoto.virtual_account = KeyModel.BNI_VA_FORMAT + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_VirtualAccount").Single().ToString("000000000000");
 
             ePoto.datetime_expired = DateTime.Now.AddDays(1);
             ePoto.trx_id = idRand;

@@ -155,7 +155,7 @@ namespace Talberex.Int.Script.Service.v2
                 tr.isActive = 1;
                 tr.DateCreated = DateTime.Now;
                 tr.DateExpired = DateTime.Now.AddDays(1);
-                tr.TransactionID = "QEL/TRA/" + DateTime.Today.ToString("yyyyMMdd") + "/" + (db.tblT_Transaction.Count() + 1).ToString("0000000");
+                tr.TransactionID = "QEL/TRA/" + DateTime.Today.ToString("yyyyMMdd") + "/" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_TransactionID").Single().ToString("0000000");
                 db.tblT_Transaction.Add(tr);
                 db.SaveChanges();
             }
@@ -199,7 +199,7 @@ namespace Talberex.Int.Script.Service.v2
                 if (transaction != null)
                 {
                     top.ID = Guid.NewGuid().ToString();
-                    top.TopupID = "TUP-" + (db.tblT_Transaction_Topup.Count() + 1).ToString("0000000");
+                    top.TopupID = "TUP-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_TopupID").Single().ToString("0000000");
                     top.TransactionID = transaction.TransactionID;
                     top.Status = "created";
                     top.isPaid = 0;
@@ -378,7 +378,7 @@ namespace Talberex.Int.Script.Service.v2
                     if (tr != null)
                     {
                         wit.ID = Guid.NewGuid().ToString();
-                        wit.WithdrawID = "WTD-" + (db.tblT_Transaction_Withdraw.Count() + 1).ToString("0000000");
+                        wit.WithdrawID = "WTD-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_WithdrawID").Single().ToString("0000000");
                         wit.TransactionID = tr.TransactionID;
                         wit.UserBankID = wit.UserBankID;
                         wit.Status = "created";
@@ -543,7 +543,7 @@ namespace Talberex.Int.Script.Service.v2
                     if (tr != null)
                     {
                         trf.ID = Guid.NewGuid().ToString();
-                        trf.TransferID = "TRF-" + (db.tblT_Transaction_Transfer.Count() + 1).ToString("0000000");
+                        trf.TransferID = "TRF-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_TransferID").Single().ToString("0000000");
                         trf.TransactionID = tr.TransactionID;
                         trf.BeneficiaryID = trf.BeneficiaryID;
                         trf.Status = "on process";
@@ -704,7 +704,7 @@ namespace Talberex.Int.Script.Service.v2
                     if (tr != null)
                     {
                         trf.ID = Guid.NewGuid().ToString();
-                        trf.TransferAccountID = "TRA-" + (db.tblT_Transaction_Transfer_Account.Count() + 1).ToString("0000000");
+                        trf.TransferAccountID = "TRA-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_TransferAccountID").Single().ToString("0000000");
                         trf.TransactionID = tr.TransactionID;
                         trf.TransferFrom = trf.TransferFrom;
                         trf.TransferTo = trf.TransferTo;
@@ -840,7 +840,7 @@ namespace Talberex.Int.Script.Service.v2
                     if (tr != null)
                     {
                         pul.ID = Guid.NewGuid().ToString();
-                        pul.PulsaID = "PUL-" + (db.tblT_Transaction_Pulsa.Count() + 1).ToString("0000000");
+                        pul.PulsaID = "PUL-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_PulsaID").Single().ToString("0000000");
                         pul.TransactionID = tr.TransactionID;
                         pul.Phone = pul.Phone;
                         pul.TypeID = product.TypeID;
@@ -1016,7 +1016,7 @@ namespace Talberex.Int.Script.Service.v2
                         if (tr != null)
                         {
                             bpj.ID = Guid.NewGuid().ToString();
-                            bpj.BPJSID = "BPJ-" + (db.tblT_Transaction_BPJS.Count() + 1).ToString("0000000");
+                            bpj.BPJSID = "BPJ-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_BPJSID").Single().ToString("0000000");
                             bpj.TransactionID = tr.TransactionID;
                             bpj.CustomerID = bpj.CustomerID;
                             bpj.PricePartnerToCustomer = (Double)inqResp.transaction_amount;
@@ -1192,7 +1192,7 @@ namespace Talberex.Int.Script.Service.v2
                     if (tr != null)
                     {
                         pak.ID = Guid.NewGuid().ToString();
-                        pak.PaketDataID = "PDT-" + (db.tblT_Transaction_PaketData.Count() + 1).ToString("0000000");
+                        pak.PaketDataID = "PDT-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_PaketDataID").Single().ToString("0000000");
                         pak.TransactionID = tr.TransactionID;
                         pak.Phone = pak.Phone;
                         pak.PricePartnerToCustomer = product.PricePartnerToCustomer;
@@ -1360,7 +1360,7 @@ namespace Talberex.Int.Script.Service.v2
                     if (tr != null)
                     {
                         vou.ID = Guid.NewGuid().ToString();
-                        vou.VoucherID = "VOU-" + (db.tblT_Transaction_Voucher.Count() + 1).ToString("0000000");
+                        vou.VoucherID = "VOU-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_VoucherID").Single().ToString("0000000");
                         vou.TransactionID = tr.TransactionID;
                         vou.Phone = vou.Phone;
                         vou.PricePartnerToCustomer = product.PricePartnerToCustomer;
@@ -1552,7 +1552,7 @@ namespace Talberex.Int.Script.Service.v2
                         if (tr != null)
                         {
                             pln.ID = Guid.NewGuid().ToString();
-                            pln.ElectricityID = "ELE-" + (db.tblT_Transaction_Electricity.Count() + 1).ToString("0000000");
+                            pln.ElectricityID = "ELE-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_ElectricityID").Single().ToString("0000000");
                             pln.TypeID = types.ID;
                             pln.TransactionID = tr.TransactionID;
                             pln.CustomerID = pln.CustomerID;
@@ -1733,7 +1733,7 @@ namespace Talberex.Int.Script.Service.v2
                         if (tr != null)
                         {
                             wat.ID = Guid.NewGuid().ToString();
-                            wat.WaterID = "WAT-" + (db.tblT_Transaction_Water.Count() + 1).ToString("0000000");
+                            wat.WaterID = "WAT-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_WaterID").Single().ToString("0000000");
                             wat.TransactionID = tr.TransactionID;
                             wat.CustomerID = wat.CustomerID;
                             wat.PricePartnerToCustomer = (Double)inqResp.transaction_amount;

@@ -105,7 +105,7 @@ namespace Talberex.Int.Script.Service.v3
                         if (dtTrans != null)
                         {
                             dt.ID = Guid.NewGuid().ToString();
-                            dt.WaterID = "WAT-" + (db.tblT_Transaction_Water.Count() + 1).ToString("0000000");
+                            dt.WaterID = "WAT-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_WaterID").Single().ToString("0000000");
                             dt.TransactionID = dtTrans.TransactionID;
                             dt.CustomerID = dt.CustomerID;
                             dt.PricePartnerToCustomer = dtInquiry.transaction_amount;

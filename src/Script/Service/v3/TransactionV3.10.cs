@@ -112,7 +112,7 @@ namespace Talberex.Int.Script.Service.v3
                             if (tr != null)
                             {
                                 pln.ID = Guid.NewGuid().ToString();
-                                pln.ElectricityID = "ELE-" + (db.tblT_Transaction_Electricity.Count() + 1).ToString("0000000");
+                                pln.ElectricityID = "ELE-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_ElectricityID").Single().ToString("0000000");
                                 pln.TypeID = type.ID;
                                 pln.TransactionID = tr.TransactionID;
                                 pln.CustomerID = pln.CustomerID;
@@ -358,7 +358,7 @@ namespace Talberex.Int.Script.Service.v3
                             if (tr != null)
                             {
                                 wat.ID = Guid.NewGuid().ToString();
-                                wat.WaterID = "WAT-" + (db.tblT_Transaction_Water.Count() + 1).ToString("0000000");
+                                wat.WaterID = "WAT-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_WaterID").Single().ToString("0000000");
                                 wat.TransactionID = tr.TransactionID;
                                 wat.CustomerID = wat.CustomerID;
                                 wat.PricePartnerToCustomer = k.transaction_amount;

@@ -52,7 +52,7 @@ namespace Talberex.Int.Script.Service.v3
                 if (transaction != null)
                 {
                     top.ID = Guid.NewGuid().ToString();
-                    top.TopupID = "TUP-" + (db.tblT_Transaction_Topup.Count() + 1).ToString("0000000");
+                    top.TopupID = "TUP-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_TopupID").Single().ToString("0000000");
                     top.TransactionID = transaction.TransactionID;
                     top.Status = "created";
                     top.isPaid = 0;
@@ -170,7 +170,7 @@ namespace Talberex.Int.Script.Service.v3
                         top.DateExpired = getExpirationBankTransfer(top.DateCreated.Value);
                         transaction.DateExpired = top.DateExpired;
                         top.Param4 = "9010014320";
-                        top.Param5 = "Q" + (db.tblT_Transaction_Topup.Count() + 1).ToString("0000000");
+                        top.Param5 = "Q" + top.TopupID.Substring(4);
                     }
                     else if (paymentType == "virtual account")
                     {

@@ -98,7 +98,7 @@ namespace Talberex.Int.Script.Service.v3
                     if (trx != null)
                     {
                         wit.ID = Guid.NewGuid().ToString();
-                        wit.WithdrawID = "WTD-" + (db.tblT_Transaction_Withdraw.Count() + 1).ToString("0000000");
+                        wit.WithdrawID = "WTD-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_WithdrawID").Single().ToString("0000000");
                         wit.TransactionID = trx.TransactionID;
                         wit.UserBankID = wit.UserBankID;
                         wit.Status = "created";
@@ -259,7 +259,7 @@ namespace Talberex.Int.Script.Service.v3
                     if (trx != null)
                     {
                         wit.ID = Guid.NewGuid().ToString();
-                        wit.WithdrawID = "WTD-" + (db.tblT_Transaction_Withdraw.Count() + 1).ToString("0000000");
+                        wit.WithdrawID = "WTD-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_WithdrawID").Single().ToString("0000000");
                         wit.TransactionID = trx.TransactionID;
                         wit.UserBankID = wit.UserBankID;
                         wit.Status = "created";

@@ -151,7 +151,7 @@ namespace Talberex.Int.Script.Service.v3
                     if (send_trans != null)
                     {
                         trf.ID = Guid.NewGuid().ToString();
-                        trf.TransferID = "TRF-" + (int.Parse(db.tblT_Transaction_Transfer.Count().ToString()) + 1).ToString("0000000");
+                        trf.TransferID = "TRF-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_TransferID").Single().ToString("0000000");
                         trf.TransactionID = send_trans.TransactionID;
                         trf.BeneficiaryID = trf.BeneficiaryID;
                         trf.Status = "on process";
@@ -355,7 +355,7 @@ namespace Talberex.Int.Script.Service.v3
                     if (send_trans != null)
                     {
                         trf.ID = Guid.NewGuid().ToString();
-                        trf.TransferID = "TRF-" + (int.Parse(db.tblT_Transaction_Transfer.Count().ToString()) + 1).ToString("0000000");
+                        trf.TransferID = "TRF-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_TransferID").Single().ToString("0000000");
                         trf.TransactionID = send_trans.TransactionID;
                         trf.BeneficiaryID = trf.BeneficiaryID;
                         trf.Status = "on process";

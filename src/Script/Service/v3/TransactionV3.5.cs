@@ -133,7 +133,7 @@ namespace Talberex.Int.Script.Service.v3
                     else
                     {
                         trf.ID = Guid.NewGuid().ToString();
-                        trf.TransferAccountID = "TRA-" + (db.tblT_Transaction_Transfer_Account.Count() + 1).ToString("0000000");
+                        trf.TransferAccountID = "TRA-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_TransferAccountID").Single().ToString("0000000");
 
                         trf.TransactionID = transaction.TransactionID;
                         trf.TransferFrom = trf.TransferFrom;
@@ -323,7 +323,7 @@ namespace Talberex.Int.Script.Service.v3
                     else
                     {
                         pul.ID = Guid.NewGuid().ToString();
-                        pul.PulsaID = "PUL-" + (db.tblT_Transaction_Pulsa.Count() + 1).ToString("0000000");
+                        pul.PulsaID = "PUL-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_PulsaID").Single().ToString("0000000");
 
                         pul.TransactionID = transaction.TransactionID;
                         pul.Phone = pul.Phone;

@@ -98,7 +98,7 @@ namespace Talberex.Int.Script.Service.v3
                     if (t != null)
                     {
                         trx.ID = Guid.NewGuid().ToString();
-                        trx.PulsaID = "PUL-" + (db.tblT_Transaction_Pulsa.Count() + 1).ToString("0000000");
+                        trx.PulsaID = "PUL-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_PulsaID").Single().ToString("0000000");
                         trx.TransactionID = t.TransactionID;
                         trx.Phone = trx.Phone;
                         trx.TypeID = prd.TypeID;
@@ -355,7 +355,7 @@ namespace Talberex.Int.Script.Service.v3
                         if (t != null)
                         {
                             trx.ID = Guid.NewGuid().ToString();
-                            trx.BPJSID = "BPJ-" + (db.tblT_Transaction_BPJS.Count() + 1).ToString("0000000");
+                            trx.BPJSID = "BPJ-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_BPJSID").Single().ToString("0000000");
                             trx.TransactionID = t.TransactionID;
                             trx.CustomerID = trx.CustomerID;
                             trx.PricePartnerToCustomer = (double?)ivm.transaction_amount;

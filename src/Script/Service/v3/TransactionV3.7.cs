@@ -93,7 +93,7 @@ namespace Talberex.Int.Script.Service.v3
                             if (trans != null)
                             {
                                 bpj.ID = Guid.NewGuid().ToString();
-                                bpj.BPJSID = "BPJ-" + (db.tblT_Transaction_BPJS.Count() + 1).ToString("0000000");
+                                bpj.BPJSID = "BPJ-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_BPJSID").Single().ToString("0000000");
                                 bpj.TransactionID = trans.TransactionID;
 
                                 bpj.CustomerID = bpj.CustomerID;
@@ -349,7 +349,7 @@ namespace Talberex.Int.Script.Service.v3
                         if (trans != null)
                         {
                             pak.ID = Guid.NewGuid().ToString();
-                            pak.PaketDataID = "PDT-" + (db.tblT_Transaction_PaketData.Count() + 1).ToString("0000000");
+                            pak.PaketDataID = "PDT-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_PaketDataID").Single().ToString("0000000");
                             pak.TransactionID = trans.TransactionID;
 
                             pak.Phone = pak.Phone;

@@ -89,7 +89,7 @@ namespace Talberex.Int.Script.Service.v3
                     if (trans != null)
                     {
                         trPaketData.ID = Guid.NewGuid().ToString();
-                        trPaketData.PaketDataID = "PDT-" + (db.tblT_Transaction_PaketData.Count() + 1).ToString("0000000");
+                        trPaketData.PaketDataID = "PDT-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_PaketDataID").Single().ToString("0000000");
                         trPaketData.TransactionID = trans.TransactionID;
                         trPaketData.Phone = trPaketData.Phone;
                         trPaketData.PricePartnerToCustomer = pr.PricePartnerToCustomer;
@@ -329,7 +329,7 @@ namespace Talberex.Int.Script.Service.v3
                     {
                         //insert data tblT_Transaction_Voucher
                         trVoucher.ID = Guid.NewGuid().ToString();
-                        trVoucher.VoucherID = "VOU-" + (db.tblT_Transaction_Voucher.Count() + 1).ToString("0000000");
+                        trVoucher.VoucherID = "VOU-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_VoucherID").Single().ToString("0000000");
                         trVoucher.TransactionID = trans.TransactionID;
                         trVoucher.Phone = trVoucher.Phone;
                         trVoucher.PricePartnerToCustomer = pr.PricePartnerToCustomer;

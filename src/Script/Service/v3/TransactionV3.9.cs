@@ -88,7 +88,7 @@ namespace Talberex.Int.Script.Service.v3
                     if (transaction != null)
                     {
                         vou.ID = Guid.NewGuid().ToString();
-                        vou.VoucherID = "VOU-" + (db.tblT_Transaction_Voucher.Count() + 1).ToString("0000000");
+                        vou.VoucherID = "VOU-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_VoucherID").Single().ToString("0000000");
                         vou.TransactionID = transaction.TransactionID;
                         vou.Phone = vou.Phone;
                         vou.PricePartnerToCustomer = voucher.PricePartnerToCustomer;
@@ -375,7 +375,7 @@ namespace Talberex.Int.Script.Service.v3
                         if (trx != null)
                         {
                             pln.ID = Guid.NewGuid().ToString();
-                            pln.ElectricityID = "ELE-" + (db.tblT_Transaction_Electricity.Count() + 1).ToString("0000000");
+                            pln.ElectricityID = "ELE-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_ElectricityID").Single().ToString("0000000");
                             pln.TypeID = pType.ID;
                             pln.TransactionID = trx.TransactionID;
                             pln.CustomerID = pln.CustomerID;

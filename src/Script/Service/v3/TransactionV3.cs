@@ -310,7 +310,7 @@ namespace Talberex.Int.Script.Service.v3
                 tra.isActive = 1;
                 tra.DateCreated = DateTime.Now;
                 tra.DateExpired = DateTime.Now.AddDays(1);
-                tra.TransactionID = "QEL/TRA/" + DateTime.Today.ToString("yyyyMMdd") + "/" + (db.tblT_Transaction.Count() + 1).ToString("0000000");
+                tra.TransactionID = "QEL/TRA/" + DateTime.Today.ToString("yyyyMMdd") + "/" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_TransactionID").Single().ToString("0000000");
                 db.tblT_Transaction.Add(tra);
                 db.SaveChanges();
             }
