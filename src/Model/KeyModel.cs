@@ -38,5 +38,7 @@ namespace Talberex.Int.Model
         public static readonly string PUSH_NOTIFICATION_KEY = ConfigurationManager.AppSettings["PUSH_NOTIFICATION_KEY"];
         public static readonly string URL_XENDIT = ConfigurationManager.AppSettings["URL_XENDIT"];
         public static readonly string XENDIT_SECRET_KEY = ConfigurationManager.AppSettings["XENDIT_SECRET_KEY"];
+        public static readonly string REVIEW_PHONE = ConfigurationManager.AppSettings["REVIEW_PHONE"];
+        public static readonly string REVIEW_OTP = ConfigurationManager.AppSettings["REVIEW_OTP"];
     }
 }

@@ -93,44 +93,46 @@ namespace Talberex.Int.Tests
             var resend = v2.resendRegisterOtp(Enc(new vw_User { CallingCode = "62", Phone = local, Hash = device }));
             var row = JsonConvert.DeserializeObject<tblH_User_Register>((string)resend.Data);
             Assert.Equal(JsonConvert.DeserializeObject<tblH_User_Register>((string)reg.Data).UserID, row.UserID);
-            string second = LastSms(phone);
+            string second = LastSms(phone), uid = row.UserID;
 
             row.Hash = device;
             row.Code = second;
+            row.UserID = null;
             var ver = v2.verifyRegister(Enc(row));
             Ok(ver);
             Assert.Equal(phone, JsonConvert.DeserializeObject<vw_User>((string)ver.Data).Phone);
 
-            var bal = v2.getBalance(Secure.EncryptAPP(row.UserID));
+            var bal = v2.getBalance(Secure.EncryptAPP(uid));
             Assert.Equal("0", Secure.DecryptAPP(JsonConvert.DeserializeObject<tblM_User_Balance>((string)bal.Data).Balance));
-            AssertBniVa(row.UserID, phone, "Sari");
+            AssertBniVa(uid, phone, "Sari");
         }
 
         [Fact]
-        public void RegisterV3ReturnsTheCodeAndVerifyAddsTheDevice()
+        public void RegisterV3HidesTheCodeAndVerifyAddsTheDevice()
         {
             string local = NewLocalPhone(), phone = "62" + local.Substring(1), device = Device("Android");
             var reg = v3.register(Enc(new vw_User { Name = "Tono", CallingCode = "62", Phone = local, Email = NewEmail(), Password = Secure.EncryptAPP("pw3"), Hash = device }));
             var row = JsonConvert.DeserializeObject<tblH_User_Register>(Secure.DecryptAPP((string)reg.Data));
-            Assert.Equal(LastSms(phone), row.Code);
+            Assert.Null(row.Code);
 
             row.Hash = device;
-            string code = row.Code;
+            string code = LastSms(phone), uid = row.UserID;
             row.Code = OtherCode(code);
             Assert.Equal("Kode OTP yang Anda masukkan salah", v3.verifyRegister(Enc(row)).Message);
             row.Code = code;
+            row.UserID = null;
             var ver = v3.verifyRegister(Enc(row));
             Ok(ver);
             Assert.Equal(1, JsonConvert.DeserializeObject<vw_User>(Secure.DecryptAPP((string)ver.Data)).isVerified);
 
-            var bal = v3.getBalance(Secure.EncryptAPP(row.UserID));
+            var bal = v3.getBalance(Secure.EncryptAPP(uid));
             Assert.Equal("0", Secure.DecryptAPP(JsonConvert.DeserializeObject<tblM_User_Balance>(Secure.DecryptAPP((string)bal.Data)).Balance));
             using (var db = Db())
             {
                 string deviceId = JsonConvert.DeserializeObject<tblH_User_Register>(Secure.DecryptAPP(device)).Param3;
-                Assert.Single(db.tblM_User_Device.Where(p => p.UserID == row.UserID && p.DeviceID == deviceId).ToList());
+                Assert.Single(db.tblM_User_Device.Where(p => p.UserID == uid && p.DeviceID == deviceId).ToList());
             }
-            AssertBniVa(row.UserID, phone, "Tono");
+            AssertBniVa(uid, phone, "Tono");
         }
 
         [Fact]
@@ -250,15 +252,16 @@ namespace Talberex.Int.Tests
         }
 
         [Fact]
-        public void LoginV3ReturnsTheCodeAndVerifyLoginAddsTheDevice()
+        public void LoginV3SendsTheCodeBySmsAndVerifyLoginAddsTheDevice()
         {
             var user = RegisterV1();
             string device = Device("Android");
             var login = v3.login(Enc(new vw_User { CallingCode = "62", Phone = user.LocalPhone, Hash = device }));
             var row = JsonConvert.DeserializeObject<tblH_User_Login>(Secure.DecryptAPP((string)login.Data));
-            Assert.Equal(LastSms(user.Phone), row.Code);
+            Assert.Null(row.Code);
 
             row.Hash = device;
+            row.Code = LastSms(user.Phone);
             var ok = v3.verifyLogin(Enc(row));
             Ok(ok);
             Assert.Equal(user.UserID, JsonConvert.DeserializeObject<vw_User>(Secure.DecryptAPP((string)ok.Data)).UserID);
@@ -267,6 +270,31 @@ namespace Talberex.Int.Tests
                 string deviceId = JsonConvert.DeserializeObject<tblH_User_Login>(Secure.DecryptAPP(device)).Param3;
                 Assert.Single(db.tblM_User_Device.Where(p => p.UserID == user.UserID && p.DeviceID == deviceId).ToList());
             }
+        }
+
+        [Fact]
+        public void VerifyLoginRefusesASessionAfterFiveAttemptsInV2AndV3()
+        {
+            var user = RegisterV1();
+            string device = Device("Android");
+            var row2 = JsonConvert.DeserializeObject<tblH_User_Login>((string)v2.login(Enc(new vw_User { CallingCode = "62", Phone = user.LocalPhone, Hash = device })).Data);
+            string code2 = LastSms(user.Phone);
+            var row3 = JsonConvert.DeserializeObject<tblH_User_Login>(Secure.DecryptAPP((string)v3.login(Enc(new vw_User { CallingCode = "62", Phone = user.LocalPhone, Hash = device })).Data));
+            string code3 = LastSms(user.Phone);
+            using (var db = Db())
+            {
+                for (int i = 0; i < 5; i++)
+                {
+                    db.tblH_User_Login.Add(new tblH_User_Login { ID = Guid.NewGuid().ToString(), UserID = user.UserID, Code = "verify", Param1 = row2.ID, DateCreated = DateTime.Now });
+                    db.tblH_User_Login.Add(new tblH_User_Login { ID = Guid.NewGuid().ToString(), UserID = user.UserID, Code = "verify", Param1 = row3.ID, DateCreated = DateTime.Now });
+                }
+                db.SaveChanges();
+            }
+            row2.Hash = row3.Hash = device;
+            row2.Code = code2;
+            row3.Code = code3;
+            Assert.Equal("Terlalu banyak percobaan OTP, silahkan request OTP lagi", v2.verifyLogin(Enc(row2)).Message);
+            Assert.Equal("Terlalu banyak percobaan OTP, silahkan request OTP lagi", v3.verifyLogin(Enc(row3)).Message);
         }
 
         [Fact]
@@ -287,11 +315,12 @@ namespace Talberex.Int.Tests
         }
 
         [Fact]
-        public void LoginV3GivesTheReviewPhoneAFixedCode()
+        public void LoginV3GivesTheReviewPhoneTheCodeOfTheSettings()
         {
             var user = RegisterV1("60", "0999888777");
-            var login = v3.login(Enc(new vw_User { CallingCode = "60", Phone = "999888777", Hash = Device("iOS") }));
-            Assert.Equal("123456", JsonConvert.DeserializeObject<tblH_User_Login>(Secure.DecryptAPP((string)login.Data)).Code);
+            Ok(v3.login(Enc(new vw_User { CallingCode = "60", Phone = "999888777", Hash = Device("iOS") })));
+            Assert.Equal(KeyModel.REVIEW_PHONE, user.Phone);
+            Assert.Equal(KeyModel.REVIEW_OTP, LastSms(user.Phone));
         }
 
         // ---- U4 forgotten password ----
@@ -302,18 +331,24 @@ namespace Talberex.Int.Tests
             var a = RegisterV1();
             var otp = JsonConvert.DeserializeObject<OTPModel>((string)v1.forgotPassword("62", a.LocalPhone).Data);
             Assert.Equal("Your OTP is wrong.", v1.verifyForgotPassword(new PasswordForgotModel { UserID = otp.UserID, Session = otp.Session, OTP = OtherCode(LastSms(a.Phone)), Password = Secure.EncryptAPP("new1") }).Message);
-            Ok(v1.verifyForgotPassword(new PasswordForgotModel { UserID = otp.UserID, Session = otp.Session, OTP = LastSms(a.Phone), Password = Secure.EncryptAPP("new1") }));
+            var reset = new PasswordForgotModel { UserID = otp.UserID, Session = otp.Session, OTP = LastSms(a.Phone), Password = Secure.EncryptAPP("new1") };
+            Ok(v1.verifyForgotPassword(reset));
+            Assert.Equal("Your OTP is wrong.", v1.verifyForgotPassword(reset).Message);
             Ok(v1.login(new vw_User { CallingCode = "62", Phone = a.LocalPhone, Password = Secure.EncryptAPP("new1") }));
 
             var b = RegisterV1();
             otp = JsonConvert.DeserializeObject<OTPModel>((string)v2.forgotPassword(Enc(new ForgotPasswordModel { CallingCode = "62", Phone = b.LocalPhone })).Data);
-            Ok(v2.verifyForgotPassword(Enc(new PasswordForgotModel { UserID = otp.UserID, Session = otp.Session, OTP = LastSms(b.Phone), Password = Secure.EncryptAPP("new2") })));
+            string reset2 = Enc(new PasswordForgotModel { UserID = otp.UserID, Session = otp.Session, OTP = LastSms(b.Phone), Password = Secure.EncryptAPP("new2") });
+            Ok(v2.verifyForgotPassword(reset2));
+            Assert.Equal("Your OTP is wrong.", v2.verifyForgotPassword(reset2).Message);
             AssertPassword(b.UserID, "new2");
 
             var c = RegisterV1();
             otp = JsonConvert.DeserializeObject<OTPModel>(Secure.DecryptAPP((string)v3.forgotPassword(Enc(new ForgotPasswordModel { CallingCode = "62", Phone = c.LocalPhone })).Data));
-            Assert.Equal(LastSms(c.Phone), otp.OTP);
-            Ok(v3.verifyForgotPassword(Enc(new PasswordForgotModel { UserID = otp.UserID, Session = otp.Session, OTP = otp.OTP, Password = Secure.EncryptAPP("new3") })));
+            Assert.Null(otp.OTP);
+            string reset3 = Enc(new PasswordForgotModel { UserID = otp.UserID, Session = otp.Session, OTP = LastSms(c.Phone), Password = Secure.EncryptAPP("new3") });
+            Ok(v3.verifyForgotPassword(reset3));
+            Assert.Equal("Your OTP is wrong.", v3.verifyForgotPassword(reset3).Message);
             AssertPassword(c.UserID, "new3");
             Assert.Equal("Nomor ponsel tersebut tidak terdaftar", v3.forgotPassword(Enc(new ForgotPasswordModel { CallingCode = "62", Phone = NewLocalPhone() })).Message);
         }
@@ -343,19 +378,29 @@ namespace Talberex.Int.Tests
 
             string p1 = NewLocalPhone();
             var otp = JsonConvert.DeserializeObject<OTPModel>((string)v1.changePhone(new PhoneChangeModel { UserID = user.UserID, Password = Secure.EncryptAPP(user.Password), NewCallingCode = "62", NewPhone = p1 }).Data);
-            Ok(v1.verifyChangePhone(new PhoneChangeModel { UserID = user.UserID, Session = otp.Session, OTP = LastSms(otp.Phone), NewCallingCode = "62", NewPhone = p1 }));
+            Assert.Equal("Your new phone number is registered.", v1.verifyChangePhone(new PhoneChangeModel { UserID = user.UserID, Session = otp.Session, OTP = LastSms(otp.Phone), NewCallingCode = "62", NewPhone = other.LocalPhone }).Message);
+            var change = new PhoneChangeModel { UserID = user.UserID, Session = otp.Session, OTP = LastSms(otp.Phone), NewCallingCode = "62", NewPhone = p1 };
+            Ok(v1.verifyChangePhone(change));
+            Assert.Equal("Your OTP is wrong.", v1.verifyChangePhone(change).Message);
             AssertPhone(user.UserID, "62" + p1.Substring(1));
 
             string p2 = NewLocalPhone();
             otp = JsonConvert.DeserializeObject<OTPModel>((string)v2.changePhone(Enc(new PhoneChangeModel { UserID = user.UserID, Password = Secure.EncryptAPP(user.Password), NewCallingCode = "62", NewPhone = p2 })).Data);
             Assert.Equal("Your OTP is wrong.", v2.verifyChangePhone(Enc(new PhoneChangeModel { UserID = user.UserID, Session = otp.Session, OTP = OtherCode(LastSms(otp.Phone)), NewCallingCode = "62", NewPhone = p2 })).Message);
-            Ok(v2.verifyChangePhone(Enc(new PhoneChangeModel { UserID = user.UserID, Session = otp.Session, OTP = LastSms(otp.Phone), NewCallingCode = "62", NewPhone = p2 })));
+            Assert.Equal("Your new phone number is registered.", v2.verifyChangePhone(Enc(new PhoneChangeModel { UserID = user.UserID, Session = otp.Session, OTP = LastSms(otp.Phone), NewCallingCode = "62", NewPhone = other.LocalPhone })).Message);
+            string change2 = Enc(new PhoneChangeModel { UserID = user.UserID, Session = otp.Session, OTP = LastSms(otp.Phone), NewCallingCode = "62", NewPhone = p2 });
+            Ok(v2.verifyChangePhone(change2));
+            Assert.Equal("Your OTP is wrong.", v2.verifyChangePhone(change2).Message);
             AssertPhone(user.UserID, "62" + p2.Substring(1));
 
             var third = RegisterV1();
             string p3 = NewLocalPhone();
             otp = JsonConvert.DeserializeObject<OTPModel>(Secure.DecryptAPP((string)v3.changePhone(Enc(new PhoneChangeModel { UserID = third.UserID, Password = Secure.EncryptAPP(third.Password), NewCallingCode = "62", NewPhone = p3 })).Data));
-            Ok(v3.verifyChangePhone(Enc(new PhoneChangeModel { UserID = third.UserID, Session = otp.Session, OTP = otp.OTP, NewCallingCode = "62", NewPhone = p3 })));
+            Assert.Null(otp.OTP);
+            Assert.Equal("Your new phone number is registered.", v3.verifyChangePhone(Enc(new PhoneChangeModel { UserID = third.UserID, Session = otp.Session, OTP = LastSms(otp.Phone), NewCallingCode = "62", NewPhone = other.LocalPhone })).Message);
+            string change3 = Enc(new PhoneChangeModel { UserID = third.UserID, Session = otp.Session, OTP = LastSms(otp.Phone), NewCallingCode = "62", NewPhone = p3 });
+            Ok(v3.verifyChangePhone(change3));
+            Assert.Equal("Your OTP is wrong.", v3.verifyChangePhone(change3).Message);
             AssertPhone(third.UserID, "62" + p3.Substring(1));
         }
 
@@ -446,6 +491,7 @@ namespace Talberex.Int.Tests
             Assert.Equal("PIN Availlable", v3.checkPIN(pin).Message);
             Assert.Equal("Validated", v3.validatePIN(pin).Message);
             Assert.Equal("Your PIN is wrong", v3.validatePIN(Enc(new tblM_User { UserID = user.UserID, PIN = Secure.EncryptAPP("654321") })).Message);
+            using (var db = Db()) Assert.Equal(Secure.EncryptDB("123456"), db.tblH_User_PIN_Lock.Single(p => p.UserID == user.UserID).PIN);
         }
 
         [Fact]

@@ -514,7 +514,7 @@ namespace Talberex.Int.Script.Service
         {
             try
             {
-                var vf = db.tblT_User_OTP.Where(p => p.UserID == use.UserID && p.ID == use.Session && p.Code == use.OTP && p.Request == "FORGOT PASSWORD").FirstOrDefault();
+                var vf = db.tblT_User_OTP.Where(p => p.UserID == use.UserID && p.ID == use.Session && p.Code == use.OTP && p.Request == "FORGOT PASSWORD" && p.isVerify != 1).FirstOrDefault();
 
                 if (vf != null)
                 {
@@ -789,7 +789,7 @@ namespace Talberex.Int.Script.Service
         {
             try
             {
-                var vf = db.tblT_User_OTP.Where(p => p.UserID == pho.UserID && p.ID == pho.Session && p.Code == pho.OTP && p.Request == "CHANGE PHONE").FirstOrDefault();
+                var vf = db.tblT_User_OTP.Where(p => p.UserID == pho.UserID && p.ID == pho.Session && p.Code == pho.OTP && p.Request == "CHANGE PHONE" && p.isVerify != 1).FirstOrDefault();
 
                 if (vf != null)
                 {
@@ -798,8 +798,14 @@ namespace Talberex.Int.Script.Service
                         op.Message = "Your OTP is expired. Please request new OTP";
                         op.Status = "failed";
                     }
+                    else if (!checkPhone(pho.NewCallingCode, pho.NewPhone))
+                    {
+                        op.Message = "Your new phone number is registered.";
+                        op.Status = "failed";
+                    }
                     else
                     {
+                        vf.isVerify = 1;
                         var pull = db.tblM_User.Where(p => p.UserID == pho.UserID).FirstOrDefault();
                         pull.Phone = formatPhone(pho.NewCallingCode, pho.NewPhone);
                         db.SaveChanges();

@@ -512,6 +512,14 @@ namespace Talberex.Int.Script.Service.v2
                     return op;
                 }
 
+                if (db.tblH_User_Login.Where(p => p.Param1 == login.ID && p.Code == "verify").Count() > 5)
+                {
+                    op.Status = "failed";
+                    op.Message = "Terlalu banyak percobaan OTP, silahkan request OTP lagi";
+                    op.Data = null;
+                    return op;
+                }
+
                 if (login.Code != val.Code)
                 {
                     op.Status = "failed";
@@ -681,7 +689,7 @@ namespace Talberex.Int.Script.Service.v2
                     db.SaveChanges();
 
 
-                    var userOut = db.vw_User.Where(p => p.UserID == val.UserID).FirstOrDefault();
+                    var userOut = db.vw_User.Where(p => p.UserID == u.UserID).FirstOrDefault();
                     userOut.Password = Secure.DBtoAPP(u.Password);
                     b.Balance = Secure.DBtoAPP(b.Balance);
 
@@ -827,7 +835,7 @@ namespace Talberex.Int.Script.Service.v2
                 ss = Secure.DecryptAPP(ss);
                 PasswordForgotModel fpfModel = JsonConvert.DeserializeObject(ss, typeof(PasswordForgotModel)) as PasswordForgotModel;
 
-                var otp = db.tblT_User_OTP.Where(p => p.UserID == fpfModel.UserID && p.ID == fpfModel.Session && p.Code == fpfModel.OTP && p.Request == "FORGOT PASSWORD").FirstOrDefault();
+                var otp = db.tblT_User_OTP.Where(p => p.UserID == fpfModel.UserID && p.ID == fpfModel.Session && p.Code == fpfModel.OTP && p.Request == "FORGOT PASSWORD" && p.isVerify != 1).FirstOrDefault();
 
                 if (otp != null)
                 {
@@ -1198,7 +1206,7 @@ namespace Talberex.Int.Script.Service.v2
                 ss = Secure.DecryptAPP(ss);
                 PhoneChangeModel phVal = JsonConvert.DeserializeObject(ss, typeof(PhoneChangeModel)) as PhoneChangeModel;
                 
-                var otp = db.tblT_User_OTP.Where(p => p.UserID == phVal.UserID && p.ID == phVal.Session && p.Code == phVal.OTP && p.Request == "CHANGE PHONE").FirstOrDefault();
+                var otp = db.tblT_User_OTP.Where(p => p.UserID == phVal.UserID && p.ID == phVal.Session && p.Code == phVal.OTP && p.Request == "CHANGE PHONE" && p.isVerify != 1).FirstOrDefault();
 
                 if (otp != null)
                 {
@@ -1207,8 +1215,14 @@ namespace Talberex.Int.Script.Service.v2
                         op.Message = "Your OTP is expired. Please request new OTP";
                         op.Status = "failed";
                     }
+                    else if (!checkPhone(phVal.NewCallingCode, phVal.NewPhone))
+                    {
+                        op.Message = "Your new phone number is registered.";
+                        op.Status = "failed";
+                    }
                     else
                     {
+                        otp.isVerify = 1;
                         var user = db.tblM_User.Where(p => p.UserID == phVal.UserID).FirstOrDefault();
 
                         user.Phone = formatPhone(phVal.NewCallingCode, phVal.NewPhone);

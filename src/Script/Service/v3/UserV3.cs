@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Talberex.Int.Model;
 using Talberex.Int.Model.PaymentGateway.Indonesia.BNI;
 using Talberex.Int.Model.Service;
@@ -161,6 +162,13 @@ namespace Talberex.Int.Script.Service.v3
             return JsonConvert.DeserializeObject<tblH_User_Register>(Secure.DecryptAPP(hash));
         }
 
+        private static string serializeWithoutCode(object record)
+        {
+            JObject data = JObject.FromObject(record);
+            data.Remove("Code");
+            return data.ToString(Newtonsoft.Json.Formatting.None);
+        }
+
         public OutputModel countryAvailable()
         {
             try
@@ -217,7 +225,7 @@ namespace Talberex.Int.Script.Service.v3
                     db.SaveChanges();
 
                     OTPModel o = new OTPModel();
-                    o.OTP = strnum;
+                    o.OTP = (cid == 133 || cid == 103) ? null : strnum;
                     o.Session = j.ID;
                     o.UserID = userid;
                     o.DateCreated = j.DateCreated.Value;
@@ -313,7 +321,7 @@ namespace Talberex.Int.Script.Service.v3
 
                 SMSGateway.SMSGateway.senOTPMY(u.Phone, strnum);
                 op.Message = "Sukses menambahkan user baru. Silahkan verifikasi nomor ponsel Anda terlebih dahulu.";
-                op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(hr, Newtonsoft.Json.Formatting.None));
+                op.Data = Secure.EncryptAPP(serializeWithoutCode(hr));
                 op.Status = "success";
 
                 return op;
@@ -368,7 +376,7 @@ namespace Talberex.Int.Script.Service.v3
 
                 SMSGateway.SMSGateway.senOTPMY(phone, strnum);
                 op.Message = "Sukses mengirim OTP. Silahkan verifikasi nomor ponsel Anda terlebih dahulu.";
-                op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(hr, Newtonsoft.Json.Formatting.None));
+                op.Data = Secure.EncryptAPP(serializeWithoutCode(hr));
                 op.Status = "success";
                 return op;
             }
@@ -404,9 +412,9 @@ namespace Talberex.Int.Script.Service.v3
                     int num = secureRandom(1000000);
                     string strnum = num.ToString("000000");
 
-                    if (phone == "60999888777")
+                    if (phone == KeyModel.REVIEW_PHONE)
                     {
-                        strnum = "123456";
+                        strnum = KeyModel.REVIEW_OTP;
                     }
 
                     hl.Code = strnum;
@@ -454,7 +462,7 @@ namespace Talberex.Int.Script.Service.v3
                     db.SaveChanges();
 
                     op.Message = "Masukkan OTP untuk masuk ke akun Anda";
-                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(hl, Newtonsoft.Json.Formatting.None));
+                    op.Data = Secure.EncryptAPP(serializeWithoutCode(hl));
                     op.Status = "success";
 
                     return op;
@@ -524,6 +532,7 @@ namespace Talberex.Int.Script.Service.v3
                 
                 if (use.DateExpired < DateTime.Now) { op.Status = "failed"; op.Message = "Sesi OTP sudah kadaluarsa, silahkan request OTP lagi"; op.Data = null; return op; }
                 if (use.isVerify == 1) { op.Message = "Already verified"; op.Data = null; op.Status = "failed"; return op; }
+                if (db.tblH_User_Login.Where(p => p.Param1 == use.ID && p.Code == "verify").Count() > 5) { op.Status = "failed"; op.Message = "Terlalu banyak percobaan OTP, silahkan request OTP lagi"; op.Data = null; return op; }
                 if (use.Code != tul.Code) { op.Status = "failed"; op.Message = "Kode OTP yang Anda masukkan salah"; op.Data = null; return op; }
 
 
@@ -651,7 +660,7 @@ namespace Talberex.Int.Script.Service.v3
 
 
                     tblM_User_Device tmud = new tblM_User_Device();
-                    tmud.UserID = ur.UserID;
+                    tmud.UserID = t.UserID;
                     tmud.DeviceID = hr.Param3;
                     tmud.DeviceType = hr.DeviceType;
                     tmud.DeviceName = hr.DeviceName;
@@ -665,7 +674,7 @@ namespace Talberex.Int.Script.Service.v3
 
                     db.SaveChanges();
 
-                    vw_User vu = db.vw_User.Where(p => p.UserID == ur.UserID).FirstOrDefault();
+                    vw_User vu = db.vw_User.Where(p => p.UserID == t.UserID).FirstOrDefault();
 
                     vu.Password = Secure.DBtoAPP(t.Password);
 
@@ -786,7 +795,7 @@ namespace Talberex.Int.Script.Service.v3
                 if (ss == null || ss == "") { op.Status = "failed"; op.Message = "General error"; op.Data = null; return op; }
                 ss = Secure.DecryptAPP(ss);
                 PasswordForgotModel ur = JsonConvert.DeserializeObject<PasswordForgotModel>(ss);
-                tblT_User_OTP use = db.tblT_User_OTP.Where(p => p.UserID == ur.UserID && p.ID == ur.Session && p.Code == ur.OTP && p.Request == "FORGOT PASSWORD").FirstOrDefault();
+                tblT_User_OTP use = db.tblT_User_OTP.Where(p => p.UserID == ur.UserID && p.ID == ur.Session && p.Code == ur.OTP && p.Request == "FORGOT PASSWORD" && p.isVerify != 1).FirstOrDefault();
                 if (use != null)
                 {
                     if(use.DateExpired < System.DateTime.Now)
@@ -1125,7 +1134,7 @@ namespace Talberex.Int.Script.Service.v3
                 if (ss == null || ss == "") { op.Status = "failed"; op.Message = "General error"; op.Data = null; return op; }
                 ss = Secure.DecryptAPP(ss);
                 PhoneChangeModel ur = JsonConvert.DeserializeObject<PhoneChangeModel>(ss);
-                tblT_User_OTP use = db.tblT_User_OTP.Where(p => p.UserID == ur.UserID && p.ID == ur.Session && p.Code == ur.OTP && p.Request == "CHANGE PHONE").FirstOrDefault();
+                tblT_User_OTP use = db.tblT_User_OTP.Where(p => p.UserID == ur.UserID && p.ID == ur.Session && p.Code == ur.OTP && p.Request == "CHANGE PHONE" && p.isVerify != 1).FirstOrDefault();
                 if (use != null)
                 {
                     if (use.DateExpired < System.DateTime.Now)
@@ -1133,8 +1142,14 @@ namespace Talberex.Int.Script.Service.v3
                         op.Message = "Your OTP is expired. Please request new OTP";
                         op.Status = "failed";
                     }
+                    else if (!checkPhone(ur.NewCallingCode, ur.NewPhone))
+                    {
+                        op.Message = "Your new phone number is registered.";
+                        op.Status = "failed";
+                    }
                     else
                     {
+                        use.isVerify = 1;
                         tblM_User u = db.tblM_User.Where(p => p.UserID == ur.UserID).FirstOrDefault();
                         u.Phone = formatPhone(ur.NewCallingCode, ur.NewPhone);
                         db.SaveChanges();
@@ -1184,7 +1199,7 @@ namespace Talberex.Int.Script.Service.v3
                         // save to log
                         var tuplock = new tblH_User_PIN_Lock();
                         tuplock.ID = Guid.NewGuid().ToString();
-                        tuplock.PIN = us.PIN;
+                        tuplock.PIN = Secure.EncryptDB(us.PIN);
                         tuplock.PINEntered = pin;
                         tuplock.UserID = u.UserID;
                         tuplock.DateCreated = DateTime.Now;
