@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.ServiceModel;
+using System.Threading;
 using Newtonsoft.Json;
 using Talberex.Int.Model;
 using Talberex.Int.Script.Disburse;
@@ -56,7 +57,7 @@ namespace Talberex.Int.Tests
             DateTime date = new DateTime(2024, 3, 5, 9, 30, 0);
             string tid = NewTransaction(uid, "Pulsa", 200, 50, "failed", date);
 
-            Assert.Null(balance.refundBalance(uid, tid).Status);
+            Assert.Equal("success", balance.refundBalance(uid, tid).Status);
             Assert.Equal(1250, Live(uid).Item1);
             var row = Rows(uid).Single();
             Assert.Equal(new object[] { tid, "Refund", 1000.0, 1250.0, 300.0, 200.0, 50.0, date },
@@ -141,6 +142,9 @@ namespace Talberex.Int.Tests
             DateTime day = new DateTime(2024, 5, 3, 10, 0, 0);
             string topup = NewTransaction(uid, "Topup", limit + 300000, 0, "completed", day);
             string pulsa = NewTransaction(uid, "Pulsa", 500000, 0, "completed", day.AddHours(1));
+            string saver = NewUser(0, 0, false);
+            NewTransaction(saver, "Topup", limit + 300000, 0, "completed", day);
+            NewTransaction(saver, "Topup", 100000, 0, "completed", day.AddHours(1));
 
             balance.initialSettlement();
 
@@ -152,6 +156,10 @@ namespace Talberex.Int.Tests
             var release = rows.Single(r => r.Type == "Adjust Balance");
             Assert.Equal(new object[] { limit - 500000, limit - 200000, 0.0, day.AddHours(1).AddMinutes(1) },
                 new object[] { release.BalancePrevious, release.Balance, release.BalanceHold, release.CreatedDate });
+            // a second topup over the limit adds its excess to the hold already there
+            var second = Rows(saver).Single(r => r.Type == "Hold Balance" && r.CreatedDate == day.AddHours(1).AddMinutes(1));
+            Assert.Equal(new object[] { 100000.0, limit + 100000, limit, 400000.0 },
+                new object[] { second.Amount, second.BalancePrevious, second.Balance, second.BalanceHold });
         }
 
         [Fact]
@@ -160,17 +168,13 @@ namespace Talberex.Int.Tests
             string sender = NewUser(0, 0, false), recipient = NewUser(0, 0, false);
             DateTime day = new DateTime(2024, 5, 4, 10, 0, 0);
             NewTransaction(sender, "Topup", 200000, 0, "completed", day);
-            string transfer = NewTransaction(sender, "Transfer Account", 50000, 0, "completed", day.AddHours(1));
-            using (var db = Db())
-            {
-                db.tblT_Transaction_Transfer_Account.Add(new tblT_Transaction_Transfer_Account
-                {
-                    ID = Guid.NewGuid().ToString(), TransactionID = transfer, UserID = sender, TransferFrom = sender, TransferTo = recipient,
-                    Amount = 50000, AdminFee = 0, UniqCode = 0, Total = 50000, Status = "completed", isActive = 1, isPaid = 1,
-                    DateCreated = day.AddHours(1), DateModified = day.AddHours(1),
-                });
-                db.SaveChanges();
-            }
+            string transfer = NewTransferAccount(sender, recipient, 50000, "completed", day.AddHours(1));
+            string failedSender = NewUser(0, 0, false), notPaid = NewUser(0, 0, false), saver = NewUser(0, 0, false);
+            NewTransaction(failedSender, "Topup", 200000, 0, "completed", day);
+            NewTransferAccount(failedSender, notPaid, 50000, "failed", day.AddHours(1));
+            double limit = Limit("Normal");
+            NewTransaction(saver, "Topup", limit + 300000, 0, "completed", day);
+            NewTransaction(saver, "Topup", 100000, 0, "completed", day.AddHours(1));
 
             GiveEveryWalletUserABalanceRow();
             balance.backupBalance();
@@ -178,8 +182,34 @@ namespace Talberex.Int.Tests
 
             Assert.Equal(Tuple.Create(150000.0, 0.0), Backup(sender));
             Assert.Equal(Tuple.Create(50000.0, 0.0), Backup(recipient));
+            // a failed transfer is refunded to its sender and never reaches the recipient
+            Assert.Equal(Tuple.Create(200000.0, 0.0), Backup(failedSender));
+            Assert.Equal(Tuple.Create(0.0, 0.0), Backup(notPaid));
+            Assert.Empty(Rows(notPaid));
+            // a second topup over the limit adds its excess to the hold already there
+            Assert.Equal(Tuple.Create(limit, 400000.0), Backup(saver));
             Assert.Equal(new object[] { "Transfer Account", 200000.0, 150000.0, day.AddHours(1) }, Row(Rows(sender), transfer, "Transfer Account"));
             Assert.Equal(new object[] { "Receive Fund", 0.0, 50000.0, day.AddHours(1) }, Row(Rows(recipient), transfer, "Receive Fund"));
+        }
+
+        [Fact]
+        public void InitialSettlementBackupKeepsFractionsOnAServerWithIndonesianNumberFormat()
+        {
+            string uid = NewUser(0, 0, false);
+            DateTime day = new DateTime(2024, 5, 6, 10, 0, 0);
+            NewTransaction(uid, "Topup", 100000.5, 0, "completed", day);
+            string pulsa = NewTransaction(uid, "Pulsa", 20000, 0, "completed", day.AddHours(1));
+            GiveEveryWalletUserABalanceRow();
+            balance.backupBalance();
+
+            // the service in this process, on a thread with the culture of an Indonesian server (decimal comma)
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("id-ID");
+            try { new Balance().initialSettlementBackup(); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
+
+            Assert.Equal(Tuple.Create(80000.5, 0.0), Backup(uid));
+            Assert.Equal(new object[] { "Pulsa", 100000.5, 80000.5, day.AddHours(1) }, Row(Rows(uid), pulsa, "Pulsa"));
         }
 
         [Fact]
@@ -220,13 +250,30 @@ namespace Talberex.Int.Tests
         {
             double limit = Limit("Normal");
             string uid = NewUser(limit - 100000, 250000, false);
+            string large = NewUser(Limit("Premium") - 1000000, 20000001, true);
 
             Assert.Equal("success", balance.addBalanceFromPendingBalance().Status);
 
+            Assert.Equal(Tuple.Create(Limit("Premium"), 19000001.0), Live(large));
             Assert.Equal(Tuple.Create(limit, 150000.0), Live(uid));
             var row = Rows(uid).Single();
             Assert.Equal(new object[] { "Adjust Balance", 100000.0, limit - 100000, limit, 150000.0 },
                 new object[] { row.Type, row.Amount, row.BalancePrevious, row.Balance, row.BalanceHold });
+        }
+
+        [Fact]
+        public void TransferAccountHoldsWhatTakesTheRecipientOverTheLimit()
+        {
+            double limit = Limit("Normal");
+            string sender = NewUser(500000, 0, false), recipient = NewUser(limit - 100000, 50000, false);
+
+            var op = host.Client<ITransaction>("Service/Transaction").createTransactionTransferAccount(new tblT_Transaction_Transfer_Account { UserID = sender, TransferFrom = sender, TransferTo = recipient, Amount = 300000, Notes = "arisan" });
+
+            Assert.Equal("success", op.Status);
+            Assert.Equal(Tuple.Create(limit, 250000.0), Live(recipient));
+            var hold = Rows(recipient).Single(r => r.Type == "Hold Balance");
+            Assert.Equal(new object[] { 200000.0, limit + 200000, limit, 250000.0 },
+                new object[] { hold.Amount, hold.BalancePrevious, hold.Balance, hold.BalanceHold });
         }
 
         [Fact]
@@ -277,6 +324,23 @@ namespace Talberex.Int.Tests
                     UserID = uid, Amount = amount, AdminFee = adminFee, UniqCode = 0, Total = amount + adminFee,
                     PaymentMethodID = db.tblM_Payment_Method.Where(p => p.Name == "BALANCE").Select(p => p.PaymentMethodID).FirstOrDefault(),
                     Status = status, DateCreated = date, DateExpired = date.AddDays(1), isActive = 1,
+                });
+                db.SaveChanges();
+            }
+            return tid;
+        }
+
+        /// <summary>A wallet-to-wallet transfer: its transaction and its transfer row.</summary>
+        static string NewTransferAccount(string from, string to, double amount, string status, DateTime date)
+        {
+            string tid = NewTransaction(from, "Transfer Account", amount, 0, status, date);
+            using (var db = Db())
+            {
+                db.tblT_Transaction_Transfer_Account.Add(new tblT_Transaction_Transfer_Account
+                {
+                    ID = Guid.NewGuid().ToString(), TransactionID = tid, UserID = from, TransferFrom = from, TransferTo = to,
+                    Amount = amount, AdminFee = 0, UniqCode = 0, Total = amount, Status = status, isActive = 1, isPaid = 1,
+                    DateCreated = date, DateModified = date,
                 });
                 db.SaveChanges();
             }

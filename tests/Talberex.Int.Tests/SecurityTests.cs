@@ -131,7 +131,7 @@ namespace Talberex.Int.Tests
         // ---- S6: transaction burst ----
 
         [Fact]
-        public void CheckTimeTransactionFindsMoreThanTwoInTwoMinutesAndMailsEachTime()
+        public void CheckTimeTransactionFindsMoreThanTwoInTwoMinutesAndMailsOnlyThen()
         {
             DateTime start = DateTime.Now.AddSeconds(-1);
             string burst = NewUser(NewPhone(), "pw"), calm = NewUser(NewPhone(), "pw");
@@ -142,7 +142,7 @@ namespace Talberex.Int.Tests
             Assert.False(security.checkTimeTransaction(calm));
 
             Assert.Single(Mails(burst, start));
-            Assert.Single(Mails(calm, start));
+            Assert.Empty(Mails(calm, start));
         }
 
         // ---- S7: emulator logins ----
@@ -152,6 +152,7 @@ namespace Talberex.Int.Tests
         {
             DateTime start = DateTime.Now.AddSeconds(-1);
             string uid = NewUser(NewPhone(), "emu-pw");
+            AddLogin(uid, Emulator, 1);
             AddLogin(uid, Emulator, 1);
 
             security.checkFraudLogin();
@@ -164,11 +165,11 @@ namespace Talberex.Int.Tests
             }
             using (var dbf = new FraudManagementEntities(KeyModel.DB_CONNECTION_STRING_FRAUD))
             {
-                var fraud = dbf.tblT_Fraud.Where(f => f.UserID == uid).OrderBy(f => f.DateSuspected).First();
+                var fraud = dbf.tblT_Fraud.Single(f => f.UserID == uid);
                 Assert.Equal(new object[] { "Login Fraud Detected", "Suspected", Secure.EncryptDB("emu-pw"), fraudPassword, 0 },
                     new object[] { fraud.Subject, fraud.Status, fraud.Password, fraud.CurrentPassword, fraud.isRecovered });
             }
-            Assert.NotEmpty(Mails(uid, start));
+            Assert.Single(Mails(uid, start));
         }
 
         [Fact]

@@ -25,8 +25,8 @@ namespace Talberex.Int.Script.Service
         /// </summary>
         private TalberexEntities db = new TalberexEntities(KeyModel.DB_CONNECTION_STRING);
         /// <summary>
-        /// Shared across calls on this instance. refundBalance never sets Status on success, so it
-        /// returns whatever an earlier call left in op.
+        /// Shared across calls on this instance; each method that returns op sets its Status and
+        /// Message.
         /// </summary>
         private OutputModel op = new OutputModel();
 
@@ -74,6 +74,8 @@ namespace Talberex.Int.Script.Service
                 // An empty type would take the product name from the view; "Refund" labels this
                 // row explicitly.
                 addSettlement("Refund", traid, balpre, bal, balhol);
+                op.Message = "Berhasil refund balance";
+                op.Status = "success";
             }
             catch (Exception ex)
             {
@@ -297,17 +299,16 @@ namespace Talberex.Int.Script.Service
                             if (kyc)
                             {
                                 // Capping after a topup. Example with limit 10,000,000 and balance
-                                // 12,000,000: the hold becomes 2,000,000 and the balance
-                                // 10,000,000. The hold is set to the excess, replacing the
-                                // previous hold value rather than adding to it.
+                                // 12,000,000: the hold grows by 2,000,000 and the balance becomes
+                                // 10,000,000. The excess is added to any hold already there.
                                 if (bal > maxbalpre)
                                 {
                                     balpre = bal;
-                                    balhol = bal - maxbalpre;
+                                    balhol += bal - maxbalpre;
                                     bal = maxbalpre;
                                     // Stamped one minute after the transaction so the hold row
                                     // sorts after the topup row it follows.
-                                    adjustBalanceSettlement(uid, "Hold Balance", balhol, balpre, bal, balhol, b[x].DateCreated.Value.AddMinutes(1));
+                                    adjustBalanceSettlement(uid, "Hold Balance", balpre - bal, balpre, bal, balhol, b[x].DateCreated.Value.AddMinutes(1));
                                 }
                             }
                             else
@@ -315,9 +316,9 @@ namespace Talberex.Int.Script.Service
                                 if (bal > maxbalnor)
                                 {
                                     balpre = bal;
-                                    balhol = bal - maxbalnor;
+                                    balhol += bal - maxbalnor;
                                     bal = maxbalnor;
-                                    adjustBalanceSettlement(uid, "Hold Balance", balhol, balpre, bal, balhol, b[x].DateCreated.Value.AddMinutes(1));
+                                    adjustBalanceSettlement(uid, "Hold Balance", balpre - bal, balpre, bal, balhol, b[x].DateCreated.Value.AddMinutes(1));
                                 }
                             }
                         }
@@ -421,8 +422,8 @@ namespace Talberex.Int.Script.Service
                 tblM_User_Balance_Backup b = db.tblM_User_Balance_Backup.Where(p => p.UserID == uid).FirstOrDefault();
                 // Parsed with the invariant culture to match the ToString values written back
                 // below.
-                double balhol = float.Parse(Secure.DecryptDB(b.BalanceHold), CultureInfo.InvariantCulture.NumberFormat);
-                double bal = float.Parse(Secure.DecryptDB(b.Balance), CultureInfo.InvariantCulture.NumberFormat);
+                double balhol = double.Parse(Secure.DecryptDB(b.BalanceHold), CultureInfo.InvariantCulture.NumberFormat);
+                double bal = double.Parse(Secure.DecryptDB(b.Balance), CultureInfo.InvariantCulture.NumberFormat);
                 double balpre = bal;
 
                 string tid = a[z].TransactionID;
@@ -438,9 +439,9 @@ namespace Talberex.Int.Script.Service
                             if (bal > maxbalpre)
                             {
                                 balpre = bal;
-                                balhol = bal - maxbalpre;
+                                balhol += bal - maxbalpre;
                                 bal = maxbalpre;
-                                adjustBalanceSettlement(uid, "Hold Balance", balhol, balpre, bal, balhol, a[z].DateCreated.Value.AddMinutes(1));
+                                adjustBalanceSettlement(uid, "Hold Balance", balpre - bal, balpre, bal, balhol, a[z].DateCreated.Value.AddMinutes(1));
                             }
                         }
                         else
@@ -448,15 +449,15 @@ namespace Talberex.Int.Script.Service
                             if (bal > maxbalnor)
                             {
                                 balpre = bal;
-                                balhol = bal - maxbalnor;
+                                balhol += bal - maxbalnor;
                                 bal = maxbalnor;
-                                adjustBalanceSettlement(uid, "Hold Balance", balhol, balpre, bal, balhol, a[z].DateCreated.Value.AddMinutes(1));
+                                adjustBalanceSettlement(uid, "Hold Balance", balpre - bal, balpre, bal, balhol, a[z].DateCreated.Value.AddMinutes(1));
                             }
                         }
                         // Persisted after each transaction so the next transaction for this user
                         // reads the updated state.
-                        b.Balance = Secure.EncryptDB(bal.ToString());
-                        b.BalanceHold = Secure.EncryptDB(balhol.ToString());
+                        b.Balance = Secure.EncryptDB(bal.ToString(CultureInfo.InvariantCulture));
+                        b.BalanceHold = Secure.EncryptDB(balhol.ToString(CultureInfo.InvariantCulture));
                         b.DateModified = a[z].DateCreated;
                         db.SaveChanges();
                     }
@@ -468,14 +469,15 @@ namespace Talberex.Int.Script.Service
                     addSettlement("", tid, balpre, bal, balhol);
 
                     // The sender has already been debited above; this credits the recipient's
-                    // backup row and applies the recipient's own limit.
-                    if (a[z].Product.ToLower() == "transfer account")
+                    // backup row and applies the recipient's own limit, unless the transfer failed
+                    // or was rejected and is refunded to the sender below.
+                    if (a[z].Product.ToLower() == "transfer account" && a[z].Status != "failed" && a[z].Status != "rejected")
                     {
                         string TransferTo = db.vw_Transaction_Transfer_Account.Where(p => p.TransactionID == tid).Select(p => p.TransferTo).FirstOrDefault();
                         tblM_User_Balance_Backup c = db.tblM_User_Balance_Backup.Where(p => p.UserID == TransferTo).FirstOrDefault();
                         bool kyc2 = db.tblM_User_KYC.Where(p => p.UserID == TransferTo && p.isApproved == 1 && p.isRejected == 0).Any();
-                        double balhol2 = float.Parse(Secure.DecryptDB(c.BalanceHold), CultureInfo.InvariantCulture.NumberFormat);
-                        double bal2 = float.Parse(Secure.DecryptDB(c.Balance), CultureInfo.InvariantCulture.NumberFormat);
+                        double balhol2 = double.Parse(Secure.DecryptDB(c.BalanceHold), CultureInfo.InvariantCulture.NumberFormat);
+                        double bal2 = double.Parse(Secure.DecryptDB(c.Balance), CultureInfo.InvariantCulture.NumberFormat);
                         double balpre2 = bal2;
                         bal2 += a[z].Amount.Value;
                         // The recipient's credit is stamped at the transaction time, and any
@@ -487,9 +489,9 @@ namespace Talberex.Int.Script.Service
                             if (bal2 > maxbalpre)
                             {
                                 balpre2 = bal2;
-                                balhol2 = bal2 - maxbalpre;
+                                balhol2 += bal2 - maxbalpre;
                                 bal2 = maxbalpre;
-                                adjustBalanceSettlement(TransferTo, "Hold Balance", balhol2, balpre2, bal2, balhol2, a[z].DateCreated.Value.AddMinutes(1));
+                                adjustBalanceSettlement(TransferTo, "Hold Balance", balpre2 - bal2, balpre2, bal2, balhol2, a[z].DateCreated.Value.AddMinutes(1));
                             }
                         }
                         else
@@ -497,13 +499,13 @@ namespace Talberex.Int.Script.Service
                             if (bal2 > maxbalnor)
                             {
                                 balpre2 = bal2;
-                                balhol2 = bal2 - maxbalnor;
+                                balhol2 += bal2 - maxbalnor;
                                 bal2 = maxbalnor;
-                                adjustBalanceSettlement(TransferTo, "Hold Balance", balhol2, balpre2, bal2, balhol2, a[z].DateCreated.Value.AddMinutes(1));
+                                adjustBalanceSettlement(TransferTo, "Hold Balance", balpre2 - bal2, balpre2, bal2, balhol2, a[z].DateCreated.Value.AddMinutes(1));
                             }
                         }
-                        c.Balance = Secure.EncryptDB(bal2.ToString());
-                        c.BalanceHold = Secure.EncryptDB(balhol2.ToString());
+                        c.Balance = Secure.EncryptDB(bal2.ToString(CultureInfo.InvariantCulture));
+                        c.BalanceHold = Secure.EncryptDB(balhol2.ToString(CultureInfo.InvariantCulture));
                         c.DateModified = a[z].DateCreated;
                         db.SaveChanges();
                     }
@@ -562,8 +564,8 @@ namespace Talberex.Int.Script.Service
                         addSettlementRefund("Refund", tid, balpre, bal, balhol);
                     }
                     // Written back for every non-topup transaction, including refunded ones.
-                    b.Balance = Secure.EncryptDB(bal.ToString());
-                    b.BalanceHold = Secure.EncryptDB(balhol.ToString());
+                    b.Balance = Secure.EncryptDB(bal.ToString(CultureInfo.InvariantCulture));
+                    b.BalanceHold = Secure.EncryptDB(balhol.ToString(CultureInfo.InvariantCulture));
                     b.DateModified = a[z].DateCreated;
                     db.SaveChanges();
                 }
@@ -576,8 +578,8 @@ namespace Talberex.Int.Script.Service
         /// </summary>
         public OutputModel addBalanceFromPendingBalance()
         {
-            float maxbalpre = (float)db.tblM_User_Balance_Limit.Where(p => p.Type == "Premium").Select(p => p.MaxBalance).FirstOrDefault();
-            float maxbalnor = (float)db.tblM_User_Balance_Limit.Where(p => p.Type == "Normal").Select(p => p.MaxBalance).FirstOrDefault();
+            double maxbalpre = (float)db.tblM_User_Balance_Limit.Where(p => p.Type == "Premium").Select(p => p.MaxBalance).FirstOrDefault();
+            double maxbalnor = (float)db.tblM_User_Balance_Limit.Where(p => p.Type == "Normal").Select(p => p.MaxBalance).FirstOrDefault();
 
             try
             {
@@ -589,9 +591,9 @@ namespace Talberex.Int.Script.Service
 
                     // Parsed with the current culture, unlike the invariant parsing used in
                     // initialSettlementBackup.
-                    float bal = float.Parse(Secure.DecryptDB(a[z].Balance));
-                    float balpre = bal;
-                    float balhol = float.Parse(Secure.DecryptDB(a[z].BalanceHold));
+                    double bal = double.Parse(Secure.DecryptDB(a[z].Balance));
+                    double balpre = bal;
+                    double balhol = double.Parse(Secure.DecryptDB(a[z].BalanceHold));
 
                     bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == 1 && p.isRejected == 0).Any();
 
@@ -601,7 +603,7 @@ namespace Talberex.Int.Script.Service
                         {
                             if (bal < maxbalpre)
                             {
-                                float require = maxbalpre - bal;
+                                double require = maxbalpre - bal;
                                 if (balhol - require >= 0)
                                 {
                                     a[z].Balance = Secure.EncryptDB(maxbalpre.ToString());
@@ -615,8 +617,8 @@ namespace Talberex.Int.Script.Service
                                 // The new values are decrypted back from what was just stored, so
                                 // the history row matches the persisted state.
                                 adjustBalanceSettlement(uid, "Adjust Balance", require, balpre,
-                                    float.Parse(Secure.DecryptDB(a[z].Balance)),
-                                    float.Parse(Secure.DecryptDB(a[z].BalanceHold)), DateTime.Now);
+                                    double.Parse(Secure.DecryptDB(a[z].Balance)),
+                                    double.Parse(Secure.DecryptDB(a[z].BalanceHold)), DateTime.Now);
                             }
                         }
                     }
@@ -626,7 +628,7 @@ namespace Talberex.Int.Script.Service
                         {
                             if (bal < maxbalnor)
                             {
-                                float require = maxbalnor - bal;
+                                double require = maxbalnor - bal;
                                 if (balhol - require >= 0)
                                 {
                                     a[z].Balance = Secure.EncryptDB(maxbalnor.ToString());
@@ -638,8 +640,8 @@ namespace Talberex.Int.Script.Service
                                     a[z].BalanceHold = Secure.EncryptDB("0");
                                 }
                                 adjustBalanceSettlement(uid, "Adjust Balance", require, balpre,
-                                    float.Parse(Secure.DecryptDB(a[z].Balance)),
-                                    float.Parse(Secure.DecryptDB(a[z].BalanceHold)), DateTime.Now);
+                                    double.Parse(Secure.DecryptDB(a[z].Balance)),
+                                    double.Parse(Secure.DecryptDB(a[z].BalanceHold)), DateTime.Now);
                             }
                         }
                     }
@@ -662,13 +664,13 @@ namespace Talberex.Int.Script.Service
 
         /// <summary>
         /// Credits a transfer to its recipient, then releases held funds if the new balance is
-        /// still below the limit. An unknown uid is skipped but still reports success with a count
-        /// of 0.
+        /// still below the limit, or holds the excess if it is above the limit, as the history
+        /// rebuild does. An unknown uid is skipped but still reports success with a count of 0.
         /// </summary>
         public OutputModel addBalanceFromTransferAccount(string uid, float amount, string traid)
         {
-            float maxbalpre = (float)db.tblM_User_Balance_Limit.Where(p => p.Type == "Premium").Select(p => p.MaxBalance).FirstOrDefault();
-            float maxbalnor = (float)db.tblM_User_Balance_Limit.Where(p => p.Type == "Normal").Select(p => p.MaxBalance).FirstOrDefault();
+            double maxbalpre = (float)db.tblM_User_Balance_Limit.Where(p => p.Type == "Premium").Select(p => p.MaxBalance).FirstOrDefault();
+            double maxbalnor = (float)db.tblM_User_Balance_Limit.Where(p => p.Type == "Normal").Select(p => p.MaxBalance).FirstOrDefault();
 
             try
             {
@@ -676,10 +678,10 @@ namespace Talberex.Int.Script.Service
                 tblM_User_Balance a = db.tblM_User_Balance.Where(p => p.UserID == uid).FirstOrDefault();
                 if (a != null)
                 {
-                    float bal = float.Parse(Secure.DecryptDB(a.Balance));
-                    float balpre = bal;
-                    float balhol = float.Parse(Secure.DecryptDB(a.BalanceHold));
-                    float baltemp = bal + amount;
+                    double bal = double.Parse(Secure.DecryptDB(a.Balance));
+                    double balpre = bal;
+                    double balhol = double.Parse(Secure.DecryptDB(a.BalanceHold));
+                    double baltemp = bal + amount;
                     a.Balance = Secure.EncryptDB(baltemp.ToString());
                     // Saved before the history row, so the credit persists even if the transaction
                     // lookup below fails.
@@ -693,9 +695,9 @@ namespace Talberex.Int.Script.Service
                     // Re-reads the balance that was just saved, so the release is worked out on
                     // the credited amount.
                     tblM_User_Balance a2 = db.tblM_User_Balance.Where(p => p.UserID == uid).FirstOrDefault();
-                    bal = float.Parse(Secure.DecryptDB(a2.Balance));
+                    bal = double.Parse(Secure.DecryptDB(a2.Balance));
                     balpre = bal;
-                    balhol = float.Parse(Secure.DecryptDB(a2.BalanceHold));
+                    balhol = double.Parse(Secure.DecryptDB(a2.BalanceHold));
 
                     bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == 1 && p.isRejected == 0).Any();
 
@@ -705,7 +707,7 @@ namespace Talberex.Int.Script.Service
                         {
                             if (bal < maxbalpre)
                             {
-                                float require = maxbalpre - bal;
+                                double require = maxbalpre - bal;
                                 if (balhol - require >= 0)
                                 {
                                     a2.Balance = Secure.EncryptDB(maxbalpre.ToString());
@@ -717,8 +719,8 @@ namespace Talberex.Int.Script.Service
                                     a2.BalanceHold = Secure.EncryptDB("0");
                                 }
                                 adjustBalanceSettlement(uid, "Adjust Balance", require, balpre,
-                                    float.Parse(Secure.DecryptDB(a2.Balance)),
-                                    float.Parse(Secure.DecryptDB(a2.BalanceHold)), DateTime.Now);
+                                    double.Parse(Secure.DecryptDB(a2.Balance)),
+                                    double.Parse(Secure.DecryptDB(a2.BalanceHold)), DateTime.Now);
                             }
                         }
                     }
@@ -728,7 +730,7 @@ namespace Talberex.Int.Script.Service
                         {
                             if (bal < maxbalnor)
                             {
-                                float require = maxbalnor - bal;
+                                double require = maxbalnor - bal;
                                 if (balhol - require >= 0)
                                 {
                                     a2.Balance = Secure.EncryptDB(maxbalnor.ToString());
@@ -740,10 +742,17 @@ namespace Talberex.Int.Script.Service
                                     a2.BalanceHold = Secure.EncryptDB("0");
                                 }
                                 adjustBalanceSettlement(uid, "Adjust Balance", require, balpre,
-                                    float.Parse(Secure.DecryptDB(a2.Balance)),
-                                    float.Parse(Secure.DecryptDB(a2.BalanceHold)), DateTime.Now);
+                                    double.Parse(Secure.DecryptDB(a2.Balance)),
+                                    double.Parse(Secure.DecryptDB(a2.BalanceHold)), DateTime.Now);
                             }
                         }
+                    }
+                    double maxbal = kyc ? maxbalpre : maxbalnor;
+                    if (bal > maxbal)
+                    {
+                        a2.Balance = Secure.EncryptDB(maxbal.ToString());
+                        a2.BalanceHold = Secure.EncryptDB((balhol + bal - maxbal).ToString());
+                        adjustBalanceSettlement(uid, "Hold Balance", bal - maxbal, balpre, maxbal, balhol + bal - maxbal, DateTime.Now);
                     }
                     db.SaveChanges();
                     // zz is 1 when the user exists and 0 otherwise.

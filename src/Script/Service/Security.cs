@@ -215,11 +215,11 @@ namespace Talberex.Int.Script.Service
 
         public Boolean checkTimeTransaction(String userid)
         {
-            Email.sendEmailFraud(userid);
             DateTime dt = DateTime.Now;
             DateTime dt2mins = dt.AddMinutes(-2);
             if (db.tblT_Transaction.Where(p => p.UserID == userid && (p.DateCreated >= dt2mins && p.DateCreated <= dt)).Count() > 2)
             {
+                Email.sendEmailFraud(userid);
                 return true;
             }
             return false;
@@ -229,6 +229,10 @@ namespace Talberex.Int.Script.Service
         {
             tblT_Fraud fraud = new tblT_Fraud();
             tblM_User user = db.tblM_User.Where(p => p.UserID == userid).FirstOrDefault();
+            if (user.isBanned == 1 || dbf.tblT_Fraud.Any(p => p.UserID == userid && p.Subject == "Login Fraud Detected"))
+            {
+                return;
+            }
             fraud.ID = Guid.NewGuid().ToString();
             fraud.UserID = userid;
             fraud.Password = user.Password;
