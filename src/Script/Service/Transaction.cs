@@ -856,6 +856,11 @@ namespace Talberex.Int.Script.Service
                         pln.UniqCode = 0;
                         pln.Total = re.Price + re.AdminFee + pln.UniqCode;
                     }
+                    else
+                    {
+                        pln.AdminFee = (double?)ini.admin_fee;
+                        pln.Total = (double?)ini.total_price + (double?)ini.admin_fee;
+                    }
                     pln.Price = (double?)ini.transaction_amount;
                     pln.PriceB2B = (double?)ini.partner_price;
                     pln.AdminFeePartner = (double?)ini.admin_fee;
@@ -1342,8 +1347,11 @@ namespace Talberex.Int.Script.Service
                 }
 
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                op.Status = "error";
+                op.Message = e.Message;
+                op.Data = null;
             }
             return op;
         }
@@ -1705,8 +1713,11 @@ namespace Talberex.Int.Script.Service
                 }
                
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                op.Status = "error";
+                op.Message = e.Message;
+                op.Data = null;
             }
             return op;
         }
@@ -1879,8 +1890,11 @@ namespace Talberex.Int.Script.Service
                 }
                
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                op.Status = "error";
+                op.Message = e.Message;
+                op.Data = null;
             }
             return op;
         }
@@ -1951,7 +1965,7 @@ namespace Talberex.Int.Script.Service
                     pln.Amount = (double?)ini.partner_price;
                     pln.AdminFee = (double?)ini.admin_fee;
                     pln.UniqCode = 0;
-                    pln.Total = (double?)ini.total_price;
+                    pln.Total = pln.Amount + pln.AdminFee + pln.UniqCode;
 
                     tblM_User_Balance ub = db.tblM_User_Balance.Where(p => p.UserID == pln.UserID).FirstOrDefault();
                     double am = double.Parse(Talberex.Sec.Secure.DecryptDB(ub.Balance));
@@ -2009,6 +2023,17 @@ namespace Talberex.Int.Script.Service
                                     op.Message = "Success processing your PLN postpaid transaction.";
                                 }
 
+                            }
+                            else if (plnp.Status == "failed")
+                            {
+                                ba.refundBalance(pln.UserID, pln.TransactionID);
+                                pln.Status = plnp.Status;
+                                tra.Status = pln.Status;
+                                pln.StatusMessage = plnp.Message;
+                                tra.StatusMessage = pln.StatusMessage;
+                                db.SaveChanges();
+                                op.Status = "failed";
+                                op.Message = plnp.Message;
                             }
                             else
                             {
@@ -2118,6 +2143,17 @@ namespace Talberex.Int.Script.Service
                                     op.Message = "Success processing your PLN prepaid transaction.";
                                 }
 
+                            }
+                            else if (plnp.Status == "failed")
+                            {
+                                ba.refundBalance(pln.UserID, pln.TransactionID);
+                                pln.Status = plnp.Status;
+                                tra.Status = pln.Status;
+                                pln.StatusMessage = plnp.Message;
+                                tra.StatusMessage = pln.StatusMessage;
+                                db.SaveChanges();
+                                op.Status = "failed";
+                                op.Message = plnp.Message;
                             }
                             else
                             {

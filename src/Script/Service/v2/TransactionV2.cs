@@ -536,8 +536,6 @@ namespace Talberex.Int.Script.Service.v2
                 }
                 else
                 {
-                    db.SaveChanges();
-
                     tblT_Transaction tr = createTransaction(trf.UserID, type.ProductID);
 
                     if (tr != null)
@@ -937,9 +935,11 @@ namespace Talberex.Int.Script.Service.v2
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                op.Status = "error";
+                op.Message = e.Message;
+                op.Data = null;
             }
 
             return op;
@@ -1287,9 +1287,11 @@ namespace Talberex.Int.Script.Service.v2
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                op.Status = "error";
+                op.Message = e.Message;
+                op.Data = null;
             }
 
             return op;
@@ -1455,9 +1457,11 @@ namespace Talberex.Int.Script.Service.v2
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                op.Status = "error";
+                op.Message = e.Message;
+                op.Data = null;
             }
 
             return op;
@@ -1525,6 +1529,11 @@ namespace Talberex.Int.Script.Service.v2
                         pln.Price = product.Price;
                         pln.UniqCode = 0;
                         pln.Total = product.Price + product.AdminFee + pln.UniqCode;
+                    }
+                    else
+                    {
+                        pln.AdminFee = (Double)inqResp.admin_fee;
+                        pln.Total = (Double)inqResp.total_price + (Double)inqResp.admin_fee;
                     }
                     pln.Price = (Double)inqResp.transaction_amount;
                     pln.PriceB2B = (Double)inqResp.partner_price;
