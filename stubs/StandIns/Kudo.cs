@@ -4,7 +4,7 @@
 // State: data/kudo/catalogue.json (product types > categories > groups > products),
 // data/kudo/customers.json (customers with their outstanding bills, PLN meters),
 // data/kudo/account.json (the partner's credentials, deposit and the rules that decide how an
-// order ends); orders and the deposit are kept in memory.
+// order ends, or that the biller refuses it at once); orders and the deposit are kept in memory.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -258,6 +258,7 @@ namespace Talberex.Stubs
                 order.price = partner;
                 order.bills = c.bills.ToList();
             }
+            if (Outcome(number, code) == "refused") return Envelope(9106, "Payment refused by the biller", null);
             if (account.deposit < order.price) return Envelope(9201, "Insufficient deposit", null);
 
             order.transaction_id = "KD" + DateTime.Now.ToString("yyyyMMdd") + (++sequence).ToString("000000");

@@ -23,7 +23,8 @@ namespace Talberex.Int.Tests
     /// Purchases and transaction lists (jobs T1-T9) through the host against the Kudo stand-in,
     /// in ITransaction (v1), ITransactionV2 and ITransactionV3. Each test buys as a new user of
     /// its own. The stand-in keeps its customers' bills for the run: these tests pay PLN postpaid
-    /// 531000000005/6/8, BPJS 8888800000000004/5/6 and PDAM 3001000005/6/8 and 2001000001.
+    /// 531000000005/6/8/10, BPJS 8888800000000004/5/6 and PDAM 3001000005/6/8 and 2001000001;
+    /// the biller refuses PLN 531000000011 and 141000000011.
     /// </summary>
     [Collection("host")]
     public class PurchaseTests
@@ -283,8 +284,19 @@ namespace Talberex.Int.Tests
             Assert.NotNull((string)detail["StatusPrepaidModel"]["receipt_key_format"]["electricity_token"]);
         }
 
+        // T7: postpaid debits the inquiry's total plus admin fee; the app sends no Total
+        [Fact]
+        public void PaysAnElectricityBillV1()
+        {
+            string uid = Buyer(300000);
+            var due = Due("531000000010", "PLNPOSTPAID");
+            var op = v1.createTransactionElectricity(new tblT_Transaction_Electricity { UserID = uid, TypeID = "ELT-POSTPAID", CustomerID = "531000000010", Code = "PLNPOSTPAID" });
+            Assert.Equal("success", op.Status);
+            Paid(uid, (string)Json(op.Data)["TransactionID"], 300000, due.total_price + due.admin_fee, "success");
+        }
+
         // T7: the v1 PLN operations (prepaid debits the product's price plus fee, postpaid the
-        // inquiry's partner price plus fee); they write no history row
+        // inquiry's partner price plus fee, its recorded total); they write no history row
         [Fact]
         public void PaysPlnPrepaidAndPostpaidV1()
         {
@@ -297,19 +309,19 @@ namespace Talberex.Int.Tests
             var post = v1.createTransactionPLNPostpaid(new tblT_Transaction_PLN_Postpaid { UserID = uid, CustomerID = "531000000005" });
             Assert.Equal("success", post.Status);
             var row = Json(post.Data);
-            Assert.Equal(new object[] { "531000000005", (double)due.total_price }, new object[] { (string)row["CustomerID"], (double)row["Total"] });
+            Assert.Equal(new object[] { "531000000005", (double)(due.partner_price + due.admin_fee) }, new object[] { (string)row["CustomerID"], (double)row["Total"] });
             Assert.Equal(447500 - due.partner_price - due.admin_fee, Balance(uid));
             Assert.StartsWith("KD", (string)JToken.Parse((string)row["PaymentPayload"])["transaction_id"]);
             using (var db = Db())
             {
                 string tid = (string)row["TransactionID"];
                 var tra = db.vw_Transaction.Single(t => t.TransactionID == tid);
-                Assert.Equal(new object[] { "PLN Postpaid", (double)due.partner_price, (double)due.admin_fee, (double)due.total_price, "BALANCE" },
+                Assert.Equal(new object[] { "PLN Postpaid", (double)due.partner_price, (double)due.admin_fee, (double)(due.partner_price + due.admin_fee), "BALANCE" },
                     new object[] { tra.Product, tra.Amount, tra.AdminFee, tra.Total, tra.PaymentMethodName });
             }
         }
 
-        // T7: v2 postpaid debits the Total the app sends (with the fee, from its inquiry)
+        // T7: v2 postpaid debits the inquiry's total plus admin fee, whatever Total the app sends
         [Fact]
         public void PaysAnElectricityBillV2()
         {
@@ -318,7 +330,7 @@ namespace Talberex.Int.Tests
             var op = v2.createTransactionElectricity(Enc(new { UserID = uid, TypeID = "ELT-POSTPAID", CustomerID = "531000000006", Code = "PLNPOSTPAID", AdminFee = due.admin_fee, Total = due.total_price, Hash = Hash(Password) }));
             Assert.Equal("success", op.Status);
             string tid = (string)Json(op.Data)["TransactionID"];
-            Paid(uid, tid, 400000, due.total_price, "success");
+            Paid(uid, tid, 400000, due.total_price + due.admin_fee, "success");
             Located(tid);
         }
 
@@ -470,6 +482,47 @@ namespace Talberex.Int.Tests
             Assert.Equal(new[] { "failed", "Invalid request" }, new[] { voucher.Status, voucher.Message });
             Assert.Equal("failed", (string)Plain(voucher.Data)["Status"]);
             Assert.Equal(100000, Balance(uid));
+        }
+
+        // A PLN payment the biller refuses at once (v1 PLN operations): the debit is refunded and
+        // the transaction fails with the biller's message
+        [Fact]
+        public void APlnPaymentTheBillerRefusesIsRefundedV1()
+        {
+            string uid = Buyer(300000);
+            var post = v1.createTransactionPLNPostpaid(new tblT_Transaction_PLN_Postpaid { UserID = uid, CustomerID = "531000000011" });
+            var pre = v1.createTransactionPLNPrepaid(new tblT_Transaction_PLN_Prepaid { UserID = uid, CustomerID = "141000000011", PLNCode = "PLN20" });
+            foreach (var op in new[] { post, pre })
+            {
+                Assert.Equal(new[] { "failed", "Payment refused by the biller" }, new[] { op.Status, op.Message });
+                string tid = (string)Json(op.Data)["TransactionID"];
+                using (var db = Db())
+                {
+                    var tra = db.tblT_Transaction.Single(t => t.TransactionID == tid);
+                    Assert.Equal(new[] { "failed", "Payment refused by the biller" }, new[] { tra.Status, tra.StatusMessage });
+                }
+            }
+            Assert.Equal(300000, Balance(uid));
+        }
+
+        // An unknown product code (v1, v2): an error answer, nothing debited or written
+        [Fact]
+        public void AnUnknownProductCodeIsAnError()
+        {
+            string uid = Buyer(100000);
+            var ops = new[]
+            {
+                v1.createTransactionPulsa(new tblT_Transaction_Pulsa { UserID = uid, Phone = Phone('1'), Code = "TSEL0" }),
+                v1.createTransactionPaketData(new tblT_Transaction_PaketData { UserID = uid, Phone = Phone('1'), Code = "TSELD0" }),
+                v1.createTransactionVoucher(new tblT_Transaction_Voucher { UserID = uid, Phone = Phone('1'), Code = "GPLAY0" }),
+                v2.createTransactionPulsa(Enc(new { UserID = uid, Phone = Phone('2'), Code = "TSEL0", Hash = Hash(Password) })),
+                v2.createTransactionPaketData(Enc(new { UserID = uid, Phone = Phone('2'), Code = "TSELD0", Hash = Hash(Password) })),
+                v2.createTransactionVoucher(Enc(new { UserID = uid, Phone = Phone('2'), Code = "GPLAY0", Hash = Hash(Password) })),
+            };
+            foreach (var op in ops)
+                Assert.Equal(new object[] { "error", true, null }, new object[] { op.Status, !string.IsNullOrEmpty(op.Message), op.Data });
+            Assert.Equal(100000, Balance(uid));
+            using (var db = Db()) Assert.False(db.tblT_Transaction.Any(t => t.UserID == uid));
         }
 
         // Burst check (v2, v3): more than 2 transactions in 2 minutes hold the user's open ones,
