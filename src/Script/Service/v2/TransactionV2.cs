@@ -161,6 +161,7 @@ namespace Talberex.Int.Script.Service.v2
             }
             catch (Exception)
             {
+                db.Entry(tr).State = EntityState.Detached;
                 tr = null;
             }
 
@@ -536,6 +537,8 @@ namespace Talberex.Int.Script.Service.v2
                 }
                 else
                 {
+                    db.SaveChanges();
+
                     tblT_Transaction tr = createTransaction(trf.UserID, type.ProductID);
 
                     if (tr != null)
@@ -590,6 +593,9 @@ namespace Talberex.Int.Script.Service.v2
                     }
                     else
                     {
+                        balances.Balance = Secure.EncryptDB(origin_b.ToString());
+                        db.SaveChanges();
+
                         op.Status = "failed";
                         op.Message = "Failed created your transfer request to that account.";
                         op.Data = null;
