@@ -92,6 +92,22 @@ namespace Talberex.Int.Tests
             Assert.Equal(new[] { 10, 1, 1 }, Paging(Plain(history.Pagination)));
         }
 
+        // T2 (v3): a top-up is listed with its payment instructions, and a top-up request that failed
+        // after its transaction was written (by virtual account, and the buyer has none) stops no list
+        [Fact]
+        public void ListsATopupWithItsPaymentInstructionsV3()
+        {
+            string uid = Buyer(0);
+            var bank = v3.createTransactionTopup(Enc(new { UserID = uid, Amount = 200000, PaymentTypeID = "PTY-BANK", PaymentMethodID = "PME-BCA-TRANSFER", RemittanceID = "REM-ID-ID", Hash = Hash(Password) }));
+            var va = v3.createTransactionTopup(Enc(new { UserID = uid, Amount = 100000, PaymentTypeID = "PTY-VA", PaymentMethodID = "PME-BNI-VA", RemittanceID = "REM-ID-ID", Hash = Hash(Password) }));
+            Assert.Equal(new[] { "success", "error" }, new[] { bank.Status, va.Status });
+
+            var act = v3.getActiveTransaction(Enc(new { UserID = uid, Pagination = new { Page = 1, Limit = 10 } }));
+            Assert.Equal("success", act.Status);
+            var topup = Plain(act.Data).Single(t => (string)t["TransactionID"] == (string)Plain(bank.Data)["TransactionID"]);
+            Assert.Equal(new[] { 901L, 902L }, JToken.Parse((string)topup["TransactionDetail"])["PaymentMethod"]["HowToPay"].Select(h => (long)h["HeaderID"]).OrderBy(h => h));
+        }
+
         // T2: a page after the last one is an empty success, an unknown user a failure
         [Fact]
         public void PagingPastTheEndGivesAnEmptyPage()
@@ -152,6 +168,17 @@ namespace Talberex.Int.Tests
 
             var detail = Plain(v3.getTransactionPulsaDetail(Enc(new { ID = (string)view["PulsaID"] })).Data);
             Assert.Equal((string)view["Phone"], (string)detail["StatusReceiptModel"]["phone_number"]);
+        }
+
+        // T3 (v3): a code that is not sold is an error that gives the fault's message, not the stack trace
+        [Fact]
+        public void AnUnknownPulsaCodeIsAnErrorV3()
+        {
+            string uid = Buyer(100000);
+            var op = v3.createTransactionPulsa(Enc(new { UserID = uid, Phone = Phone('3'), Code = "TSEL-NONE", Hash = Hash(Password) }));
+            Assert.Equal("error", op.Status);
+            Assert.StartsWith("Object reference not set to an instance of an object", op.Message);
+            Assert.Equal(100000, Balance(uid));
         }
 
         // T4 + T9

@@ -272,6 +272,7 @@ namespace Talberex.Int.Tests
             string uid = User(out string va);
             var r = v3.createTransactionTopup(Enc(new { UserID = uid, Amount = 100, PaymentTypeID = "PTY-REMIT", PaymentMethodID = "PME-REMIT-CO", RemittanceID = "REM-NONE", Hash = Hash() }));
             Assert.Equal("error", r.Status);
+            Assert.StartsWith("Object reference not set to an instance of an object", r.Message);
             using (var db = Db()) Assert.False(db.tblT_Transaction_Topup.Any(x => x.UserID == uid));
         }
 

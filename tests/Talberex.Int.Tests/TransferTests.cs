@@ -6,6 +6,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Talberex.Int.Model;
 using Talberex.Int.Model.Disburse.MM;
+using Talberex.Int.Model.Service;
 using Talberex.Int.Script.Disburse;
 using Talberex.Int.Script.Service;
 using Talberex.Int.Script.Service.Product;
@@ -694,6 +695,68 @@ namespace Talberex.Int.Tests
             Assert.Equal(90000000, Balance(uid));
         }
 
+        [Fact]
+        public void CreateTransactionTransferPINV3RefusesAWrongPassword()
+        {
+            string uid = NewUser(true, 500000);
+            string ben = Beneficiary(uid, BRI, "020601000000002", "BUDI SANTOSO");
+
+            var op = host.Client<ITransactionV3>("Service/v3/TransactionV3").createTransactionTransferPIN(Enc(new { UserID = uid, BeneficiaryID = ben, Amount = 20000, Hash = Hash("wrong-" + Password) }));
+
+            Assert.Equal(new[] { "failed", "Password yang Anda masukkan Salah" }, new[] { op.Status, op.Message });
+            Assert.Equal(500000, Balance(uid));
+            Assert.Empty(Transfers(uid));
+        }
+
+        // the transaction row can't be saved (an older row holds the ID it gets): the transfer fails and gives the debit back
+        [Fact]
+        public void ATransferV3WhoseTransactionIsNotSavedGivesTheDebitBack()
+        {
+            string uid = NewUser(true, 500000);
+            string ben = Beneficiary(uid, BRI, "020601000000002", "BUDI SANTOSO");
+            var older = new tblT_Transaction { UserID = NewUser(false), Status = "completed", isActive = 1, DateCreated = DateTime.Now.AddDays(-1) };
+            using (var db = Db())
+            {
+                older.TransactionID = "QEL/TRA/" + DateTime.Today.ToString("yyyyMMdd") + "/" + (db.tblT_Transaction.Count() + 2).ToString("0000000");
+                db.tblT_Transaction.Add(older);
+                db.SaveChanges();
+            }
+
+            OutputModel op;
+            try
+            {
+                op = host.Client<ITransactionV3>("Service/v3/TransactionV3").createTransactionTransfer(Enc(new { UserID = uid, BeneficiaryID = ben, Amount = 100000, Hash = Hash(Password) }));
+            }
+            finally
+            {
+                // else every later transaction of the run would get that ID too
+                using (var db = Db()) db.Database.ExecuteSqlCommand("DELETE FROM tblT_Transaction WHERE TransactionID = @p0", older.TransactionID);
+            }
+
+            Assert.Equal(new[] { "failed", "Failed created your transfer request to that account." }, new[] { op.Status, op.Message });
+            Assert.Equal(500000, Balance(uid));
+        }
+
+        // a request without its amount is an error that gives the fault's message, not the stack trace
+        [Fact]
+        public void TransfersAndWithdrawalsV3WithoutAnAmountAnswerTheErrorsMessage()
+        {
+            string uid = NewUser(true, 500000);
+            var v3 = host.Client<ITransactionV3>("Service/v3/TransactionV3");
+
+            var ops = new[]
+            {
+                v3.createTransactionTransfer(Enc(new { UserID = uid, Hash = Hash(Password) })),
+                v3.createTransactionTransferPIN(Enc(new { UserID = uid, Hash = Hash(Password) })),
+                v3.createTransactionTransferAccount(Enc(new { UserID = uid, TransferFrom = uid, Hash = Hash(Password) })),
+                v3.createTransactionWithdraw(Enc(new { UserID = uid, Hash = Hash(Password) })),
+                v3.createTransactionWithdrawPIN(Enc(new { UserID = uid, Hash = Hash(Password) })),
+            };
+
+            Assert.All(ops, op => Assert.Equal(new[] { "error", "Nullable object must have a value." }, new[] { op.Status, op.Message }));
+            Assert.Equal(500000, Balance(uid));
+        }
+
         // W3: force a transfer to failed and refund it
         [Fact]
         public void ForceTransferFailedRefundsATransferOnce()
@@ -739,6 +802,17 @@ namespace Talberex.Int.Tests
             Assert.Equal("completed", (string)Plain(op.Data)["Status"]);
             Assert.Equal(219000, Balance(uid));
             Assert.Equal(80000, Balance(to));
+        }
+
+        [Fact]
+        public void CreateTransactionTransferAccountV3ChargesTheProductsFeeNotTheSentOne()
+        {
+            string uid = NewUser(false, 300000), to = NewUser(false, 0);
+
+            var op = host.Client<ITransactionV3>("Service/v3/TransactionV3").createTransactionTransferAccount(Enc(new { UserID = uid, TransferFrom = uid, TransferTo = to, Amount = 80000, AdminFee = 0, Notes = "arisan", Hash = Hash(Password) }));
+
+            Assert.Equal(new object[] { "success", 1000.0 }, new object[] { op.Status, (double)Plain(op.Data)["AdminFee"] });
+            Assert.Equal(219000, Balance(uid));
         }
 
         /// <summary>Hash as the app sends it: the encrypted geolocation with the encrypted password in PW.</summary>

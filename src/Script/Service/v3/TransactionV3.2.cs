@@ -249,7 +249,7 @@ namespace Talberex.Int.Script.Service.v3
             catch (Exception ex)
             {
                 op.Status = "error";
-                op.Message = ex.ToString();
+                op.Message = ex.Message;
                 op.Data = null;
             }
 

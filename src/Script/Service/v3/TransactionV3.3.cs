@@ -167,7 +167,7 @@ namespace Talberex.Int.Script.Service.v3
             catch (Exception e)
             {
                 op.Status = "error";
-                op.Message = e.ToString();
+                op.Message = e.Message;
                 op.Data = null;
             }
 
@@ -328,7 +328,7 @@ namespace Talberex.Int.Script.Service.v3
             catch (Exception e)
             {
                 op.Status = "error";
-                op.Message = e.ToString();
+                op.Message = e.Message;
                 op.Data = null;
             }
 

@@ -202,6 +202,9 @@ namespace Talberex.Int.Script.Service.v3
 
                     else
                     {
+                        bal.Balance = Talberex.Sec.Secure.EncryptDB(previous_balance.ToString());
+                        db.SaveChanges();
+
                         op.Status = "failed";
                         op.Message = "Failed created your transfer request to that account.";
                         op.Data = null;
@@ -214,7 +217,7 @@ namespace Talberex.Int.Script.Service.v3
             catch (Exception ex)
             {
                 op.Status = "error";
-                op.Message = ex.ToString();
+                op.Message = ex.Message;
                 op.Data = null;
             }
 
@@ -239,6 +242,13 @@ namespace Talberex.Int.Script.Service.v3
                 var geoloc = decodeGeo(trf.Hash);
                 var benef = db.vw_User_Beneficiary.Where(p => p.BeneficiaryID == trf.BeneficiaryID).FirstOrDefault();
 
+                if (checkPassword(trf.UserID, geoloc.PW) == false)
+                {
+                    op.Status = "failed";
+                    op.Message = "Password yang Anda masukkan Salah";
+                    op.Data = null;
+                    return op;
+                }
 
                 if (checkTimeTransaction(trf.UserID) == true)
                 {
@@ -406,6 +416,9 @@ namespace Talberex.Int.Script.Service.v3
 
                     else
                     {
+                        bal.Balance = Talberex.Sec.Secure.EncryptDB(previous_balance.ToString());
+                        db.SaveChanges();
+
                         op.Status = "failed";
                         op.Message = "Failed created your transfer request to that account.";
                         op.Data = null;
@@ -418,7 +431,7 @@ namespace Talberex.Int.Script.Service.v3
             catch (Exception ex)
             {
                 op.Status = "error";
-                op.Message = ex.ToString();
+                op.Message = ex.Message;
                 op.Data = null;
             }
 

@@ -101,9 +101,17 @@ namespace Talberex.Int.Script.Service.v3
                 double oriB = double.Parse(Secure.DecryptDB(user.Balance));
                 double holdB = double.Parse(Secure.DecryptDB(user.BalanceHold));
 
+                var transferAccountProduct = db.tblM_Product
+                    .Where(p => p.Product == "Transfer Account")
+                    .FirstOrDefault();
+
+                var transferAccountFee = db.tblM_Product_AdminFee
+                    .Where(p => p.ProductID == transferAccountProduct.ProductID)
+                    .FirstOrDefault();
+
                 double temp1 = double.Parse(Secure.DecryptDB(user.Balance));
                 double temp2 = (double)(temp1 - trf.Amount);
-                double temp3 = (double)(temp2 - trf.AdminFee);
+                double temp3 = (double)(temp2 - (transferAccountFee.isPromo == 1 ? transferAccountFee.PromoAdminFee : transferAccountFee.AdminFee));
 
                 user.Balance = Secure.EncryptDB(temp3.ToString());
                 double newB = double.Parse(Secure.DecryptDB(user.Balance));
@@ -206,7 +214,7 @@ namespace Talberex.Int.Script.Service.v3
             catch (Exception ex)
             {
                 op.Status = "error";
-                op.Message = ex.ToString();
+                op.Message = ex.Message;
                 op.Data = null;
             }
 
@@ -440,7 +448,7 @@ namespace Talberex.Int.Script.Service.v3
             catch (Exception ex)
             {
                 op.Status = "error";
-                op.Message = ex.ToString();
+                op.Message = ex.Message;
                 op.Data = null;
             }
 

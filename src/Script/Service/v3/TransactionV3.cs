@@ -97,6 +97,10 @@ namespace Talberex.Int.Script.Service.v3
                 if (tra[i].Product.ToUpper() == "TOPUP")
                 {
                     vw_Transaction_Topup data = db.vw_Transaction_Topup.Where(p => p.TransactionID == uid).FirstOrDefault();
+                    if (data == null)
+                    {
+                        continue;
+                    }
                     data.PaymentMethod = db.tblM_Payment_Method.Where(p => p.PaymentMethodID == data.PaymentMethodID).FirstOrDefault();
                     data.PaymentMethod.HowToPay = new List<tblM_Payment_Method_Instruction_Header>();
                     var header = db.tblM_Payment_Method_Instruction_Header.Where(p => p.PaymentMethodID == data.PaymentMethodID).ToList();
@@ -316,6 +320,7 @@ namespace Talberex.Int.Script.Service.v3
             }
             catch (Exception)
             {
+                db.Entry(tra).State = EntityState.Detached;
                 tra = null;
             }
             return tra;
