@@ -710,31 +710,25 @@ namespace Talberex.Int.Tests
 
         // the transaction row can't be saved (an older row holds the ID it gets): the transfer fails and gives the debit back
         [Fact]
-        public void ATransferV3WhoseTransactionIsNotSavedGivesTheDebitBack()
+        public void ATransferWhoseTransactionIsNotSavedGivesTheDebitBackInV2AndV3()
         {
-            string uid = NewUser(true, 500000);
-            string ben = Beneficiary(uid, BRI, "020601000000002", "BUDI SANTOSO");
-            var older = new tblT_Transaction { UserID = NewUser(false), Status = "completed", isActive = 1, DateCreated = DateTime.Now.AddDays(-1) };
-            using (var db = Db())
+            var creates = new Func<string, OutputModel>[] { host.Client<ITransactionV2>("Service/v2/TransactionV2").createTransactionTransfer, host.Client<ITransactionV3>("Service/v3/TransactionV3").createTransactionTransfer };
+            foreach (var create in creates)
             {
-                older.TransactionID = "QEL/TRA/" + DateTime.Today.ToString("yyyyMMdd") + "/" + (db.tblT_Transaction.Count() + 2).ToString("0000000");
-                db.tblT_Transaction.Add(older);
-                db.SaveChanges();
-            }
+                string uid = NewUser(true, 500000);
+                string ben = Beneficiary(uid, BRI, "020601000000002", "BUDI SANTOSO");
+                using (var db = Db())
+                {
+                    long next = db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_TransactionID").Single() + 1;
+                    db.tblT_Transaction.Add(new tblT_Transaction { TransactionID = "QEL/TRA/" + DateTime.Today.ToString("yyyyMMdd") + "/" + next.ToString("0000000"), UserID = NewUser(false), Status = "completed", isActive = 1, DateCreated = DateTime.Now.AddDays(-1) });
+                    db.SaveChanges();
+                }
 
-            OutputModel op;
-            try
-            {
-                op = host.Client<ITransactionV3>("Service/v3/TransactionV3").createTransactionTransfer(Enc(new { UserID = uid, BeneficiaryID = ben, Amount = 100000, Hash = Hash(Password) }));
-            }
-            finally
-            {
-                // else every later transaction of the run would get that ID too
-                using (var db = Db()) db.Database.ExecuteSqlCommand("DELETE FROM tblT_Transaction WHERE TransactionID = @p0", older.TransactionID);
-            }
+                var op = create(Enc(new { UserID = uid, BeneficiaryID = ben, Amount = 100000, Hash = Hash(Password) }));
 
-            Assert.Equal(new[] { "failed", "Failed created your transfer request to that account." }, new[] { op.Status, op.Message });
-            Assert.Equal(500000, Balance(uid));
+                Assert.Equal(new[] { "failed", "Failed created your transfer request to that account." }, new[] { op.Status, op.Message });
+                Assert.Equal(500000, Balance(uid));
+            }
         }
 
         // a request without its amount is an error that gives the fault's message, not the stack trace
