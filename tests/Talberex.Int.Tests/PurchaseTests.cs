@@ -23,7 +23,7 @@ namespace Talberex.Int.Tests
     /// Purchases and transaction lists (jobs T1-T9) through the host against the Kudo stand-in,
     /// in ITransaction (v1), ITransactionV2 and ITransactionV3. Each test buys as a new user of
     /// its own. The stand-in keeps its customers' bills for the run: these tests pay PLN postpaid
-    /// 531000000005/6/8, BPJS 8888800000000004/5/6 and PDAM 3001000005/6/8 and 2001000001.
+    /// 531000000005/6/8/10, BPJS 8888800000000004/5/6 and PDAM 3001000005/6/8 and 2001000001.
     /// </summary>
     [Collection("host")]
     public class PurchaseTests
@@ -150,8 +150,9 @@ namespace Talberex.Int.Tests
             Paid(uid, (string)view["TransactionID"], 100000, 11500, "success");
             Located((string)view["TransactionID"]);
 
-            var detail = Plain(v3.getTransactionPulsaDetail(Enc(new { ID = (string)view["PulsaID"] })).Data);
+            var detail = Plain(v3.getTransactionPulsaDetail(Enc(new { ID = (string)view["PulsaID"], UserID = uid })).Data);
             Assert.Equal((string)view["Phone"], (string)detail["StatusReceiptModel"]["phone_number"]);
+            NotShown(v3.getTransactionPulsaDetail(Enc(new { ID = (string)view["PulsaID"], UserID = Stranger })));
         }
 
         // T4 + T9
@@ -187,8 +188,9 @@ namespace Talberex.Int.Tests
             Assert.Equal("success", op.Status);
             var view = Plain(op.Data);
             Paid(uid, (string)view["TransactionID"], 40000, 15000, "success");
-            var detail = Plain(v3.getTransactionPaketDataDetail(Enc(new { ID = (string)view["PaketDataID"] })).Data);
+            var detail = Plain(v3.getTransactionPaketDataDetail(Enc(new { ID = (string)view["PaketDataID"], UserID = uid })).Data);
             Assert.Equal("success", (string)detail["Status"]);
+            NotShown(v3.getTransactionPaketDataDetail(Enc(new { ID = (string)view["PaketDataID"], UserID = Stranger })));
         }
 
         // T5 + T9: the receipt keeps the voucher code (redeem data)
@@ -225,8 +227,9 @@ namespace Talberex.Int.Tests
             Assert.Equal("success", op.Status);
             var view = Plain(op.Data);
             Paid(uid, (string)view["TransactionID"], 60000, ProductPrice("STEAM45"), "success");
-            var detail = Plain(v3.getTransactionVoucherDetail(Enc(new { ID = (string)view["VoucherID"] })).Data);
+            var detail = Plain(v3.getTransactionVoucherDetail(Enc(new { ID = (string)view["VoucherID"], UserID = uid })).Data);
             Assert.Contains("Steam", (string)detail["StatusReceiptModel"]["redeem_data"]["redeem_instruction"]);
+            NotShown(v3.getTransactionVoucherDetail(Enc(new { ID = (string)view["VoucherID"], UserID = Stranger })));
         }
 
         // T6 + T9: the debit is the inquiry's total plus admin fee, the receipt the BPJS one
@@ -266,8 +269,9 @@ namespace Talberex.Int.Tests
             Assert.Equal("success", op.Status);
             var view = Plain(op.Data);
             Paid(uid, (string)view["TransactionID"], 200000, due.total_price + due.admin_fee, "success");
-            var detail = Plain(v3.getTransactionBPJSDetail(Enc(new { ID = (string)view["BPJSID"] })).Data);
+            var detail = Plain(v3.getTransactionBPJSDetail(Enc(new { ID = (string)view["BPJSID"], UserID = uid })).Data);
             Assert.NotNull((string)detail["StatusReceiptModel"]["receipt_key_format"]["bill_period"]);
+            NotShown(v3.getTransactionBPJSDetail(Enc(new { ID = (string)view["BPJSID"], UserID = Stranger })));
         }
 
         // T7 + T9: a prepaid token at the product's price
@@ -322,7 +326,7 @@ namespace Talberex.Int.Tests
             Located(tid);
         }
 
-        // T7 + T9: plain prepaid in v3, and the PIN variant that prices postpaid from the inquiry
+        // T7 + T9: prepaid in v3, and postpaid priced from the inquiry in both operations
         [Fact]
         public void PaysForElectricityV3()
         {
@@ -331,13 +335,23 @@ namespace Talberex.Int.Tests
             Assert.Equal("success", token.Status);
             var row = Plain(token.Data);
             Paid(uid, (string)row["TransactionID"], 600000, 102500, "success");
-            var detail = Plain(v3.getTransactionElectricityDetail(Enc(new { ID = (string)row["ElectricityID"] })).Data);
+            var detail = Plain(v3.getTransactionElectricityDetail(Enc(new { ID = (string)row["ElectricityID"], UserID = uid })).Data);
             Assert.Equal("PLN100", (string)detail["StatusPrepaidModel"]["product_code"]);
+            NotShown(v3.getTransactionElectricityDetail(Enc(new { ID = (string)row["ElectricityID"], UserID = Stranger })));
 
+            // postpaid, PIN and plain: fee and total from the inquiry, whatever the app sends
             var due = Due("531000000008", "PLNPOSTPAID");
-            var bill = v3.createTransactionElectricityPIN(Enc(new { UserID = uid, TypeID = "ELT-POSTPAID", CustomerID = "531000000008", Code = "PLNPOSTPAID", AdminFee = due.admin_fee, Total = 1, Hash = Hash(Password) }));
+            var bill = v3.createTransactionElectricityPIN(Enc(new { UserID = uid, TypeID = "ELT-POSTPAID", CustomerID = "531000000008", Code = "PLNPOSTPAID", AdminFee = 1, Total = 1, Hash = Hash(Password) }));
             Assert.Equal("success", bill.Status);
-            Paid(uid, (string)Plain(bill.Data)["TransactionID"], 497500, due.total_price + due.admin_fee, "success");
+            string pinTid = (string)Plain(bill.Data)["TransactionID"];
+            Paid(uid, pinTid, 497500, due.total_price + due.admin_fee, "success");
+            var due2 = Due("531000000010", "PLNPOSTPAID");
+            var plain = v3.createTransactionElectricity(Enc(new { UserID = uid, TypeID = "ELT-POSTPAID", CustomerID = "531000000010", Code = "PLNPOSTPAID", AdminFee = 1, Total = 1, Hash = Hash(Password) }));
+            Assert.Equal("success", plain.Status);
+            string plainTid = (string)Plain(plain.Data)["TransactionID"];
+            Paid(uid, plainTid, 497500 - due.total_price - due.admin_fee, due2.total_price + due2.admin_fee, "success");
+            using (var db = Db())
+                Assert.Equal(new double?[] { due.admin_fee, due2.admin_fee }, new[] { pinTid, plainTid }.Select(t => db.tblT_Transaction.Single(x => x.TransactionID == t).AdminFee));
         }
 
         // T8 + T9: the receipt is the PDAM one, with the bills paid
@@ -378,8 +392,9 @@ namespace Talberex.Int.Tests
             var view = Plain(op.Data);
             double after = 300000 - due.total_price - due.admin_fee;
             Paid(uid, (string)view["TransactionID"], 300000, due.total_price + due.admin_fee, "success");
-            var detail = Plain(v3.getTransactionWaterDetail(Enc(new { ID = (string)view["WaterID"] })).Data);
+            var detail = Plain(v3.getTransactionWaterDetail(Enc(new { ID = (string)view["WaterID"], UserID = uid })).Data);
             Assert.Equal("3001000008", (string)detail["StatusReceiptModel"]["customer_id"]);
+            NotShown(v3.getTransactionWaterDetail(Enc(new { ID = (string)view["WaterID"], UserID = Stranger })));
 
             var dueSby = Due("2001000001", "PDAMSBY");
             var pin = v3.createTransactionWaterPIN(Enc(new { UserID = uid, CustomerID = "2001000001", Code = "PDAMSBY", Hash = Hash(Password) }));
@@ -411,6 +426,18 @@ namespace Talberex.Int.Tests
                 Assert.Equal(new[] { "failed", "Password yang Anda masukkan Salah" }, new[] { op.Status, op.Message });
             Assert.Equal(100000, Balance(uid));
             using (var db = Db()) Assert.False(db.tblT_Transaction.Any(t => t.UserID == uid));
+        }
+
+        // A failure answers the exception's message, not its stack trace
+        [Fact]
+        public void AnUnknownProductAnswersAnErrorWithoutTheStackTrace()
+        {
+            string uid = Buyer(100000);
+            var op = v3.createTransactionPulsaPIN(Enc(new { UserID = uid, Phone = Phone('3'), Code = "NO-SUCH-CODE", Hash = Hash(Password) }));
+            Assert.Equal("error", op.Status);
+            Assert.StartsWith("Object reference not set to an instance of an object", op.Message);
+            Assert.DoesNotContain(" at ", op.Message);
+            Assert.Equal(100000, Balance(uid));
         }
 
         // Monthly limit: v1 counts a non-KYC user's completed purchases, v3 sums this month's
@@ -508,6 +535,15 @@ namespace Talberex.Int.Tests
         }
 
         // ---- helpers ----
+
+        /// <summary>A user who asks for the detail of a purchase that is not theirs.</summary>
+        const string Stranger = "USR-PUR-STRANGER";
+
+        /// <summary>The v3 detail answer for a purchase the caller doesn't own: as for none.</summary>
+        static void NotShown(OutputModel op)
+        {
+            Assert.Equal(new[] { "failed", "No  transaction detail" }, new[] { op.Status, op.Message });
+        }
 
         /// <summary>A Telkomsel number; the last digit decides Kudo's outcome (7 processing, 9 failed).</summary>
         static string Phone(char last) { return "0812" + (DateTime.Now.Ticks / 10 % 10000000).ToString("0000000") + last; }

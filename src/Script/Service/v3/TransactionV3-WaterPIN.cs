@@ -185,11 +185,11 @@ namespace Talberex.Int.Script.Service.v3
                                     op.Message = "Success processing your water transaction.";
                                 }
                             }
-                            else if (opPayment.Status == "failed")
+                            else if (opPayment.Status == "failed" || opPayment.Status == "error")
                             {
                                 ba.refundBalance(dt.UserID, dt.TransactionID);
 
-                                dt.Status = opPayment.Status;
+                                dt.Status = "failed";
                                 dtTrans.Status = dt.Status;
 
                                 dt.StatusMessage = opPayment.Message;
@@ -234,7 +234,7 @@ namespace Talberex.Int.Script.Service.v3
             catch (Exception ex)
             {
                 op.Status = "error";
-                op.Message = ex.ToString();
+                op.Message = ex.Message;
                 op.Data = null;
             }
 
@@ -256,7 +256,7 @@ namespace Talberex.Int.Script.Service.v3
 
                 data = Secure.DecryptAPP(data);
                 tblT_Transaction_Water dt = JsonConvert.DeserializeObject<tblT_Transaction_Water>(data);
-                tblT_Transaction_Water dtTrans = db.tblT_Transaction_Water.Where(p => p.WaterID == dt.ID).FirstOrDefault();
+                tblT_Transaction_Water dtTrans = db.tblT_Transaction_Water.Where(p => p.WaterID == dt.ID && p.UserID == dt.UserID).FirstOrDefault();
 
                 if (dtTrans != null)
                 {

@@ -92,6 +92,7 @@ namespace Talberex.Int.Script.Service.v3
                         }
                         else
                         {
+                            pln.AdminFee = k.admin_fee;
                             pln.Total = k.total_price + k.admin_fee;
                         }
                         pln.Price = k.transaction_amount;
@@ -184,11 +185,11 @@ namespace Talberex.Int.Script.Service.v3
                                         op.Message = "Success processing your electricity transaction.";
                                     }
                                 }
-                                else if (op5.Status == "failed")
+                                else if (op5.Status == "failed" || op5.Status == "error")
                                 {
                                     ba.refundBalance(pln.UserID, pln.TransactionID);
 
-                                    pln.Status = op5.Status;
+                                    pln.Status = "failed";
                                     tr.Status = pln.Status;
                                     pln.StatusMessage = op5.Message;
                                     tr.StatusMessage = pln.StatusMessage;
@@ -229,7 +230,7 @@ namespace Talberex.Int.Script.Service.v3
             catch (Exception e)
             {
                 op.Status = "error";
-                op.Message = e.ToString();
+                op.Message = e.Message;
                 op.Data = null;
             }
             return op;
@@ -249,7 +250,7 @@ namespace Talberex.Int.Script.Service.v3
                 {
                     data = Secure.DecryptAPP(data);
                     tblT_Transaction_Electricity entity = JsonConvert.DeserializeObject<tblT_Transaction_Electricity>(data);
-                    tblT_Transaction_Electricity e = db.tblT_Transaction_Electricity.Where(p => p.ElectricityID == entity.ID).FirstOrDefault();
+                    tblT_Transaction_Electricity e = db.tblT_Transaction_Electricity.Where(p => p.ElectricityID == entity.ID && p.UserID == entity.UserID).FirstOrDefault();
                     if (e != null)
                     {
                         PayloadStatusModel res = new PayloadStatusModel();
@@ -426,10 +427,10 @@ namespace Talberex.Int.Script.Service.v3
                                     }
                                     
                                 }
-                                else if (op5.Status == "failed")
+                                else if (op5.Status == "failed" || op5.Status == "error")
                                 {
                                     ba.refundBalance(wat.UserID, wat.TransactionID);
-                                    wat.Status = op5.Status;
+                                    wat.Status = "failed";
                                     tr.Status = wat.Status;
                                     wat.StatusMessage = op5.Message;
                                     tr.StatusMessage = wat.StatusMessage;
@@ -472,7 +473,7 @@ namespace Talberex.Int.Script.Service.v3
             catch (Exception e)
             {
                 op.Status = "error";
-                op.Message = e.ToString();
+                op.Message = e.Message;
                 op.Data = null;
             }
             return op;

@@ -165,11 +165,11 @@ namespace Talberex.Int.Script.Service.v3
                             }
                            
                         }
-                        else if(ov.Status == "failed")
+                        else if(ov.Status == "failed" || ov.Status == "error")
                         {
                             ba.refundBalance(trx.UserID, trx.TransactionID);
 
-                            trx.Status = ov.Status;
+                            trx.Status = "failed";
                             t.Status = trx.Status;
                             trx.StatusMessage = ov.Message;
                             t.StatusMessage = trx.StatusMessage;
@@ -199,7 +199,7 @@ namespace Talberex.Int.Script.Service.v3
             catch (Exception ex)
             {
                 op.Status = "error";
-                op.Message = ex.ToString();
+                op.Message = ex.Message;
                 op.Data = null;
             }
 
@@ -223,7 +223,7 @@ namespace Talberex.Int.Script.Service.v3
 
                 tblT_Transaction_Pulsa trx = JsonConvert.DeserializeObject<tblT_Transaction_Pulsa>(data);
 
-                var pul = db.tblT_Transaction_Pulsa.Where(p => p.PulsaID == trx.ID).FirstOrDefault();
+                var pul = db.tblT_Transaction_Pulsa.Where(p => p.PulsaID == trx.ID && p.UserID == trx.UserID).FirstOrDefault();
                 if(pul != null)
                 {
                     PayloadStatusModel pr = new PayloadStatusModel();
@@ -422,11 +422,11 @@ namespace Talberex.Int.Script.Service.v3
                                 }
 
                             }
-                            else if (ov.Status == "failed")
+                            else if (ov.Status == "failed" || ov.Status == "error")
                             {
                                 ba.refundBalance(trx.UserID, trx.TransactionID);
 
-                                trx.Status = ov.Status;
+                                trx.Status = "failed";
                                 t.Status = trx.Status;
                                 trx.StatusMessage = ov.Message;
                                 t.StatusMessage = trx.StatusMessage;
@@ -462,7 +462,7 @@ namespace Talberex.Int.Script.Service.v3
             catch (Exception ex)
             {
                 op.Status = "error";
-                op.Message = ex.ToString();
+                op.Message = ex.Message;
                 op.Data = null;
             }
 

@@ -168,11 +168,11 @@ namespace Talberex.Int.Script.Service.v3
                                         op.Message = "Success processing your bpjs transaction.";
                                     }
                                 }
-                                else if(pay.Status == "failed")
+                                else if(pay.Status == "failed" || pay.Status == "error")
                                 {
                                     ba.refundBalance(bpj.UserID, bpj.TransactionID);
 
-                                    bpj.Status = pay.Status;
+                                    bpj.Status = "failed";
                                     trans.Status = bpj.Status;
 
                                     bpj.StatusMessage = pay.Message;
@@ -217,7 +217,7 @@ namespace Talberex.Int.Script.Service.v3
             catch (Exception ex)
             {
                 op.Status = "error";
-                op.Message = ex.ToString();
+                op.Message = ex.Message;
                 op.Data = null;
             }
             return op;
@@ -238,7 +238,7 @@ namespace Talberex.Int.Script.Service.v3
                 {
                     data = Secure.DecryptAPP(data);
                     tblT_Transaction_BPJS a = JsonConvert.DeserializeObject<tblT_Transaction_BPJS>(data);
-                    tblT_Transaction_BPJS detail = db.tblT_Transaction_BPJS.Where(p => p.BPJSID == a.ID).FirstOrDefault();
+                    tblT_Transaction_BPJS detail = db.tblT_Transaction_BPJS.Where(p => p.BPJSID == a.ID && p.UserID == a.UserID).FirstOrDefault();
                     if(detail != null)
                     {
                         PayloadStatusModel nw = new PayloadStatusModel();
@@ -424,11 +424,11 @@ namespace Talberex.Int.Script.Service.v3
                                     op.Message = "Success processing your paket data transaction.";
                                 }
                             }
-                            else if (pay.Status == "failed")
+                            else if (pay.Status == "failed" || pay.Status == "error")
                             {
                                 ba.refundBalance(pak.UserID, pak.TransactionID);
 
-                                pak.Status = pay.Status;
+                                pak.Status = "failed";
                                 trans.Status = pak.Status;
 
                                 pak.StatusMessage = pay.Message;
@@ -467,7 +467,7 @@ namespace Talberex.Int.Script.Service.v3
             catch (Exception ex)
             {
                 op.Status = "error";
-                op.Message = ex.ToString();
+                op.Message = ex.Message;
                 op.Data = null;
             }
             return op;

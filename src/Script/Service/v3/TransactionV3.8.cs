@@ -158,12 +158,12 @@ namespace Talberex.Int.Script.Service.v3
                                 op.Message = "Success processing your paket data transaction.";
                             }
                         }
-                        else if (exec.Status == "failed")
+                        else if (exec.Status == "failed" || exec.Status == "error")
                         {
                             //refund saldo
                             ba.refundBalance(trPaketData.UserID, trPaketData.TransactionID);
 
-                            trPaketData.Status = exec.Status;
+                            trPaketData.Status = "failed";
                             trans.Status = trPaketData.Status;
                             trPaketData.StatusMessage = exec.Message;
                             trans.StatusMessage = trPaketData.StatusMessage; db.SaveChanges();
@@ -197,7 +197,7 @@ namespace Talberex.Int.Script.Service.v3
             catch (Exception ex)
             {
                 op.Status = "error";
-                op.Message = ex.ToString();
+                op.Message = ex.Message;
                 op.Data = null;
             }
 
@@ -220,7 +220,7 @@ namespace Talberex.Int.Script.Service.v3
                 tblT_Transaction_PaketData input = JsonConvert.DeserializeObject<tblT_Transaction_PaketData>(data);
 
                 //check
-                var detail = db.tblT_Transaction_PaketData.Where(p => p.PaketDataID == input.ID).FirstOrDefault();
+                var detail = db.tblT_Transaction_PaketData.Where(p => p.PaketDataID == input.ID && p.UserID == input.UserID).FirstOrDefault();
                 if(detail != null)
                 {
                     PayloadStatusModel result = new PayloadStatusModel();
@@ -396,12 +396,12 @@ namespace Talberex.Int.Script.Service.v3
                                 op.Message = "Success processing your voucher transaction.";
                             }
                         }
-                        else if (exec.Status == "failed")
+                        else if (exec.Status == "failed" || exec.Status == "error")
                         {
                             //refund saldo
                             ba.refundBalance(trVoucher.UserID, trVoucher.TransactionID);
 
-                            trVoucher.Status = exec.Status;
+                            trVoucher.Status = "failed";
                             trans.Status = trVoucher.Status;
                             trVoucher.StatusMessage = exec.Message;
                             trans.StatusMessage = trVoucher.StatusMessage;
@@ -436,7 +436,7 @@ namespace Talberex.Int.Script.Service.v3
             catch (Exception ex)
             {
                 op.Status = "error";
-                op.Message = ex.ToString();
+                op.Message = ex.Message;
                 op.Data = null;
             }
 

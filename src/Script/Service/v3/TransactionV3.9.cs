@@ -157,12 +157,12 @@ namespace Talberex.Int.Script.Service.v3
                                 op.Message = "Success processing your voucher transaction.";
                             }
                         }
-                        else if (pay.Status == "failed")
+                        else if (pay.Status == "failed" || pay.Status == "error")
                         {
                             /* Refund balance */
                             ba.refundBalance(vou.UserID, vou.TransactionID);
 
-                            vou.Status = pay.Status;
+                            vou.Status = "failed";
                             transaction.Status = vou.Status;
                             vou.StatusMessage = pay.Message;
                             transaction.StatusMessage = vou.StatusMessage;
@@ -198,7 +198,7 @@ namespace Talberex.Int.Script.Service.v3
             catch (Exception e)
             {
                 op.Status = "error";
-                op.Message = e.ToString();
+                op.Message = e.Message;
                 op.Data = null;
             }
 
@@ -220,7 +220,7 @@ namespace Talberex.Int.Script.Service.v3
                 data = Secure.DecryptAPP(data);
                 tblT_Transaction_Voucher vo = JsonConvert.DeserializeObject<tblT_Transaction_Voucher>(data);
 
-                tblT_Transaction_Voucher his = db.tblT_Transaction_Voucher.Where(p => p.VoucherID == vo.ID).FirstOrDefault();
+                tblT_Transaction_Voucher his = db.tblT_Transaction_Voucher.Where(p => p.VoucherID == vo.ID && p.UserID == vo.UserID).FirstOrDefault();
 
                 if (his != null)
                 {
@@ -354,6 +354,11 @@ namespace Talberex.Int.Script.Service.v3
                         pln.UniqCode = 0;
                         pln.Total = prePlnPrice.Price + prePlnPrice.AdminFee + pln.UniqCode;
                     }
+                    else
+                    {
+                        pln.AdminFee = iModel.admin_fee;
+                        pln.Total = iModel.total_price + iModel.admin_fee;
+                    }
 
                     pln.Price = iModel.transaction_amount;
                     pln.PriceB2B = iModel.partner_price;
@@ -449,12 +454,12 @@ namespace Talberex.Int.Script.Service.v3
                                     op.Message = "Success processing your electricity transaction.";
                                 }
                             }
-                            else if (pay.Status == "failed")
+                            else if (pay.Status == "failed" || pay.Status == "error")
                             {
                                 /* Refund balance */
                                 ba.refundBalance(pln.UserID, pln.TransactionID);
 
-                                pln.Status = pay.Status;
+                                pln.Status = "failed";
                                 trx.Status = pln.Status;
                                 pln.StatusMessage = pay.Message;
                                 trx.StatusMessage = pln.StatusMessage;
@@ -492,7 +497,7 @@ namespace Talberex.Int.Script.Service.v3
             catch (Exception e)
             {
                 op.Status = "error";
-                op.Message = e.ToString();
+                op.Message = e.Message;
                 op.Data = null;
             }
 
