@@ -717,14 +717,17 @@ namespace Talberex.Int.Tests
             {
                 string uid = NewUser(true, 500000);
                 string ben = Beneficiary(uid, BRI, "020601000000002", "BUDI SANTOSO");
+                var older = new tblT_Transaction { UserID = NewUser(false), Status = "completed", isActive = 1, DateCreated = DateTime.Now.AddDays(-1) };
                 using (var db = Db())
                 {
-                    long next = db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_TransactionID").Single() + 1;
-                    db.tblT_Transaction.Add(new tblT_Transaction { TransactionID = "QEL/TRA/" + DateTime.Today.ToString("yyyyMMdd") + "/" + next.ToString("0000000"), UserID = NewUser(false), Status = "completed", isActive = 1, DateCreated = DateTime.Now.AddDays(-1) });
+                    older.TransactionID = "QEL/TRA/" + DateTime.Today.ToString("yyyyMMdd") + "/" + (db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_TransactionID").Single() + 1).ToString("0000000");
+                    db.tblT_Transaction.Add(older);
                     db.SaveChanges();
                 }
 
                 var op = create(Enc(new { UserID = uid, BeneficiaryID = ben, Amount = 100000, Hash = Hash(Password) }));
+                // the balance rebuilds of other tests read every transaction
+                using (var db = Db()) db.Database.ExecuteSqlCommand("DELETE FROM tblT_Transaction WHERE TransactionID = @p0", older.TransactionID);
 
                 Assert.Equal(new[] { "failed", "Failed created your transfer request to that account." }, new[] { op.Status, op.Message });
                 Assert.Equal(500000, Balance(uid));
