@@ -4,7 +4,8 @@
 // State: data/kudo/catalogue.json (product types > categories > groups > products),
 // data/kudo/customers.json (customers with their outstanding bills, PLN meters),
 // data/kudo/account.json (the partner's credentials, deposit and the rules that decide how an
-// order ends); orders and the deposit are kept in memory.
+// order ends: success, processing, failed, or cancelled: paid, then failed by a status with no
+// data); orders and the deposit are kept in memory.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -265,12 +266,12 @@ namespace Talberex.Stubs
             order.outcome = Outcome(number, code);
             orders.Add(order);
             account.deposit -= order.price;
-            if (order.outcome == "failed")
+            if (order.outcome == "failed" || order.outcome == "cancelled")
                 account.deposit += order.price; // the provider could not fulfil it: the charge is returned
             else if (order.bills != null && BillTypes.Contains(type))
                 FindCustomer(group, code, number).bills.Clear();
 
-            bool done = order.outcome == "success";
+            bool done = order.outcome == "success" || order.outcome == "cancelled";
             return Envelope(done ? 9000 : 9301, done ? "Payment success" : "processing", new
             {
                 country_calling_code = ((int?)req["country_calling_code"] ?? 62).ToString(),
@@ -298,6 +299,8 @@ namespace Talberex.Stubs
                     ["transaction_status"] = "failed",
                     ["transaction_message"] = "Transaction not found"
                 });
+            if (o.outcome == "cancelled")
+                return Envelope(9502, "Transaction cancelled", null);
             int code = o.outcome == "success" ? 9000 : o.outcome == "failed" ? 9501 : 9301;
             string message = code == 9000 ? "Transaction success" : code == 9501 ? "Transaction failed" : "processing";
             string serial = code == 9000 ? "SN" + o.transaction_id.Substring(2) : null;

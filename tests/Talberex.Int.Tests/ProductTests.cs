@@ -17,8 +17,9 @@ namespace Talberex.Int.Tests
 {
     /// <summary>
     /// PPOB products (jobs P1-P9) through the host against the Kudo stand-in. Its data decide the
-    /// outcome of an order: customer or phone numbers ending in 7 stay processing, in 9 fail, and
-    /// GARENA33 always fails; everything else succeeds.
+    /// outcome of an order: customer or phone numbers ending in 7 stay processing, in 9 fail,
+    /// GARENA33 always fails and ISAT10 is paid, then cancelled (a failed status with no data);
+    /// everything else succeeds.
     /// </summary>
     [Collection("host")]
     public class ProductTests
@@ -60,9 +61,9 @@ namespace Talberex.Int.Tests
         }
 
         /// <summary>A wallet user's balance row; answers the user id.</summary>
-        static string Wallet(TalberexEntities db, double balance)
+        static string Wallet(TalberexEntities db, double balance, string uid = null)
         {
-            string uid = Guid.NewGuid().ToString();
+            uid = uid ?? Guid.NewGuid().ToString();
             db.tblM_User_Balance.Add(new tblM_User_Balance { UserID = uid, Balance = Secure.EncryptDB(balance.ToString()), BalanceHold = Secure.EncryptDB("0"), DateModified = DateTime.Now, DateExpired = DateTime.Now.AddYears(1) });
             db.SaveChanges();
             return uid;
@@ -127,7 +128,25 @@ namespace Talberex.Int.Tests
             { ID = id, TransactionID = t, WaterID = "WAT-" + id, UserID = uid, CustomerID = cid, Code = "PDAMBDG", Total = total, Status = "processed", PartnerTransactionID = kid, DateCreated = DateTime.Now }));
         }
 
-        // P1
+        /// <summary>
+        /// One processed purchase of each kind, all on one order Kudo cancels (ISAT10); answers
+        /// their TransactionIDs.
+        /// </summary>
+        static string[] Cancelled(TalberexEntities db, string uid, double total)
+        {
+            string kid = Order("0815" + Phone('1').Substring(4), "ISAT10", "PUL" + Guid.NewGuid().ToString("N"), true);
+            return new[]
+            {
+                Processed(db, uid, "PRD-PULSA", total, (t, id) => db.tblT_Transaction_Pulsa.Add(new tblT_Transaction_Pulsa { ID = id, TransactionID = t, UserID = uid, Total = total, Status = "processed", PartnerTransactionID = kid, DateCreated = DateTime.Now })),
+                Processed(db, uid, "PRD-PAKETDATA", total, (t, id) => db.tblT_Transaction_PaketData.Add(new tblT_Transaction_PaketData { ID = id, TransactionID = t, UserID = uid, Total = total, Status = "processed", PartnerTransactionID = kid, DateCreated = DateTime.Now })),
+                Processed(db, uid, "PRD-VOUCHER", total, (t, id) => db.tblT_Transaction_Voucher.Add(new tblT_Transaction_Voucher { ID = id, TransactionID = t, UserID = uid, Total = total, Status = "processed", PartnerTransactionID = kid, DateCreated = DateTime.Now })),
+                Processed(db, uid, "PRD-ELECTRICITY", total, (t, id) => db.tblT_Transaction_Electricity.Add(new tblT_Transaction_Electricity { ID = id, TransactionID = t, UserID = uid, Total = total, Status = "processed", PartnerTransactionID = kid, DateCreated = DateTime.Now })),
+                Processed(db, uid, "PRD-BPJS", total, (t, id) => db.tblT_Transaction_BPJS.Add(new tblT_Transaction_BPJS { ID = id, TransactionID = t, UserID = uid, Total = total, Status = "processed", PartnerTransactionID = kid, DateCreated = DateTime.Now })),
+                Processed(db, uid, "PRD-WATER", total, (t, id) => db.tblT_Transaction_Water.Add(new tblT_Transaction_Water { ID = id, TransactionID = t, UserID = uid, Total = total, Status = "processed", PartnerTransactionID = kid, DateCreated = DateTime.Now }))
+            };
+        }
+
+        // P1 (Smartfren's groups come without a prefix list)
         [Fact]
         public void ImportsPulsaAndDataCataloguesAddingOnlyNewCodes()
         {
@@ -135,10 +154,12 @@ namespace Talberex.Int.Tests
             Assert.Equal("success", pulsa.setInitialPulsaPrabayarListFromKUDO().Status);
             Assert.Equal("Success get group : 1, prefix : 7, list : 3", pulsa.setInitialPulsaPrabayarListFromKUDOByGroupID("103").Message);
             Assert.Equal("Success get group : 0, prefix : 0, list : 0", pulsa.setInitialPulsaPrabayarListFromKUDOByGroupID("103").Message);
+            Assert.Equal("Success get group : 1, prefix : 0, list : 1", pulsa.setInitialPulsaPrabayarListFromKUDOByGroupID("104").Message);
 
             var data = V1<IPaketData>("PaketData");
             data.setInitialPaketDataListFromKUDO();
             Assert.Equal("Success get group : 1, prefix : 7, list : 2", data.setInitialPaketDataListFromKUDOByGroupID("203").Message);
+            Assert.Equal("Success get group : 1, prefix : 0, list : 1", data.setInitialPaketDataListFromKUDOByGroupID("204").Message);
 
             using (var db = Db())
             {
@@ -486,6 +507,65 @@ namespace Talberex.Int.Tests
                 Assert.Equal("failed", db.tblT_Transaction_Voucher.Single(p => p.TransactionID == voucher).Status);
                 Assert.Equal(100000 + 153500 + 10500 + 6500, double.Parse(Secure.DecryptDB(db.tblM_User_Balance.Single(b => b.UserID == uid).Balance)));
                 Assert.Equal(3, db.tblH_User_Balance.Count(h => h.UserID == uid && h.Type == "Refund"));
+            }
+        }
+
+        // P9: a purchase Kudo cancels (a failed status with no data) is failed and refunded too;
+        // while its refund cannot be made (no balance row yet) it stays "processed" for the next sweep
+        [Fact]
+        public void SweepFailsACancelledPurchaseAndRefundsItOnceItCan()
+        {
+            string uid = Guid.NewGuid().ToString();
+            string[] rows;
+            using (var db = Db()) rows = Cancelled(db, uid, 11500);
+            var v1 = new Func<OutputModel>[]
+            {
+                V1<IPulsa>("Pulsa").checkPulsaStatusByPulsaID, V1<IPaketData>("PaketData").checkPaketDataStatusByPaketDataID,
+                V1<IVoucher>("Voucher").checkVoucherStatusByVoucherID, V1<IListrik>("Listrik").checkPLNPrepaidStatusByElectricityID,
+                V1<IBPJS>("BPJS").checkBPJSStatusBPJSID, V1<IPDAM>("PDAM").checkWaterStatusByWaterID
+            };
+            var v3 = new Func<OutputModel>[]
+            {
+                V3<IPulsaV3>("PulsaV3").checkPulsaStatusByPulsaID, V3<IPaketDataV3>("PaketDataV3").checkPaketDataStatusByPaketDataID,
+                V3<IElectricityV3>("ElectricityV3").checkPLNPrepaidStatusByElectricityID, V3<IBPJSV3>("BPJSV3").checkBPJSStatusBPJSID
+            };
+
+            Assert.All(v1.Concat(v3).Select(s => s()).ToList(), s => Assert.StartsWith("success : ", s.Message));
+            using (var db = Db())
+                Assert.Equal(6, db.tblT_Transaction.Count(t => rows.Contains(t.TransactionID) && t.Status == "processed"));
+
+            using (var db = Db()) Wallet(db, 100000, uid);
+            Assert.All(v1.Select(s => s()).ToList(), s => Assert.StartsWith("success : ", s.Message));
+            using (var db = Db())
+            {
+                Assert.Equal(6, db.tblT_Transaction.Count(t => rows.Contains(t.TransactionID) && t.Status == "failed"));
+                Assert.Equal("failed", db.tblT_Transaction_Water.Single(p => rows.Contains(p.TransactionID)).Status);
+                Assert.Equal(6, db.tblH_User_Balance.Count(h => h.UserID == uid && h.Type == "Refund"));
+            }
+            Assert.Equal(100000 + 6 * 11500, Balance(uid));
+        }
+
+        // P9: a purchase Kudo pays but whose status then is not success is left "processed" for the
+        // sweep (ExternalProcess is in no contract: called in-process)
+        [Fact]
+        public void ExternalProcessLeavesAnUnconfirmedPaymentToTheSweep()
+        {
+            string[] ids = { "PUL-" + Guid.NewGuid(), "PUL-" + Guid.NewGuid() }, rows;
+            using (var db = Db())
+            {
+                string uid = Wallet(db, 100000);
+                rows = ids.Select(p => Processed(db, uid, "PRD-PULSA", 11500, (t, id) => db.tblT_Transaction_Pulsa.Add(new tblT_Transaction_Pulsa
+                { ID = id, TransactionID = t, PulsaID = p, UserID = uid, Phone = "0815" + Phone('1').Substring(4), Code = "ISAT10", Total = 11500, Status = "on process", DateCreated = DateTime.Now }))).ToArray();
+            }
+
+            var v1 = new Talberex.Int.Script.Service.Product.Pulsa().ExternalProcess(ids[0]);
+            var v3 = new PulsaV3().ExternalProcess(ids[1]);
+
+            Assert.Equal(new[] { "processed", "processed" }, new[] { v1.Status, v3.Status });
+            using (var db = Db())
+            {
+                Assert.Equal(2, db.tblT_Transaction_Pulsa.Count(p => rows.Contains(p.TransactionID) && p.Status == "processed"));
+                Assert.Equal(2, db.tblT_Transaction.Count(t => rows.Contains(t.TransactionID) && t.Status == "processed"));
             }
         }
     }

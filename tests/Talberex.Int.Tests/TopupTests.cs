@@ -195,6 +195,8 @@ namespace Talberex.Int.Tests
             var id = Plain(top3.getPaymentTypeByCountry(Enc(new { CountryID = 103 })).Data).Select(p => (string)p["Type"]).OrderBy(p => p);
             bool weekend = DateTime.Now.DayOfWeek == DayOfWeek.Saturday || DateTime.Now.DayOfWeek == DayOfWeek.Sunday;
             Assert.Equal(weekend ? new[] { "Virtual Account" } : new[] { "Bank Transfer", "Virtual Account" }, id);
+            // 13 is part of 133 but not one of the listed ids
+            Assert.Equal("No data found.", top3.getPaymentTypeByCountry(Enc(new { CountryID = 13 })).Message);
             var methods = Plain(top3.getPaymentMethodByType(Enc(new { PaymentTypeID = "PTY-BANK", CountryID = 103 })).Data);
             Assert.Equal(new[] { "PME-BCA-TRANSFER" }, methods.Select(m => (string)m["PaymentMethodID"]));
             Assert.Equal("failed", top3.getPaymentMethodByType(Enc(new { PaymentTypeID = "PTY-BANK", CountryID = 133 })).Status);
@@ -276,15 +278,17 @@ namespace Talberex.Int.Tests
         }
 
         // O9: the receipt moves the top-up and its transaction to "payment confirmation"; only a
-        // cash-deposit top-up keeps the reference
+        // cash-deposit top-up keeps the reference; another user's top-up is not found
         [Fact]
         public void AttachesAReceipt()
         {
             string uid = User(out string va);
             string cdm = Topup(uid, "PME-CDM"), bank = Topup(uid, "PME-BCA-TRANSFER");
+            var other = top3.uploadReceipt(Enc(new { UserID = User(out string va2), TopupID = bank, ReceiptURL = "https://cdn.talberex.example/receipt/other.jpg" }));
+            Assert.Equal(new[] { "failed", "Transfer ID is not found" }, new[] { other.Status, other.Message });
             foreach (var id in new[] { cdm, bank })
             {
-                var op = top3.uploadReceipt(Enc(new { TopupID = id, ReceiptURL = "https://cdn.talberex.example/receipt/" + id + ".jpg", Reference = "REF-" + id }));
+                var op = top3.uploadReceipt(Enc(new { UserID = uid, TopupID = id, ReceiptURL = "https://cdn.talberex.example/receipt/" + id + ".jpg", Reference = "REF-" + id }));
                 Assert.Equal(new[] { "success", "Success upload receipt" }, new[] { op.Status, op.Message });
             }
             using (var db = Db())

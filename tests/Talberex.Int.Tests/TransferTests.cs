@@ -522,9 +522,12 @@ namespace Talberex.Int.Tests
             var v1 = V1<ITransfer>("Transfer").checkIrisStatus("IRIS-REF-0001");
             var withdraw = V1<IWithdraw>("Withdraw").checkIrisStatus("IRIS-REF-0002");
             var v3 = V3<ITransferBankV3>("TransferBankV3").checkIrisStatus("IRIS-REF-0003");
+            // WithdrawV3's check is not in its contract: called in-process
+            var withdraw3 = new WithdrawV3().checkIrisStatus("IRIS-REF-0002");
 
             Assert.Equal(new[] { "success", "completed", "DEWI LESTARI" }, new[] { v1.Status, (string)JToken.Parse((string)v1.Data)["status"], (string)JToken.Parse((string)v1.Data)["beneficiary_name"] });
             Assert.Equal(new[] { "queued", "HENDRA GUNAWAN" }, new[] { withdraw.status, withdraw.beneficiary_name });
+            Assert.Equal(new[] { "queued", "HENDRA GUNAWAN" }, new[] { withdraw3.status, withdraw3.beneficiary_name });
             Assert.Equal("failed", (string)Plain(v3.Data)["status"]);
         }
 

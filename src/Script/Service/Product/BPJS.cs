@@ -332,17 +332,22 @@ namespace Talberex.Int.Script.Service.Product
                     }
                     else
                     {
-                        StatusBPJSResponseModel r = JsonConvert.DeserializeObject<StatusBPJSResponseModel>(kResponse.data.ToString());
+                        // A failure may come without data; the payload is then stored as null.
+                        StatusBPJSResponseModel r = JsonConvert.DeserializeObject<StatusBPJSResponseModel>(Convert.ToString(kResponse.data));
                         ListBPJS[i].Status = "failed";
                         ListBPJS[i].StatusPayload = JsonConvert.SerializeObject(r);
                         tblT_Transaction t = db.tblT_Transaction.Where(p => p.TransactionID == traid).FirstOrDefault();
                         t.Status = ListBPJS[i].Status;
-                        // The failed status is saved before the refund, so if the refund throws,
-                        // the row is no longer "processed" and this loop will not pick it up
-                        // again.
+                        // The failed status is saved before the refund; if the refund fails, the
+                        // rows go back to "processed" so that the next run refunds it.
                         db.SaveChanges();
                         var b = new Balance();
-                        b.refundBalance(t.UserID, t.TransactionID);
+                        if (b.refundBalance(t.UserID, t.TransactionID).Status == "error")
+                        {
+                            ListBPJS[i].Status = "processed";
+                            t.Status = ListBPJS[i].Status;
+                            db.SaveChanges();
+                        }
                     }
 
                 }

@@ -672,9 +672,10 @@ namespace Talberex.Int.Script.Service.Product
                     }
                     else
                     {
-                        StatusPLNPrepaidResponseModel data = Newtonsoft.Json.JsonConvert.DeserializeObject<StatusPLNPrepaidResponseModel>(val.data.ToString());
+                        StatusPLNPrepaidResponseModel data = Newtonsoft.Json.JsonConvert.DeserializeObject<StatusPLNPrepaidResponseModel>(Convert.ToString(val.data));
 
-                        // Any code other than 9000 or 9301 is treated as final failure.
+                        // Any code other than 9000 or 9301 is treated as final failure, with or
+                        // without data (then the payload is stored as null).
                         dtrans[i].Status = "failed";
                         dtrans[i].StatusPayload = Newtonsoft.Json.JsonConvert.SerializeObject(data);
                         var trans = db.tblT_Transaction.Where(p => p.TransactionID == traid).FirstOrDefault();
@@ -682,11 +683,15 @@ namespace Talberex.Int.Script.Service.Product
                         db.SaveChanges();
 
                         // The refund runs after SaveChanges, so the failed status is already
-                        // stored before the balance is returned. If the refund throws, the loop
-                        // stops and the catch reports the error for the whole run, leaving later
-                        // transactions unpolled until the next call.
+                        // stored before the balance is returned. If the refund fails, both rows go
+                        // back to "processed" so that the next run refunds it.
                         Talberex.Int.Script.Service.Balance bal = new Talberex.Int.Script.Service.Balance();
-                        bal.refundBalance(trans.UserID, trans.TransactionID);
+                        if (bal.refundBalance(trans.UserID, trans.TransactionID).Status == "error")
+                        {
+                            dtrans[i].Status = "processed";
+                            trans.Status = dtrans[i].Status;
+                            db.SaveChanges();
+                        }
                     }
                 }
 

@@ -230,7 +230,7 @@ namespace Talberex.Int.Script.Service.Product
                         .FirstOrDefault();
 
                     // add prefix
-                    if (prep.product_prefix.Count > 0)
+                    if (prep.product_prefix != null)
                     {
                         for (int j = 0; j < prep.product_prefix.Count; j++)
                         {
@@ -592,11 +592,9 @@ namespace Talberex.Int.Script.Service.Product
                     else
                     {
                         // isntall data to output
-                        StatusAirtimeResponseModel StatusAirtimeResponseModel = JsonConvert.DeserializeObject<StatusAirtimeResponseModel>(response.data.ToString());
+                        StatusAirtimeResponseModel StatusAirtimeResponseModel = JsonConvert.DeserializeObject<StatusAirtimeResponseModel>(Convert.ToString(response.data));
                         // Every code other than 9000, 9301 and 9302 is treated as a failure and
-                        // leads to a refund. The payload is still deserialized from response.data
-                        // first, so a null data field throws before the row is marked and before
-                        // any refund.
+                        // leads to a refund. A failure without data stores a null payload.
                         paketData[i].Status = "failed";
                         paketData[i].StatusPayload = JsonConvert.SerializeObject(StatusAirtimeResponseModel, Formatting.None);
 
@@ -607,10 +605,14 @@ namespace Talberex.Int.Script.Service.Product
                         db.SaveChanges();
 
                         // The refund runs only after the failed status is saved. If the refund
-                        // throws, the transaction is already marked "failed" and is no longer
-                        // selected by the "processed" filter, so this refund is not retried here.
+                        // fails, both rows go back to "processed", so the next run retries it.
                         Balance check = new Balance();
-                        check.refundBalance(transaction.UserID, transaction.TransactionID);
+                        if (check.refundBalance(transaction.UserID, transaction.TransactionID).Status == "error")
+                        {
+                            paketData[i].Status = "processed";
+                            transaction.Status = paketData[i].Status;
+                            db.SaveChanges();
+                        }
                     }
                 }
 

@@ -57,7 +57,7 @@ namespace Talberex.Int.Script.Service.Product
                         }
                         tblM_Product_Pulsa_Operator o = db.tblM_Product_Pulsa_Operator.Where(p => p.Operator == pro.product_group).FirstOrDefault();
 
-                        if (pro.product_prefix.Count > 0)
+                        if (pro.product_prefix != null)
                         {
                             for (int i = 0; i < pro.product_prefix.Count; i++)
                             {
@@ -165,7 +165,7 @@ namespace Talberex.Int.Script.Service.Product
                     }
                     tblM_Product_Pulsa_Operator o = db.tblM_Product_Pulsa_Operator.Where(p => p.Operator == pro.product_group).FirstOrDefault();
 
-                    if (pro.product_prefix.Count > 0)
+                    if (pro.product_prefix != null)
                     {
                         for (int i = 0; i < pro.product_prefix.Count; i++)
                         {
@@ -431,7 +431,7 @@ namespace Talberex.Int.Script.Service.Product
                     }
                     else
                     {
-                        StatusAirtimeResponseModel r = JsonConvert.DeserializeObject<StatusAirtimeResponseModel>(rs.data.ToString());
+                        StatusAirtimeResponseModel r = JsonConvert.DeserializeObject<StatusAirtimeResponseModel>(Convert.ToString(rs.data));
                         l[i].Status = "failed";
                         l[i].StatusPayload = JsonConvert.SerializeObject(r);
                         tblT_Transaction t = db.tblT_Transaction.Where(p => p.TransactionID == traid).FirstOrDefault();
@@ -439,7 +439,12 @@ namespace Talberex.Int.Script.Service.Product
 
                         db.SaveChanges();
                         Balance b = new Balance();
-                        b.refundBalance(t.UserID, t.TransactionID);
+                        if (b.refundBalance(t.UserID, t.TransactionID).Status == "error")
+                        {
+                            l[i].Status = "processed";
+                            t.Status = l[i].Status;
+                            db.SaveChanges();
+                        }
                     }
                 }
                 op.Message = "success : " + result;
@@ -492,6 +497,9 @@ namespace Talberex.Int.Script.Service.Product
                         }
                         else
                         {
+                            p.Status = "processed";
+                            t.Status = p.Status;
+                            db.SaveChanges();
                             op.Status = "processed";
                             op.Message = "Success processing your pulsa transaction.";
                         }

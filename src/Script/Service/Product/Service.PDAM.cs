@@ -359,10 +359,10 @@ namespace Talberex.Int.Script.Service.Product
                     }
                     else
                     {
-                        // Any other code marks the transaction failed and refunds the user. The
-                        // refund runs after SaveChanges, so if it throws, the row is already
-                        // "failed" and will not be picked up by this poll again.
-                        var kudo_paymen_response = JsonConvert.DeserializeObject<StatusPDAMResponseModel>(res.data.ToString());
+                        // Any other code, with or without data, marks the transaction failed and
+                        // refunds the user. The refund runs after SaveChanges; if it fails, both
+                        // rows go back to "processed" so that the next poll refunds it.
+                        var kudo_paymen_response = JsonConvert.DeserializeObject<StatusPDAMResponseModel>(Convert.ToString(res.data));
                         dataa[a].Status = "failed";
                         dataa[a].StatusPayload = JsonConvert.SerializeObject(kudo_paymen_response);
                         var tra_data = db.tblT_Transaction.Where(p => p.TransactionID == traid).FirstOrDefault();
@@ -370,7 +370,12 @@ namespace Talberex.Int.Script.Service.Product
                         db.SaveChanges();
 
                         Balance bal = new Balance();
-                        bal.refundBalance(tra_data.UserID, tra_data.TransactionID);
+                        if (bal.refundBalance(tra_data.UserID, tra_data.TransactionID).Status == "error")
+                        {
+                            dataa[a].Status = "processed";
+                            tra_data.Status = dataa[a].Status;
+                            db.SaveChanges();
+                        }
                     }
 
 

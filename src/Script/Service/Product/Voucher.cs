@@ -338,18 +338,25 @@ namespace Talberex.Int.Script.Service.Product
                     }
                     else
                     {
-                        StatusGameVoucherResponseModel r = JsonConvert.DeserializeObject<StatusGameVoucherResponseModel>(k.data.ToString());
-                        // Any other code marks the purchase failed. The status is saved before the
-                        // refund, so a later run will not pick this row up again.
+                        StatusGameVoucherResponseModel r = JsonConvert.DeserializeObject<StatusGameVoucherResponseModel>(Convert.ToString(k.data));
+                        // Any other code marks the purchase failed, with or without data. The
+                        // status is saved before the refund, so a later run will not pick this row
+                        // up again unless the refund fails.
                         lv[x].Status = "failed";
                         lv[x].StatusPayload = JsonConvert.SerializeObject(r, Formatting.None);
                         tblT_Transaction tr = db.tblT_Transaction.Where(p => p.TransactionID == traid).FirstOrDefault();
                         tr.Status = lv[x].Status;
                         db.SaveChanges();
                         Talberex.Int.Script.Service.Balance ba = new Balance();
-                        // The user's balance is refunded for this transaction. Because the row is
-                        // no longer "processed", this branch runs at most once for each purchase.
-                        ba.refundBalance(tr.UserID, tr.TransactionID);
+                        // The user's balance is refunded for this transaction. If that fails, the
+                        // rows go back to "processed" so that the next run refunds it; otherwise
+                        // this branch runs at most once for each purchase.
+                        if (ba.refundBalance(tr.UserID, tr.TransactionID).Status == "error")
+                        {
+                            lv[x].Status = "processed";
+                            tr.Status = lv[x].Status;
+                            db.SaveChanges();
+                        }
                     }
                 }
 

@@ -360,7 +360,7 @@ namespace Talberex.Int.Script.Service.v3.Product
                     }
                     else
                     {
-                        StatusBPJSResponseModel response = JsonConvert.DeserializeObject<StatusBPJSResponseModel>(km.data.ToString());
+                        StatusBPJSResponseModel response = JsonConvert.DeserializeObject<StatusBPJSResponseModel>(Convert.ToString(km.data));
                         x[i].Status = "failed";
                         x[i].StatusPayload = JsonConvert.SerializeObject(response);
 
@@ -368,9 +368,14 @@ namespace Talberex.Int.Script.Service.v3.Product
                         X2.Status = x[i].Status;
                         db.SaveChanges();
 
-                        // return balance
+                        // return balance; if it fails, back to "processed" for the next run
                         Balance balance = new Balance();
-                        balance.refundBalance(X2.UserID, X2.TransactionID);
+                        if (balance.refundBalance(X2.UserID, X2.TransactionID).Status == "error")
+                        {
+                            x[i].Status = "processed";
+                            X2.Status = x[i].Status;
+                            db.SaveChanges();
+                        }
                         // end return balance
                     }
                 }

@@ -420,9 +420,9 @@ namespace Talberex.Int.Script.Service.v3.Product
                     }
                     else
                     {
-                        // Any other code is final: both rows become failed and are saved before
-                        // the refund is issued.
-                        StatusPLNPrepaidResponseModel resp = JsonConvert.DeserializeObject<StatusPLNPrepaidResponseModel>(output.data.ToString());
+                        // Any other code is final, with or without data: both rows become failed
+                        // and are saved before the refund is issued.
+                        StatusPLNPrepaidResponseModel resp = JsonConvert.DeserializeObject<StatusPLNPrepaidResponseModel>(Convert.ToString(output.data));
                         arr[i].Status = "failed";
                         arr[i].StatusPayload = JsonConvert.SerializeObject(resp);
                         tblT_Transaction tra = db.tblT_Transaction.Where(p => p.TransactionID == traid).FirstOrDefault();
@@ -431,8 +431,14 @@ namespace Talberex.Int.Script.Service.v3.Product
 
                         Balance bal = new Balance();
                         // The refund runs after the status save, so a row already marked failed is
-                        // no longer picked up by later polls.
-                        bal.refundBalance(tra.UserID, tra.TransactionID);
+                        // no longer picked up by later polls; if the refund fails, both rows go
+                        // back to "processed" so that the next poll refunds it.
+                        if (bal.refundBalance(tra.UserID, tra.TransactionID).Status == "error")
+                        {
+                            arr[i].Status = "processed";
+                            tra.Status = arr[i].Status;
+                            db.SaveChanges();
+                        }
                     }
                 }
 

@@ -259,7 +259,7 @@ namespace Talberex.Int.Script.Service.v3.Product
                     }
                     else
                     {
-                        StatusAirtimeResponseModel resp = JsonConvert.DeserializeObject<StatusAirtimeResponseModel>(output.data.ToString());
+                        StatusAirtimeResponseModel resp = JsonConvert.DeserializeObject<StatusAirtimeResponseModel>(Convert.ToString(output.data));
                         arr[i].Status = "failed";
                         arr[i].StatusPayload = JsonConvert.SerializeObject(resp);
                         tblT_Transaction tra = db.tblT_Transaction.Where(p => p.TransactionID == traid).FirstOrDefault();
@@ -268,8 +268,14 @@ namespace Talberex.Int.Script.Service.v3.Product
 
                         Balance bal = new Balance();
                         // Refund happens only after the failed status is saved, so the same
-                        // purchase is not refunded on a later poll.
-                        bal.refundBalance(tra.UserID, tra.TransactionID);
+                        // purchase is not refunded on a later poll; if it fails, both rows go
+                        // back to "processed" so that a later poll refunds it.
+                        if (bal.refundBalance(tra.UserID, tra.TransactionID).Status == "error")
+                        {
+                            arr[i].Status = "processed";
+                            tra.Status = arr[i].Status;
+                            db.SaveChanges();
+                        }
                     }
                 }
 

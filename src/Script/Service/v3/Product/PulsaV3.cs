@@ -268,20 +268,26 @@ namespace Talberex.Int.Script.Service.v3.Product
                     }
                     else
                     {
-                        var t = JsonConvert.DeserializeObject<Model.PPOB.Kudo.Response.StatusAirtimeResponseModel>(response.data.ToString());
+                        var t = JsonConvert.DeserializeObject<Model.PPOB.Kudo.Response.StatusAirtimeResponseModel>(Convert.ToString(response.data));
                         res[j].Status = "failed";
                         res[j].StatusPayload = JsonConvert.SerializeObject(t, Formatting.None);
 
                         //update transaction
                         var head = db.tblT_Transaction.Where(p => p.TransactionID == traid).FirstOrDefault();
                         // The failed status is saved before the refund is made, so the row leaves
-                        // the "processed" set and later runs do not refund it a second time.
+                        // the "processed" set and later runs do not refund it a second time; a
+                        // refund that fails puts it back for the next run.
                         head.Status = res[j].Status;
                         db.SaveChanges();
 
                         //add balance refund
                         Balance b = new Balance();
-                        b.refundBalance(head.UserID, head.TransactionID);
+                        if (b.refundBalance(head.UserID, head.TransactionID).Status == "error")
+                        {
+                            res[j].Status = "processed";
+                            head.Status = res[j].Status;
+                            db.SaveChanges();
+                        }
                     }
                 }
 
@@ -352,6 +358,9 @@ namespace Talberex.Int.Script.Service.v3.Product
                         }
                         else
                         {
+                            res.Status = "processed";
+                            head.Status = res.Status;
+                            db.SaveChanges();
                             op.Status = "processed";
                             op.Message = "Success processing your pulsa transaction.";
                         }

@@ -59,7 +59,7 @@ namespace Talberex.Int.Script.Service.v3.Product
                 {
                     ss = Secure.DecryptAPP(ss);
                     tblM_Country top = JsonConvert.DeserializeObject<tblM_Country>(ss);
-                    var data = db.tblM_Payment_Type.Where(p => p.isActive == 1 && p.CountryIDAvailable.Contains(top.CountryID.ToString())).ToList();
+                    var data = db.tblM_Payment_Type.Where(p => p.isActive == 1 && ("," + p.CountryIDAvailable + ",").Contains("," + top.CountryID + ",")).ToList();
                     if (data.Count > 0)
                     {
                         for (int x = 0; x < data.Count; x++)
@@ -584,7 +584,7 @@ namespace Talberex.Int.Script.Service.v3.Product
                         op.Status = "failed";
                         return op;
                     }
-                    var data = db.tblT_Transaction_Topup.Where(p => p.TopupID == met.TopupID).FirstOrDefault();
+                    var data = db.tblT_Transaction_Topup.Where(p => p.TopupID == met.TopupID && p.UserID == met.UserID).FirstOrDefault();
                     if (data != null)
                     {
                         if(db.vw_Payment_Method.Where(p => p.PaymentMethodID == data.PaymentMethodID).FirstOrDefault().PaymentType.ToLower() == "cash deposit machine")

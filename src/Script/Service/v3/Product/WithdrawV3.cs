@@ -420,7 +420,7 @@ namespace Talberex.Int.Script.Service.v3.Product
             GetPayoutResponseModel result = new GetPayoutResponseModel();
             try
             {
-                iris.getPayoutDetail(partnerref);
+                result = iris.getPayoutDetail(partnerref);
             }
             catch (Exception e)
             {
