@@ -114,6 +114,16 @@ namespace Talberex.Int.Tests
             Assert.Equal("102", VAIndonesia.createBNIVA("Other Holder", testPhone, testPhone).status);
         }
 
+        [Fact]
+        public void CreateBniVaClosePaymentBillsTheWholeAmount()
+        {
+            eCollResponse reply = VAIndonesia.createBNIVAClosePayment("Close Payment", NewPhone(), 20000001);
+
+            Assert.Equal("000", reply.status);
+            string trxId = (string)JObject.Parse(Secure.BNIECollDecrypt(reply.data, KeyModel.BNI_ECOLLECTION_CLIENT_ID, KeyModel.BNI_ECOLLECTION_KEY))["trx_id"];
+            Assert.Equal("20000001", Inquiry(trxId).trx_amount);
+        }
+
         // ---- S5: BRI test transfer ----
 
         [Fact]

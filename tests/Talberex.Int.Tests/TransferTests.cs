@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Net.NetworkInformation;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Talberex.Int.Model;
+using Talberex.Int.Model.Disburse.BRI.AccountValidation;
+using Talberex.Int.Model.Disburse.BRI.TransferOther;
 using Talberex.Int.Model.Disburse.MM;
 using Talberex.Int.Script.Disburse;
 using Talberex.Int.Script.Service;
@@ -332,6 +335,14 @@ namespace Talberex.Int.Tests
         }
 
         [Fact]
+        public void BRIValidationRequestHoldsAFifteenDigitAccount()
+        {
+            var req = JsonConvert.DeserializeObject<BRIValidationRequest>("{\"sourceaccount\":\"020601000000001\",\"destinationaccount\":\"020601000000002\"}");
+
+            Assert.Equal("020601000000002", (string)JToken.FromObject(req)["destinationaccount"]);
+        }
+
+        [Fact]
         public void CheckAccountFindsNoUnknownAccount()
         {
             var mm = V1<IWithdraw>("Withdraw").checkAccount(new BankAccountModel { BankCode = "bca", AccountNo = "8800000000" });
@@ -425,6 +436,32 @@ namespace Talberex.Int.Tests
         }
 
         [Fact]
+        public void PayoutsStandWhenTheirLogRowCannotBeSaved()
+        {
+            string uid = NewUser(true);
+            string mm = NewTransfer(uid, Beneficiary(uid, BCA, "8800112233", "DEWI LESTARI"), 50000, null);
+            string external = NewTransfer(uid, Beneficiary(uid, MANDIRI, "1370012345678", "HENDRA GUNAWAN"), 60000, null);
+            string bri = NewTransfer(uid, Beneficiary(uid, BRI, "020601000000002", "BUDI SANTOSO"), 70000, null);
+            string other = NewTransfer(uid, Beneficiary(uid, BCA, "8800112233", "DEWI LESTARI"), 80000, null);
+            var transfer = V1<ITransfer>("Transfer");
+
+            // while the payouts run, the log table refuses their rows
+            using (var db = Db()) db.Database.ExecuteSqlCommand("ALTER TABLE tblH_API_Log ADD CONSTRAINT payout_log_refused CHECK (Type NOT IN " +
+                "('MMI - Create Payout', 'MMI - Create Payout Ex', 'BRIAPI - Create Payout', 'BRIAPI - Create Payout Other')) NOT VALID");
+            try
+            {
+                Assert.Equal("completed", transfer.createPayout(mm)?.Status);
+                Assert.Equal("success", transfer.createPayoutExternal(external).Status);
+                Assert.Equal("success", transfer.createPayoutExternalBRI(bri).Status);
+                Assert.Equal("success", transfer.createPayoutExternalBRIOther(other).Status);
+            }
+            finally
+            {
+                using (var db = Db()) db.Database.ExecuteSqlCommand("ALTER TABLE tblH_API_Log DROP CONSTRAINT payout_log_refused");
+            }
+        }
+
+        [Fact]
         public void CreatePayoutExternalBRIMovesTheAmountToABRIAccount()
         {
             string uid = NewUser(true);
@@ -452,6 +489,18 @@ namespace Talberex.Int.Tests
             Assert.Equal(new[] { "success", "0700 - Transfer Success" }, new[] { op.Status, op.Message });
             Assert.Equal(company - 80000, BriBalance(KeyModel.BRI_API_ACCOUNT));
             Assert.Contains("\"beneficiaryAccountName\":\"DEWI LESTARI\"", Log("BRIAPI - Create Payout Other", TransferID(tid).Replace("-", "")).Request);
+        }
+
+        [Fact]
+        public void TransferOtherBankPaysAnAccountAtAnotherBank()
+        {
+            decimal company = BriBalance(KeyModel.BRI_API_ACCOUNT);
+
+            var res = BRIAPI.TransferOtherBank(new BRITransferOtherRequest { NoReferral = "TOB" + Guid.NewGuid().ToString("N").Substring(0, 16), bankCode = "014",
+                sourceAccount = KeyModel.BRI_API_ACCOUNT, beneficiaryAccount = "8800112233", beneficiaryAccountName = "DEWI LESTARI", Amount = "45000.00" });
+
+            Assert.Equal("0700", res?.responseCode);
+            Assert.Equal(company - 45000, BriBalance(KeyModel.BRI_API_ACCOUNT));
         }
 
         [Fact]
@@ -500,6 +549,17 @@ namespace Talberex.Int.Tests
         }
 
         [Fact]
+        public void CreatePayoutXenditGivesBackTheWholeAmountPaid()
+        {
+            string uid = NewUser(true);
+            string tid = NewTransfer(uid, Beneficiary(uid, BCA, "8800112233", "DEWI LESTARI"), 17000001, null);
+
+            var op = V1<ITransfer>("Transfer").createPayoutXendit(tid);
+
+            Assert.Equal(17000001m, (decimal)JToken.Parse((string)op.Data)["amount"]);
+        }
+
+        [Fact]
         public void XenditFailsAPayoutToAClosedAccountOrAnUnsupportedBank()
         {
             string uid = NewUser(true);
@@ -526,6 +586,17 @@ namespace Talberex.Int.Tests
             Assert.Equal(new[] { "success", "completed", "DEWI LESTARI" }, new[] { v1.Status, (string)JToken.Parse((string)v1.Data)["status"], (string)JToken.Parse((string)v1.Data)["beneficiary_name"] });
             Assert.Equal(new[] { "queued", "HENDRA GUNAWAN" }, new[] { withdraw.status, withdraw.beneficiary_name });
             Assert.Equal("failed", (string)Plain(v3.Data)["status"]);
+        }
+
+        [Fact]
+        public void IrisCallsLeaveNoConnectionOpen()
+        {
+            var iris = new Iris();
+            int before = StandInConnections();
+
+            for (int i = 0; i < 3; i++) iris.getPayoutDetail("IRIS-REF-0001");
+
+            Assert.True(StandInConnections() <= before);
         }
 
         // W1: withdraw to the user's own bank account, paid out through MM (v1, v2, v3)
@@ -897,6 +968,12 @@ namespace Talberex.Int.Tests
         static List<long> Banks(long country)
         {
             using (var db = Db()) return db.vw_Bank.Where(b => b.CountryID == country && b.isActive == 1).Select(b => b.BankID).OrderBy(b => b).ToList();
+        }
+
+        /// <summary>Open connections from this machine to the stand-ins.</summary>
+        static int StandInConnections()
+        {
+            return IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections().Count(c => c.RemoteEndPoint.Port == 18081 && c.State == TcpState.Established);
         }
 
         static decimal BriBalance(string account)

@@ -18,18 +18,18 @@ namespace Talberex.Int.Script.Disburse
 
         private static string credentials()
         {
-            // Basic scheme value: base64 of "username:password" in ASCII, so any non-ASCII
+            // Basic scheme value: base64 of "client id:client secret" in ASCII, so any non-ASCII
             // character in either part becomes '?'.
-            string svcCredentials = Convert.ToBase64String(ASCIIEncoding.ASCII.GetBytes(KeyModel.MM_USERNAME + ":" + KeyModel.MM_PASSWORD));
+            string svcCredentials = Convert.ToBase64String(ASCIIEncoding.ASCII.GetBytes(KeyModel.BNI_API_CLIENT_ID + ":" + KeyModel.BNI_API_CLIENT_SECRET));
             return svcCredentials;
         }
 
         public static BNITokenResponse GetToken() {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             client.BaseAddress = new Uri(KeyModel.URL_BNI_API);
-            client.Timeout.Add(new TimeSpan(0, 0, 5));
+            client.Timeout = new TimeSpan(0, 0, 5);
 
-            HttpContent bodytoken = new StringContent("grant_type=client_credentials");
+            HttpContent bodytoken = new StringContent("grant_type=client_credentials", Encoding.UTF8, "application/x-www-form-urlencoded");
 
             client.DefaultRequestHeaders.Accept.Clear();
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/x-www-form-urlencoded"));
@@ -52,14 +52,14 @@ namespace Talberex.Int.Script.Disburse
         {
             BNITokenResponse oauth = new BNITokenResponse();
             BNIBalanceResponse read = new BNIBalanceResponse();
-            BNIRequest refid = new BNIRequest();
-            BNISignatureRequest request = new BNISignatureRequest();
+            BNIRequest refid = new BNIRequest() { accountNo = acc };
+            BNISignatureRequest request = new BNISignatureRequest() { accountNo = acc };
 
             try
             {
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 client.BaseAddress = new Uri(KeyModel.URL_BNI_API);
-                client.Timeout.Add(new TimeSpan(0, 0, 5));
+                client.Timeout = new TimeSpan(0, 0, 5);
                 client.DefaultRequestHeaders.Accept.Clear();
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 

@@ -29,10 +29,10 @@ namespace Talberex.Int.Script.Disburse
         /// </summary>
         public static BRITokenResponse GetToken()
         {
-            HttpClient client1 = new HttpClient();
+            using HttpClient client1 = new HttpClient();
 
             client1.BaseAddress = new Uri(KeyModel.URL_BRI_API);
-            client1.Timeout.Add(TimeSpan.FromSeconds(5));
+            client1.Timeout = TimeSpan.FromSeconds(5);
 
             client1.DefaultRequestHeaders.Accept.Clear();
             client1.DefaultRequestHeaders.Accept
@@ -49,8 +49,8 @@ namespace Talberex.Int.Script.Disburse
 
         /// <summary>
         /// Returns the parsed response only when the HTTP status is 200 and the body's responseCode
-        /// is exactly "0200". Every other outcome returns null, including exceptions, so callers
-        /// cannot tell the causes apart.
+        /// is exactly "0700", the other-bank transfer's success. Every other outcome returns null,
+        /// including exceptions, so callers cannot tell the causes apart.
         /// </summary>
         public static BRITransferOtherResponse TransferOtherBank(BRITransferOtherRequest req)
         {
@@ -64,7 +64,7 @@ namespace Talberex.Int.Script.Disburse
             BRITransferOtherResponse d = new BRITransferOtherResponse();
             try
             {
-                HttpClient client1 = new HttpClient();
+                using HttpClient client1 = new HttpClient();
 
                 client1.BaseAddress = new Uri(KeyModel.URL_BRI_API);
                 client1.Timeout.Add(TimeSpan.FromSeconds(5));
@@ -87,7 +87,7 @@ namespace Talberex.Int.Script.Disburse
                 // "Bearer <token>" string sent in the Authorization header.
                 r = GetToken();
 
-                string path = "/v3/transfer/internal";
+                string path = "/v2/transfer/external";
 
                 string msgsig = "path=" + path + "&verb=POST&token=Bearer " + r.access_token + "&timestamp=" + timestamp + "&body=" + JsonConvert.SerializeObject(req);
 
@@ -121,14 +121,21 @@ namespace Talberex.Int.Script.Disburse
                         log.ResponseDate = DateTime.Now;
                      
                         db.tblH_API_Log.Add(log);
-                        db.SaveChanges();
+                        try
+                        {
+                            db.SaveChanges();
+                        }
+                        catch (Exception)
+                        {
+                            // A log row that cannot be saved does not undo a transfer that went through.
+                        }
 
                         //successful
                         d = JsonConvert.DeserializeObject<BRITransferOtherResponse>(responseread);
 
                         // If the body has no responseCode, this throws and ends in the catch,
                         // which returns null.
-                        if (d.responseCode.Equals("0200"))
+                        if (d.responseCode.Equals("0700"))
                         {
                             return d;
                         }
@@ -168,7 +175,7 @@ namespace Talberex.Int.Script.Disburse
             BRITransferResponse d = new BRITransferResponse();
             try
             {
-                HttpClient client1 = new HttpClient();
+                using HttpClient client1 = new HttpClient();
 
                 client1.BaseAddress = new Uri(KeyModel.URL_BRI_API);
                 client1.Timeout.Add(TimeSpan.FromSeconds(5));
@@ -251,7 +258,7 @@ namespace Talberex.Int.Script.Disburse
             BRITransferResponse d = new BRITransferResponse();
             try
             {
-                HttpClient client1 = new HttpClient();
+                using HttpClient client1 = new HttpClient();
 
                 client1.BaseAddress = new Uri(KeyModel.URL_BRI_API);
                 client1.Timeout.Add(TimeSpan.FromSeconds(5));
@@ -304,7 +311,14 @@ namespace Talberex.Int.Script.Disburse
                         // parsing then fails. In that case the catch adds the same log entity a
                         // second time.
                         db.tblH_API_Log.Add(log);
-                        db.SaveChanges();
+                        try
+                        {
+                            db.SaveChanges();
+                        }
+                        catch (Exception)
+                        {
+                            // A log row that cannot be saved does not undo a transfer that went through.
+                        }
 
                         //successful
                         d = JsonConvert.DeserializeObject<BRITransferResponse>(result);
@@ -364,7 +378,7 @@ namespace Talberex.Int.Script.Disburse
             BRITransferOtherResponse d = new BRITransferOtherResponse();
             try
             {
-                HttpClient client1 = new HttpClient();
+                using HttpClient client1 = new HttpClient();
 
                 client1.BaseAddress = new Uri(KeyModel.URL_BRI_API);
                 client1.Timeout.Add(TimeSpan.FromSeconds(5));
@@ -414,7 +428,14 @@ namespace Talberex.Int.Script.Disburse
                         log.ResponseDate = DateTime.Now;
 
                         db.tblH_API_Log.Add(log);
-                        db.SaveChanges();
+                        try
+                        {
+                            db.SaveChanges();
+                        }
+                        catch (Exception)
+                        {
+                            // A log row that cannot be saved does not undo a transfer that went through.
+                        }
 
                         //successful
                         d = JsonConvert.DeserializeObject<BRITransferOtherResponse>(result);
@@ -471,10 +492,10 @@ namespace Talberex.Int.Script.Disburse
             BRIBalanceResponse bal = new BRIBalanceResponse();
             try
             {
-                    HttpClient client1 = new HttpClient();
+                    using HttpClient client1 = new HttpClient();
 
                     client1.BaseAddress = new Uri(KeyModel.URL_BRI_API);
-                    client1.Timeout.Add(TimeSpan.FromSeconds(5));
+                    client1.Timeout = TimeSpan.FromSeconds(5);
 
                     // Add an Accept header for JSON format.
                     client1.DefaultRequestHeaders.Accept.Clear();
@@ -522,10 +543,10 @@ namespace Talberex.Int.Script.Disburse
             BRIValidationResponse bal = new BRIValidationResponse();
             try
             {
-                HttpClient client1 = new HttpClient();
+                using HttpClient client1 = new HttpClient();
 
                 client1.BaseAddress = new Uri(KeyModel.URL_BRI_API);
-                client1.Timeout.Add(TimeSpan.FromSeconds(5));
+                client1.Timeout = TimeSpan.FromSeconds(5);
 
                 // Add an Accept header for JSON format.
                 client1.DefaultRequestHeaders.Accept.Clear();
@@ -594,10 +615,10 @@ namespace Talberex.Int.Script.Disburse
 
             try
             {
-                HttpClient client1 = new HttpClient();
+                using HttpClient client1 = new HttpClient();
 
                 client1.BaseAddress = new Uri(KeyModel.URL_BRI_API);
-                client1.Timeout.Add(TimeSpan.FromSeconds(5));
+                client1.Timeout = TimeSpan.FromSeconds(5);
 
                 // Add an Accept header for JSON format.
                 client1.DefaultRequestHeaders.Accept.Clear();

@@ -20,7 +20,7 @@ namespace Talberex.Int.Script.Disburse
         private static void GetBaseAddress(string role)
         {
             client.BaseAddress = new Uri(KeyModel.URL_IRIS);
-            client.Timeout.Add(new TimeSpan(0, 0, 5));
+            client.Timeout = new TimeSpan(0, 0, 5);
             client.DefaultRequestHeaders.Accept.Clear();
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             if (role.Equals("cre"))
@@ -43,12 +43,12 @@ namespace Talberex.Int.Script.Disburse
         /// </summary>
         public BankAccountModel validateBankAccount(string bank, string acc)
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             IrisBankAccountModel result = new IrisBankAccountModel();
             BankAccountModel bankAccountModel = new BankAccountModel();
             try
             {
-                client.Timeout.Add(new TimeSpan(0, 0, 5));
+                client.Timeout = new TimeSpan(0, 0, 5);
                 client.DefaultRequestHeaders.Accept.Clear();
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 client.DefaultRequestHeaders.Add("Authorization", "Basic " + Secure.Base64Encode(KeyModel.KEY_IRIS_CREATOR + ":"));
@@ -94,11 +94,11 @@ namespace Talberex.Int.Script.Disburse
         /// </summary>
         public BeneficiaryBankModel getListBank()
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             BeneficiaryBankModel result = new BeneficiaryBankModel();
             try
             {
-                client.Timeout.Add(new TimeSpan(0, 0, 5));
+                client.Timeout = new TimeSpan(0, 0, 5);
                 client.DefaultRequestHeaders.Accept.Clear();
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 client.DefaultRequestHeaders.Add("Authorization", "Basic " + Secure.Base64Encode(KeyModel.KEY_IRIS_CREATOR + ":"));
@@ -123,11 +123,11 @@ namespace Talberex.Int.Script.Disburse
         /// </summary>
         public BalanceModel getBalance()
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             BalanceModel result = new BalanceModel();
             try
             {
-                client.Timeout.Add(new TimeSpan(0, 0, 5));
+                client.Timeout = new TimeSpan(0, 0, 5);
                 client.DefaultRequestHeaders.Accept.Clear();
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 client.DefaultRequestHeaders.Add("Authorization", "Basic " + Secure.Base64Encode(KeyModel.KEY_IRIS_CREATOR + ":"));
@@ -148,11 +148,11 @@ namespace Talberex.Int.Script.Disburse
 
         public GetPayoutResponseModel getPayoutDetail(string ref_id)
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             GetPayoutResponseModel result = new GetPayoutResponseModel();
             try
             {
-                client.Timeout.Add(new TimeSpan(0, 0, 5));
+                client.Timeout = new TimeSpan(0, 0, 5);
                 client.DefaultRequestHeaders.Accept.Clear();
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 client.DefaultRequestHeaders.Add("Authorization", "Basic " + Secure.Base64Encode(KeyModel.KEY_IRIS_CREATOR + ":"));

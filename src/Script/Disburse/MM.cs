@@ -124,9 +124,16 @@ namespace Talberex.Int.Script.Disburse
                 tblH_API_Log.Response = JsonConvert.SerializeObject(outputModel);
                 tblH_API_Log.ResponseDate = DateTime.Now;
                 // The log row is written only after the call returns or throws. Both paths save
-                // it, so every payout attempt leaves one row.
+                // it, so every payout attempt leaves one row unless the save itself fails.
                 CON.tblH_API_Log.Add(tblH_API_Log);
-                CON.SaveChanges();
+                try
+                {
+                    CON.SaveChanges();
+                }
+                catch (Exception)
+                {
+                    // A log row that cannot be saved does not undo a payout that went through.
+                }
 
                 return payoutResponseModel;
             }
@@ -189,7 +196,14 @@ namespace Talberex.Int.Script.Disburse
                 tblH_API_Log.Response = JsonConvert.SerializeObject(outputModel);
                 tblH_API_Log.ResponseDate = DateTime.Now;
                 CON.tblH_API_Log.Add(tblH_API_Log);
-                CON.SaveChanges();
+                try
+                {
+                    CON.SaveChanges();
+                }
+                catch (Exception)
+                {
+                    // A log row that cannot be saved does not undo a payout that went through.
+                }
             }
             catch (Exception ex)
             {

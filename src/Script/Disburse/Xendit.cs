@@ -21,7 +21,7 @@ namespace Talberex.Int.Script.Disburse
         /// </summary>
         public static DoDisbursementResponseModel doDisbursement(DoDisbursementRequestModel req)
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             client.DefaultRequestHeaders.Add("Authorization", "Basic " + Secure.Base64Encode(KeyModel.XENDIT_SECRET_KEY + ":"));
             client.DefaultRequestHeaders.Add("X-IDEMPOTENCY-KEY", req.external_id);
@@ -39,7 +39,7 @@ namespace Talberex.Int.Script.Disburse
             {
                 status = "FAILED",
                 external_id = req.external_id,
-                amount = (float)req.amount,
+                amount = req.amount,
                 bank_code = req.bank_code,
                 account_holder_name = req.account_holder_name,
                 failure_code = error.error_code,

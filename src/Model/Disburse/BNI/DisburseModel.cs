@@ -1,8 +1,8 @@
 namespace Talberex.Int.Model.Disburse.BNI
 {
     /// <summary>
-    /// clientId and accountNo are copied from KeyModel when the object is built; only the signature
-    /// is set per request.
+    /// clientId and accountNo are copied from KeyModel when the object is built; the signature, and
+    /// for a balance call the account, are set per request.
     /// </summary>
     public class BNISignatureRequest
     {

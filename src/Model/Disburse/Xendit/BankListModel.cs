@@ -25,15 +25,14 @@ namespace Talberex.Int.Model.Disburse.Xendit
     }
 
     /// <summary>
-    /// Payout result; amount is read back as a float, so precision differs from the double in the
-    /// request.
+    /// Payout result; amount is read back as a double, the same as in the request.
     /// </summary>
     public class DoDisbursementResponseModel
     {
         public string status { get; set; }
         public string user_id { get; set; }
         public string external_id { get; set; }
-        public float amount { get; set; }
+        public double amount { get; set; }
         public string bank_code { get; set; }
         public string account_holder_name { get; set; }
         public string disbursement_description { get; set; }
@@ -49,7 +48,7 @@ namespace Talberex.Int.Model.Disburse.Xendit
         public string status { get; set; }
         public string user_id { get; set; }
         public string external_id { get; set; }
-        public float amount { get; set; }
+        public double amount { get; set; }
         public string bank_code { get; set; }
         public string account_holder_name { get; set; }
         public string disbursement_description { get; set; }

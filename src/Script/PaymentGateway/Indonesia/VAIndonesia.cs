@@ -215,7 +215,7 @@ namespace Talberex.Int.Script.PaymentGateway.Indonesia
         /// Closed billing for a fixed amount that expires after one day, using an account numbered
         /// from the transaction table row count.
         /// </summary>
-        public static eCollResponse createBNIVAClosePayment(string name, string phone, float amount)
+        public static eCollResponse createBNIVAClosePayment(string name, string phone, double amount)
         {
             var db = new TalberexEntities(KeyModel.DB_CONNECTION_STRING);
 
@@ -226,7 +226,7 @@ namespace Talberex.Int.Script.PaymentGateway.Indonesia
 
             ePoto.billing_type = "c";
             ePoto.customer_phone = phone;
-            // float.ToString uses the current culture, so the decimal separator depends on the
+            // double.ToString uses the current culture, so the decimal separator depends on the
             // server locale.
             ePoto.trx_amount = amount.ToString();
             // The account is the row count plus one, zero-padded to 12 digits; with 41 rows it

@@ -1,11 +1,11 @@
 namespace Talberex.Int.Model.Disburse.BRI.AccountValidation {
 	/// <summary>
-	/// Account numbers are held as int, so any value above int.MaxValue (2147483647) cannot be
-	/// represented.
+	/// Account numbers are held as strings, as in the other BRI requests, so every digit and
+	/// leading zero is kept.
 	/// </summary>
 	public class BRIValidationRequest {
-		public int sourceaccount { get; set; }
-		public int destinationaccount { get; set; }
+		public string sourceaccount { get; set; }
+		public string destinationaccount { get; set; }
 	}
 
 	/// <summary>
