@@ -115,13 +115,19 @@ namespace Talberex.Int.Tests
         }
 
         [Fact]
-        public void CreateBniVaClosePaymentBillsTheWholeAmount()
+        public void CreateBniVaClosePaymentBillsTheWholeAmountOnANewAccountEachTime()
         {
-            eCollResponse reply = VAIndonesia.createBNIVAClosePayment("Close Payment", NewPhone(), 20000001);
+            var accounts = new[] { 20000001, 150000 }.Select(amount =>
+            {
+                eCollResponse reply = VAIndonesia.createBNIVAClosePayment("Close Payment", NewPhone(), amount);
 
-            Assert.Equal("000", reply.status);
-            string trxId = (string)JObject.Parse(Secure.BNIECollDecrypt(reply.data, KeyModel.BNI_ECOLLECTION_CLIENT_ID, KeyModel.BNI_ECOLLECTION_KEY))["trx_id"];
-            Assert.Equal("20000001", Inquiry(trxId).trx_amount);
+                Assert.Equal("000", reply.status);
+                var created = JObject.Parse(Secure.BNIECollDecrypt(reply.data, KeyModel.BNI_ECOLLECTION_CLIENT_ID, KeyModel.BNI_ECOLLECTION_KEY));
+                Assert.Equal(amount.ToString(), Inquiry((string)created["trx_id"]).trx_amount);
+                return (string)created["virtual_account"];
+            }).ToList();
+
+            Assert.NotEqual(accounts[0], accounts[1]);
         }
 
         // ---- S5: BRI test transfer ----
