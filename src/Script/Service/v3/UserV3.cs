@@ -194,9 +194,9 @@ namespace Talberex.Int.Script.Service.v3
 
             try
             {
-                var userCount = db.tblT_User_OTP.Where(p => p.UserID == userid && DbFunctions.TruncateTime(p.DateCreated.Value) == DbFunctions.TruncateTime(DateTime.Today)).Count();
+                var sentToday = db.tblT_User_OTP.Where(p => p.UserID == userid && DbFunctions.TruncateTime(p.DateCreated.Value) == DbFunctions.TruncateTime(DateTime.Today)).Count();
                 
-                if(userCount < 3)
+                if(sentToday < 3)
                 {
                     int num = secureRandom(1000000);
                     string strnum = num.ToString("000000");
@@ -212,28 +212,28 @@ namespace Talberex.Int.Script.Service.v3
                         SMSGateway.SMSGateway.senOTPMY(phone, strnum);
                     }
 
-                    tblT_User_OTP j = new tblT_User_OTP();
-                    j.ID = Guid.NewGuid().ToString();
-                    j.UserID = userid;
-                    j.Code = strnum;
-                    j.DateCreated = DateTime.Now;
-                    j.Request = request.ToUpper();
-                    j.DateExpired = j.DateCreated.Value.AddMinutes(30);
-                    j.isVerify = 0;
+                    tblT_User_OTP otpRow = new tblT_User_OTP();
+                    otpRow.ID = Guid.NewGuid().ToString();
+                    otpRow.UserID = userid;
+                    otpRow.Code = strnum;
+                    otpRow.DateCreated = DateTime.Now;
+                    otpRow.Request = request.ToUpper();
+                    otpRow.DateExpired = otpRow.DateCreated.Value.AddMinutes(30);
+                    otpRow.isVerify = 0;
 
-                    db.tblT_User_OTP.Add(j);
+                    db.tblT_User_OTP.Add(otpRow);
                     db.SaveChanges();
 
-                    OTPModel o = new OTPModel();
-                    o.OTP = (cid == 133 || cid == 103) ? null : strnum;
-                    o.Session = j.ID;
-                    o.UserID = userid;
-                    o.DateCreated = j.DateCreated.Value;
-                    o.DateExpired = j.DateExpired.Value;
-                    o.Phone = phone;
+                    OTPModel otpSession = new OTPModel();
+                    otpSession.OTP = (cid == 133 || cid == 103) ? null : strnum;
+                    otpSession.Session = otpRow.ID;
+                    otpSession.UserID = userid;
+                    otpSession.DateCreated = otpRow.DateCreated.Value;
+                    otpSession.DateExpired = otpRow.DateExpired.Value;
+                    otpSession.Phone = phone;
 
                     op.Status = "success";
-                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(o, Newtonsoft.Json.Formatting.None));
+                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(otpSession, Newtonsoft.Json.Formatting.None));
                     op.Message = "Success create OTP";
                 }
                 else
@@ -400,9 +400,9 @@ namespace Talberex.Int.Script.Service.v3
                 vw_User ul = JsonConvert.DeserializeObject<vw_User>(ss);
                 string phone = formatPhone(ul.CallingCode, ul.Phone);
 
-                vw_User ur = db.vw_User.Where(p => p.Phone == phone).FirstOrDefault();
+                vw_User user = db.vw_User.Where(p => p.Phone == phone).FirstOrDefault();
 
-                if (ur != null)
+                if (user != null)
                 {
                     tblH_User_Login hl = decodeUserLogin(ul.Hash);
                     hl.ID = Guid.NewGuid().ToString();
@@ -418,13 +418,13 @@ namespace Talberex.Int.Script.Service.v3
                     }
 
                     hl.Code = strnum;
-                    hl.UserID = ur.UserID;
+                    hl.UserID = user.UserID;
                     if (hl.DeviceType == "Android (Virtual Device)")
                     {
                         hl.Code = "Fraud Login Detected";
                         db.tblH_User_Login.Add(hl);
                         db.SaveChanges();
-                        if (ur.isBanned == 1)
+                        if (user.isBanned == 1)
                         {
                             op.Message = "Akun Anda di nonaktifkan sementara. Silahkan hubungi Talberex Support";
                             op.Data = null;
@@ -438,7 +438,7 @@ namespace Talberex.Int.Script.Service.v3
                         return op;
                     }
 
-                    if (ur.isBanned == 1)
+                    if (user.isBanned == 1)
                     {
                         op.Message = "Akun Anda di nonaktifkan sementara. Silahkan hubungi Talberex Support";
                         op.Data = null;
@@ -446,9 +446,9 @@ namespace Talberex.Int.Script.Service.v3
                         return op;
                     }
 
-                    if(ur.isVerified == 0)
+                    if(user.isVerified == 0)
                     {
-                        var otp = getOTP(ur.CountryID.Value, ur.UserID, ur.Phone, "REGISTER");
+                        var otp = getOTP(user.CountryID.Value, user.UserID, user.Phone, "REGISTER");
                         op.Message = "Please verify your phone number first.";
                         op.Data = otp.Data;
                         op.Status = "verify";
@@ -490,17 +490,17 @@ namespace Talberex.Int.Script.Service.v3
                 ss = Secure.DecryptAPP(ss);
 
                 tblH_User_Login tul = JsonConvert.DeserializeObject<tblH_User_Login>(ss);
-                tblH_User_Login use = db.tblH_User_Login.Where(p => p.ID == tul.ID).FirstOrDefault();
-                if (use == null) { op.Status = "failed"; op.Message = "Sesi OTP Anda tidak ditemukan"; op.Data = null; return op; }
+                tblH_User_Login session = db.tblH_User_Login.Where(p => p.ID == tul.ID).FirstOrDefault();
+                if (session == null) { op.Status = "failed"; op.Message = "Sesi OTP Anda tidak ditemukan"; op.Data = null; return op; }
 
 
                 tblH_User_Login hs = decodeUserLogin(tul.Hash);
                 hs.ID = Guid.NewGuid().ToString();
                 hs.DateCreated = DateTime.Now;
-                hs.UserID = use.UserID;
+                hs.UserID = session.UserID;
                 hs.Code = "verify";
-                hs.Param1 = use.ID;
-                vw_User us = db.vw_User.Where(p => p.UserID == use.UserID).FirstOrDefault();
+                hs.Param1 = session.ID;
+                vw_User us = db.vw_User.Where(p => p.UserID == session.UserID).FirstOrDefault();
                 if (hs.DeviceType == "Android (Virtual Device)")
                 {
                     hs.Param2 = "Fraud Verify Login Detected";
@@ -530,10 +530,10 @@ namespace Talberex.Int.Script.Service.v3
                     return op;
                 }
                 
-                if (use.DateExpired < DateTime.Now) { op.Status = "failed"; op.Message = "Sesi OTP sudah kadaluarsa, silahkan request OTP lagi"; op.Data = null; return op; }
-                if (use.isVerify == 1) { op.Message = "Already verified"; op.Data = null; op.Status = "failed"; return op; }
-                if (db.tblH_User_Login.Where(p => p.Param1 == use.ID && p.Code == "verify").Count() > 5) { op.Status = "failed"; op.Message = "Terlalu banyak percobaan OTP, silahkan request OTP lagi"; op.Data = null; return op; }
-                if (use.Code != tul.Code) { op.Status = "failed"; op.Message = "Kode OTP yang Anda masukkan salah"; op.Data = null; return op; }
+                if (session.DateExpired < DateTime.Now) { op.Status = "failed"; op.Message = "Sesi OTP sudah kadaluarsa, silahkan request OTP lagi"; op.Data = null; return op; }
+                if (session.isVerify == 1) { op.Message = "Already verified"; op.Data = null; op.Status = "failed"; return op; }
+                if (db.tblH_User_Login.Where(p => p.Param1 == session.ID && p.Code == "verify").Count() > 5) { op.Status = "failed"; op.Message = "Terlalu banyak percobaan OTP, silahkan request OTP lagi"; op.Data = null; return op; }
+                if (session.Code != tul.Code) { op.Status = "failed"; op.Message = "Kode OTP yang Anda masukkan salah"; op.Data = null; return op; }
 
 
                 tblM_User_Device tmud = new tblM_User_Device();
@@ -549,7 +549,7 @@ namespace Talberex.Int.Script.Service.v3
                 tmud.AdvertiserID = hs.AdvertiserID;
                 db.tblM_User_Device.Add(tmud);
 
-                use.isVerify = 1;
+                session.isVerify = 1;
                 db.SaveChanges();
                 us.Password = Secure.DBtoAPP(us.Password);
 
@@ -576,24 +576,24 @@ namespace Talberex.Int.Script.Service.v3
                 ss = Secure.DecryptAPP(ss);
 
                 tblH_User_Register ur = JsonConvert.DeserializeObject<tblH_User_Register>(ss);
-                tblH_User_Register u = db.tblH_User_Register.Where(p => p.ID == ur.ID).FirstOrDefault();
+                tblH_User_Register session = db.tblH_User_Register.Where(p => p.ID == ur.ID).FirstOrDefault();
 
-                if (u != null)
+                if (session != null)
                 {
                     tblH_User_Register hr = decodeUserRegister(ur.Hash);
                     hr.ID = Guid.NewGuid().ToString();
                     hr.DateCreated = DateTime.Now;
-                    hr.UserID = u.UserID;
+                    hr.UserID = session.UserID;
                     hr.Code = "verify";
-                    hr.Param1 = u.ID;
-                    tblM_User t = db.tblM_User.Where(p => p.UserID == u.UserID).FirstOrDefault();
+                    hr.Param1 = session.ID;
+                    tblM_User user = db.tblM_User.Where(p => p.UserID == session.UserID).FirstOrDefault();
 
                     if (hr.DeviceType == "Android (Virtual Device)")
                     {
                         hr.Param2 = "Fraud Verify Register Detected";
                         db.tblH_User_Register.Add(hr);
                         db.SaveChanges();
-                        if (t.isBanned == 1)
+                        if (user.isBanned == 1)
                         {
                             op.Message = "Akun Anda di nonaktifkan sementara. Silahkan hubungi Talberex Support";
                             op.Data = null;
@@ -610,7 +610,7 @@ namespace Talberex.Int.Script.Service.v3
                     db.tblH_User_Register.Add(hr);
                     db.SaveChanges();
 
-                    if (t.isBanned == 1)
+                    if (user.isBanned == 1)
                     {
                         op.Message = "Akun Anda di nonaktifkan sementara. Silahkan hubungi Talberex Support";
                         op.Data = null;
@@ -618,40 +618,40 @@ namespace Talberex.Int.Script.Service.v3
                         return op;
                     }
 
-                    if (u.DateExpired < DateTime.Now) { op.Status = "failed"; op.Message = "Sesi OTP sudah kadaluarsa, silahkan request OTP lagi"; op.Data = null; return op; }
-                    if (u.isVerify == 1) { op.Message = "Already verified"; op.Data = null; op.Status = "failed"; return op; }
-                    if (u.Code != ur.Code) { op.Status = "failed"; op.Message = "Kode OTP yang Anda masukkan salah"; op.Data = null; return op; }
+                    if (session.DateExpired < DateTime.Now) { op.Status = "failed"; op.Message = "Sesi OTP sudah kadaluarsa, silahkan request OTP lagi"; op.Data = null; return op; }
+                    if (session.isVerify == 1) { op.Message = "Already verified"; op.Data = null; op.Status = "failed"; return op; }
+                    if (session.Code != ur.Code) { op.Status = "failed"; op.Message = "Kode OTP yang Anda masukkan salah"; op.Data = null; return op; }
 
-                    u.isVerify = 1;
+                    session.isVerify = 1;
 
-                    t.isActive = 1;
-                    t.DateActivated = DateTime.Now;
-                    t.isVerified = 1;
-                    t.DateVerified = t.DateActivated.Value;
+                    user.isActive = 1;
+                    user.DateActivated = DateTime.Now;
+                    user.isVerified = 1;
+                    user.DateVerified = user.DateActivated.Value;
 
-                    tblM_User_Balance ts = new tblM_User_Balance();
-                    ts.UserID = t.UserID;
+                    tblM_User_Balance balance = new tblM_User_Balance();
+                    balance.UserID = user.UserID;
 
-                    ts.Balance = Secure.EncryptDB("0");
-                    ts.BalanceHold = Secure.EncryptDB("0");
+                    balance.Balance = Secure.EncryptDB("0");
+                    balance.BalanceHold = Secure.EncryptDB("0");
 
-                    ts.DateModified = DateTime.Now;
-                    ts.DateExpired = DateTime.Now.AddYears(5);
-                    db.tblM_User_Balance.Add(ts);
+                    balance.DateModified = DateTime.Now;
+                    balance.DateExpired = DateTime.Now.AddYears(5);
+                    db.tblM_User_Balance.Add(balance);
 
-                    Model.PaymentGateway.Indonesia.BNI.eCollResponse et = VAIndonesia.createBNIVA(t.Name, t.Phone, t.UserID);
+                    Model.PaymentGateway.Indonesia.BNI.eCollResponse et = VAIndonesia.createBNIVA(user.Name, user.Phone, user.UserID);
                     if (et != null)
                     {
 
                         Model.PaymentGateway.Indonesia.BNI.CreateInvoice.eCollCreateResponse en = JsonConvert.DeserializeObject<Model.PaymentGateway.Indonesia.BNI.CreateInvoice.eCollCreateResponse>(Secure.BNIECollDecrypt(et.data, KeyModel.BNI_ECOLLECTION_CLIENT_ID, KeyModel.BNI_ECOLLECTION_KEY));
                         tblM_User_VA tuv = new tblM_User_VA();
-                        tuv.UserID = t.UserID;
+                        tuv.UserID = user.UserID;
                         tuv.isActive = 1;
                         tuv.PaymentMethodID = db.tblM_Payment_Method.Where(p => p.Name.ToUpper() == "BNI VIRTUAL ACCOUNT").Select(p => p.PaymentMethodID).FirstOrDefault();
 
                         tuv.VAID = Guid.NewGuid().ToString();
                         tuv.VANumber = en.virtual_account;
-                        tuv.VAAccountHolder = t.Name;
+                        tuv.VAAccountHolder = user.Name;
                         tuv.DateCreated = DateTime.Now;
                         tuv.DateModified = tuv.DateCreated;
                         db.tblM_User_VA.Add(tuv);
@@ -660,7 +660,7 @@ namespace Talberex.Int.Script.Service.v3
 
 
                     tblM_User_Device tmud = new tblM_User_Device();
-                    tmud.UserID = t.UserID;
+                    tmud.UserID = user.UserID;
                     tmud.DeviceID = hr.Param3;
                     tmud.DeviceType = hr.DeviceType;
                     tmud.DeviceName = hr.DeviceName;
@@ -674,11 +674,11 @@ namespace Talberex.Int.Script.Service.v3
 
                     db.SaveChanges();
 
-                    vw_User vu = db.vw_User.Where(p => p.UserID == t.UserID).FirstOrDefault();
+                    vw_User vu = db.vw_User.Where(p => p.UserID == user.UserID).FirstOrDefault();
 
-                    vu.Password = Secure.DBtoAPP(t.Password);
+                    vu.Password = Secure.DBtoAPP(user.Password);
 
-                    ts.Balance = Secure.DBtoAPP(ts.Balance);
+                    balance.Balance = Secure.DBtoAPP(balance.Balance);
 
                     op.Message = "Success verify";
                     op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(vu, Newtonsoft.Json.Formatting.None));
@@ -741,12 +741,12 @@ namespace Talberex.Int.Script.Service.v3
                 if (ss == null || ss == "") { op.Status = "failed"; op.Message = "General error"; op.Data = null; return op; }
                 string uid = Secure.DecryptAPP(ss);
 
-                tblM_User_Balance t = db.tblM_User_Balance.Where(p => p.UserID == uid).FirstOrDefault();
-                if (t != null)
+                tblM_User_Balance balance = db.tblM_User_Balance.Where(p => p.UserID == uid).FirstOrDefault();
+                if (balance != null)
                 {
-                    t.Balance = Secure.DBtoAPP(t.Balance);
+                    balance.Balance = Secure.DBtoAPP(balance.Balance);
                     op.Message = "Success get balance";
-                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(t, Newtonsoft.Json.Formatting.None));
+                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(balance, Newtonsoft.Json.Formatting.None));
                     op.Status = "success";
                 }
                 else
@@ -795,17 +795,17 @@ namespace Talberex.Int.Script.Service.v3
                 if (ss == null || ss == "") { op.Status = "failed"; op.Message = "General error"; op.Data = null; return op; }
                 ss = Secure.DecryptAPP(ss);
                 PasswordForgotModel ur = JsonConvert.DeserializeObject<PasswordForgotModel>(ss);
-                tblT_User_OTP use = db.tblT_User_OTP.Where(p => p.UserID == ur.UserID && p.ID == ur.Session && p.Code == ur.OTP && p.Request == "FORGOT PASSWORD" && p.isVerify != 1).FirstOrDefault();
-                if (use != null)
+                tblT_User_OTP otp = db.tblT_User_OTP.Where(p => p.UserID == ur.UserID && p.ID == ur.Session && p.Code == ur.OTP && p.Request == "FORGOT PASSWORD" && p.isVerify != 1).FirstOrDefault();
+                if (otp != null)
                 {
-                    if(use.DateExpired < System.DateTime.Now)
+                    if(otp.DateExpired < System.DateTime.Now)
                     {
                         op.Message = "Your OTP is expired. Please request new OTP";
                         op.Status = "failed";
                     }
                     else
                     {
-                        use.isVerify = 1;
+                        otp.isVerify = 1;
                         tblM_User u = db.tblM_User.Where(p => p.UserID == ur.UserID).FirstOrDefault();
                         u.Password = Secure.APPtoDB(ur.Password);
                         db.SaveChanges();
@@ -837,12 +837,12 @@ namespace Talberex.Int.Script.Service.v3
                 string ssn = Secure.DecryptAPP(ss);
 
                 tblM_User u = JsonConvert.DeserializeObject<tblM_User>(ssn);
-                tblM_User_KYC d = db.tblM_User_KYC.Where(p => p.UserID == u.UserID).OrderByDescending(x => x.DateRegistered).Take(1).ToList().FirstOrDefault();
-                if (d != null)
+                tblM_User_KYC kyc = db.tblM_User_KYC.Where(p => p.UserID == u.UserID).OrderByDescending(x => x.DateRegistered).Take(1).ToList().FirstOrDefault();
+                if (kyc != null)
                 {
-                    if (d.isApproved == 0 && d.isRejected == 0) { op.Data = Secure.EncryptAPP("on review"); }
-                    else if (d.isApproved == 0 && d.isRejected == 1) { op.Data = Secure.EncryptAPP("rejected"); }
-                    else if (d.isApproved == 1 && d.isRejected == 0)
+                    if (kyc.isApproved == 0 && kyc.isRejected == 0) { op.Data = Secure.EncryptAPP("on review"); }
+                    else if (kyc.isApproved == 0 && kyc.isRejected == 1) { op.Data = Secure.EncryptAPP("rejected"); }
+                    else if (kyc.isApproved == 1 && kyc.isRejected == 0)
                     {
                         op.Data = Secure.EncryptAPP("verified");
                     }
@@ -879,16 +879,16 @@ namespace Talberex.Int.Script.Service.v3
                 string ss = Secure.DecryptAPP(uid);
 
                 tblM_User u = JsonConvert.DeserializeObject<tblM_User>(ss);
-                tblM_User_KYC d = db.tblM_User_KYC.Where(p => p.UserID == u.UserID).OrderByDescending(x => x.DateRegistered).Take(1).ToList().FirstOrDefault();
-                if (d != null)
+                tblM_User_KYC kyc = db.tblM_User_KYC.Where(p => p.UserID == u.UserID).OrderByDescending(x => x.DateRegistered).Take(1).ToList().FirstOrDefault();
+                if (kyc != null)
                 {
-                    if (d.isApproved == 0 && d.isRejected == 0) { d.Status = "on review"; }
-                    else if (d.isApproved == 0 && d.isRejected == 1) { d.Status = "rejected"; }
-                    else if (d.isApproved == 1 && d.isRejected == 0)
+                    if (kyc.isApproved == 0 && kyc.isRejected == 0) { kyc.Status = "on review"; }
+                    else if (kyc.isApproved == 0 && kyc.isRejected == 1) { kyc.Status = "rejected"; }
+                    else if (kyc.isApproved == 1 && kyc.isRejected == 0)
                     {
-                        d.Status = "verified";
+                        kyc.Status = "verified";
                     }
-                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(d, Newtonsoft.Json.Formatting.None));
+                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(kyc, Newtonsoft.Json.Formatting.None));
                     op.Message = "Success get user status";
                     op.Status = "success";
                 }
@@ -1134,10 +1134,10 @@ namespace Talberex.Int.Script.Service.v3
                 if (ss == null || ss == "") { op.Status = "failed"; op.Message = "General error"; op.Data = null; return op; }
                 ss = Secure.DecryptAPP(ss);
                 PhoneChangeModel ur = JsonConvert.DeserializeObject<PhoneChangeModel>(ss);
-                tblT_User_OTP use = db.tblT_User_OTP.Where(p => p.UserID == ur.UserID && p.ID == ur.Session && p.Code == ur.OTP && p.Request == "CHANGE PHONE" && p.isVerify != 1).FirstOrDefault();
-                if (use != null)
+                tblT_User_OTP otp = db.tblT_User_OTP.Where(p => p.UserID == ur.UserID && p.ID == ur.Session && p.Code == ur.OTP && p.Request == "CHANGE PHONE" && p.isVerify != 1).FirstOrDefault();
+                if (otp != null)
                 {
-                    if (use.DateExpired < System.DateTime.Now)
+                    if (otp.DateExpired < System.DateTime.Now)
                     {
                         op.Message = "Your OTP is expired. Please request new OTP";
                         op.Status = "failed";
@@ -1149,7 +1149,7 @@ namespace Talberex.Int.Script.Service.v3
                     }
                     else
                     {
-                        use.isVerify = 1;
+                        otp.isVerify = 1;
                         tblM_User u = db.tblM_User.Where(p => p.UserID == ur.UserID).FirstOrDefault();
                         u.Phone = formatPhone(ur.NewCallingCode, ur.NewPhone);
                         db.SaveChanges();
