@@ -109,9 +109,9 @@ namespace Talberex.Int.Script.Service.v2
 
             try
             {
-                var c = db.tblT_User_OTP.Where(p => p.UserID == userid && DbFunctions.TruncateTime(p.DateCreated) == DbFunctions.TruncateTime(DateTime.Today)).Count();
+                var sentToday = db.tblT_User_OTP.Where(p => p.UserID == userid && DbFunctions.TruncateTime(p.DateCreated) == DbFunctions.TruncateTime(DateTime.Today)).Count();
                 
-                if (c < 3)
+                if (sentToday < 3)
                 {
                     int r = nextSecure(1000000);
 
@@ -126,30 +126,30 @@ namespace Talberex.Int.Script.Service.v2
                         SMSGateway.SMSGateway.senOTPMY(phone, otp);
                     }
 
-                    tblT_User_OTP ot = new tblT_User_OTP();
-                    ot.ID = Guid.NewGuid().ToString();
-                    ot.UserID = userid;
-                    ot.Code = otp;
-                    ot.DateCreated = DateTime.Now;
-                    ot.Request = request.ToUpper();
-                    ot.DateExpired = ot.DateCreated.Value.AddMinutes(30);
-                    ot.isVerify = 0;
+                    tblT_User_OTP otpRow = new tblT_User_OTP();
+                    otpRow.ID = Guid.NewGuid().ToString();
+                    otpRow.UserID = userid;
+                    otpRow.Code = otp;
+                    otpRow.DateCreated = DateTime.Now;
+                    otpRow.Request = request.ToUpper();
+                    otpRow.DateExpired = otpRow.DateCreated.Value.AddMinutes(30);
+                    otpRow.isVerify = 0;
 
-                    db.tblT_User_OTP.Add(ot);
+                    db.tblT_User_OTP.Add(otpRow);
 
                    
 
                     db.SaveChanges();
 
-                    OTPModel x = new OTPModel();
-                    x.Session = ot.ID;
-                    x.UserID = userid;
-                    x.DateCreated = ot.DateCreated.Value;
-                    x.DateExpired = ot.DateExpired.Value;
-                    x.Phone = phone;
+                    OTPModel otpSession = new OTPModel();
+                    otpSession.Session = otpRow.ID;
+                    otpSession.UserID = userid;
+                    otpSession.DateCreated = otpRow.DateCreated.Value;
+                    otpSession.DateExpired = otpRow.DateExpired.Value;
+                    otpSession.Phone = phone;
 
                     o.Status = "success";
-                    o.Data = JsonConvert.SerializeObject(x);
+                    o.Data = JsonConvert.SerializeObject(otpSession);
                     o.Message = "Success create OTP";
                 }
                 else
@@ -891,19 +891,19 @@ namespace Talberex.Int.Script.Service.v2
                 ss = Secure.DecryptAPP(ss);
                 string uid = ss;
 
-                var user = db.tblM_User_KYC.Where(p => p.UserID == uid).OrderByDescending(x => x.DateRegistered).Take(1).ToList().FirstOrDefault();
+                var kyc = db.tblM_User_KYC.Where(p => p.UserID == uid).OrderByDescending(x => x.DateRegistered).Take(1).ToList().FirstOrDefault();
 
-                if (user != null)
+                if (kyc != null)
                 {
-                    if (user.isApproved == 0 && user.isRejected == 0)
+                    if (kyc.isApproved == 0 && kyc.isRejected == 0)
                     {
                         op.Data = "on review";
                     }
-                    else if (user.isApproved == 0 && user.isRejected == 1)
+                    else if (kyc.isApproved == 0 && kyc.isRejected == 1)
                     {
                         op.Data = "rejected";
                     }
-                    else if (user.isApproved == 1 && user.isRejected == 0)
+                    else if (kyc.isApproved == 1 && kyc.isRejected == 0)
                     {
                         op.Data = "verified";
                     }
@@ -979,9 +979,9 @@ namespace Talberex.Int.Script.Service.v2
                 ss = Secure.DecryptAPP(ss);
                 tblM_User_Device val = JsonConvert.DeserializeObject(ss, typeof(tblM_User_Device)) as tblM_User_Device;
 
-                var ver = db.tblM_User_Device.Where(p => p.UserID == val.UserID && p.DeviceID == val.DeviceID).FirstOrDefault();
+                var device = db.tblM_User_Device.Where(p => p.UserID == val.UserID && p.DeviceID == val.DeviceID).FirstOrDefault();
 
-                if (ver == null)
+                if (device == null)
                 {
                     val.isActive = 1;
                     val.DateAdded = DateTime.Now;
