@@ -245,27 +245,27 @@ namespace Talberex.Int.Script.Service
                         smsSent = true;
                     }
 
-                    var pull = new tblT_User_OTP();
-                    pull.ID = Guid.NewGuid().ToString();
-                    pull.UserID = userid;
-                    pull.Code = OTP;
-                    pull.DateCreated = DateTime.Now;
-                    pull.Request = request.ToUpper();
-                    pull.DateExpired = pull.DateCreated.Value.AddMinutes(30);
-                    pull.isVerify = 0;
-                    db.tblT_User_OTP.Add(pull);
+                    var otpRow = new tblT_User_OTP();
+                    otpRow.ID = Guid.NewGuid().ToString();
+                    otpRow.UserID = userid;
+                    otpRow.Code = OTP;
+                    otpRow.DateCreated = DateTime.Now;
+                    otpRow.Request = request.ToUpper();
+                    otpRow.DateExpired = otpRow.DateCreated.Value.AddMinutes(30);
+                    otpRow.isVerify = 0;
+                    db.tblT_User_OTP.Add(otpRow);
                     db.SaveChanges();
 
-                    OTPModel notSentSms = new OTPModel();
-                    notSentSms.OTP = smsSent ? null : OTP;
-                    notSentSms.Session = pull.ID;
-                    notSentSms.UserID = userid;
-                    notSentSms.DateCreated = pull.DateCreated.Value;
-                    notSentSms.DateExpired = pull.DateExpired.Value;
-                    notSentSms.Phone = phone;
+                    OTPModel otpSession = new OTPModel();
+                    otpSession.OTP = smsSent ? null : OTP;
+                    otpSession.Session = otpRow.ID;
+                    otpSession.UserID = userid;
+                    otpSession.DateCreated = otpRow.DateCreated.Value;
+                    otpSession.DateExpired = otpRow.DateExpired.Value;
+                    otpSession.Phone = phone;
 
                     op.Status = "success";
-                    op.Data = JsonConvert.SerializeObject(notSentSms);
+                    op.Data = JsonConvert.SerializeObject(otpSession);
                     op.Message = "Success create OTP";
                 }
                 else
@@ -401,12 +401,12 @@ namespace Talberex.Int.Script.Service
 
                             db.SaveChanges();
 
-                            var resus = db.vw_User.Where(p => p.UserID == use.UserID).FirstOrDefault();
-                            resus.Password = Secure.DBtoAPP(pull.Password);
+                            var verifiedUser = db.vw_User.Where(p => p.UserID == use.UserID).FirstOrDefault();
+                            verifiedUser.Password = Secure.DBtoAPP(pull.Password);
                             balance.Balance = Secure.DBtoAPP(balance.Balance);
 
                             op.Message = "Success verify";
-                            op.Data = JsonConvert.SerializeObject(resus);
+                            op.Data = JsonConvert.SerializeObject(verifiedUser);
                             op.Status = "success";
                         }
                     }
@@ -754,12 +754,12 @@ namespace Talberex.Int.Script.Service
                 }
 
                 pho.Password = Secure.APPtoDB(pho.Password);
-                var p = db.tblM_User.Where(x => x.UserID == pho.UserID && x.Password == pho.Password).FirstOrDefault();
+                var user = db.tblM_User.Where(x => x.UserID == pho.UserID && x.Password == pho.Password).FirstOrDefault();
 
-                if (p != null)
+                if (user != null)
                 {
-                    var pull = getOTP(p.CountryID.Value, pho.UserID, formatPhone(pho.NewCallingCode, pho.NewPhone), "CHANGE PHONE");
-                    op.Data = pull.Data;
+                    var otpResult = getOTP(user.CountryID.Value, pho.UserID, formatPhone(pho.NewCallingCode, pho.NewPhone), "CHANGE PHONE");
+                    op.Data = otpResult.Data;
                     if (op.Data != null)
                     {
                         op.Message = "Verify your new phone number first";
@@ -767,8 +767,8 @@ namespace Talberex.Int.Script.Service
                     }
                     else
                     {
-                        op.Message = pull.Message;
-                        op.Status = pull.Status;
+                        op.Message = otpResult.Message;
+                        op.Status = otpResult.Status;
                     }
                 }
                 else
