@@ -29,12 +29,12 @@ namespace Talberex.Int.Script.Service.v3
         {
             try
             {
-                List<tblM_User_KYC_Option> r = db.tblM_User_KYC_Option.Where(p => p.isActive == Flag.ACTIVE).ToList();
+                List<tblM_User_KYC_Option> options = db.tblM_User_KYC_Option.Where(p => p.isActive == Flag.ACTIVE).ToList();
 
-                if (r.Count > 0)
+                if (options.Count > 0)
                 {
                     op.Message = "Success get KYC option list";
-                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(r, Newtonsoft.Json.Formatting.None));
+                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(options, Newtonsoft.Json.Formatting.None));
                     op.Status = Message.SUCCESS;
                 }
                 else
@@ -123,9 +123,9 @@ namespace Talberex.Int.Script.Service.v3
 
 
                 // CHECK USER
-                tblM_User U = db.tblM_User.Where(p => p.UserID == r.UserID && p.isActive == Flag.ACTIVE && p.isVerified == Flag.ACTIVE && p.isBanned == Flag.NOTACTIVE).FirstOrDefault();
+                tblM_User user = db.tblM_User.Where(p => p.UserID == r.UserID && p.isActive == Flag.ACTIVE && p.isVerified == Flag.ACTIVE && p.isBanned == Flag.NOTACTIVE).FirstOrDefault();
 
-                if (U == null)
+                if (user == null)
                 {
                     op.Message = "User is not found";
                     op.Status = Message.FAILED;
@@ -158,12 +158,12 @@ namespace Talberex.Int.Script.Service.v3
         {
             try
             {
-                List<tblM_User_KYC_Option> r = db.tblM_User_KYC_Option.Where(p => p.isActive == Flag.ACTIVE).ToList();
+                List<tblM_User_KYC_Option> options = db.tblM_User_KYC_Option.Where(p => p.isActive == Flag.ACTIVE).ToList();
 
-                if (r.Count > 0)
+                if (options.Count > 0)
                 {
                     op.Message = "Success get KYC option list";
-                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(r, Newtonsoft.Json.Formatting.None));
+                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(options, Newtonsoft.Json.Formatting.None));
                     op.Status = Message.SUCCESS;
                 }
                 else
