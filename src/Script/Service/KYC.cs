@@ -21,7 +21,7 @@ namespace Talberex.Int.Script.Service
         {
             try
             {
-                List<tblM_User_KYC_Option> list = db.tblM_User_KYC_Option.Where(p => p.isActive == 1).ToList();
+                List<tblM_User_KYC_Option> list = db.tblM_User_KYC_Option.Where(p => p.isActive == Flag.ACTIVE).ToList();
                 if (list.Count > 0)
                 {
                     op.Message = "Success get KYC option list";
@@ -82,7 +82,7 @@ namespace Talberex.Int.Script.Service
                     op.Status = "failed";
                     return op;
                 }
-                else if (db.tblM_User.Where(p => p.UserID == kyc.UserID && p.isActive == 1 && p.isVerified == 1 && p.isBanned == 0).FirstOrDefault() == null)
+                else if (db.tblM_User.Where(p => p.UserID == kyc.UserID && p.isActive == Flag.ACTIVE && p.isVerified == Flag.ACTIVE && p.isBanned == Flag.NOTACTIVE).FirstOrDefault() == null)
                 {
                     op.Message = "User is not found";
                     op.Status = "failed";
@@ -91,8 +91,8 @@ namespace Talberex.Int.Script.Service
                 else
                 {
                     kyc.ID = Guid.NewGuid().ToString();
-                    kyc.isApproved = 0;
-                    kyc.isRejected = 0;
+                    kyc.isApproved = Flag.NOTACTIVE;
+                    kyc.isRejected = Flag.NOTACTIVE;
                     kyc.DateRegistered = DateTime.Now;
                     db.tblM_User_KYC.Add(kyc);
                     db.SaveChanges();
