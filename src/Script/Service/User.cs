@@ -230,8 +230,7 @@ namespace Talberex.Int.Script.Service
             {
                 if (db.tblT_User_OTP.Where(p => p.UserID == userid && DbFunctions.TruncateTime(p.DateCreated) == DbFunctions.TruncateTime(DateTime.Today)).Count() < 3)
                 {
-                    var r = secureRandom(1000000);
-                    string OTP = r.ToString("000000");
+                    string OTP = secureRandom(1000000).ToString("000000");
                     bool smsSent = false;
 
                     if (cid == 133)
@@ -495,8 +494,7 @@ namespace Talberex.Int.Script.Service
                 var pull = db.tblM_User.Where(p => p.Phone == phone).FirstOrDefault();
                 if (pull != null)
                 {
-                    long countryID = pull.CountryID.Value;
-                    return getOTP(countryID, pull.UserID, pull.Phone, "FORGOT PASSWORD");
+                    return getOTP(pull.CountryID.Value, pull.UserID, pull.Phone, "FORGOT PASSWORD");
                 }
 
                 op.Message = "Your phone number is not found.";

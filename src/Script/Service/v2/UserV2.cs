@@ -113,9 +113,7 @@ namespace Talberex.Int.Script.Service.v2
                 
                 if (sentToday < 3)
                 {
-                    int r = nextSecure(1000000);
-
-                    string otp = r.ToString("000000");
+                    string otp = nextSecure(1000000).ToString("000000");
 
                     if(cid == 133)
                     {
@@ -206,8 +204,7 @@ namespace Talberex.Int.Script.Service.v2
                 userReg.DateCreated = DateTime.Now;
                 userReg.DateExpired = userReg.DateCreated.Value.AddMinutes(15);
 
-                int r = nextSecure(1000000);
-                string otp = r.ToString("000000");
+                string otp = nextSecure(1000000).ToString("000000");
                 userReg.Code = otp;
 
                 userReg.UserID = val.UserID;
@@ -284,8 +281,7 @@ namespace Talberex.Int.Script.Service.v2
                 userReg.DateCreated = DateTime.Now;
                 userReg.DateExpired = userReg.DateCreated.Value.AddMinutes(15);
 
-                int r = nextSecure(1000000);
-                string otp = r.ToString("000000");
+                string otp = nextSecure(1000000).ToString("000000");
                 userReg.Code = otp;
 
                 userReg.UserID = val.UserID;
@@ -357,8 +353,7 @@ namespace Talberex.Int.Script.Service.v2
                     login.DateCreated = DateTime.Now;
                     login.DateExpired = login.DateCreated.Value.AddMinutes(15);
 
-                    int r = nextSecure(1000000);
-                    string otp = r.ToString("000000");
+                    string otp = nextSecure(1000000).ToString("000000");
                     login.Code = otp;
 
                     login.UserID = u.UserID;

@@ -198,8 +198,7 @@ namespace Talberex.Int.Script.Service.v3
                 
                 if(sentToday < 3)
                 {
-                    int num = secureRandom(1000000);
-                    string strnum = num.ToString("000000");
+                    string strnum = secureRandom(1000000).ToString("000000");
 
                     if (cid == 133)
                     {
@@ -284,8 +283,7 @@ namespace Talberex.Int.Script.Service.v3
                 hr.isVerify = 0;
                 hr.DateCreated = DateTime.Now;
                 hr.DateExpired = hr.DateCreated.Value.AddMinutes(15);
-                int num = secureRandom(1000000);
-                string strnum = num.ToString("000000");
+                string strnum = secureRandom(1000000).ToString("000000");
                 hr.Code = strnum;
                 hr.UserID = ur.UserID;
 
@@ -350,8 +348,7 @@ namespace Talberex.Int.Script.Service.v3
                 hr.isVerify = 0;
                 hr.DateCreated = DateTime.Now;
                 hr.DateExpired = hr.DateCreated.Value.AddMinutes(15);
-                int num = secureRandom(1000000);
-                string strnum = num.ToString("000000");
+                string strnum = secureRandom(1000000).ToString("000000");
                 hr.Code = strnum;
                 hr.UserID = ur.UserID;
 
@@ -409,8 +406,7 @@ namespace Talberex.Int.Script.Service.v3
                     hl.isVerify = 0;
                     hl.DateCreated = DateTime.Now;
                     hl.DateExpired = hl.DateCreated.Value.AddMinutes(15);
-                    int num = secureRandom(1000000);
-                    string strnum = num.ToString("000000");
+                    string strnum = secureRandom(1000000).ToString("000000");
 
                     if (phone == KeyModel.REVIEW_PHONE)
                     {
