@@ -1,4 +1,4 @@
--- Seed rows for the balance jobs: the balance limits ("Normal" for users without an approved
+-- Seed rows for the balance services: the balance limits ("Normal" for users without an approved
 -- KYC, "Premium" with one), the "Topup" product (the history rebuild adds only top-ups; "Transfer
 -- Account", whose recipient it also credits, comes from data-transfers.sql), and two wallet users with
 -- balances, held funds and transactions of each kind: Andi (Normal, a hold to release up to the limit)

@@ -1,4 +1,4 @@
--- Seed rows for the top-up jobs: the countries a top-up comes from (Malaysia and Indonesia
+-- Seed rows for top-up: the countries a top-up comes from (Malaysia and Indonesia
 -- offered, Singapore not; Singapore has no remittance), the payment providers, the payment types by
 -- country (Virtual Account of data-users.sql for Indonesia, Bank Transfer there too; Remittance
 -- Company, Talberex Mitra, Gold Exchange and Cash Deposit Machine from Malaysia; an inactive one),

@@ -1,4 +1,4 @@
--- Seed rows for the transfer and withdrawal jobs: the banks (Code = clearing code sent to BRI
+-- Seed rows for transfers and withdrawals: the banks (Code = clearing code sent to BRI
 -- for other-bank transfers, BankCode = the short code the app, MM and the BRI branch use, Param1 = the
 -- Xendit bank code), the destination countries for bank transfers, the transfer categories, the
 -- "Transfer" and "Withdraw" products with the admin fees of the three transfer products, and two wallet
