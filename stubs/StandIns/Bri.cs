@@ -169,8 +169,7 @@ namespace Talberex.Stubs
             if (!from.registered) return Answer("0102", "Source account not registered");
             if (beneficiary == null || !Accounts.TryGetValue(beneficiary, out to)) return Answer("0103", "Beneficiary account not found");
             if (to.status != "Active") return Answer("0104", "Beneficiary account not active");
-            var reply = Answer("0100", "Inquiry Success");
-            JObject body = JObject.Parse(reply.Item2);
+            JObject body = JObject.Parse(Answer("0100", "Inquiry Success").Item2);
             body["Data"] = new JObject
             {
                 ["sourceAccount"] = from.account,
