@@ -89,8 +89,6 @@ namespace Talberex.Int.Script.Disburse
 
                 string path = "/v2/transfer/external";
 
-                string msgsig = "path=" + path + "&verb=POST&token=Bearer " + r.access_token + "&timestamp=" + timestamp + "&body=" + JsonConvert.SerializeObject(req);
-
                 // The signed message is path, verb, token, timestamp and body, joined with '&' in
                 // that fixed order. The body part is the same JsonConvert serialization that is
                 // sent, so any change to how req is serialized for the content must also be made
@@ -193,8 +191,6 @@ namespace Talberex.Int.Script.Disburse
 
                 string path = "/v3/transfer/internal";
 
-                string msgsig = "path=" + path + "&verb=POST&token=Bearer " + r.access_token + "&timestamp=" + timestamp + "&body=" + JsonConvert.SerializeObject(req);
-
                 string mysig = Secure.BRISignature(KeyModel.BRI_API_CLIENT_SECRET, "path=" + path + "&verb=POST&token=Bearer " + r.access_token + "&timestamp=" + timestamp + "&body=" + JsonConvert.SerializeObject(req));
 
                 client1.DefaultRequestHeaders.Add("Authorization", "Bearer " + r.access_token);
@@ -202,7 +198,6 @@ namespace Talberex.Int.Script.Disburse
                 client1.DefaultRequestHeaders.Add("BRI-Timestamp", timestamp);
 
                 StringContent queryString1 = new StringContent(JsonConvert.SerializeObject(req), Encoding.UTF8, "application/json");
-                string jsonstr = JsonConvert.SerializeObject(req);
 
                 HttpResponseMessage response = client1.PostAsync(path, queryString1).Result;
 
@@ -277,8 +272,6 @@ namespace Talberex.Int.Script.Disburse
                 r = GetToken();
 
                 string path = "/v3/transfer/internal";
-
-                string msgsig = "path=" + path + "&verb=POST&token=Bearer " + r.access_token + "&timestamp=" + timestamp + "&body=" + JsonConvert.SerializeObject(req);
 
                 string mysig = Secure.BRISignature(KeyModel.BRI_API_CLIENT_SECRET, "path=" + path + "&verb=POST&token=Bearer " + r.access_token + "&timestamp=" + timestamp + "&body=" + JsonConvert.SerializeObject(req));
 
@@ -398,8 +391,6 @@ namespace Talberex.Int.Script.Disburse
 
                 string path = "/v2/transfer/external";
 
-                string msgsig = "path=" + path + "&verb=POST&token=Bearer " + r.access_token + "&timestamp=" + timestamp + "&body=" + JsonConvert.SerializeObject(req);
-
                 // This path uses the same signing scheme as the internal transfer. Only the path
                 // string differs, and it must match the one posted to.
                 string mysig = Secure.BRISignature(KeyModel.BRI_API_CLIENT_SECRET, "path=" + path + "&verb=POST&token=Bearer " + r.access_token + "&timestamp=" + timestamp + "&body=" + JsonConvert.SerializeObject(req));
@@ -511,8 +502,6 @@ namespace Talberex.Int.Script.Disburse
                     string path = "/v2/inquiry/" + acc;
 
                     // A GET has no body, so the message ends with an empty "body=".
-                    string msgsig = "path=" + path + "&verb=GET&token=Bearer " + r.access_token + "&timestamp=" + timestamp + "&body=";
-
                     string mysig = Secure.BRISignature(KeyModel.BRI_API_CLIENT_SECRET, "path=" + path + "&verb=GET&token=Bearer " + r.access_token + "&timestamp=" + timestamp + "&body=");
 
                     client1.DefaultRequestHeaders.Add("Authorization", "Bearer " + r.access_token);
@@ -567,8 +556,6 @@ namespace Talberex.Int.Script.Disburse
 
                 // The signed path excludes the query string, while the request is sent to path +
                 // param. Keep the parameters out of the signed message.
-                string msgsig = "path=" + path + "&verb=GET&token=Bearer " + r.access_token + "&timestamp=" + timestamp + "&body=";
-
                 string mysig = Secure.BRISignature(KeyModel.BRI_API_CLIENT_SECRET, "path=" + path + "&verb=GET&token=Bearer " + r.access_token + "&timestamp=" + timestamp + "&body=");
 
                 client1.DefaultRequestHeaders.Add("Authorization", "Bearer " + r.access_token);
@@ -640,8 +627,6 @@ namespace Talberex.Int.Script.Disburse
 
                 // As in AccountValidation, only the bare path is signed and the query parameters
                 // are left out.
-                string msgsig = "path=" + path + "&verb=GET&token=Bearer " + r.access_token + "&timestamp=" + timestamp + "&body=";
-
                 string mysig = Secure.BRISignature(KeyModel.BRI_API_CLIENT_SECRET, "path=" + path + "&verb=GET&token=Bearer " + r.access_token + "&timestamp=" + timestamp + "&body=");
 
                 client1.DefaultRequestHeaders.Add("Authorization", "Bearer " + r.access_token);
