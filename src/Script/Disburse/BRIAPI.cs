@@ -60,8 +60,8 @@ namespace Talberex.Int.Script.Disburse
             
             tblH_API_Log log = new tblH_API_Log();
 
-            BRITokenResponse r = new BRITokenResponse();
-            BRITransferOtherResponse d = new BRITransferOtherResponse();
+            BRITokenResponse token = new BRITokenResponse();
+            BRITransferOtherResponse transferResponse = new BRITransferOtherResponse();
             try
             {
                 using HttpClient client1 = new HttpClient();
@@ -85,7 +85,7 @@ namespace Talberex.Int.Script.Disburse
 
                 // The token must be fetched before signing, because the signature covers the exact
                 // "Bearer <token>" string sent in the Authorization header.
-                r = GetToken();
+                token = GetToken();
 
                 string path = "/v2/transfer/external";
 
@@ -93,9 +93,9 @@ namespace Talberex.Int.Script.Disburse
                 // that fixed order. The body part is the same JsonConvert serialization that is
                 // sent, so any change to how req is serialized for the content must also be made
                 // here, or the signature will not match.
-                string mysig = Secure.BRISignature(KeyModel.BRI_API_CLIENT_SECRET, "path=" + path + "&verb=POST&token=Bearer " + r.access_token + "&timestamp=" + timestamp + "&body=" + JsonConvert.SerializeObject(req));
+                string mysig = Secure.BRISignature(KeyModel.BRI_API_CLIENT_SECRET, "path=" + path + "&verb=POST&token=Bearer " + token.access_token + "&timestamp=" + timestamp + "&body=" + JsonConvert.SerializeObject(req));
 
-                client1.DefaultRequestHeaders.Add("Authorization", "Bearer " + r.access_token);
+                client1.DefaultRequestHeaders.Add("Authorization", "Bearer " + token.access_token);
                 client1.DefaultRequestHeaders.Add("BRI-Signature", mysig);
                 client1.DefaultRequestHeaders.Add("BRI-Timestamp", timestamp);
 
@@ -129,35 +129,35 @@ namespace Talberex.Int.Script.Disburse
                         }
 
                         //successful
-                        d = JsonConvert.DeserializeObject<BRITransferOtherResponse>(responseread);
+                        transferResponse = JsonConvert.DeserializeObject<BRITransferOtherResponse>(responseread);
 
                         // If the body has no responseCode, this throws and ends in the catch,
                         // which returns null.
-                        if (d.responseCode.Equals("0700"))
+                        if (transferResponse.responseCode.Equals("0700"))
                         {
-                            return d;
+                            return transferResponse;
                         }
                         else
                         {
-                            d = null;
+                            transferResponse = null;
                             return null;
                         }
                     }
                     else
                     {
-                        d = null;
+                        transferResponse = null;
                         return null;
                     }
                 }
                 else
                 {
-                    d = null;
+                    transferResponse = null;
                     return null;
                 }
             }
             catch (Exception e)
             {
-                d = null;
+                transferResponse = null;
                 return null;
             }
         }
@@ -168,9 +168,9 @@ namespace Talberex.Int.Script.Disburse
         /// </summary>
         public static BRITransferResponse testCreatePayout(BRITransferRequest req)
         {
-            BRITokenResponse r = new BRITokenResponse();
+            BRITokenResponse token = new BRITokenResponse();
 
-            BRITransferResponse d = new BRITransferResponse();
+            BRITransferResponse transferResponse = new BRITransferResponse();
             try
             {
                 using HttpClient client1 = new HttpClient();
@@ -187,13 +187,13 @@ namespace Talberex.Int.Script.Disburse
 
                 string timestamp = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
 
-                r = GetToken();
+                token = GetToken();
 
                 string path = "/v3/transfer/internal";
 
-                string mysig = Secure.BRISignature(KeyModel.BRI_API_CLIENT_SECRET, "path=" + path + "&verb=POST&token=Bearer " + r.access_token + "&timestamp=" + timestamp + "&body=" + JsonConvert.SerializeObject(req));
+                string mysig = Secure.BRISignature(KeyModel.BRI_API_CLIENT_SECRET, "path=" + path + "&verb=POST&token=Bearer " + token.access_token + "&timestamp=" + timestamp + "&body=" + JsonConvert.SerializeObject(req));
 
-                client1.DefaultRequestHeaders.Add("Authorization", "Bearer " + r.access_token);
+                client1.DefaultRequestHeaders.Add("Authorization", "Bearer " + token.access_token);
                 client1.DefaultRequestHeaders.Add("BRI-Signature", mysig);
                 client1.DefaultRequestHeaders.Add("BRI-Timestamp", timestamp);
 
@@ -208,33 +208,33 @@ namespace Talberex.Int.Script.Disburse
                     if (response.StatusCode == HttpStatusCode.OK)
                     {
                         //successful
-                        d = JsonConvert.DeserializeObject<BRITransferResponse>(result);
+                        transferResponse = JsonConvert.DeserializeObject<BRITransferResponse>(result);
                     }
                     else
                     {
                         // "0090" means a 2xx status other than 200. The response description holds
                         // the status name.
-                        d.responseCode = "0090";
-                        d.responseDescription = response.StatusCode.ToString();
+                        transferResponse.responseCode = "0090";
+                        transferResponse.responseDescription = response.StatusCode.ToString();
                     }
                 }
                 else
                 {
                     // "0091" means a non-success HTTP status.
-                    d.responseCode = "0091";
-                    d.responseDescription = response.StatusCode.ToString();
+                    transferResponse.responseCode = "0091";
+                    transferResponse.responseDescription = response.StatusCode.ToString();
                 }
             }
             catch (Exception e)
             {
                 // "0099" means an exception was thrown. The description carries the full exception
                 // text, including the stack trace.
-                d.responseCode = "0099";
-                d.responseDescription = e.ToString();
+                transferResponse.responseCode = "0099";
+                transferResponse.responseDescription = e.ToString();
             }
 
 
-            return d;
+            return transferResponse;
         }
 
         /// <summary>
@@ -248,9 +248,9 @@ namespace Talberex.Int.Script.Disburse
 
             tblH_API_Log log = new tblH_API_Log();
 
-            BRITokenResponse r = new BRITokenResponse();
+            BRITokenResponse token = new BRITokenResponse();
 
-            BRITransferResponse d = new BRITransferResponse();
+            BRITransferResponse transferResponse = new BRITransferResponse();
             try
             {
                 using HttpClient client1 = new HttpClient();
@@ -269,13 +269,13 @@ namespace Talberex.Int.Script.Disburse
  
                 string timestamp = dt1.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
 
-                r = GetToken();
+                token = GetToken();
 
                 string path = "/v3/transfer/internal";
 
-                string mysig = Secure.BRISignature(KeyModel.BRI_API_CLIENT_SECRET, "path=" + path + "&verb=POST&token=Bearer " + r.access_token + "&timestamp=" + timestamp + "&body=" + JsonConvert.SerializeObject(req));
+                string mysig = Secure.BRISignature(KeyModel.BRI_API_CLIENT_SECRET, "path=" + path + "&verb=POST&token=Bearer " + token.access_token + "&timestamp=" + timestamp + "&body=" + JsonConvert.SerializeObject(req));
 
-                client1.DefaultRequestHeaders.Add("Authorization", "Bearer " + r.access_token);
+                client1.DefaultRequestHeaders.Add("Authorization", "Bearer " + token.access_token);
                 client1.DefaultRequestHeaders.Add("BRI-Signature", mysig);
                 client1.DefaultRequestHeaders.Add("BRI-Timestamp", timestamp);
 
@@ -314,14 +314,14 @@ namespace Talberex.Int.Script.Disburse
                         }
 
                         //successful
-                        d = JsonConvert.DeserializeObject<BRITransferResponse>(result);
+                        transferResponse = JsonConvert.DeserializeObject<BRITransferResponse>(result);
                     }
                     else
                     {
-                        d.responseCode = "0090";
-                        d.responseDescription = response.StatusCode.ToString();
+                        transferResponse.responseCode = "0090";
+                        transferResponse.responseDescription = response.StatusCode.ToString();
 
-                        log.Response = d.responseDescription;
+                        log.Response = transferResponse.responseDescription;
                         log.ResponseDate = DateTime.Now;
 
                         db.tblH_API_Log.Add(log);
@@ -330,10 +330,10 @@ namespace Talberex.Int.Script.Disburse
                 }
                 else
                 {
-                    d.responseCode = "0091";
-                    d.responseDescription = response.StatusCode.ToString();
+                    transferResponse.responseCode = "0091";
+                    transferResponse.responseDescription = response.StatusCode.ToString();
 
-                    log.Response = d.responseDescription;
+                    log.Response = transferResponse.responseDescription;
                     log.ResponseDate = DateTime.Now;
 
                     db.tblH_API_Log.Add(log);
@@ -342,10 +342,10 @@ namespace Talberex.Int.Script.Disburse
             }
             catch (Exception e)
             {
-                d.responseCode = "0099";
-                d.responseDescription = e.ToString();
+                transferResponse.responseCode = "0099";
+                transferResponse.responseDescription = e.ToString();
 
-                log.Response = d.responseDescription;
+                log.Response = transferResponse.responseDescription;
                 log.ResponseDate = DateTime.Now;
 
                 db.tblH_API_Log.Add(log);
@@ -353,7 +353,7 @@ namespace Talberex.Int.Script.Disburse
             }
 
 
-            return d;
+            return transferResponse;
         }
 
         /// <summary>
@@ -366,9 +366,9 @@ namespace Talberex.Int.Script.Disburse
 
             tblH_API_Log log = new tblH_API_Log();
 
-            BRITokenResponse r = new BRITokenResponse();
+            BRITokenResponse token = new BRITokenResponse();
 
-            BRITransferOtherResponse d = new BRITransferOtherResponse();
+            BRITransferOtherResponse transferResponse = new BRITransferOtherResponse();
             try
             {
                 using HttpClient client1 = new HttpClient();
@@ -387,15 +387,15 @@ namespace Talberex.Int.Script.Disburse
 
                 string timestamp = dt1.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
 
-                r = GetToken();
+                token = GetToken();
 
                 string path = "/v2/transfer/external";
 
                 // This path uses the same signing scheme as the internal transfer. Only the path
                 // string differs, and it must match the one posted to.
-                string mysig = Secure.BRISignature(KeyModel.BRI_API_CLIENT_SECRET, "path=" + path + "&verb=POST&token=Bearer " + r.access_token + "&timestamp=" + timestamp + "&body=" + JsonConvert.SerializeObject(req));
+                string mysig = Secure.BRISignature(KeyModel.BRI_API_CLIENT_SECRET, "path=" + path + "&verb=POST&token=Bearer " + token.access_token + "&timestamp=" + timestamp + "&body=" + JsonConvert.SerializeObject(req));
 
-                client1.DefaultRequestHeaders.Add("Authorization", "Bearer " + r.access_token);
+                client1.DefaultRequestHeaders.Add("Authorization", "Bearer " + token.access_token);
                 client1.DefaultRequestHeaders.Add("BRI-Signature", mysig);
                 client1.DefaultRequestHeaders.Add("BRI-Timestamp", timestamp);
 
@@ -429,14 +429,14 @@ namespace Talberex.Int.Script.Disburse
                         }
 
                         //successful
-                        d = JsonConvert.DeserializeObject<BRITransferOtherResponse>(result);
+                        transferResponse = JsonConvert.DeserializeObject<BRITransferOtherResponse>(result);
                     }
                     else
                     {
-                        d.responseCode = "0090";
-                        d.responseDescription = response.StatusCode.ToString();
+                        transferResponse.responseCode = "0090";
+                        transferResponse.responseDescription = response.StatusCode.ToString();
 
-                        log.Response = d.responseDescription;
+                        log.Response = transferResponse.responseDescription;
                         log.ResponseDate = DateTime.Now;
 
                         db.tblH_API_Log.Add(log);
@@ -445,10 +445,10 @@ namespace Talberex.Int.Script.Disburse
                 }
                 else
                 {
-                    d.responseCode = "0091";
-                    d.responseDescription = response.StatusCode.ToString();
+                    transferResponse.responseCode = "0091";
+                    transferResponse.responseDescription = response.StatusCode.ToString();
 
-                    log.Response = d.responseDescription;
+                    log.Response = transferResponse.responseDescription;
                     log.ResponseDate = DateTime.Now;
 
                     db.tblH_API_Log.Add(log);
@@ -457,10 +457,10 @@ namespace Talberex.Int.Script.Disburse
             }
             catch (Exception e)
             {
-                d.responseCode = "0099";
-                d.responseDescription = e.ToString();
+                transferResponse.responseCode = "0099";
+                transferResponse.responseDescription = e.ToString();
 
-                log.Response = d.responseDescription;
+                log.Response = transferResponse.responseDescription;
                 log.ResponseDate = DateTime.Now;
 
                 db.tblH_API_Log.Add(log);
@@ -468,7 +468,7 @@ namespace Talberex.Int.Script.Disburse
             }
 
 
-            return d;
+            return transferResponse;
         }
 
         /// <summary>
@@ -479,7 +479,7 @@ namespace Talberex.Int.Script.Disburse
         /// </summary>
         public static BRIBalanceResponse Account(string acc)
         {
-            BRITokenResponse r = new BRITokenResponse();
+            BRITokenResponse token = new BRITokenResponse();
             BRIBalanceResponse bal = new BRIBalanceResponse();
             try
             {
@@ -497,14 +497,14 @@ namespace Talberex.Int.Script.Disburse
 
                 string timestamp = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
 
-                    r = GetToken();
+                    token = GetToken();
 
                     string path = "/v2/inquiry/" + acc;
 
                     // A GET has no body, so the message ends with an empty "body=".
-                    string mysig = Secure.BRISignature(KeyModel.BRI_API_CLIENT_SECRET, "path=" + path + "&verb=GET&token=Bearer " + r.access_token + "&timestamp=" + timestamp + "&body=");
+                    string mysig = Secure.BRISignature(KeyModel.BRI_API_CLIENT_SECRET, "path=" + path + "&verb=GET&token=Bearer " + token.access_token + "&timestamp=" + timestamp + "&body=");
 
-                    client1.DefaultRequestHeaders.Add("Authorization", "Bearer " + r.access_token);
+                    client1.DefaultRequestHeaders.Add("Authorization", "Bearer " + token.access_token);
                     client1.DefaultRequestHeaders.Add("BRI-Signature", mysig);
                     client1.DefaultRequestHeaders.Add("BRI-Timestamp", timestamp);
 
@@ -528,8 +528,8 @@ namespace Talberex.Int.Script.Disburse
         /// </summary>
         public static BRIValidationResponse AccountValidation(string source, string dest)
         {
-            BRITokenResponse r = new BRITokenResponse();
-            BRIValidationResponse bal = new BRIValidationResponse();
+            BRITokenResponse token = new BRITokenResponse();
+            BRIValidationResponse validation = new BRIValidationResponse();
             try
             {
                 using HttpClient client1 = new HttpClient();
@@ -546,7 +546,7 @@ namespace Talberex.Int.Script.Disburse
 
                 string timestamp = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
 
-                r = GetToken();
+                token = GetToken();
 
                 string path = "/v3/transfer/internal/accounts";
 
@@ -556,9 +556,9 @@ namespace Talberex.Int.Script.Disburse
 
                 // The signed path excludes the query string, while the request is sent to path +
                 // param. Keep the parameters out of the signed message.
-                string mysig = Secure.BRISignature(KeyModel.BRI_API_CLIENT_SECRET, "path=" + path + "&verb=GET&token=Bearer " + r.access_token + "&timestamp=" + timestamp + "&body=");
+                string mysig = Secure.BRISignature(KeyModel.BRI_API_CLIENT_SECRET, "path=" + path + "&verb=GET&token=Bearer " + token.access_token + "&timestamp=" + timestamp + "&body=");
 
-                client1.DefaultRequestHeaders.Add("Authorization", "Bearer " + r.access_token);
+                client1.DefaultRequestHeaders.Add("Authorization", "Bearer " + token.access_token);
                 client1.DefaultRequestHeaders.Add("BRI-Signature", mysig);
                 client1.DefaultRequestHeaders.Add("BRI-Timestamp", timestamp);
 
@@ -571,7 +571,7 @@ namespace Talberex.Int.Script.Disburse
                     if (response.StatusCode == HttpStatusCode.OK)
                     {
                         //successful
-                        bal = JsonConvert.DeserializeObject<BRIValidationResponse>(responseRead);
+                        validation = JsonConvert.DeserializeObject<BRIValidationResponse>(responseRead);
                     }
                     else
                     {
@@ -588,7 +588,7 @@ namespace Talberex.Int.Script.Disburse
                 return null;
             }
 
-            return bal;
+            return validation;
         }
 
         /// <summary>
@@ -597,8 +597,8 @@ namespace Talberex.Int.Script.Disburse
         /// </summary>
         public static BRIValidationResponse AccountValidationOther(string bankcode, string dest)
         {
-            BRITokenResponse r = new BRITokenResponse();
-            BRIValidationResponse bal = new BRIValidationResponse();
+            BRITokenResponse token = new BRITokenResponse();
+            BRIValidationResponse validation = new BRIValidationResponse();
 
             try
             {
@@ -616,7 +616,7 @@ namespace Talberex.Int.Script.Disburse
 
                 string timestamp = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
 
-                r = GetToken();
+                token = GetToken();
 
                 string path = "/v2/transfer/external/accounts";
 
@@ -627,9 +627,9 @@ namespace Talberex.Int.Script.Disburse
 
                 // As in AccountValidation, only the bare path is signed and the query parameters
                 // are left out.
-                string mysig = Secure.BRISignature(KeyModel.BRI_API_CLIENT_SECRET, "path=" + path + "&verb=GET&token=Bearer " + r.access_token + "&timestamp=" + timestamp + "&body=");
+                string mysig = Secure.BRISignature(KeyModel.BRI_API_CLIENT_SECRET, "path=" + path + "&verb=GET&token=Bearer " + token.access_token + "&timestamp=" + timestamp + "&body=");
 
-                client1.DefaultRequestHeaders.Add("Authorization", "Bearer " + r.access_token);
+                client1.DefaultRequestHeaders.Add("Authorization", "Bearer " + token.access_token);
                 client1.DefaultRequestHeaders.Add("BRI-Signature", mysig);
                 client1.DefaultRequestHeaders.Add("BRI-Timestamp", timestamp);
 
@@ -642,7 +642,7 @@ namespace Talberex.Int.Script.Disburse
                     if (response.StatusCode == HttpStatusCode.OK)
                     {
                         //successful
-                        bal = JsonConvert.DeserializeObject<BRIValidationResponse>(responseRead);
+                        validation = JsonConvert.DeserializeObject<BRIValidationResponse>(responseRead);
                     }
                     else
                     {
@@ -659,7 +659,7 @@ namespace Talberex.Int.Script.Disburse
                 return null;
             }
 
-            return bal;
+            return validation;
         }
 
     }
