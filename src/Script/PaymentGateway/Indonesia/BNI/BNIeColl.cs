@@ -24,7 +24,7 @@ namespace Talberex.Int.Script.PaymentGateway.Indonesia.BNI
         {
             eCollRequest request = new eCollRequest();
             eCollResponse response = new eCollResponse();
-            eCollCreateResponse response2 = new eCollCreateResponse();
+            eCollCreateResponse createResponse = new eCollCreateResponse();
 
             try
             {
@@ -54,35 +54,35 @@ namespace Talberex.Int.Script.PaymentGateway.Indonesia.BNI
 
                 if (postData.IsSuccessStatusCode)
                 {
-                    String datat = postData.Content.ReadAsStringAsync().Result;
+                    String body = postData.Content.ReadAsStringAsync().Result;
                     // Only 200 is treated as a reply; any other 2xx status gives null.
                     if (postData.StatusCode == HttpStatusCode.OK)
                     {
-                        response = JsonConvert.DeserializeObject<eCollResponse>(datat);
+                        response = JsonConvert.DeserializeObject<eCollResponse>(body);
 
                         // The service marks success with status "000". The payload is decrypted
                         // only then, and any other status returns null.
                         if (response.status == "000")
-                            response2 = JsonConvert.DeserializeObject<eCollCreateResponse>(Secure.BNIECollDecrypt(response.data,
+                            createResponse = JsonConvert.DeserializeObject<eCollCreateResponse>(Secure.BNIECollDecrypt(response.data,
                                 KeyModel.BNI_ECOLLECTION_CLIENT_ID, KeyModel.BNI_ECOLLECTION_KEY));
                         else
-                            response2 = null;
+                            createResponse = null;
                     }
                     else
                     {
-                        response2 = null;
+                        createResponse = null;
                     }
-                    return response2;
+                    return createResponse;
                 }
                 else
                 {
-                    response2 = null;
+                    createResponse = null;
                     return null;
                 }
             }
             catch (Exception e)
             {
-                response2 = null;
+                createResponse = null;
                 return null;
             }
         }
@@ -115,10 +115,10 @@ namespace Talberex.Int.Script.PaymentGateway.Indonesia.BNI
 
                 if (postData.IsSuccessStatusCode)
                 {
-                    String datat = postData.Content.ReadAsStringAsync().Result;
+                    String body = postData.Content.ReadAsStringAsync().Result;
                     if (postData.StatusCode == HttpStatusCode.OK)
                     {
-                        return response = JsonConvert.DeserializeObject<eCollResponse>(datat);
+                        return response = JsonConvert.DeserializeObject<eCollResponse>(body);
                     }
                     else
                     {
@@ -168,10 +168,10 @@ namespace Talberex.Int.Script.PaymentGateway.Indonesia.BNI
 
                 if (postData.IsSuccessStatusCode)
                 {
-                    String datat = postData.Content.ReadAsStringAsync().Result;
+                    String body = postData.Content.ReadAsStringAsync().Result;
                     if (postData.StatusCode == HttpStatusCode.OK)
                     {
-                        response = JsonConvert.DeserializeObject<eCollResponse>(datat);
+                        response = JsonConvert.DeserializeObject<eCollResponse>(body);
                     }
                     else
                     {
@@ -220,10 +220,10 @@ namespace Talberex.Int.Script.PaymentGateway.Indonesia.BNI
 
                 if (postData.IsSuccessStatusCode)
                 {
-                    String datat = postData.Content.ReadAsStringAsync().Result;
+                    String body = postData.Content.ReadAsStringAsync().Result;
                     if (postData.StatusCode == HttpStatusCode.OK)
                     {
-                        return response = JsonConvert.DeserializeObject<eCollResponse>(datat);
+                        return response = JsonConvert.DeserializeObject<eCollResponse>(body);
                     }
                     else
                     {
@@ -252,7 +252,7 @@ namespace Talberex.Int.Script.PaymentGateway.Indonesia.BNI
         {
             eCollRequest request = new eCollRequest();
             eCollResponse response = new eCollResponse();
-            eCollUpdateResponse response2 = new eCollUpdateResponse();
+            eCollUpdateResponse updateResponse = new eCollUpdateResponse();
 
             try
             {
@@ -274,31 +274,31 @@ namespace Talberex.Int.Script.PaymentGateway.Indonesia.BNI
 
                 if (postData.IsSuccessStatusCode)
                 {
-                    String datat = postData.Content.ReadAsStringAsync().Result;
+                    String body = postData.Content.ReadAsStringAsync().Result;
                     if (postData.StatusCode == HttpStatusCode.OK)
                     {
-                        response = JsonConvert.DeserializeObject<eCollResponse>(datat);
+                        response = JsonConvert.DeserializeObject<eCollResponse>(body);
                         if (response.status == "000")
-                            response2 = JsonConvert.DeserializeObject<eCollUpdateResponse>(Secure.BNIECollDecrypt(response.data,
+                            updateResponse = JsonConvert.DeserializeObject<eCollUpdateResponse>(Secure.BNIECollDecrypt(response.data,
                                 KeyModel.BNI_ECOLLECTION_CLIENT_ID, KeyModel.BNI_ECOLLECTION_KEY));
                         else
-                            response2 = null;
+                            updateResponse = null;
                     }
                     else
                     {
-                        response2 = null;
+                        updateResponse = null;
                     }
-                    return response2;
+                    return updateResponse;
                 }
                 else
                 {
-                    response2 = null;
+                    updateResponse = null;
                     return null;
                 }
             }
             catch (Exception e)
             {
-                response2 = null;
+                updateResponse = null;
                 return null;
             }
         }
