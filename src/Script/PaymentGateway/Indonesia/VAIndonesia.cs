@@ -27,32 +27,32 @@ namespace Talberex.Int.Script.PaymentGateway.Indonesia
         /// </summary>
         public static eCollResponse createBNIVAbyUserID(string name, string phone, string trxid)
         {
-            String[] request = trxid.Split('-');
-            eCollCreateRequest ePoto = new eCollCreateRequest();
+            String[] trxIdParts = trxid.Split('-');
+            eCollCreateRequest createRequest = new eCollCreateRequest();
 
-            ePoto.billing_type = "o";
+            createRequest.billing_type = "o";
             // Pads the phone to 12 digits so the virtual account has a fixed length; "81234567890"
             // (11 digits) becomes "081234567890". Lengths outside 8 to 13 leave customer_phone
             // unset, and the account is then just the prefix.
             if (phone.Length == 8)
             {
-                ePoto.customer_phone = "0000" + phone;
+                createRequest.customer_phone = "0000" + phone;
             }
             else if (phone.Length == 9)
             {
-                ePoto.customer_phone = "000" + phone;
+                createRequest.customer_phone = "000" + phone;
             }
             else if (phone.Length == 10)
             {
-                ePoto.customer_phone = "00" + phone;
+                createRequest.customer_phone = "00" + phone;
             }
             else if (phone.Length == 11)
             {
-                ePoto.customer_phone = "0" + phone;
+                createRequest.customer_phone = "0" + phone;
             }
             else if (phone.Length == 12)
             {
-                ePoto.customer_phone = phone;
+                createRequest.customer_phone = phone;
             }
             else if (phone.Length == 13)
             {
@@ -60,22 +60,22 @@ namespace Talberex.Int.Script.PaymentGateway.Indonesia
                 // "6281234567890" becomes "081234567890", again 12 digits.
                 String modifiedPhone = phone.Remove(0, 2);
 
-                ePoto.customer_phone = "0" + modifiedPhone;
+                createRequest.customer_phone = "0" + modifiedPhone;
             }
 
             // The virtual account is the configured prefix followed by the padded phone, so two
             // customers with the same padded phone get the same account.
-            ePoto.virtual_account = KeyModel.BNI_VA_FORMAT + ePoto.customer_phone;
+            createRequest.virtual_account = KeyModel.BNI_VA_FORMAT + createRequest.customer_phone;
             // Open billing with amount "0" stays valid for twelve months from the local server
             // time.
-            ePoto.datetime_expired = DateTime.Now.AddMonths(12);
-            ePoto.trx_id = request[0];
-            ePoto.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
-            ePoto.trx_amount = "0";
-            ePoto.customer_name = name;
+            createRequest.datetime_expired = DateTime.Now.AddMonths(12);
+            createRequest.trx_id = trxIdParts[0];
+            createRequest.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
+            createRequest.trx_amount = "0";
+            createRequest.customer_name = name;
 
             BNIeColl newBNI = new BNIeColl();
-            eCollResponse response = newBNI.createInvoiceTest(ePoto);
+            eCollResponse response = newBNI.createInvoiceTest(createRequest);
 
             return response;
         }
@@ -86,45 +86,45 @@ namespace Talberex.Int.Script.PaymentGateway.Indonesia
         /// </summary>
         public static eCollResponse createBNIVA(string name, string phone, string trxid)
         {
-            eCollCreateRequest ePoto = new eCollCreateRequest();
+            eCollCreateRequest createRequest = new eCollCreateRequest();
 
-            ePoto.billing_type = "o";
+            createRequest.billing_type = "o";
             if (phone.Length == 8)
             {
-                ePoto.customer_phone = "0000" + phone;
+                createRequest.customer_phone = "0000" + phone;
             }
             else if (phone.Length == 9)
             {
-                ePoto.customer_phone = "000" + phone;
+                createRequest.customer_phone = "000" + phone;
             }
             else if (phone.Length == 10)
             {
-                ePoto.customer_phone = "00" + phone;
+                createRequest.customer_phone = "00" + phone;
             }
             else if (phone.Length == 11)
             {
-                ePoto.customer_phone = "0" + phone;
+                createRequest.customer_phone = "0" + phone;
             }
             else if (phone.Length == 12)
             {
-                ePoto.customer_phone = phone;
+                createRequest.customer_phone = phone;
             }
             else if (phone.Length == 13)
             {
                 String modifiedPhone = phone.Remove(0, 2);
 
-                ePoto.customer_phone = "0" + modifiedPhone;
+                createRequest.customer_phone = "0" + modifiedPhone;
             }
 
-            ePoto.virtual_account = KeyModel.BNI_VA_FORMAT + ePoto.customer_phone;
-            ePoto.datetime_expired = DateTime.Now.AddMonths(12);
-            ePoto.trx_id = phone;
-            ePoto.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
-            ePoto.trx_amount = "0";
-            ePoto.customer_name = name;
+            createRequest.virtual_account = KeyModel.BNI_VA_FORMAT + createRequest.customer_phone;
+            createRequest.datetime_expired = DateTime.Now.AddMonths(12);
+            createRequest.trx_id = phone;
+            createRequest.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
+            createRequest.trx_amount = "0";
+            createRequest.customer_name = name;
 
             BNIeColl newBNI = new BNIeColl();
-            eCollResponse response = newBNI.createInvoiceTest(ePoto);
+            eCollResponse response = newBNI.createInvoiceTest(createRequest);
 
             return response;
         }
@@ -135,7 +135,7 @@ namespace Talberex.Int.Script.PaymentGateway.Indonesia
         /// </summary>
         public static eCollResponse createBNIVACompany(string name, string trxid)
         {
-            String[] request = trxid.Split('-');
+            String[] trxIdParts = trxid.Split('-');
             // A new Random per call is seeded from the clock, so calls in quick succession can
             // produce the same digits.
             Random generator = new Random();
@@ -147,20 +147,20 @@ namespace Talberex.Int.Script.PaymentGateway.Indonesia
             int phoneDigit2 = generator.Next(0, 1000000);
             String phoneRand2 = phoneDigit2.ToString("000000");
 
-            eCollCreateRequest ePoto = new eCollCreateRequest();
+            eCollCreateRequest createRequest = new eCollCreateRequest();
 
-            ePoto.billing_type = "o";
-            ePoto.customer_phone = phoneRand + phoneRand2;
+            createRequest.billing_type = "o";
+            createRequest.customer_phone = phoneRand + phoneRand2;
 
-            ePoto.virtual_account = KeyModel.BNI_VA_FORMAT + ePoto.customer_phone;
-            ePoto.datetime_expired = DateTime.Now.AddMonths(12);
-            ePoto.trx_id = request[0];
-            ePoto.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
-            ePoto.trx_amount = "0";
-            ePoto.customer_name = name;
+            createRequest.virtual_account = KeyModel.BNI_VA_FORMAT + createRequest.customer_phone;
+            createRequest.datetime_expired = DateTime.Now.AddMonths(12);
+            createRequest.trx_id = trxIdParts[0];
+            createRequest.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
+            createRequest.trx_amount = "0";
+            createRequest.customer_name = name;
 
             BNIeColl newBNI = new BNIeColl();
-            eCollResponse response = newBNI.createInvoiceTest(ePoto);
+            eCollResponse response = newBNI.createInvoiceTest(createRequest);
 
             return response;
         }
@@ -174,39 +174,39 @@ namespace Talberex.Int.Script.PaymentGateway.Indonesia
             Random generator = new Random();
             int idDigit = generator.Next(0, 10000);
             String idRand = idDigit.ToString("0000");
-            eCollCreateRequest ePoto = new eCollCreateRequest();
+            eCollCreateRequest createRequest = new eCollCreateRequest();
 
-            ePoto.billing_type = "o";
+            createRequest.billing_type = "o";
             if (phone.Length == 8)
             {
-                ePoto.customer_phone = "0000" + phone;
+                createRequest.customer_phone = "0000" + phone;
             }
             else if (phone.Length == 9)
             {
-                ePoto.customer_phone = "000" + phone;
+                createRequest.customer_phone = "000" + phone;
             }
             else if (phone.Length == 10)
             {
-                ePoto.customer_phone = "00" + phone;
+                createRequest.customer_phone = "00" + phone;
             }
             else if (phone.Length == 11)
             {
-                ePoto.customer_phone = "0" + phone;
+                createRequest.customer_phone = "0" + phone;
             }
             else if (phone.Length == 12)
             {
-                ePoto.customer_phone = phone;
+                createRequest.customer_phone = phone;
             }
 
-            ePoto.virtual_account = KeyModel.BNI_VA_FORMAT + ePoto.customer_phone;
-            ePoto.datetime_expired = DateTime.Now.AddDays(30);
-            ePoto.trx_id = idRand;
-            ePoto.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
-            ePoto.trx_amount = "0";
-            ePoto.customer_name = name;
+            createRequest.virtual_account = KeyModel.BNI_VA_FORMAT + createRequest.customer_phone;
+            createRequest.datetime_expired = DateTime.Now.AddDays(30);
+            createRequest.trx_id = idRand;
+            createRequest.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
+            createRequest.trx_amount = "0";
+            createRequest.customer_name = name;
 
             BNIeColl newBNI = new BNIeColl();
-            eCollResponse response = newBNI.createInvoiceTest(ePoto);
+            eCollResponse response = newBNI.createInvoiceTest(createRequest);
 
             return response;
         }
@@ -222,23 +222,23 @@ namespace Talberex.Int.Script.PaymentGateway.Indonesia
             Random generator = new Random();
             int idDigit = generator.Next(0, 10000);
             String idRand = idDigit.ToString("0000");
-            eCollCreateRequest ePoto = new eCollCreateRequest();
+            eCollCreateRequest createRequest = new eCollCreateRequest();
 
-            ePoto.billing_type = "c";
-            ePoto.customer_phone = phone;
+            createRequest.billing_type = "c";
+            createRequest.customer_phone = phone;
             // double.ToString uses the current culture, so the decimal separator depends on the
             // server locale.
-            ePoto.trx_amount = amount.ToString();
+            createRequest.trx_amount = amount.ToString();
             // The account is the next number of the seq_VirtualAccount sequence, zero-padded to 12 digits.
-            ePoto.virtual_account = KeyModel.BNI_VA_FORMAT + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_VirtualAccount").Single().ToString("000000000000");
+            createRequest.virtual_account = KeyModel.BNI_VA_FORMAT + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_VirtualAccount").Single().ToString("000000000000");
 
-            ePoto.datetime_expired = DateTime.Now.AddDays(1);
-            ePoto.trx_id = idRand;
-            ePoto.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
-            ePoto.customer_name = name;
+            createRequest.datetime_expired = DateTime.Now.AddDays(1);
+            createRequest.trx_id = idRand;
+            createRequest.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
+            createRequest.customer_name = name;
 
             BNIeColl newBNI = new BNIeColl();
-            eCollResponse response = newBNI.createInvoiceTest(ePoto);
+            eCollResponse response = newBNI.createInvoiceTest(createRequest);
 
             return response;
         }
@@ -300,74 +300,74 @@ namespace Talberex.Int.Script.PaymentGateway.Indonesia
 
         public static eCollResponse recreateBNIVA(string name, string phone, string trxid)
         {
-            String[] request = trxid.Split('-');
-            eCollCreateRequest ePoto = new eCollCreateRequest();
+            String[] trxIdParts = trxid.Split('-');
+            eCollCreateRequest createRequest = new eCollCreateRequest();
 
-            ePoto.billing_type = "o";
+            createRequest.billing_type = "o";
             if (phone.Length == 8)
             {
-                ePoto.customer_phone = "0000" + phone;
+                createRequest.customer_phone = "0000" + phone;
             }
             else if (phone.Length == 9)
             {
-                ePoto.customer_phone = "000" + phone;
+                createRequest.customer_phone = "000" + phone;
             }
             else if (phone.Length == 10)
             {
-                ePoto.customer_phone = "00" + phone;
+                createRequest.customer_phone = "00" + phone;
             }
             else if (phone.Length == 11)
             {
-                ePoto.customer_phone = "0" + phone;
+                createRequest.customer_phone = "0" + phone;
             }
             else if (phone.Length == 12)
             {
-                ePoto.customer_phone = phone;
+                createRequest.customer_phone = phone;
             }
             else if (phone.Length == 13)
             {
                 String modifiedPhone = phone.Remove(0, 2);
 
-                ePoto.customer_phone = "0" + modifiedPhone;
+                createRequest.customer_phone = "0" + modifiedPhone;
             }
 
-            ePoto.virtual_account = KeyModel.BNI_VA_FORMAT + ePoto.customer_phone;
-            ePoto.datetime_expired = DateTime.Now.AddMonths(12);
-            ePoto.trx_id = request[0];
-            ePoto.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
-            ePoto.trx_amount = "0";
-            ePoto.customer_name = name;
+            createRequest.virtual_account = KeyModel.BNI_VA_FORMAT + createRequest.customer_phone;
+            createRequest.datetime_expired = DateTime.Now.AddMonths(12);
+            createRequest.trx_id = trxIdParts[0];
+            createRequest.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
+            createRequest.trx_amount = "0";
+            createRequest.customer_name = name;
 
             BNIeColl newBNI = new BNIeColl();
-            eCollResponse response = newBNI.createInvoiceTest(ePoto);
+            eCollResponse response = newBNI.createInvoiceTest(createRequest);
 
             return response;
         }
 
         public static eCollResponse inquiryBNIVA(string trxid)
         {
-            eCollInquiryRequest ePoto = new eCollInquiryRequest();
+            eCollInquiryRequest inquiryRequest = new eCollInquiryRequest();
 
-            ePoto.trx_id = trxid;
-            ePoto.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
-            ePoto.type = "inquiryBilling";
+            inquiryRequest.trx_id = trxid;
+            inquiryRequest.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
+            inquiryRequest.type = "inquiryBilling";
 
             BNIeColl newBNI = new BNIeColl();
-            eCollResponse response = newBNI.inquiryInvoice(ePoto);
+            eCollResponse response = newBNI.inquiryInvoice(inquiryRequest);
 
             return response;
         }
 
         public static eCollResponse inquiryBNIVATest(string trxid)
         {
-            eCollInquiryRequest ePoto = new eCollInquiryRequest();
+            eCollInquiryRequest inquiryRequest = new eCollInquiryRequest();
 
-            ePoto.trx_id = trxid;
-            ePoto.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
-            ePoto.type = "inquiryBilling";
+            inquiryRequest.trx_id = trxid;
+            inquiryRequest.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
+            inquiryRequest.type = "inquiryBilling";
 
             BNIeColl newBNI = new BNIeColl();
-            eCollResponse response = newBNI.inquiryInvoice(ePoto);
+            eCollResponse response = newBNI.inquiryInvoice(inquiryRequest);
 
             return response;
         }
@@ -381,20 +381,20 @@ namespace Talberex.Int.Script.PaymentGateway.Indonesia
             Random generator = new Random();
             int idDigit = generator.Next(0, 10000);
             String idRand = idDigit.ToString("0000");
-            eCollCreateRequest ePoto = new eCollCreateRequest();
+            eCollCreateRequest createRequest = new eCollCreateRequest();
 
-            ePoto.billing_type = "c";
+            createRequest.billing_type = "c";
 
-            ePoto.customer_phone = "0" + phone;
+            createRequest.customer_phone = "0" + phone;
 
-            ePoto.virtual_account = KeyModel.BNI_VA_FORMAT + ePoto.customer_phone;
-            ePoto.trx_id = idRand;
-            ePoto.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
-            ePoto.trx_amount = "0";
-            ePoto.customer_name = name;
+            createRequest.virtual_account = KeyModel.BNI_VA_FORMAT + createRequest.customer_phone;
+            createRequest.trx_id = idRand;
+            createRequest.client_id = KeyModel.BNI_ECOLLECTION_CLIENT_ID;
+            createRequest.trx_amount = "0";
+            createRequest.customer_name = name;
 
             BNIeColl newBNI = new BNIeColl();
-            eCollResponse response = newBNI.createInvoiceTest(ePoto);
+            eCollResponse response = newBNI.createInvoiceTest(createRequest);
 
             return response;
         }
