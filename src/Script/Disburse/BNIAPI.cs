@@ -20,8 +20,7 @@ namespace Talberex.Int.Script.Disburse
         {
             // Basic scheme value: base64 of "client id:client secret" in ASCII, so any non-ASCII
             // character in either part becomes '?'.
-            string svcCredentials = Convert.ToBase64String(ASCIIEncoding.ASCII.GetBytes(KeyModel.BNI_API_CLIENT_ID + ":" + KeyModel.BNI_API_CLIENT_SECRET));
-            return svcCredentials;
+            return Convert.ToBase64String(ASCIIEncoding.ASCII.GetBytes(KeyModel.BNI_API_CLIENT_ID + ":" + KeyModel.BNI_API_CLIENT_SECRET));
         }
 
         public static BNITokenResponse GetToken() {
@@ -40,9 +39,7 @@ namespace Talberex.Int.Script.Disburse
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
             // Blocks on .Result. There is no catch here, so a network or parse failure reaches the
             // caller.
-            var responseBody = JsonConvert.DeserializeObject<BNITokenResponse>(client.PostAsync("/api/oauth/token", bodytoken).Result.Content.ReadAsStringAsync().Result);
-
-            return responseBody;
+            return JsonConvert.DeserializeObject<BNITokenResponse>(client.PostAsync("/api/oauth/token", bodytoken).Result.Content.ReadAsStringAsync().Result);
         }
 
         /// <summary>
@@ -51,7 +48,6 @@ namespace Talberex.Int.Script.Disburse
         public static BNIBalanceResponse Account(string acc)
         {
             BNITokenResponse oauth = new BNITokenResponse();
-            BNIBalanceResponse read = new BNIBalanceResponse();
             BNIRequest refid = new BNIRequest() { accountNo = acc };
             BNISignatureRequest request = new BNISignatureRequest() { accountNo = acc };
 
@@ -64,7 +60,6 @@ namespace Talberex.Int.Script.Disburse
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-                string timestamp = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
 
                 // Each balance call fetches a new token, which costs an extra round trip. It must
                 // come before the Bearer header is added.
@@ -79,11 +74,8 @@ namespace Talberex.Int.Script.Disburse
                 request.signature = signature;
 
                 var content = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json");
-                var res = JsonConvert.SerializeObject(request);
 
-                var response = JsonConvert.DeserializeObject<BNIBalanceResponse>(client.PostAsync(uri, content).Result.Content.ReadAsStringAsync().Result);
-
-                return response;
+                return JsonConvert.DeserializeObject<BNIBalanceResponse>(client.PostAsync(uri, content).Result.Content.ReadAsStringAsync().Result);
 
             }
             catch (Exception e)
