@@ -42,9 +42,9 @@ namespace Talberex.Int.Script.Disburse
             // in the class sets it again before sending.
             System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
-            StringContent queryString1 = new StringContent("client_id="+KeyModel.BRI_API_CLIENT_ID+"&client_secret="+KeyModel.BRI_API_CLIENT_SECRET, Encoding.UTF8, "application/x-www-form-urlencoded");
+            StringContent content = new StringContent("client_id="+KeyModel.BRI_API_CLIENT_ID+"&client_secret="+KeyModel.BRI_API_CLIENT_SECRET, Encoding.UTF8, "application/x-www-form-urlencoded");
 
-            return JsonConvert.DeserializeObject<BRITokenResponse>(client1.PostAsync("/oauth/client_credential/accesstoken?grant_type=client_credentials", queryString1).Result.Content.ReadAsStringAsync().Result);
+            return JsonConvert.DeserializeObject<BRITokenResponse>(client1.PostAsync("/oauth/client_credential/accesstoken?grant_type=client_credentials", content).Result.Content.ReadAsStringAsync().Result);
         }
 
         /// <summary>
@@ -99,9 +99,9 @@ namespace Talberex.Int.Script.Disburse
                 client1.DefaultRequestHeaders.Add("BRI-Signature", mysig);
                 client1.DefaultRequestHeaders.Add("BRI-Timestamp", timestamp);
 
-                StringContent queryString1 = new StringContent(JsonConvert.SerializeObject(req), Encoding.UTF8, "application/json");
+                StringContent content = new StringContent(JsonConvert.SerializeObject(req), Encoding.UTF8, "application/json");
                 string jsonstr = JsonConvert.SerializeObject(req);
-                HttpResponseMessage response = client1.PostAsync(path, queryString1).Result;
+                HttpResponseMessage response = client1.PostAsync(path, content).Result;
 
                 log.Type = "BRIAPI";
                 log.Request = jsonstr;
@@ -197,9 +197,9 @@ namespace Talberex.Int.Script.Disburse
                 client1.DefaultRequestHeaders.Add("BRI-Signature", mysig);
                 client1.DefaultRequestHeaders.Add("BRI-Timestamp", timestamp);
 
-                StringContent queryString1 = new StringContent(JsonConvert.SerializeObject(req), Encoding.UTF8, "application/json");
+                StringContent content = new StringContent(JsonConvert.SerializeObject(req), Encoding.UTF8, "application/json");
 
-                HttpResponseMessage response = client1.PostAsync(path, queryString1).Result;
+                HttpResponseMessage response = client1.PostAsync(path, content).Result;
 
                 if (response.IsSuccessStatusCode)
                 {
@@ -279,7 +279,7 @@ namespace Talberex.Int.Script.Disburse
                 client1.DefaultRequestHeaders.Add("BRI-Signature", mysig);
                 client1.DefaultRequestHeaders.Add("BRI-Timestamp", timestamp);
 
-                StringContent queryString1 = new StringContent(JsonConvert.SerializeObject(req), Encoding.UTF8, "application/json");
+                StringContent content = new StringContent(JsonConvert.SerializeObject(req), Encoding.UTF8, "application/json");
 
                 string jsonstr = JsonConvert.SerializeObject(req);
 
@@ -289,7 +289,7 @@ namespace Talberex.Int.Script.Disburse
                 log.Request = jsonstr;
                 log.RequestDate = dt1;
 
-                HttpResponseMessage response = client1.PostAsync(path, queryString1).Result;
+                HttpResponseMessage response = client1.PostAsync(path, content).Result;
 
                 if (response.IsSuccessStatusCode)
                 {
@@ -399,7 +399,7 @@ namespace Talberex.Int.Script.Disburse
                 client1.DefaultRequestHeaders.Add("BRI-Signature", mysig);
                 client1.DefaultRequestHeaders.Add("BRI-Timestamp", timestamp);
 
-                StringContent queryString1 = new StringContent(JsonConvert.SerializeObject(req), Encoding.UTF8, "application/json");
+                StringContent content = new StringContent(JsonConvert.SerializeObject(req), Encoding.UTF8, "application/json");
 
                 string jsonstr = JsonConvert.SerializeObject(req);
 
@@ -407,7 +407,7 @@ namespace Talberex.Int.Script.Disburse
                 log.Request = jsonstr;
                 log.RequestDate = dt1;
 
-                HttpResponseMessage response = client1.PostAsync(path, queryString1).Result;
+                HttpResponseMessage response = client1.PostAsync(path, content).Result;
 
                 if (response.IsSuccessStatusCode)
                 {
