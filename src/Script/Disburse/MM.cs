@@ -226,7 +226,7 @@ namespace Talberex.Int.Script.Disburse
         {
             OutputModel privaria = new OutputModel();
             MMOutputModel outputModel = new MMOutputModel();
-            MMBalanceModel mms = new MMBalanceModel();
+            MMBalanceModel balance = new MMBalanceModel();
             try
             {
                 string url = "/api/v1/balance";
@@ -244,8 +244,8 @@ namespace Talberex.Int.Script.Disburse
 
                 if (outputModel.status.Equals("success"))
                 {
-                    mms = JsonConvert.DeserializeObject<MMBalanceModel>(outputModel.data.ToString());
-                    privaria.Data = mms;
+                    balance = JsonConvert.DeserializeObject<MMBalanceModel>(outputModel.data.ToString());
+                    privaria.Data = balance;
                 }
 
                 return privaria;
