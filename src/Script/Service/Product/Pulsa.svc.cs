@@ -43,19 +43,19 @@ namespace Talberex.Int.Script.Service.Product
                         string gid = pro.product_group_id.ToString();
                         if (db.tblM_Product_Pulsa_Operator.Where(p => p.GroupID == gid).FirstOrDefault() == null)
                         {
-                            tblM_Product_Pulsa_Operator op = new tblM_Product_Pulsa_Operator();
-                            op.ID = Guid.NewGuid().ToString();
-                            op.GroupID = gid;
-                            op.isActive = 1;
-                            op.DateCreated = DateTime.Now;
-                            op.Operator = pro.product_group;
-                            op.ImageURL = pro.product_image;
-                            db.tblM_Product_Pulsa_Operator.Add(op);
+                            tblM_Product_Pulsa_Operator newOperator = new tblM_Product_Pulsa_Operator();
+                            newOperator.ID = Guid.NewGuid().ToString();
+                            newOperator.GroupID = gid;
+                            newOperator.isActive = 1;
+                            newOperator.DateCreated = DateTime.Now;
+                            newOperator.Operator = pro.product_group;
+                            newOperator.ImageURL = pro.product_image;
+                            db.tblM_Product_Pulsa_Operator.Add(newOperator);
                             db.SaveChanges();
 
                             resultgroup = resultgroup + 1;
                         }
-                        tblM_Product_Pulsa_Operator o = db.tblM_Product_Pulsa_Operator.Where(p => p.Operator == pro.product_group).FirstOrDefault();
+                        tblM_Product_Pulsa_Operator pulsaOperator = db.tblM_Product_Pulsa_Operator.Where(p => p.Operator == pro.product_group).FirstOrDefault();
 
                         if (pro.product_prefix != null)
                         {
@@ -66,7 +66,7 @@ namespace Talberex.Int.Script.Service.Product
                                 {
                                     tblM_Product_Pulsa_Operator_Prefix prf = new tblM_Product_Pulsa_Operator_Prefix();
                                     prf.ID = Guid.NewGuid().ToString();
-                                    prf.OperatorID = o.ID;
+                                    prf.OperatorID = pulsaOperator.ID;
                                     prf.isActive = 1;
                                     prf.DateCreated = DateTime.Now;
                                     prf.Prefix = prefix;
@@ -94,7 +94,7 @@ namespace Talberex.Int.Script.Service.Product
 
                                     pl.ProductID = pid;
                                     pl.CountryID = 103;
-                                    pl.OperatorID = o.ID;
+                                    pl.OperatorID = pulsaOperator.ID;
                                     pl.Name = pro.product_list[i].product_name;
                                     pl.Description = pro.product_list[i].product_description;
                                     pl.Nominal = (double)pro.product_list[i].product_nominal;
@@ -151,19 +151,19 @@ namespace Talberex.Int.Script.Service.Product
                     string gid = pro.product_group_id.ToString();
                     if (db.tblM_Product_Pulsa_Operator.Where(p => p.GroupID == gid).FirstOrDefault() == null)
                     {
-                        tblM_Product_Pulsa_Operator op = new tblM_Product_Pulsa_Operator();
-                        op.ID = Guid.NewGuid().ToString();
-                        op.GroupID = gid;
-                        op.isActive = 1;
-                        op.DateCreated = DateTime.Now;
-                        op.Operator = pro.product_group;
-                        op.ImageURL = pro.product_image;
-                        db.tblM_Product_Pulsa_Operator.Add(op);
+                        tblM_Product_Pulsa_Operator newOperator = new tblM_Product_Pulsa_Operator();
+                        newOperator.ID = Guid.NewGuid().ToString();
+                        newOperator.GroupID = gid;
+                        newOperator.isActive = 1;
+                        newOperator.DateCreated = DateTime.Now;
+                        newOperator.Operator = pro.product_group;
+                        newOperator.ImageURL = pro.product_image;
+                        db.tblM_Product_Pulsa_Operator.Add(newOperator);
                         db.SaveChanges();
 
                         resultgroup = resultgroup + 1;
                     }
-                    tblM_Product_Pulsa_Operator o = db.tblM_Product_Pulsa_Operator.Where(p => p.Operator == pro.product_group).FirstOrDefault();
+                    tblM_Product_Pulsa_Operator pulsaOperator = db.tblM_Product_Pulsa_Operator.Where(p => p.Operator == pro.product_group).FirstOrDefault();
 
                     if (pro.product_prefix != null)
                     {
@@ -174,7 +174,7 @@ namespace Talberex.Int.Script.Service.Product
                             {
                                 tblM_Product_Pulsa_Operator_Prefix prf = new tblM_Product_Pulsa_Operator_Prefix();
                                 prf.ID = Guid.NewGuid().ToString();
-                                prf.OperatorID = o.ID;
+                                prf.OperatorID = pulsaOperator.ID;
                                 prf.isActive = 1;
                                 prf.DateCreated = DateTime.Now;
                                 prf.Prefix = prefix;
@@ -201,7 +201,7 @@ namespace Talberex.Int.Script.Service.Product
 
                                 pl.ProductID = pid;
                                 pl.CountryID = 103;
-                                pl.OperatorID = o.ID;
+                                pl.OperatorID = pulsaOperator.ID;
                                 pl.Name = pro.product_list[i].product_name;
                                 pl.Description = pro.product_list[i].product_description;
                                 pl.Nominal = (double)pro.product_list[i].product_nominal;
@@ -272,12 +272,12 @@ namespace Talberex.Int.Script.Service.Product
                     return op;
                 }
 
-                tblM_Product_Pulsa_Operator o = db.tblM_Product_Pulsa_Operator.Where(p => p.ID == check.OperatorID).FirstOrDefault();
+                tblM_Product_Pulsa_Operator pulsaOperator = db.tblM_Product_Pulsa_Operator.Where(p => p.ID == check.OperatorID).FirstOrDefault();
 
                 List<tblM_Product_Pulsa> l = db.tblM_Product_Pulsa.Where(p => p.OperatorID == check.OperatorID && p.isActive == 1).OrderBy(p => p.Nominal).ToList();
-                o.NominalList = l;
+                pulsaOperator.NominalList = l;
                 op.Message = "Success get operator list";
-                op.Data = JsonConvert.SerializeObject(o);
+                op.Data = JsonConvert.SerializeObject(pulsaOperator);
                 op.Status = "success";
             }
             catch (Exception e)
