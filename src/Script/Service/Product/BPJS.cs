@@ -53,14 +53,14 @@ namespace Talberex.Int.Script.Service.Product
                                 bp.CountryID = 103;
                                 bp.Name = kResponse.product_list[i].product_name;
                                 bp.Description = kResponse.product_list[i].product_description;
-                                bp.Nominal = (double)kResponse.product_list[i].product_nominal;
+                                bp.Nominal = kResponse.product_list[i].product_nominal;
                                 bp.Code = kResponse.product_list[i].product_code;
-                                bp.Price = (double)kResponse.product_list[i].product_nominal;
-                                bp.PriceB2B = (double)kResponse.product_list[i].product_b2b_price;
-                                bp.PricePartnerToCustomer = (double)kResponse.product_list[i].product_price;
+                                bp.Price = kResponse.product_list[i].product_nominal;
+                                bp.PriceB2B = kResponse.product_list[i].product_b2b_price;
+                                bp.PricePartnerToCustomer = kResponse.product_list[i].product_price;
                                 // The admin fee is the customer price minus the nominal, so a
                                 // price of 27500 on a nominal of 25000 gives a fee of 2500.
-                                bp.AdminFee = (double)(kResponse.product_list[i].product_price - kResponse.product_list[i].product_nominal);
+                                bp.AdminFee = kResponse.product_list[i].product_price - kResponse.product_list[i].product_nominal;
                                 bp.AdminFeePartner = bp.AdminFee;
                                 if (kResponse.product_list[i].product_status == "Active")
                                 {

@@ -97,12 +97,12 @@ namespace Talberex.Int.Script.Service.Product
                                     pl.OperatorID = pulsaOperator.ID;
                                     pl.Name = pro.product_list[i].product_name;
                                     pl.Description = pro.product_list[i].product_description;
-                                    pl.Nominal = (double)pro.product_list[i].product_nominal;
+                                    pl.Nominal = pro.product_list[i].product_nominal;
                                     pl.Code = pro.product_list[i].product_code;
-                                    pl.Price = (double)pro.product_list[i].product_nominal;
-                                    pl.PriceB2B = (double)pro.product_list[i].product_b2b_price;
-                                    pl.PricePartnerToCustomer = (double)pro.product_list[i].product_price;
-                                    pl.AdminFee = (double)(pro.product_list[i].product_price - pro.product_list[i].product_nominal);
+                                    pl.Price = pro.product_list[i].product_nominal;
+                                    pl.PriceB2B = pro.product_list[i].product_b2b_price;
+                                    pl.PricePartnerToCustomer = pro.product_list[i].product_price;
+                                    pl.AdminFee = pro.product_list[i].product_price - pro.product_list[i].product_nominal;
                                     pl.AdminFeePartner = pl.AdminFee;
                                     if (pro.product_list[i].product_status == "Active")
                                     {
@@ -204,12 +204,12 @@ namespace Talberex.Int.Script.Service.Product
                                 pl.OperatorID = pulsaOperator.ID;
                                 pl.Name = pro.product_list[i].product_name;
                                 pl.Description = pro.product_list[i].product_description;
-                                pl.Nominal = (double)pro.product_list[i].product_nominal;
+                                pl.Nominal = pro.product_list[i].product_nominal;
                                 pl.Code = pro.product_list[i].product_code;
-                                pl.Price = (double)pro.product_list[i].product_nominal;
-                                pl.PriceB2B = (double)pro.product_list[i].product_b2b_price;
-                                pl.PricePartnerToCustomer = (double)pro.product_list[i].product_price;
-                                pl.AdminFee = (double)(pro.product_list[i].product_price - pro.product_list[i].product_nominal);
+                                pl.Price = pro.product_list[i].product_nominal;
+                                pl.PriceB2B = pro.product_list[i].product_b2b_price;
+                                pl.PricePartnerToCustomer = pro.product_list[i].product_price;
+                                pl.AdminFee = pro.product_list[i].product_price - pro.product_list[i].product_nominal;
                                 pl.AdminFeePartner = pl.AdminFee;
                                 if (pro.product_list[i].product_status == "Active")
                                 {

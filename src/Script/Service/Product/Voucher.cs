@@ -82,13 +82,13 @@ namespace Talberex.Int.Script.Service.Product
                                     pl.ProviderID = cpv.ID;
                                     pl.Name = jprod.product_list[j].product_name;
                                     pl.Description = jprod.product_list[j].product_description;
-                                    pl.Nominal = (double)jprod.product_list[j].product_nominal;
+                                    pl.Nominal = jprod.product_list[j].product_nominal;
                                     pl.Code = jprod.product_list[j].product_code;
-                                    pl.Price = (double)jprod.product_list[j].product_price;
-                                    pl.PriceB2B = (double)jprod.product_list[j].product_b2b_price;
+                                    pl.Price = jprod.product_list[j].product_price;
+                                    pl.PriceB2B = jprod.product_list[j].product_b2b_price;
                                     // The partner-to-customer price starts out equal to the
                                     // catalogue retail price.
-                                    pl.PricePartnerToCustomer = (double)jprod.product_list[j].product_price;
+                                    pl.PricePartnerToCustomer = jprod.product_list[j].product_price;
                                     pl.AdminFee = 0;
                                     pl.AdminFeePartner = pl.AdminFee;
                                     // Only the exact status text "Active" turns a voucher on. Any
