@@ -482,8 +482,6 @@ namespace Talberex.Int.Script.Service.Product
             {
                 KudoResponseModel response = PPOB.Kudo.checkStatusByTransactionID(tid);
 
-                var x = JsonConvert.SerializeObject(response, Formatting.None);
-
                 if (response.code == 9000)
                 {
                     // isntall data to output
@@ -531,7 +529,7 @@ namespace Talberex.Int.Script.Service.Product
 
                 for (int i = 0; i < paketData.Count; i++)
                 {
-                    var tid = (string)paketData[i].TransactionID;
+                    var tid = paketData[i].TransactionID;
                     // kudo
                     KudoResponseModel response = PPOB.Kudo.checkStatusByTransactionID(paketData[i].PartnerTransactionID);
 

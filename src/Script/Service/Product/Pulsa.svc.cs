@@ -360,7 +360,6 @@ namespace Talberex.Int.Script.Service.Product
             try
             {
                 KudoResponseModel rs = PPOB.Kudo.checkStatusByTransactionID(tid);
-                string data = JsonConvert.SerializeObject(rs);
                 if (rs.code == 9000)
                 {
                     op.Message = rs.message;

@@ -265,7 +265,6 @@ namespace Talberex.Int.Script.Service.Product
             try
             {
                 KudoResponseModel k = Script.PPOB.Kudo.checkStatusByTransactionID(tid);
-                string xjsn4 = JsonConvert.SerializeObject(k, Formatting.None);
                 if (k.code == 9000)
                 {
                     op.Message = k.message;
