@@ -30,7 +30,7 @@ namespace Talberex.Int.Script.Service.Product
         {
             try
             {
-                int cd = 0;
+                int added = 0;
                 // A missing KUDO_GROUP_ID_BPJS setting makes ToString throw, which ends up in the
                 // catch as an "error" status.
                 KudoResponseModel Resp = Kudo.productCatalogByGroupID(ConfigurationManager.AppSettings["KUDO_GROUP_ID_BPJS"].ToString());
@@ -74,14 +74,14 @@ namespace Talberex.Int.Script.Service.Product
                                 // Each insert is saved on its own, so a failure partway keeps the
                                 // rows already added and the count in the message is lost.
                                 db.SaveChanges();
-                                cd = cd + 1;
+                                added = added + 1;
                                 
                             }
                         }
                     }
 
                     op.Status = "success";
-                    op.Message = "Success get initial bpjs : " + cd.ToString();
+                    op.Message = "Success get initial bpjs : " + added.ToString();
                 } else
                 {
                     op.Status = "failed";
@@ -99,9 +99,9 @@ namespace Talberex.Int.Script.Service.Product
         {
             try
             {
-                var ListPulsa = db.tblM_Product_BPJS.Where(p => p.isActive == 1).OrderBy(p => p.DateCreated).ToList();
+                var ListBPJS = db.tblM_Product_BPJS.Where(p => p.isActive == 1).OrderBy(p => p.DateCreated).ToList();
                 op.Message = "Success get bpjs list";
-                op.Data = JsonConvert.SerializeObject(ListPulsa);
+                op.Data = JsonConvert.SerializeObject(ListBPJS);
                 op.Status = "success";
             }
             catch (Exception e)
@@ -298,7 +298,7 @@ namespace Talberex.Int.Script.Service.Product
         {
             try
             {
-                int cid = 0;
+                int completed = 0;
                 // The whole list is loaded up front; each row is saved as it is handled, so an
                 // exception stops the loop and leaves the rest for the next run.
                 List<tblT_Transaction_BPJS> ListBPJS = db.tblT_Transaction_BPJS.Where(p => p.Status == "processed").ToList();
@@ -318,7 +318,7 @@ namespace Talberex.Int.Script.Service.Product
                         db.SaveChanges();
                         // Only completions are counted in the result message; pending and failed
                         // rows are not.
-                        cid++;
+                        completed++;
                     }
                     else if(kResponse.code == 9301)
                     {
@@ -352,7 +352,7 @@ namespace Talberex.Int.Script.Service.Product
 
                 }
 
-                op.Message = "success : " + cid.ToString();
+                op.Message = "success : " + completed.ToString();
                 op.Status = "success";
             }
             catch (Exception e)

@@ -110,7 +110,7 @@ namespace Talberex.Int.Script.Service.Product
         {
             // Counts inserted rows for the result message. For example, a catalogue of 10 products
             // with 7 codes already stored gives "Success get initial value : 3".
-            int k = 0;
+            int added = 0;
             try
             {
                 // The group ID comes from the appSettings key KUDO_GROUP_ID_ELECTRICITY_PREPAID.
@@ -172,15 +172,15 @@ namespace Talberex.Int.Script.Service.Product
 
                                 db.tblM_Product_Electricity.Add(electricityInsert);
                                 // Saving once per insert means rows inserted before an exception
-                                // stay stored, and k then reflects only those rows.
+                                // stay stored, and the count then reflects only those rows.
                                 db.SaveChanges();
-                                k++;
+                                added++;
                             }
 
                         }
                     }
                     op.Status = "success";
-                    op.Message = "Success get initial value : " + k.ToString();
+                    op.Message = "Success get initial value : " + added.ToString();
                 }
                 else
                 {
@@ -628,7 +628,7 @@ namespace Talberex.Int.Script.Service.Product
         {
             try
             {
-                int k = 0;
+                int completed = 0;
                 // Only transactions still marked "processed" are polled, so rows already set to
                 // "completed" or "failed" are never checked again and never refunded twice by this
                 // loop.
@@ -656,7 +656,7 @@ namespace Talberex.Int.Script.Service.Product
                         db.SaveChanges();
                         // Only completed transactions are counted, so the returned message reports
                         // how many moved to "completed" in this run, not how many were polled.
-                        k++;
+                        completed++;
                     }
                     else if (val.code == 9301)
                     {
@@ -695,7 +695,7 @@ namespace Talberex.Int.Script.Service.Product
                     }
                 }
 
-                op.Message = "success : " + k.ToString();
+                op.Message = "success : " + completed.ToString();
                 op.Status = "success";
             }
             catch (Exception e)

@@ -521,7 +521,7 @@ namespace Talberex.Int.Script.Service.Product
         {
             try
             {
-                int s = 0;
+                int completed = 0;
 
                 var paketData = db.tblT_Transaction_PaketData
                     .Where(p => p.Status == "processed")
@@ -551,7 +551,7 @@ namespace Talberex.Int.Script.Service.Product
 
                         // The count covers only rows that reached "completed". Rows still pending
                         // or failed are not counted.
-                        s = s + 1;
+                        completed = completed + 1;
                     }
                     else if (response.code == 9301)
                     {
@@ -614,7 +614,7 @@ namespace Talberex.Int.Script.Service.Product
                     }
                 }
 
-                op.Message = "success : " + s.ToString();
+                op.Message = "success : " + completed.ToString();
                 op.Status = "success";
             }
             catch (Exception ex)

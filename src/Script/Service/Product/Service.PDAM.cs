@@ -111,13 +111,13 @@ namespace Talberex.Int.Script.Service.Product
             try
             {
                 #region Declaration
-               var lstElectricity = db.tblM_Product_Water.Where(p => p.isActive == 1).ToList();
+               var lstWater = db.tblM_Product_Water.Where(p => p.isActive == 1).ToList();
                 #endregion
                 #region operation
-                if (lstElectricity != null)
+                if (lstWater != null)
                 {
                     op.Message = "Success get water list";
-                    op.Data = JsonConvert.SerializeObject(lstElectricity);
+                    op.Data = JsonConvert.SerializeObject(lstWater);
                     op.Status = "success";
                 }
                 #endregion

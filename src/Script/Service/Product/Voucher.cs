@@ -300,7 +300,7 @@ namespace Talberex.Int.Script.Service.Product
         {
             try
             {
-                int a = 0;
+                int completed = 0;
                 List<tblT_Transaction_Voucher> lv = db.tblT_Transaction_Voucher.Where(p => p.Status == "processed").ToList();
                 for(int x = 0;x< lv.Count; x++)
                 {
@@ -317,7 +317,7 @@ namespace Talberex.Int.Script.Service.Product
                         // row, so earlier rows stay updated if a later one throws.
                         db.tblT_Transaction.Where(p => p.TransactionID == traid).FirstOrDefault().Status = lv[x].Status;
                         db.SaveChanges();
-                        a++;
+                        completed++;
                     }
                     else if (k.code == 9301)
                     {
@@ -359,7 +359,7 @@ namespace Talberex.Int.Script.Service.Product
                     }
                 }
 
-                op.Message = "success : " + a.ToString();
+                op.Message = "success : " + completed.ToString();
                 op.Status = "success";
             }
             catch (Exception ex)
