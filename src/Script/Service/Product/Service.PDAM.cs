@@ -149,12 +149,12 @@ namespace Talberex.Int.Script.Service.Product
                 });
                 if (res.code == 9000)
                 {
-                    var reseponseInquiryData = JsonConvert.DeserializeObject<InquiryModel>(res.data.ToString());
+                    var inquiryData = JsonConvert.DeserializeObject<InquiryModel>(res.data.ToString());
                     // Inside a 9000 response, a bill status of "14" still means the inquiry
                     // failed, so both inquiry methods check it before reporting success.
-                    if(reseponseInquiryData.status == "14")
+                    if(inquiryData.status == "14")
                     {
-                        op.Message = reseponseInquiryData.message;
+                        op.Message = inquiryData.message;
                         op.Data = JsonConvert.SerializeObject(res.data);
                         op.Status = "failed";
                     }
@@ -199,16 +199,16 @@ namespace Talberex.Int.Script.Service.Product
                     });
                     if (res.code == 9000)
                     {
-                        var reseponseInquiryData = JsonConvert.DeserializeObject<InquiryModel>(res.data.ToString());
-                        if(reseponseInquiryData.status == "14")
+                        var inquiryData = JsonConvert.DeserializeObject<InquiryModel>(res.data.ToString());
+                        if(inquiryData.status == "14")
                         {
-                            op.Message = reseponseInquiryData.message;
+                            op.Message = inquiryData.message;
                             op.Data = JsonConvert.SerializeObject(res.data);
                             op.Status = "failed";
                         }
-                        else if (reseponseInquiryData.additional_customer_data == null)
+                        else if (inquiryData.additional_customer_data == null)
                         {
-                            op.Message = reseponseInquiryData.message;
+                            op.Message = inquiryData.message;
                             op.Status = "failed";
                         }
                         else
@@ -216,7 +216,7 @@ namespace Talberex.Int.Script.Service.Product
                             // A product code unknown locally gives null here and the following
                             // assignment throws, which the catch reports as "error".
                             var waterData = db.tblM_Product_Water.Where(p => p.Code == pcode).FirstOrDefault();
-                            waterData.Inquiry = reseponseInquiryData;
+                            waterData.Inquiry = inquiryData;
                             op.Message = res.message;
                             
                             op.Data = JsonConvert.SerializeObject(waterData);
@@ -326,23 +326,23 @@ namespace Talberex.Int.Script.Service.Product
             try
             {
                 int updated_transaction = 0;
-                var dataa = db.tblT_Transaction_Water.Where(p => p.Status == "processed").ToList();
-                for (int a = 0; a < dataa.Count; a++)
+                var waterTransactions = db.tblT_Transaction_Water.Where(p => p.Status == "processed").ToList();
+                for (int a = 0; a < waterTransactions.Count; a++)
                 {
-                    var traid = dataa[a].TransactionID;
-                    KudoResponseModel res = Script.PPOB.Kudo.checkStatusByTransactionID(dataa[a].PartnerTransactionID);
+                    var traid = waterTransactions[a].TransactionID;
+                    KudoResponseModel res = Script.PPOB.Kudo.checkStatusByTransactionID(waterTransactions[a].PartnerTransactionID);
                     if (res.code == 9000)
                     {
-                        var kudo_paymen_response = JsonConvert.DeserializeObject<StatusPDAMResponseModel>(res.data.ToString());
+                        var kudo_status_response = JsonConvert.DeserializeObject<StatusPDAMResponseModel>(res.data.ToString());
                         // Each row is saved on its own, so an exception part way through leaves
                         // earlier rows updated and the rest still "processed" for the next run.
-                        dataa[a].Status = "completed";
-                        dataa[a].StatusPayload = JsonConvert.SerializeObject(kudo_paymen_response);
+                        waterTransactions[a].Status = "completed";
+                        waterTransactions[a].StatusPayload = JsonConvert.SerializeObject(kudo_status_response);
 
                         // FirstOrDefault gives null when no matching tblT_Transaction exists; the
                         // assignment below then throws and the catch ends the whole loop.
                         var tra_data = db.tblT_Transaction.Where(p => p.TransactionID == traid).FirstOrDefault();
-                        tra_data.Status = dataa[a].Status;
+                        tra_data.Status = waterTransactions[a].Status;
 
                         db.SaveChanges();
                         updated_transaction++;
@@ -350,11 +350,11 @@ namespace Talberex.Int.Script.Service.Product
                     }
                     else if (res.code == 9301)
                     {
-                        var kudo_paymen_response = JsonConvert.DeserializeObject<StatusPDAMResponseModel>(res.data.ToString());
-                        dataa[a].Status = "processed";
-                        dataa[a].StatusPayload = JsonConvert.SerializeObject(kudo_paymen_response);
+                        var kudo_status_response = JsonConvert.DeserializeObject<StatusPDAMResponseModel>(res.data.ToString());
+                        waterTransactions[a].Status = "processed";
+                        waterTransactions[a].StatusPayload = JsonConvert.SerializeObject(kudo_status_response);
                         var tra_data = db.tblT_Transaction.Where(p => p.TransactionID == traid).FirstOrDefault();
-                        tra_data.Status = dataa[a].Status;
+                        tra_data.Status = waterTransactions[a].Status;
                         db.SaveChanges();
                     }
                     else
@@ -362,18 +362,18 @@ namespace Talberex.Int.Script.Service.Product
                         // Any other code, with or without data, marks the transaction failed and
                         // refunds the user. The refund runs after SaveChanges; if it fails, both
                         // rows go back to "processed" so that the next poll refunds it.
-                        var kudo_paymen_response = JsonConvert.DeserializeObject<StatusPDAMResponseModel>(Convert.ToString(res.data));
-                        dataa[a].Status = "failed";
-                        dataa[a].StatusPayload = JsonConvert.SerializeObject(kudo_paymen_response);
+                        var kudo_status_response = JsonConvert.DeserializeObject<StatusPDAMResponseModel>(Convert.ToString(res.data));
+                        waterTransactions[a].Status = "failed";
+                        waterTransactions[a].StatusPayload = JsonConvert.SerializeObject(kudo_status_response);
                         var tra_data = db.tblT_Transaction.Where(p => p.TransactionID == traid).FirstOrDefault();
-                        tra_data.Status = dataa[a].Status;
+                        tra_data.Status = waterTransactions[a].Status;
                         db.SaveChanges();
 
                         Balance bal = new Balance();
                         if (bal.refundBalance(tra_data.UserID, tra_data.TransactionID).Status == "error")
                         {
-                            dataa[a].Status = "processed";
-                            tra_data.Status = dataa[a].Status;
+                            waterTransactions[a].Status = "processed";
+                            tra_data.Status = waterTransactions[a].Status;
                             db.SaveChanges();
                         }
                     }
