@@ -56,12 +56,12 @@ namespace Talberex.Int.Script.Service.Product
             {
                 int addedGid = 0, addedPrefix = 0, addedList = 0;
                 // get data from config
-                string[] getGroupID = ConfigurationManager.AppSettings["KUDO_GROUP_ID_PAKETDATA"].ToString().Split(',');
+                string[] groupIDs = ConfigurationManager.AppSettings["KUDO_GROUP_ID_PAKETDATA"].ToString().Split(',');
 
                 // do foreach to add service
-                foreach (string i in getGroupID)
+                foreach (string groupID in groupIDs)
                 {
-                    KudoResponseModel response = Script.PPOB.Kudo.productCatalogByGroupID(i);
+                    KudoResponseModel response = Script.PPOB.Kudo.productCatalogByGroupID(groupID);
                     // Only a 9000 response imports anything. Other codes skip the group silently
                     // and still end in "success".
                     if (response.code == 9000)
@@ -275,8 +275,8 @@ namespace Talberex.Int.Script.Service.Product
                                 a.Code = prep.product_list[j].product_code;
                                 // This import sets Price to the nominal and derives the admin fee
                                 // as product_price minus product_nominal. For example, a price of
-                                // 10500 and a nominal of 10000 give an AdminFee of 5000 less than
-                                // that, namely 500. The import in setInitialPaketDataListFromKUDO
+                                // 10500 and a nominal of 10000 give an AdminFee of 500. The import
+                                // in setInitialPaketDataListFromKUDO
                                 // sets Price to product_price with a zero fee, so the two imports
                                 // store different prices for the same catalogue item.
                                 a.Price = prep.product_list[j].product_nominal;
@@ -363,11 +363,11 @@ namespace Talberex.Int.Script.Service.Product
 
                 // The operator is assumed to exist for a matched prefix. A null here throws at the
                 // NominalList assignment and is reported through the catch.
-                tblM_Product_PaketData_Operator operatorsp = db.tblM_Product_PaketData_Operator
+                tblM_Product_PaketData_Operator paketDataOperator = db.tblM_Product_PaketData_Operator
                     .Where(p => p.ID == check.OperatorID)
                     .FirstOrDefault();
 
-                List<tblM_Product_PaketData> Lsit = db.tblM_Product_PaketData
+                List<tblM_Product_PaketData> nominalList = db.tblM_Product_PaketData
                     .Where(p => p.OperatorID == check.OperatorID)
                     .Where(p => p.isActive == 1)
                     .OrderBy(p => p.Nominal)
@@ -375,9 +375,9 @@ namespace Talberex.Int.Script.Service.Product
 
                 // NominalList holds only active packages, ordered by nominal from cheapest up, and
                 // is serialized together with the operator.
-                operatorsp.NominalList = Lsit;
+                paketDataOperator.NominalList = nominalList;
                 op.Message = "Success get operator list";
-                op.Data = JsonConvert.SerializeObject(operatorsp, Formatting.None);
+                op.Data = JsonConvert.SerializeObject(paketDataOperator, Formatting.None);
                 op.Status = "success";
             }
             catch (Exception ex)
@@ -604,8 +604,8 @@ namespace Talberex.Int.Script.Service.Product
 
                         // The refund runs only after the failed status is saved. If the refund
                         // fails, both rows go back to "processed", so the next run retries it.
-                        Balance check = new Balance();
-                        if (check.refundBalance(transaction.UserID, transaction.TransactionID).Status == "error")
+                        Balance balance = new Balance();
+                        if (balance.refundBalance(transaction.UserID, transaction.TransactionID).Status == "error")
                         {
                             paketData[i].Status = "processed";
                             transaction.Status = paketData[i].Status;
