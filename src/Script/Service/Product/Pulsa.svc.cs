@@ -469,9 +469,9 @@ namespace Talberex.Int.Script.Service.Product
 
                     if (r.Status == "success" || r.Status == "processing")
                     {
-                        PaymentBillingResponseModel r1 = JsonConvert.DeserializeObject<PaymentBillingResponseModel>(r.Data.ToString());
-                        p.PaymentPayload = JsonConvert.SerializeObject(r1);
-                        p.PartnerTransactionID = r1.transaction_id;
+                        PaymentBillingResponseModel payment = JsonConvert.DeserializeObject<PaymentBillingResponseModel>(r.Data.ToString());
+                        p.PaymentPayload = JsonConvert.SerializeObject(payment);
+                        p.PartnerTransactionID = payment.transaction_id;
                         p.DateModified = DateTime.Now;
 
                         if (r.Status == "processing")
@@ -485,11 +485,11 @@ namespace Talberex.Int.Script.Service.Product
                         t.Status = p.Status;
                         db.SaveChanges();
 
-                        OutputModel r2 = checkPulsaStatusByTransactionID(p.PartnerTransactionID);
-                        if (r2.Status == "success")
+                        OutputModel statusCheck = checkPulsaStatusByTransactionID(p.PartnerTransactionID);
+                        if (statusCheck.Status == "success")
                         {
-                            StatusAirtimeResponseModel r3 = JsonConvert.DeserializeObject<StatusAirtimeResponseModel>(r2.Data.ToString());
-                            p.StatusPayload = JsonConvert.SerializeObject(r3);
+                            StatusAirtimeResponseModel status = JsonConvert.DeserializeObject<StatusAirtimeResponseModel>(statusCheck.Data.ToString());
+                            p.StatusPayload = JsonConvert.SerializeObject(status);
                             db.SaveChanges();
                             op.Status = "success";
                             op.Message = "Success pulsa transaction.";
