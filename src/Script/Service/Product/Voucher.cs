@@ -32,15 +32,15 @@ namespace Talberex.Int.Script.Service.Product
                 int ttlGroup = 0, ttlProduct = 0;
                 // Each comma-separated group ID from app settings is fetched on its own. A missing
                 // key throws, and the outer catch turns that into an error status.
-                foreach(string gr in ConfigurationManager.AppSettings["KUDO_GROUP_ID_VOUCHER"].ToString().Split(','))
+                foreach(string groupID in ConfigurationManager.AppSettings["KUDO_GROUP_ID_VOUCHER"].ToString().Split(','))
                 {
-                    KudoResponseModel jd = Script.PPOB.Kudo.productCatalogByGroupID(gr);
+                    KudoResponseModel response = Script.PPOB.Kudo.productCatalogByGroupID(groupID);
                     // Only a response code of 9000 is imported. Groups with any other code are
                     // skipped without a note in the counts.
-                    if (jd.code == 9000)
+                    if (response.code == 9000)
                     {
                         string pid = db.tblM_Product.Where(p => p.Product.ToLower() == "voucher").Select(p => p.ProductID).FirstOrDefault();
-                        ProductGroupsModel jprod = JsonConvert.DeserializeObject<ProductGroupsModel>(jd.data.ToString()); 
+                        ProductGroupsModel jprod = JsonConvert.DeserializeObject<ProductGroupsModel>(response.data.ToString()); 
                         string group_id = jprod.product_group_id.ToString();
                         // A provider is added only when its GroupID is new, so running the import
                         // again does not duplicate providers. Each insert is saved at once, so
