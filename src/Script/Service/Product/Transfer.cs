@@ -313,14 +313,14 @@ namespace Talberex.Int.Script.Service.Product
                 req.Beneficiary = ben2;
 
 
-                var s = db.tblM_User.Where(p => p.UserID == data.UserID).FirstOrDefault();
+                var user = db.tblM_User.Where(p => p.UserID == data.UserID).FirstOrDefault();
                 var kyc = db.tblM_User_KYC.Where(p => p.UserID == data.UserID && p.isApproved == 1).FirstOrDefault();
                 SenderModel sen = new SenderModel()
                 {
-                    Name = s.Name,
+                    Name = user.Name,
                     Address = "Talberex Indonesia",
-                    Email = s.Email,
-                    Phone = s.Phone,
+                    Email = user.Email,
+                    Phone = user.Phone,
                     Identity = kyc.KYCValue
                 };
                 req.Sender = sen;
@@ -702,14 +702,14 @@ namespace Talberex.Int.Script.Service.Product
                 req.Beneficiary = ben2;
 
 
-                var s = db.tblM_User.Where(p => p.UserID == data.UserID).FirstOrDefault();
+                var user = db.tblM_User.Where(p => p.UserID == data.UserID).FirstOrDefault();
                 var kyc = db.tblM_User_KYC.Where(p => p.UserID == data.UserID && p.isApproved == 1).FirstOrDefault();
                 SenderModel sen = new SenderModel()
                 {
-                    Name = s.Name,
+                    Name = user.Name,
                     Address = "Talberex Indonesia",
-                    Email = s.Email,
-                    Phone = s.Phone,
+                    Email = user.Email,
+                    Phone = user.Phone,
                     Identity = kyc.KYCValue
                 };
                 req.Sender = sen;

@@ -222,8 +222,8 @@ namespace Talberex.Int.Script.Service.Product
         {
             try
             {
-                var check0 = db.tblM_User_Bank.Where(p => p.UserID == ben.UserID && p.isActive == 1 && p.CountryID == ben.CountryID && p.BankID == ben.BankID && p.Account == ben.Account).FirstOrDefault();
-                if (check0 != null)
+                var check = db.tblM_User_Bank.Where(p => p.UserID == ben.UserID && p.isActive == 1 && p.CountryID == ben.CountryID && p.BankID == ben.BankID && p.Account == ben.Account).FirstOrDefault();
+                if (check != null)
                 {
                     op.Message = "Bank account is registered";
                     op.Status = "failed";
@@ -290,7 +290,7 @@ namespace Talberex.Int.Script.Service.Product
 
         public PayoutResponseModel createPayout(string traid)
         {
-            PayoutResponseModel th = new PayoutResponseModel();
+            PayoutResponseModel res = new PayoutResponseModel();
             try
             {
                 var data = db.tblT_Transaction_Withdraw.Where(p => p.TransactionID == traid).FirstOrDefault();
@@ -323,25 +323,25 @@ namespace Talberex.Int.Script.Service.Product
                 be.Identity = ben.Account;
                 drm.Beneficiary = be;
 
-                var up = db.tblM_User.Where(p => p.UserID == data.UserID).FirstOrDefault();
+                var user = db.tblM_User.Where(p => p.UserID == data.UserID).FirstOrDefault();
                 var kyc = db.tblM_User_KYC.Where(p => p.UserID == data.UserID && p.isApproved == 1).FirstOrDefault();
 
                 SenderModel se = new SenderModel();
-                se.Name = up.Name;
+                se.Name = user.Name;
                 se.Address = "Sample Office Address";
-                se.Email = up.Email;
-                se.Phone = up.Phone;
+                se.Email = user.Email;
+                se.Phone = user.Phone;
                 se.Identity = kyc.KYCValue;
                 drm.Sender = se;
 
-                th = Talberex.Int.Script.Disburse.MM.createApprovePayout(drm);
+                res = Talberex.Int.Script.Disburse.MM.createApprovePayout(drm);
             }
             catch (Exception e)
             {
-                th = null;
+                res = null;
             }
 
-            return th;
+            return res;
         }
 
         public GetPayoutResponseModel checkIrisStatus(string partnerref)
