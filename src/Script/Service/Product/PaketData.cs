@@ -144,33 +144,33 @@ namespace Talberex.Int.Script.Service.Product
                                     .Where(p => p.Code == code)
                                     .FirstOrDefault() == null)
                                 {
-                                    tblM_Product_PaketData a = new tblM_Product_PaketData();
-                                    a.PaketDataID = Guid.NewGuid().ToString();
-                                    a.ProductID = productID;
+                                    tblM_Product_PaketData product = new tblM_Product_PaketData();
+                                    product.PaketDataID = Guid.NewGuid().ToString();
+                                    product.ProductID = productID;
                                     // CountryID is fixed for every imported package.
-                                    a.CountryID = 103;
-                                    a.OperatorID = Operator.ID;
-                                    a.Name = prep.product_list[j].product_name;
-                                    a.Description = prep.product_list[j].product_description;
-                                    a.Nominal = prep.product_list[j].product_nominal;
-                                    a.Code = prep.product_list[j].product_code;
-                                    a.Price = prep.product_list[j].product_price;
-                                    a.PriceB2B = prep.product_list[j].product_b2b_price;
+                                    product.CountryID = 103;
+                                    product.OperatorID = Operator.ID;
+                                    product.Name = prep.product_list[j].product_name;
+                                    product.Description = prep.product_list[j].product_description;
+                                    product.Nominal = prep.product_list[j].product_nominal;
+                                    product.Code = prep.product_list[j].product_code;
+                                    product.Price = prep.product_list[j].product_price;
+                                    product.PriceB2B = prep.product_list[j].product_b2b_price;
                                     // Price and PricePartnerToCustomer both take product_price,
                                     // and the admin fee is fixed at zero.
-                                    a.PricePartnerToCustomer = prep.product_list[j].product_price;
-                                    a.AdminFee = 0;
-                                    a.AdminFeePartner = a.AdminFee;
+                                    product.PricePartnerToCustomer = prep.product_list[j].product_price;
+                                    product.AdminFee = 0;
+                                    product.AdminFeePartner = product.AdminFee;
                                     if (prep.product_list[j].product_status == "Active")
                                     {
-                                        a.isActive = 1;
+                                        product.isActive = 1;
                                     }
                                     else
                                     {
-                                        a.isActive = 0;
+                                        product.isActive = 0;
                                     }
-                                    a.DateCreated = DateTime.Now;
-                                    db.tblM_Product_PaketData.Add(a);
+                                    product.DateCreated = DateTime.Now;
+                                    db.tblM_Product_PaketData.Add(product);
                                     db.SaveChanges();
 
                                     addedList = addedList + 1;
@@ -264,36 +264,36 @@ namespace Talberex.Int.Script.Service.Product
                                 .Where(p => p.Code == code)
                                 .FirstOrDefault() == null)
                             {
-                                tblM_Product_PaketData a = new tblM_Product_PaketData();
-                                a.PaketDataID = Guid.NewGuid().ToString();
-                                a.ProductID = productID;
-                                a.CountryID = 103;
-                                a.OperatorID = Operator.ID;
-                                a.Name = prep.product_list[j].product_name;
-                                a.Description = prep.product_list[j].product_description;
-                                a.Nominal = prep.product_list[j].product_nominal;
-                                a.Code = prep.product_list[j].product_code;
+                                tblM_Product_PaketData product = new tblM_Product_PaketData();
+                                product.PaketDataID = Guid.NewGuid().ToString();
+                                product.ProductID = productID;
+                                product.CountryID = 103;
+                                product.OperatorID = Operator.ID;
+                                product.Name = prep.product_list[j].product_name;
+                                product.Description = prep.product_list[j].product_description;
+                                product.Nominal = prep.product_list[j].product_nominal;
+                                product.Code = prep.product_list[j].product_code;
                                 // This import sets Price to the nominal and derives the admin fee
                                 // as product_price minus product_nominal. For example, a price of
                                 // 10500 and a nominal of 10000 give an AdminFee of 500. The import
                                 // in setInitialPaketDataListFromKUDO
                                 // sets Price to product_price with a zero fee, so the two imports
                                 // store different prices for the same catalogue item.
-                                a.Price = prep.product_list[j].product_nominal;
-                                a.PriceB2B = prep.product_list[j].product_b2b_price;
-                                a.PricePartnerToCustomer = prep.product_list[j].product_price;
-                                a.AdminFee = prep.product_list[j].product_price - prep.product_list[j].product_nominal;
-                                a.AdminFeePartner = a.AdminFee;
+                                product.Price = prep.product_list[j].product_nominal;
+                                product.PriceB2B = prep.product_list[j].product_b2b_price;
+                                product.PricePartnerToCustomer = prep.product_list[j].product_price;
+                                product.AdminFee = prep.product_list[j].product_price - prep.product_list[j].product_nominal;
+                                product.AdminFeePartner = product.AdminFee;
                                 if (prep.product_list[j].product_status == "Active")
                                 {
-                                    a.isActive = 1;
+                                    product.isActive = 1;
                                 }
                                 else
                                 {
-                                    a.isActive = 0;
+                                    product.isActive = 0;
                                 }
-                                a.DateCreated = DateTime.Now;
-                                db.tblM_Product_PaketData.Add(a);
+                                product.DateCreated = DateTime.Now;
+                                db.tblM_Product_PaketData.Add(product);
                                 db.SaveChanges();
 
                                 addedList = addedList + 1;
