@@ -191,13 +191,13 @@ namespace Talberex.Int.Script.Service.Product
                         op.Status = "failed";
                     } else
                     {
-                        tblM_Product_BPJS BPJSMaker = db.tblM_Product_BPJS.Where(p => p.Code == pcode).FirstOrDefault();
+                        tblM_Product_BPJS bpjsProduct = db.tblM_Product_BPJS.Where(p => p.Code == pcode).FirstOrDefault();
                         // The inquiry is attached to the tracked entity but never saved; if pcode
-                        // is not stored locally, BPJSMaker is null and the call ends with an
+                        // is not stored locally, bpjsProduct is null and the call ends with an
                         // "error" status.
-                        BPJSMaker.Inquiry = iResponse;
+                        bpjsProduct.Inquiry = iResponse;
                         op.Message = kResponse.message;
-                        op.Data = JsonConvert.SerializeObject(BPJSMaker);
+                        op.Data = JsonConvert.SerializeObject(bpjsProduct);
                         op.Status = "success";
                     }
                 }
