@@ -30,7 +30,7 @@ namespace Talberex.Int.Script.Service.Product
         {
             try
             {
-                int cd = 0;
+                int added = 0;
                 // A missing KUDO_GROUP_ID_BPJS setting makes ToString throw, which ends up in the
                 // catch as an "error" status.
                 KudoResponseModel Resp = Kudo.productCatalogByGroupID(ConfigurationManager.AppSettings["KUDO_GROUP_ID_BPJS"].ToString());
@@ -53,14 +53,14 @@ namespace Talberex.Int.Script.Service.Product
                                 bp.CountryID = 103;
                                 bp.Name = kResponse.product_list[i].product_name;
                                 bp.Description = kResponse.product_list[i].product_description;
-                                bp.Nominal = (double)kResponse.product_list[i].product_nominal;
+                                bp.Nominal = kResponse.product_list[i].product_nominal;
                                 bp.Code = kResponse.product_list[i].product_code;
-                                bp.Price = (double)kResponse.product_list[i].product_nominal;
-                                bp.PriceB2B = (double)kResponse.product_list[i].product_b2b_price;
-                                bp.PricePartnerToCustomer = (double)kResponse.product_list[i].product_price;
+                                bp.Price = kResponse.product_list[i].product_nominal;
+                                bp.PriceB2B = kResponse.product_list[i].product_b2b_price;
+                                bp.PricePartnerToCustomer = kResponse.product_list[i].product_price;
                                 // The admin fee is the customer price minus the nominal, so a
                                 // price of 27500 on a nominal of 25000 gives a fee of 2500.
-                                bp.AdminFee = (double)(kResponse.product_list[i].product_price - kResponse.product_list[i].product_nominal);
+                                bp.AdminFee = kResponse.product_list[i].product_price - kResponse.product_list[i].product_nominal;
                                 bp.AdminFeePartner = bp.AdminFee;
                                 if (kResponse.product_list[i].product_status == "Active")
                                 {
@@ -74,14 +74,14 @@ namespace Talberex.Int.Script.Service.Product
                                 // Each insert is saved on its own, so a failure partway keeps the
                                 // rows already added and the count in the message is lost.
                                 db.SaveChanges();
-                                cd = cd + 1;
+                                added = added + 1;
                                 
                             }
                         }
                     }
 
                     op.Status = "success";
-                    op.Message = "Success get initial bpjs : " + cd.ToString();
+                    op.Message = "Success get initial bpjs : " + added.ToString();
                 } else
                 {
                     op.Status = "failed";
@@ -99,9 +99,9 @@ namespace Talberex.Int.Script.Service.Product
         {
             try
             {
-                var ListPulsa = db.tblM_Product_BPJS.Where(p => p.isActive == 1).OrderBy(p => p.DateCreated).ToList();
+                var ListBPJS = db.tblM_Product_BPJS.Where(p => p.isActive == 1).OrderBy(p => p.DateCreated).ToList();
                 op.Message = "Success get bpjs list";
-                op.Data = JsonConvert.SerializeObject(ListPulsa);
+                op.Data = JsonConvert.SerializeObject(ListBPJS);
                 op.Status = "success";
             }
             catch (Exception e)
@@ -191,13 +191,13 @@ namespace Talberex.Int.Script.Service.Product
                         op.Status = "failed";
                     } else
                     {
-                        tblM_Product_BPJS BPJSMaker = db.tblM_Product_BPJS.Where(p => p.Code == pcode).FirstOrDefault();
+                        tblM_Product_BPJS bpjsProduct = db.tblM_Product_BPJS.Where(p => p.Code == pcode).FirstOrDefault();
                         // The inquiry is attached to the tracked entity but never saved; if pcode
-                        // is not stored locally, BPJSMaker is null and the call ends with an
+                        // is not stored locally, bpjsProduct is null and the call ends with an
                         // "error" status.
-                        BPJSMaker.Inquiry = iResponse;
+                        bpjsProduct.Inquiry = iResponse;
                         op.Message = kResponse.message;
-                        op.Data = JsonConvert.SerializeObject(BPJSMaker);
+                        op.Data = JsonConvert.SerializeObject(bpjsProduct);
                         op.Status = "success";
                     }
                 }
@@ -298,7 +298,7 @@ namespace Talberex.Int.Script.Service.Product
         {
             try
             {
-                int cid = 0;
+                int completed = 0;
                 // The whole list is loaded up front; each row is saved as it is handled, so an
                 // exception stops the loop and leaves the rest for the next run.
                 List<tblT_Transaction_BPJS> ListBPJS = db.tblT_Transaction_BPJS.Where(p => p.Status == "processed").ToList();
@@ -318,7 +318,7 @@ namespace Talberex.Int.Script.Service.Product
                         db.SaveChanges();
                         // Only completions are counted in the result message; pending and failed
                         // rows are not.
-                        cid++;
+                        completed++;
                     }
                     else if(kResponse.code == 9301)
                     {
@@ -352,7 +352,7 @@ namespace Talberex.Int.Script.Service.Product
 
                 }
 
-                op.Message = "success : " + cid.ToString();
+                op.Message = "success : " + completed.ToString();
                 op.Status = "success";
             }
             catch (Exception e)

@@ -56,12 +56,12 @@ namespace Talberex.Int.Script.Service.Product
             {
                 int addedGid = 0, addedPrefix = 0, addedList = 0;
                 // get data from config
-                string[] getGroupID = ConfigurationManager.AppSettings["KUDO_GROUP_ID_PAKETDATA"].ToString().Split(',');
+                string[] groupIDs = ConfigurationManager.AppSettings["KUDO_GROUP_ID_PAKETDATA"].ToString().Split(',');
 
                 // do foreach to add service
-                foreach (string i in getGroupID)
+                foreach (string groupID in groupIDs)
                 {
-                    KudoResponseModel response = Script.PPOB.Kudo.productCatalogByGroupID(i);
+                    KudoResponseModel response = Script.PPOB.Kudo.productCatalogByGroupID(groupID);
                     // Only a 9000 response imports anything. Other codes skip the group silently
                     // and still end in "success".
                     if (response.code == 9000)
@@ -144,33 +144,33 @@ namespace Talberex.Int.Script.Service.Product
                                     .Where(p => p.Code == code)
                                     .FirstOrDefault() == null)
                                 {
-                                    tblM_Product_PaketData a = new tblM_Product_PaketData();
-                                    a.PaketDataID = Guid.NewGuid().ToString();
-                                    a.ProductID = productID;
+                                    tblM_Product_PaketData product = new tblM_Product_PaketData();
+                                    product.PaketDataID = Guid.NewGuid().ToString();
+                                    product.ProductID = productID;
                                     // CountryID is fixed for every imported package.
-                                    a.CountryID = 103;
-                                    a.OperatorID = Operator.ID;
-                                    a.Name = prep.product_list[j].product_name;
-                                    a.Description = prep.product_list[j].product_description;
-                                    a.Nominal = prep.product_list[j].product_nominal;
-                                    a.Code = prep.product_list[j].product_code;
-                                    a.Price = prep.product_list[j].product_price;
-                                    a.PriceB2B = prep.product_list[j].product_b2b_price;
+                                    product.CountryID = 103;
+                                    product.OperatorID = Operator.ID;
+                                    product.Name = prep.product_list[j].product_name;
+                                    product.Description = prep.product_list[j].product_description;
+                                    product.Nominal = prep.product_list[j].product_nominal;
+                                    product.Code = prep.product_list[j].product_code;
+                                    product.Price = prep.product_list[j].product_price;
+                                    product.PriceB2B = prep.product_list[j].product_b2b_price;
                                     // Price and PricePartnerToCustomer both take product_price,
                                     // and the admin fee is fixed at zero.
-                                    a.PricePartnerToCustomer = prep.product_list[j].product_price;
-                                    a.AdminFee = 0;
-                                    a.AdminFeePartner = a.AdminFee;
+                                    product.PricePartnerToCustomer = prep.product_list[j].product_price;
+                                    product.AdminFee = 0;
+                                    product.AdminFeePartner = product.AdminFee;
                                     if (prep.product_list[j].product_status == "Active")
                                     {
-                                        a.isActive = 1;
+                                        product.isActive = 1;
                                     }
                                     else
                                     {
-                                        a.isActive = 0;
+                                        product.isActive = 0;
                                     }
-                                    a.DateCreated = DateTime.Now;
-                                    db.tblM_Product_PaketData.Add(a);
+                                    product.DateCreated = DateTime.Now;
+                                    db.tblM_Product_PaketData.Add(product);
                                     db.SaveChanges();
 
                                     addedList = addedList + 1;
@@ -264,36 +264,36 @@ namespace Talberex.Int.Script.Service.Product
                                 .Where(p => p.Code == code)
                                 .FirstOrDefault() == null)
                             {
-                                tblM_Product_PaketData a = new tblM_Product_PaketData();
-                                a.PaketDataID = Guid.NewGuid().ToString();
-                                a.ProductID = productID;
-                                a.CountryID = 103;
-                                a.OperatorID = Operator.ID;
-                                a.Name = prep.product_list[j].product_name;
-                                a.Description = prep.product_list[j].product_description;
-                                a.Nominal = prep.product_list[j].product_nominal;
-                                a.Code = prep.product_list[j].product_code;
+                                tblM_Product_PaketData product = new tblM_Product_PaketData();
+                                product.PaketDataID = Guid.NewGuid().ToString();
+                                product.ProductID = productID;
+                                product.CountryID = 103;
+                                product.OperatorID = Operator.ID;
+                                product.Name = prep.product_list[j].product_name;
+                                product.Description = prep.product_list[j].product_description;
+                                product.Nominal = prep.product_list[j].product_nominal;
+                                product.Code = prep.product_list[j].product_code;
                                 // This import sets Price to the nominal and derives the admin fee
                                 // as product_price minus product_nominal. For example, a price of
-                                // 10500 and a nominal of 10000 give an AdminFee of 5000 less than
-                                // that, namely 500. The import in setInitialPaketDataListFromKUDO
+                                // 10500 and a nominal of 10000 give an AdminFee of 500. The import
+                                // in setInitialPaketDataListFromKUDO
                                 // sets Price to product_price with a zero fee, so the two imports
                                 // store different prices for the same catalogue item.
-                                a.Price = prep.product_list[j].product_nominal;
-                                a.PriceB2B = prep.product_list[j].product_b2b_price;
-                                a.PricePartnerToCustomer = prep.product_list[j].product_price;
-                                a.AdminFee = prep.product_list[j].product_price - prep.product_list[j].product_nominal;
-                                a.AdminFeePartner = a.AdminFee;
+                                product.Price = prep.product_list[j].product_nominal;
+                                product.PriceB2B = prep.product_list[j].product_b2b_price;
+                                product.PricePartnerToCustomer = prep.product_list[j].product_price;
+                                product.AdminFee = prep.product_list[j].product_price - prep.product_list[j].product_nominal;
+                                product.AdminFeePartner = product.AdminFee;
                                 if (prep.product_list[j].product_status == "Active")
                                 {
-                                    a.isActive = 1;
+                                    product.isActive = 1;
                                 }
                                 else
                                 {
-                                    a.isActive = 0;
+                                    product.isActive = 0;
                                 }
-                                a.DateCreated = DateTime.Now;
-                                db.tblM_Product_PaketData.Add(a);
+                                product.DateCreated = DateTime.Now;
+                                db.tblM_Product_PaketData.Add(product);
                                 db.SaveChanges();
 
                                 addedList = addedList + 1;
@@ -363,11 +363,11 @@ namespace Talberex.Int.Script.Service.Product
 
                 // The operator is assumed to exist for a matched prefix. A null here throws at the
                 // NominalList assignment and is reported through the catch.
-                tblM_Product_PaketData_Operator operatorsp = db.tblM_Product_PaketData_Operator
+                tblM_Product_PaketData_Operator paketDataOperator = db.tblM_Product_PaketData_Operator
                     .Where(p => p.ID == check.OperatorID)
                     .FirstOrDefault();
 
-                List<tblM_Product_PaketData> Lsit = db.tblM_Product_PaketData
+                List<tblM_Product_PaketData> nominalList = db.tblM_Product_PaketData
                     .Where(p => p.OperatorID == check.OperatorID)
                     .Where(p => p.isActive == 1)
                     .OrderBy(p => p.Nominal)
@@ -375,9 +375,9 @@ namespace Talberex.Int.Script.Service.Product
 
                 // NominalList holds only active packages, ordered by nominal from cheapest up, and
                 // is serialized together with the operator.
-                operatorsp.NominalList = Lsit;
+                paketDataOperator.NominalList = nominalList;
                 op.Message = "Success get operator list";
-                op.Data = JsonConvert.SerializeObject(operatorsp, Formatting.None);
+                op.Data = JsonConvert.SerializeObject(paketDataOperator, Formatting.None);
                 op.Status = "success";
             }
             catch (Exception ex)
@@ -482,8 +482,6 @@ namespace Talberex.Int.Script.Service.Product
             {
                 KudoResponseModel response = PPOB.Kudo.checkStatusByTransactionID(tid);
 
-                var x = JsonConvert.SerializeObject(response, Formatting.None);
-
                 if (response.code == 9000)
                 {
                     // isntall data to output
@@ -523,7 +521,7 @@ namespace Talberex.Int.Script.Service.Product
         {
             try
             {
-                int s = 0;
+                int completed = 0;
 
                 var paketData = db.tblT_Transaction_PaketData
                     .Where(p => p.Status == "processed")
@@ -531,7 +529,7 @@ namespace Talberex.Int.Script.Service.Product
 
                 for (int i = 0; i < paketData.Count; i++)
                 {
-                    var tid = (string)paketData[i].TransactionID;
+                    var tid = paketData[i].TransactionID;
                     // kudo
                     KudoResponseModel response = PPOB.Kudo.checkStatusByTransactionID(paketData[i].PartnerTransactionID);
 
@@ -553,7 +551,7 @@ namespace Talberex.Int.Script.Service.Product
 
                         // The count covers only rows that reached "completed". Rows still pending
                         // or failed are not counted.
-                        s = s + 1;
+                        completed = completed + 1;
                     }
                     else if (response.code == 9301)
                     {
@@ -606,8 +604,8 @@ namespace Talberex.Int.Script.Service.Product
 
                         // The refund runs only after the failed status is saved. If the refund
                         // fails, both rows go back to "processed", so the next run retries it.
-                        Balance check = new Balance();
-                        if (check.refundBalance(transaction.UserID, transaction.TransactionID).Status == "error")
+                        Balance balance = new Balance();
+                        if (balance.refundBalance(transaction.UserID, transaction.TransactionID).Status == "error")
                         {
                             paketData[i].Status = "processed";
                             transaction.Status = paketData[i].Status;
@@ -616,7 +614,7 @@ namespace Talberex.Int.Script.Service.Product
                     }
                 }
 
-                op.Message = "success : " + s.ToString();
+                op.Message = "success : " + completed.ToString();
                 op.Status = "success";
             }
             catch (Exception ex)

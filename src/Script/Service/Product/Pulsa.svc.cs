@@ -43,19 +43,19 @@ namespace Talberex.Int.Script.Service.Product
                         string gid = pro.product_group_id.ToString();
                         if (db.tblM_Product_Pulsa_Operator.Where(p => p.GroupID == gid).FirstOrDefault() == null)
                         {
-                            tblM_Product_Pulsa_Operator op = new tblM_Product_Pulsa_Operator();
-                            op.ID = Guid.NewGuid().ToString();
-                            op.GroupID = gid;
-                            op.isActive = 1;
-                            op.DateCreated = DateTime.Now;
-                            op.Operator = pro.product_group;
-                            op.ImageURL = pro.product_image;
-                            db.tblM_Product_Pulsa_Operator.Add(op);
+                            tblM_Product_Pulsa_Operator newOperator = new tblM_Product_Pulsa_Operator();
+                            newOperator.ID = Guid.NewGuid().ToString();
+                            newOperator.GroupID = gid;
+                            newOperator.isActive = 1;
+                            newOperator.DateCreated = DateTime.Now;
+                            newOperator.Operator = pro.product_group;
+                            newOperator.ImageURL = pro.product_image;
+                            db.tblM_Product_Pulsa_Operator.Add(newOperator);
                             db.SaveChanges();
 
                             resultgroup = resultgroup + 1;
                         }
-                        tblM_Product_Pulsa_Operator o = db.tblM_Product_Pulsa_Operator.Where(p => p.Operator == pro.product_group).FirstOrDefault();
+                        tblM_Product_Pulsa_Operator pulsaOperator = db.tblM_Product_Pulsa_Operator.Where(p => p.Operator == pro.product_group).FirstOrDefault();
 
                         if (pro.product_prefix != null)
                         {
@@ -66,7 +66,7 @@ namespace Talberex.Int.Script.Service.Product
                                 {
                                     tblM_Product_Pulsa_Operator_Prefix prf = new tblM_Product_Pulsa_Operator_Prefix();
                                     prf.ID = Guid.NewGuid().ToString();
-                                    prf.OperatorID = o.ID;
+                                    prf.OperatorID = pulsaOperator.ID;
                                     prf.isActive = 1;
                                     prf.DateCreated = DateTime.Now;
                                     prf.Prefix = prefix;
@@ -94,15 +94,15 @@ namespace Talberex.Int.Script.Service.Product
 
                                     pl.ProductID = pid;
                                     pl.CountryID = 103;
-                                    pl.OperatorID = o.ID;
+                                    pl.OperatorID = pulsaOperator.ID;
                                     pl.Name = pro.product_list[i].product_name;
                                     pl.Description = pro.product_list[i].product_description;
-                                    pl.Nominal = (double)pro.product_list[i].product_nominal;
+                                    pl.Nominal = pro.product_list[i].product_nominal;
                                     pl.Code = pro.product_list[i].product_code;
-                                    pl.Price = (double)pro.product_list[i].product_nominal;
-                                    pl.PriceB2B = (double)pro.product_list[i].product_b2b_price;
-                                    pl.PricePartnerToCustomer = (double)pro.product_list[i].product_price;
-                                    pl.AdminFee = (double)(pro.product_list[i].product_price - pro.product_list[i].product_nominal);
+                                    pl.Price = pro.product_list[i].product_nominal;
+                                    pl.PriceB2B = pro.product_list[i].product_b2b_price;
+                                    pl.PricePartnerToCustomer = pro.product_list[i].product_price;
+                                    pl.AdminFee = pro.product_list[i].product_price - pro.product_list[i].product_nominal;
                                     pl.AdminFeePartner = pl.AdminFee;
                                     if (pro.product_list[i].product_status == "Active")
                                     {
@@ -151,19 +151,19 @@ namespace Talberex.Int.Script.Service.Product
                     string gid = pro.product_group_id.ToString();
                     if (db.tblM_Product_Pulsa_Operator.Where(p => p.GroupID == gid).FirstOrDefault() == null)
                     {
-                        tblM_Product_Pulsa_Operator op = new tblM_Product_Pulsa_Operator();
-                        op.ID = Guid.NewGuid().ToString();
-                        op.GroupID = gid;
-                        op.isActive = 1;
-                        op.DateCreated = DateTime.Now;
-                        op.Operator = pro.product_group;
-                        op.ImageURL = pro.product_image;
-                        db.tblM_Product_Pulsa_Operator.Add(op);
+                        tblM_Product_Pulsa_Operator newOperator = new tblM_Product_Pulsa_Operator();
+                        newOperator.ID = Guid.NewGuid().ToString();
+                        newOperator.GroupID = gid;
+                        newOperator.isActive = 1;
+                        newOperator.DateCreated = DateTime.Now;
+                        newOperator.Operator = pro.product_group;
+                        newOperator.ImageURL = pro.product_image;
+                        db.tblM_Product_Pulsa_Operator.Add(newOperator);
                         db.SaveChanges();
 
                         resultgroup = resultgroup + 1;
                     }
-                    tblM_Product_Pulsa_Operator o = db.tblM_Product_Pulsa_Operator.Where(p => p.Operator == pro.product_group).FirstOrDefault();
+                    tblM_Product_Pulsa_Operator pulsaOperator = db.tblM_Product_Pulsa_Operator.Where(p => p.Operator == pro.product_group).FirstOrDefault();
 
                     if (pro.product_prefix != null)
                     {
@@ -174,7 +174,7 @@ namespace Talberex.Int.Script.Service.Product
                             {
                                 tblM_Product_Pulsa_Operator_Prefix prf = new tblM_Product_Pulsa_Operator_Prefix();
                                 prf.ID = Guid.NewGuid().ToString();
-                                prf.OperatorID = o.ID;
+                                prf.OperatorID = pulsaOperator.ID;
                                 prf.isActive = 1;
                                 prf.DateCreated = DateTime.Now;
                                 prf.Prefix = prefix;
@@ -201,15 +201,15 @@ namespace Talberex.Int.Script.Service.Product
 
                                 pl.ProductID = pid;
                                 pl.CountryID = 103;
-                                pl.OperatorID = o.ID;
+                                pl.OperatorID = pulsaOperator.ID;
                                 pl.Name = pro.product_list[i].product_name;
                                 pl.Description = pro.product_list[i].product_description;
-                                pl.Nominal = (double)pro.product_list[i].product_nominal;
+                                pl.Nominal = pro.product_list[i].product_nominal;
                                 pl.Code = pro.product_list[i].product_code;
-                                pl.Price = (double)pro.product_list[i].product_nominal;
-                                pl.PriceB2B = (double)pro.product_list[i].product_b2b_price;
-                                pl.PricePartnerToCustomer = (double)pro.product_list[i].product_price;
-                                pl.AdminFee = (double)(pro.product_list[i].product_price - pro.product_list[i].product_nominal);
+                                pl.Price = pro.product_list[i].product_nominal;
+                                pl.PriceB2B = pro.product_list[i].product_b2b_price;
+                                pl.PricePartnerToCustomer = pro.product_list[i].product_price;
+                                pl.AdminFee = pro.product_list[i].product_price - pro.product_list[i].product_nominal;
                                 pl.AdminFeePartner = pl.AdminFee;
                                 if (pro.product_list[i].product_status == "Active")
                                 {
@@ -272,12 +272,12 @@ namespace Talberex.Int.Script.Service.Product
                     return op;
                 }
 
-                tblM_Product_Pulsa_Operator o = db.tblM_Product_Pulsa_Operator.Where(p => p.ID == check.OperatorID).FirstOrDefault();
+                tblM_Product_Pulsa_Operator pulsaOperator = db.tblM_Product_Pulsa_Operator.Where(p => p.ID == check.OperatorID).FirstOrDefault();
 
                 List<tblM_Product_Pulsa> l = db.tblM_Product_Pulsa.Where(p => p.OperatorID == check.OperatorID && p.isActive == 1).OrderBy(p => p.Nominal).ToList();
-                o.NominalList = l;
+                pulsaOperator.NominalList = l;
                 op.Message = "Success get operator list";
-                op.Data = JsonConvert.SerializeObject(o);
+                op.Data = JsonConvert.SerializeObject(pulsaOperator);
                 op.Status = "success";
             }
             catch (Exception e)
@@ -360,7 +360,6 @@ namespace Talberex.Int.Script.Service.Product
             try
             {
                 KudoResponseModel rs = PPOB.Kudo.checkStatusByTransactionID(tid);
-                string data = JsonConvert.SerializeObject(rs);
                 if (rs.code == 9000)
                 {
                     op.Message = rs.message;
@@ -470,9 +469,9 @@ namespace Talberex.Int.Script.Service.Product
 
                     if (r.Status == "success" || r.Status == "processing")
                     {
-                        PaymentBillingResponseModel r1 = JsonConvert.DeserializeObject<PaymentBillingResponseModel>(r.Data.ToString());
-                        p.PaymentPayload = JsonConvert.SerializeObject(r1);
-                        p.PartnerTransactionID = r1.transaction_id;
+                        PaymentBillingResponseModel payment = JsonConvert.DeserializeObject<PaymentBillingResponseModel>(r.Data.ToString());
+                        p.PaymentPayload = JsonConvert.SerializeObject(payment);
+                        p.PartnerTransactionID = payment.transaction_id;
                         p.DateModified = DateTime.Now;
 
                         if (r.Status == "processing")
@@ -486,11 +485,11 @@ namespace Talberex.Int.Script.Service.Product
                         t.Status = p.Status;
                         db.SaveChanges();
 
-                        OutputModel r2 = checkPulsaStatusByTransactionID(p.PartnerTransactionID);
-                        if (r2.Status == "success")
+                        OutputModel statusCheck = checkPulsaStatusByTransactionID(p.PartnerTransactionID);
+                        if (statusCheck.Status == "success")
                         {
-                            StatusAirtimeResponseModel r3 = JsonConvert.DeserializeObject<StatusAirtimeResponseModel>(r2.Data.ToString());
-                            p.StatusPayload = JsonConvert.SerializeObject(r3);
+                            StatusAirtimeResponseModel status = JsonConvert.DeserializeObject<StatusAirtimeResponseModel>(statusCheck.Data.ToString());
+                            p.StatusPayload = JsonConvert.SerializeObject(status);
                             db.SaveChanges();
                             op.Status = "success";
                             op.Message = "Success pulsa transaction.";

@@ -32,15 +32,15 @@ namespace Talberex.Int.Script.Service.Product
                 int ttlGroup = 0, ttlProduct = 0;
                 // Each comma-separated group ID from app settings is fetched on its own. A missing
                 // key throws, and the outer catch turns that into an error status.
-                foreach(string gr in ConfigurationManager.AppSettings["KUDO_GROUP_ID_VOUCHER"].ToString().Split(','))
+                foreach(string groupID in ConfigurationManager.AppSettings["KUDO_GROUP_ID_VOUCHER"].ToString().Split(','))
                 {
-                    KudoResponseModel jd = Script.PPOB.Kudo.productCatalogByGroupID(gr);
+                    KudoResponseModel response = Script.PPOB.Kudo.productCatalogByGroupID(groupID);
                     // Only a response code of 9000 is imported. Groups with any other code are
                     // skipped without a note in the counts.
-                    if (jd.code == 9000)
+                    if (response.code == 9000)
                     {
                         string pid = db.tblM_Product.Where(p => p.Product.ToLower() == "voucher").Select(p => p.ProductID).FirstOrDefault();
-                        ProductGroupsModel jprod = JsonConvert.DeserializeObject<ProductGroupsModel>(jd.data.ToString()); 
+                        ProductGroupsModel jprod = JsonConvert.DeserializeObject<ProductGroupsModel>(response.data.ToString()); 
                         string group_id = jprod.product_group_id.ToString();
                         // A provider is added only when its GroupID is new, so running the import
                         // again does not duplicate providers. Each insert is saved at once, so
@@ -82,13 +82,13 @@ namespace Talberex.Int.Script.Service.Product
                                     pl.ProviderID = cpv.ID;
                                     pl.Name = jprod.product_list[j].product_name;
                                     pl.Description = jprod.product_list[j].product_description;
-                                    pl.Nominal = (double)jprod.product_list[j].product_nominal;
+                                    pl.Nominal = jprod.product_list[j].product_nominal;
                                     pl.Code = jprod.product_list[j].product_code;
-                                    pl.Price = (double)jprod.product_list[j].product_price;
-                                    pl.PriceB2B = (double)jprod.product_list[j].product_b2b_price;
+                                    pl.Price = jprod.product_list[j].product_price;
+                                    pl.PriceB2B = jprod.product_list[j].product_b2b_price;
                                     // The partner-to-customer price starts out equal to the
                                     // catalogue retail price.
-                                    pl.PricePartnerToCustomer = (double)jprod.product_list[j].product_price;
+                                    pl.PricePartnerToCustomer = jprod.product_list[j].product_price;
                                     pl.AdminFee = 0;
                                     pl.AdminFeePartner = pl.AdminFee;
                                     // Only the exact status text "Active" turns a voucher on. Any
@@ -265,7 +265,6 @@ namespace Talberex.Int.Script.Service.Product
             try
             {
                 KudoResponseModel k = Script.PPOB.Kudo.checkStatusByTransactionID(tid);
-                string xjsn4 = JsonConvert.SerializeObject(k, Formatting.None);
                 if (k.code == 9000)
                 {
                     op.Message = k.message;
@@ -301,7 +300,7 @@ namespace Talberex.Int.Script.Service.Product
         {
             try
             {
-                int a = 0;
+                int completed = 0;
                 List<tblT_Transaction_Voucher> lv = db.tblT_Transaction_Voucher.Where(p => p.Status == "processed").ToList();
                 for(int x = 0;x< lv.Count; x++)
                 {
@@ -318,7 +317,7 @@ namespace Talberex.Int.Script.Service.Product
                         // row, so earlier rows stay updated if a later one throws.
                         db.tblT_Transaction.Where(p => p.TransactionID == traid).FirstOrDefault().Status = lv[x].Status;
                         db.SaveChanges();
-                        a++;
+                        completed++;
                     }
                     else if (k.code == 9301)
                     {
@@ -360,7 +359,7 @@ namespace Talberex.Int.Script.Service.Product
                     }
                 }
 
-                op.Message = "success : " + a.ToString();
+                op.Message = "success : " + completed.ToString();
                 op.Status = "success";
             }
             catch (Exception ex)
