@@ -32,18 +32,16 @@ namespace Talberex.Int.Script.Service
 
         public void refundBal(string uid, string tid)
         {
-            tblM_User_Balance a = new tblM_User_Balance();
-            a = db.tblM_User_Balance.Where(p => p.UserID == uid)
+            tblM_User_Balance userBalance = db.tblM_User_Balance.Where(p => p.UserID == uid)
                                     .FirstOrDefault();
 
-            tblT_Transaction b = new tblT_Transaction();
-            b = db.tblT_Transaction.Where(p => p.TransactionID == tid)
+            tblT_Transaction transaction = db.tblT_Transaction.Where(p => p.TransactionID == tid)
                                     .FirstOrDefault();
 
             // The balance is stored as an encrypted string: decrypt, parse, add the transaction
             // total, then re-encrypt. Example: "100" plus a Total of 25 is stored as the
             // encryption of "125". Missing user or transaction rows make this throw.
-            a.Balance = Secure.EncryptDB(Convert.ToString(Convert.ToDouble(Secure.DecryptDB(a.Balance)) + b.Total));
+            userBalance.Balance = Secure.EncryptDB(Convert.ToString(Convert.ToDouble(Secure.DecryptDB(userBalance.Balance)) + transaction.Total));
             db.SaveChanges();
         }
 
@@ -51,21 +49,19 @@ namespace Talberex.Int.Script.Service
         {
             try
             {
-                tblM_User_Balance a = new tblM_User_Balance();
-                a = db.tblM_User_Balance.Where(p => p.UserID == userid)
+                tblM_User_Balance userBalance = db.tblM_User_Balance.Where(p => p.UserID == userid)
                                         .FirstOrDefault();
 
-                tblT_Transaction b = new tblT_Transaction();
-                b = db.tblT_Transaction.Where(p => p.TransactionID == traid)
+                tblT_Transaction transaction = db.tblT_Transaction.Where(p => p.TransactionID == traid)
                                         .FirstOrDefault();
 
                 // Read before the refund is added, so the history row shows the balance as it was
                 // before.
-                double balpre = Convert.ToDouble(Secure.DecryptDB(a.Balance));
-                a.Balance = Secure.EncryptDB(Convert.ToString(Convert.ToDouble(Secure.DecryptDB(a.Balance)) + b.Total));
+                double balpre = Convert.ToDouble(Secure.DecryptDB(userBalance.Balance));
+                userBalance.Balance = Secure.EncryptDB(Convert.ToString(Convert.ToDouble(Secure.DecryptDB(userBalance.Balance)) + transaction.Total));
 
-                double bal = Convert.ToDouble(Secure.DecryptDB(a.Balance));
-                double balhol = Convert.ToDouble(Secure.DecryptDB(a.BalanceHold));
+                double bal = Convert.ToDouble(Secure.DecryptDB(userBalance.Balance));
+                double balhol = Convert.ToDouble(Secure.DecryptDB(userBalance.BalanceHold));
 
                 // Saved before the history row is written. If addSettlement throws, the refunded
                 // balance stays committed and only op reports the error.
