@@ -90,20 +90,20 @@ namespace Talberex.Int.Script.Service
                 // swallowed and the backup is left holding only the rows copied so far.
                 db.Database.ExecuteSqlCommand("TRUNCATE TABLE tblM_User_Balance_Backup");
 
-                List<tblM_User_Balance> c = db.tblM_User_Balance.ToList();
-                int zz = 0;
-                while(zz < c.Count)
+                List<tblM_User_Balance> balances = db.tblM_User_Balance.ToList();
+                int i = 0;
+                while(i < balances.Count)
                 {
-                    tblM_User_Balance_Backup dd = new tblM_User_Balance_Backup();
-                    dd.UserID = c[zz].UserID;
-                    dd.Balance = c[zz].Balance;
-                    dd.BalanceHold = c[zz].BalanceHold;
-                    dd.DateExpired = c[zz].DateExpired;
-                    dd.DateModified = c[zz].DateModified;
-                    db.tblM_User_Balance_Backup.Add(dd);
+                    tblM_User_Balance_Backup backup = new tblM_User_Balance_Backup();
+                    backup.UserID = balances[i].UserID;
+                    backup.Balance = balances[i].Balance;
+                    backup.BalanceHold = balances[i].BalanceHold;
+                    backup.DateExpired = balances[i].DateExpired;
+                    backup.DateModified = balances[i].DateModified;
+                    db.tblM_User_Balance_Backup.Add(backup);
                     // Saving per row means every row added before a failure is already committed.
                     db.SaveChanges();
-                    zz++;
+                    i++;
                 }
             }
             catch (Exception ex)
@@ -120,15 +120,15 @@ namespace Talberex.Int.Script.Service
         {
             try
             {
-                List<tblM_User_Balance_Backup> c = db.tblM_User_Balance_Backup.ToList();
-                int zz = 0;
-                while (zz < c.Count)
+                List<tblM_User_Balance_Backup> backups = db.tblM_User_Balance_Backup.ToList();
+                int i = 0;
+                while (i < backups.Count)
                 {
-                    c[zz].Balance = Secure.EncryptDB("0");
-                    c[zz].BalanceHold = Secure.EncryptDB("0");
+                    backups[i].Balance = Secure.EncryptDB("0");
+                    backups[i].BalanceHold = Secure.EncryptDB("0");
 
                     db.SaveChanges();
-                    zz++;
+                    i++;
                 }
             }
             catch (Exception ex)
