@@ -579,17 +579,17 @@ namespace Talberex.Int.Script.Service
 
             try
             {
-                int zz = 0;
-                List<tblM_User_Balance> a = db.tblM_User_Balance.ToList();
-                for (int z = 0; z < a.Count; z++)
+                int count = 0;
+                List<tblM_User_Balance> balances = db.tblM_User_Balance.ToList();
+                for (int z = 0; z < balances.Count; z++)
                 {
-                    string uid = a[z].UserID;
+                    string uid = balances[z].UserID;
 
                     // Parsed with the current culture, unlike the invariant parsing used in
                     // initialSettlementBackup.
-                    double bal = double.Parse(Secure.DecryptDB(a[z].Balance));
+                    double bal = double.Parse(Secure.DecryptDB(balances[z].Balance));
                     double balpre = bal;
-                    double balhol = double.Parse(Secure.DecryptDB(a[z].BalanceHold));
+                    double balhol = double.Parse(Secure.DecryptDB(balances[z].BalanceHold));
 
                     bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == 1 && p.isRejected == 0).Any();
 
@@ -602,19 +602,19 @@ namespace Talberex.Int.Script.Service
                                 double require = maxbalpre - bal;
                                 if (balhol - require >= 0)
                                 {
-                                    a[z].Balance = Secure.EncryptDB(maxbalpre.ToString());
-                                    a[z].BalanceHold = Secure.EncryptDB((balhol - require).ToString());
+                                    balances[z].Balance = Secure.EncryptDB(maxbalpre.ToString());
+                                    balances[z].BalanceHold = Secure.EncryptDB((balhol - require).ToString());
                                 }
                                 else
                                 {
-                                    a[z].Balance = Secure.EncryptDB((bal + balhol).ToString());
-                                    a[z].BalanceHold = Secure.EncryptDB("0");
+                                    balances[z].Balance = Secure.EncryptDB((bal + balhol).ToString());
+                                    balances[z].BalanceHold = Secure.EncryptDB("0");
                                 }
                                 // The new values are decrypted back from what was just stored, so
                                 // the history row matches the persisted state.
                                 adjustBalanceSettlement(uid, "Adjust Balance", require, balpre,
-                                    double.Parse(Secure.DecryptDB(a[z].Balance)),
-                                    double.Parse(Secure.DecryptDB(a[z].BalanceHold)), DateTime.Now);
+                                    double.Parse(Secure.DecryptDB(balances[z].Balance)),
+                                    double.Parse(Secure.DecryptDB(balances[z].BalanceHold)), DateTime.Now);
                             }
                         }
                     }
@@ -627,25 +627,25 @@ namespace Talberex.Int.Script.Service
                                 double require = maxbalnor - bal;
                                 if (balhol - require >= 0)
                                 {
-                                    a[z].Balance = Secure.EncryptDB(maxbalnor.ToString());
-                                    a[z].BalanceHold = Secure.EncryptDB((balhol - require).ToString());
+                                    balances[z].Balance = Secure.EncryptDB(maxbalnor.ToString());
+                                    balances[z].BalanceHold = Secure.EncryptDB((balhol - require).ToString());
                                 }
                                 else
                                 {
-                                    a[z].Balance = Secure.EncryptDB((bal + balhol).ToString());
-                                    a[z].BalanceHold = Secure.EncryptDB("0");
+                                    balances[z].Balance = Secure.EncryptDB((bal + balhol).ToString());
+                                    balances[z].BalanceHold = Secure.EncryptDB("0");
                                 }
                                 adjustBalanceSettlement(uid, "Adjust Balance", require, balpre,
-                                    double.Parse(Secure.DecryptDB(a[z].Balance)),
-                                    double.Parse(Secure.DecryptDB(a[z].BalanceHold)), DateTime.Now);
+                                    double.Parse(Secure.DecryptDB(balances[z].Balance)),
+                                    double.Parse(Secure.DecryptDB(balances[z].BalanceHold)), DateTime.Now);
                             }
                         }
                     }
                     db.SaveChanges();
-                    zz++;
+                    count++;
                 }
-                // zz counts every user visited, whether or not any hold was released.
-                op.Message = "Berhasil jalankan scheduler for balance : " + zz;
+                // count includes every user visited, whether or not any hold was released.
+                op.Message = "Berhasil jalankan scheduler for balance : " + count;
                 op.Status = "success";
             }
             catch (Exception ex)
@@ -670,30 +670,30 @@ namespace Talberex.Int.Script.Service
 
             try
             {
-                int zz = 0;
-                tblM_User_Balance a = db.tblM_User_Balance.Where(p => p.UserID == uid).FirstOrDefault();
-                if (a != null)
+                int count = 0;
+                tblM_User_Balance userBalance = db.tblM_User_Balance.Where(p => p.UserID == uid).FirstOrDefault();
+                if (userBalance != null)
                 {
-                    double bal = double.Parse(Secure.DecryptDB(a.Balance));
+                    double bal = double.Parse(Secure.DecryptDB(userBalance.Balance));
                     double balpre = bal;
-                    double balhol = double.Parse(Secure.DecryptDB(a.BalanceHold));
+                    double balhol = double.Parse(Secure.DecryptDB(userBalance.BalanceHold));
                     double baltemp = bal + amount;
-                    a.Balance = Secure.EncryptDB(baltemp.ToString());
+                    userBalance.Balance = Secure.EncryptDB(baltemp.ToString());
                     // Saved before the history row, so the credit persists even if the transaction
                     // lookup below fails.
                     db.SaveChanges();
 
-                    tblT_Transaction b = db.tblT_Transaction.Where(p => p.TransactionID == traid).FirstOrDefault();
+                    tblT_Transaction transaction = db.tblT_Transaction.Where(p => p.TransactionID == traid).FirstOrDefault();
                     // Uses the transaction's creation time for the credit row, while the release
                     // row below uses the current time.
-                    adjustBalanceSettlementTransaferAccount(traid, uid, "Receive Fund", amount, balpre, baltemp, balhol, b.DateCreated.Value);
+                    adjustBalanceSettlementTransaferAccount(traid, uid, "Receive Fund", amount, balpre, baltemp, balhol, transaction.DateCreated.Value);
 
                     // Re-reads the balance that was just saved, so the release is worked out on
                     // the credited amount.
-                    tblM_User_Balance a2 = db.tblM_User_Balance.Where(p => p.UserID == uid).FirstOrDefault();
-                    bal = double.Parse(Secure.DecryptDB(a2.Balance));
+                    tblM_User_Balance updatedBalance = db.tblM_User_Balance.Where(p => p.UserID == uid).FirstOrDefault();
+                    bal = double.Parse(Secure.DecryptDB(updatedBalance.Balance));
                     balpre = bal;
-                    balhol = double.Parse(Secure.DecryptDB(a2.BalanceHold));
+                    balhol = double.Parse(Secure.DecryptDB(updatedBalance.BalanceHold));
 
                     bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == 1 && p.isRejected == 0).Any();
 
@@ -706,17 +706,17 @@ namespace Talberex.Int.Script.Service
                                 double require = maxbalpre - bal;
                                 if (balhol - require >= 0)
                                 {
-                                    a2.Balance = Secure.EncryptDB(maxbalpre.ToString());
-                                    a2.BalanceHold = Secure.EncryptDB((balhol - require).ToString());
+                                    updatedBalance.Balance = Secure.EncryptDB(maxbalpre.ToString());
+                                    updatedBalance.BalanceHold = Secure.EncryptDB((balhol - require).ToString());
                                 }
                                 else
                                 {
-                                    a2.Balance = Secure.EncryptDB((bal + balhol).ToString());
-                                    a2.BalanceHold = Secure.EncryptDB("0");
+                                    updatedBalance.Balance = Secure.EncryptDB((bal + balhol).ToString());
+                                    updatedBalance.BalanceHold = Secure.EncryptDB("0");
                                 }
                                 adjustBalanceSettlement(uid, "Adjust Balance", require, balpre,
-                                    double.Parse(Secure.DecryptDB(a2.Balance)),
-                                    double.Parse(Secure.DecryptDB(a2.BalanceHold)), DateTime.Now);
+                                    double.Parse(Secure.DecryptDB(updatedBalance.Balance)),
+                                    double.Parse(Secure.DecryptDB(updatedBalance.BalanceHold)), DateTime.Now);
                             }
                         }
                     }
@@ -729,32 +729,32 @@ namespace Talberex.Int.Script.Service
                                 double require = maxbalnor - bal;
                                 if (balhol - require >= 0)
                                 {
-                                    a2.Balance = Secure.EncryptDB(maxbalnor.ToString());
-                                    a2.BalanceHold = Secure.EncryptDB((balhol - require).ToString());
+                                    updatedBalance.Balance = Secure.EncryptDB(maxbalnor.ToString());
+                                    updatedBalance.BalanceHold = Secure.EncryptDB((balhol - require).ToString());
                                 }
                                 else
                                 {
-                                    a2.Balance = Secure.EncryptDB((bal + balhol).ToString());
-                                    a2.BalanceHold = Secure.EncryptDB("0");
+                                    updatedBalance.Balance = Secure.EncryptDB((bal + balhol).ToString());
+                                    updatedBalance.BalanceHold = Secure.EncryptDB("0");
                                 }
                                 adjustBalanceSettlement(uid, "Adjust Balance", require, balpre,
-                                    double.Parse(Secure.DecryptDB(a2.Balance)),
-                                    double.Parse(Secure.DecryptDB(a2.BalanceHold)), DateTime.Now);
+                                    double.Parse(Secure.DecryptDB(updatedBalance.Balance)),
+                                    double.Parse(Secure.DecryptDB(updatedBalance.BalanceHold)), DateTime.Now);
                             }
                         }
                     }
                     double maxbal = kyc ? maxbalpre : maxbalnor;
                     if (bal > maxbal)
                     {
-                        a2.Balance = Secure.EncryptDB(maxbal.ToString());
-                        a2.BalanceHold = Secure.EncryptDB((balhol + bal - maxbal).ToString());
+                        updatedBalance.Balance = Secure.EncryptDB(maxbal.ToString());
+                        updatedBalance.BalanceHold = Secure.EncryptDB((balhol + bal - maxbal).ToString());
                         adjustBalanceSettlement(uid, "Hold Balance", bal - maxbal, balpre, maxbal, balhol + bal - maxbal, DateTime.Now);
                     }
                     db.SaveChanges();
-                    // zz is 1 when the user exists and 0 otherwise.
-                    zz++;
+                    // count is 1 when the user exists and 0 otherwise.
+                    count++;
                 }
-                op.Message = "Berhasil jalankan scheduler for balance : " + zz;
+                op.Message = "Berhasil jalankan scheduler for balance : " + count;
                 op.Status = "success";
             }
             catch (Exception ex)
