@@ -268,28 +268,28 @@ namespace Talberex.Int.Script.Service
 
             // Users are processed in join order; each user's replay starts from zero balance and
             // zero hold.
-            List<tblM_User> a = db.tblM_User.Where(p => p.isActive == 1 && p.isVerified == 1).OrderBy(p => p.DateJoin).ToList();
-            for(int z = 0; z < a.Count; z++)
+            List<tblM_User> users = db.tblM_User.Where(p => p.isActive == 1 && p.isVerified == 1).OrderBy(p => p.DateJoin).ToList();
+            for(int z = 0; z < users.Count; z++)
             {
                 double balpre = 0;
                 double bal = 0;
                 double balhol = 0;
 
-                string uid = a[z].UserID;
+                string uid = users[z].UserID;
                 bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == 1 && p.isRejected == 0).Any();
 
-                List<vw_Transaction> b = db.vw_Transaction.Where(p => p.UserID == uid).OrderBy(p => p.DateCreated).ToList();
-                for (int x = 0; x < b.Count; x++)
+                List<vw_Transaction> transactions = db.vw_Transaction.Where(p => p.UserID == uid).OrderBy(p => p.DateCreated).ToList();
+                for (int x = 0; x < transactions.Count; x++)
                 {
-                    string tid = b[x].TransactionID;
+                    string tid = transactions[x].TransactionID;
                     // Only completed topups add funds; topups in any other status are skipped
                     // entirely.
-                    if (b[x].Product.ToLower() == "topup")
+                    if (transactions[x].Product.ToLower() == "topup")
                     {
-                        if (b[x].Status == "completed")
+                        if (transactions[x].Status == "completed")
                         {
                             balpre = bal;
-                            bal += b[x].Amount.Value;
+                            bal += transactions[x].Amount.Value;
                             addSettlement("", tid, balpre, bal, balhol);
 
                             if (kyc)
@@ -304,7 +304,7 @@ namespace Talberex.Int.Script.Service
                                     bal = maxbalpre;
                                     // Stamped one minute after the transaction so the hold row
                                     // sorts after the topup row it follows.
-                                    adjustBalanceSettlement(uid, "Hold Balance", balpre - bal, balpre, bal, balhol, b[x].DateCreated.Value.AddMinutes(1));
+                                    adjustBalanceSettlement(uid, "Hold Balance", balpre - bal, balpre, bal, balhol, transactions[x].DateCreated.Value.AddMinutes(1));
                                 }
                             }
                             else
@@ -314,7 +314,7 @@ namespace Talberex.Int.Script.Service
                                     balpre = bal;
                                     balhol += bal - maxbalnor;
                                     bal = maxbalnor;
-                                    adjustBalanceSettlement(uid, "Hold Balance", balpre - bal, balpre, bal, balhol, b[x].DateCreated.Value.AddMinutes(1));
+                                    adjustBalanceSettlement(uid, "Hold Balance", balpre - bal, balpre, bal, balhol, transactions[x].DateCreated.Value.AddMinutes(1));
                                 }
                             }
                         }
@@ -325,7 +325,7 @@ namespace Talberex.Int.Script.Service
                         // Every non-topup transaction is debited in full (amount + admin fee +
                         // unique code), whatever its status. A failed or rejected one is credited
                         // back further down, so the history shows both the debit and the refund.
-                        bal -= b[x].Amount.Value + b[x].AdminFee.Value + b[x].UniqCode.Value;
+                        bal -= transactions[x].Amount.Value + transactions[x].AdminFee.Value + transactions[x].UniqCode.Value;
                         addSettlement("", tid, balpre, bal, balhol);
 
                         if (kyc)
@@ -353,7 +353,7 @@ namespace Talberex.Int.Script.Service
                                         bal += balhol;
                                         balhol = 0;
                                     }
-                                    adjustBalanceSettlement(uid, "Adjust Balance", require, balpre, bal, balhol, b[x].DateCreated.Value.AddMinutes(1));
+                                    adjustBalanceSettlement(uid, "Adjust Balance", require, balpre, bal, balhol, transactions[x].DateCreated.Value.AddMinutes(1));
                                 }
                             }
                         }
@@ -376,17 +376,17 @@ namespace Talberex.Int.Script.Service
                                         bal += balhol;
                                         balhol = 0;
                                     }
-                                    adjustBalanceSettlement(uid, "Adjust Balance", require, balpre, bal, balhol, b[x].DateCreated.Value.AddMinutes(1));
+                                    adjustBalanceSettlement(uid, "Adjust Balance", require, balpre, bal, balhol, transactions[x].DateCreated.Value.AddMinutes(1));
                                 }
                             }
                         }
 
                         // Only runs after the hold release above, so a release is worked out on
                         // the debited balance before this refund is added back.
-                        if (b[x].Status == "failed" || b[x].Status == "rejected")
+                        if (transactions[x].Status == "failed" || transactions[x].Status == "rejected")
                         {
                             balpre = bal;
-                            bal += b[x].Amount.Value + b[x].AdminFee.Value + b[x].UniqCode.Value;
+                            bal += transactions[x].Amount.Value + transactions[x].AdminFee.Value + transactions[x].UniqCode.Value;
                             addSettlement("Refund", tid, balpre, bal, balhol);
                         }
                     }
@@ -410,24 +410,24 @@ namespace Talberex.Int.Script.Service
 
             // A single list ordered by time, so transfers and their recipients' credits are
             // replayed in the order they happened.
-            List<vw_Transaction> a = db.vw_Transaction.Where(p => p.isActive == 1).OrderBy(p => p.DateCreated).ToList();
-            for (int z = 0; z < a.Count; z++)
+            List<vw_Transaction> transactions = db.vw_Transaction.Where(p => p.isActive == 1).OrderBy(p => p.DateCreated).ToList();
+            for (int z = 0; z < transactions.Count; z++)
             {
-                string uid = a[z].UserID;
+                string uid = transactions[z].UserID;
                 bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == 1 && p.isRejected == 0).Any();
-                tblM_User_Balance_Backup b = db.tblM_User_Balance_Backup.Where(p => p.UserID == uid).FirstOrDefault();
+                tblM_User_Balance_Backup backup = db.tblM_User_Balance_Backup.Where(p => p.UserID == uid).FirstOrDefault();
                 // Parsed with the invariant culture to match the ToString values written back
                 // below.
-                double balhol = double.Parse(Secure.DecryptDB(b.BalanceHold), CultureInfo.InvariantCulture.NumberFormat);
-                double bal = double.Parse(Secure.DecryptDB(b.Balance), CultureInfo.InvariantCulture.NumberFormat);
+                double balhol = double.Parse(Secure.DecryptDB(backup.BalanceHold), CultureInfo.InvariantCulture.NumberFormat);
+                double bal = double.Parse(Secure.DecryptDB(backup.Balance), CultureInfo.InvariantCulture.NumberFormat);
                 double balpre = bal;
 
-                string tid = a[z].TransactionID;
-                if (a[z].Product.ToLower() == "topup")
+                string tid = transactions[z].TransactionID;
+                if (transactions[z].Product.ToLower() == "topup")
                 {
-                    if (a[z].Status == "completed")
+                    if (transactions[z].Status == "completed")
                     {
-                        bal += a[z].Amount.Value;
+                        bal += transactions[z].Amount.Value;
                         addSettlement("", tid, balpre, bal, balhol);
 
                         if (kyc)
@@ -437,7 +437,7 @@ namespace Talberex.Int.Script.Service
                                 balpre = bal;
                                 balhol += bal - maxbalpre;
                                 bal = maxbalpre;
-                                adjustBalanceSettlement(uid, "Hold Balance", balpre - bal, balpre, bal, balhol, a[z].DateCreated.Value.AddMinutes(1));
+                                adjustBalanceSettlement(uid, "Hold Balance", balpre - bal, balpre, bal, balhol, transactions[z].DateCreated.Value.AddMinutes(1));
                             }
                         }
                         else
@@ -447,38 +447,38 @@ namespace Talberex.Int.Script.Service
                                 balpre = bal;
                                 balhol += bal - maxbalnor;
                                 bal = maxbalnor;
-                                adjustBalanceSettlement(uid, "Hold Balance", balpre - bal, balpre, bal, balhol, a[z].DateCreated.Value.AddMinutes(1));
+                                adjustBalanceSettlement(uid, "Hold Balance", balpre - bal, balpre, bal, balhol, transactions[z].DateCreated.Value.AddMinutes(1));
                             }
                         }
                         // Persisted after each transaction so the next transaction for this user
                         // reads the updated state.
-                        b.Balance = Secure.EncryptDB(bal.ToString(CultureInfo.InvariantCulture));
-                        b.BalanceHold = Secure.EncryptDB(balhol.ToString(CultureInfo.InvariantCulture));
-                        b.DateModified = a[z].DateCreated;
+                        backup.Balance = Secure.EncryptDB(bal.ToString(CultureInfo.InvariantCulture));
+                        backup.BalanceHold = Secure.EncryptDB(balhol.ToString(CultureInfo.InvariantCulture));
+                        backup.DateModified = transactions[z].DateCreated;
                         db.SaveChanges();
                     }
                 }
                 else
                 {
                     balpre = bal;
-                    bal -= a[z].Amount.Value + a[z].AdminFee.Value + a[z].UniqCode.Value;
+                    bal -= transactions[z].Amount.Value + transactions[z].AdminFee.Value + transactions[z].UniqCode.Value;
                     addSettlement("", tid, balpre, bal, balhol);
 
                     // The sender has already been debited above; this credits the recipient's
                     // backup row and applies the recipient's own limit, unless the transfer failed
                     // or was rejected and is refunded to the sender below.
-                    if (a[z].Product.ToLower() == "transfer account" && a[z].Status != "failed" && a[z].Status != "rejected")
+                    if (transactions[z].Product.ToLower() == "transfer account" && transactions[z].Status != "failed" && transactions[z].Status != "rejected")
                     {
                         string TransferTo = db.vw_Transaction_Transfer_Account.Where(p => p.TransactionID == tid).Select(p => p.TransferTo).FirstOrDefault();
-                        tblM_User_Balance_Backup c = db.tblM_User_Balance_Backup.Where(p => p.UserID == TransferTo).FirstOrDefault();
+                        tblM_User_Balance_Backup recipientBackup = db.tblM_User_Balance_Backup.Where(p => p.UserID == TransferTo).FirstOrDefault();
                         bool kyc2 = db.tblM_User_KYC.Where(p => p.UserID == TransferTo && p.isApproved == 1 && p.isRejected == 0).Any();
-                        double balhol2 = double.Parse(Secure.DecryptDB(c.BalanceHold), CultureInfo.InvariantCulture.NumberFormat);
-                        double bal2 = double.Parse(Secure.DecryptDB(c.Balance), CultureInfo.InvariantCulture.NumberFormat);
+                        double balhol2 = double.Parse(Secure.DecryptDB(recipientBackup.BalanceHold), CultureInfo.InvariantCulture.NumberFormat);
+                        double bal2 = double.Parse(Secure.DecryptDB(recipientBackup.Balance), CultureInfo.InvariantCulture.NumberFormat);
                         double balpre2 = bal2;
-                        bal2 += a[z].Amount.Value;
+                        bal2 += transactions[z].Amount.Value;
                         // The recipient's credit is stamped at the transaction time, and any
                         // resulting hold one minute later.
-                        adjustBalanceSettlementTransaferAccount(tid, TransferTo, "Receive Fund", a[z].Amount.Value, balpre2, bal2, balhol2, a[z].DateCreated.Value);
+                        adjustBalanceSettlementTransaferAccount(tid, TransferTo, "Receive Fund", transactions[z].Amount.Value, balpre2, bal2, balhol2, transactions[z].DateCreated.Value);
 
                         if (kyc2)
                         {
@@ -487,7 +487,7 @@ namespace Talberex.Int.Script.Service
                                 balpre2 = bal2;
                                 balhol2 += bal2 - maxbalpre;
                                 bal2 = maxbalpre;
-                                adjustBalanceSettlement(TransferTo, "Hold Balance", balpre2 - bal2, balpre2, bal2, balhol2, a[z].DateCreated.Value.AddMinutes(1));
+                                adjustBalanceSettlement(TransferTo, "Hold Balance", balpre2 - bal2, balpre2, bal2, balhol2, transactions[z].DateCreated.Value.AddMinutes(1));
                             }
                         }
                         else
@@ -497,12 +497,12 @@ namespace Talberex.Int.Script.Service
                                 balpre2 = bal2;
                                 balhol2 += bal2 - maxbalnor;
                                 bal2 = maxbalnor;
-                                adjustBalanceSettlement(TransferTo, "Hold Balance", balpre2 - bal2, balpre2, bal2, balhol2, a[z].DateCreated.Value.AddMinutes(1));
+                                adjustBalanceSettlement(TransferTo, "Hold Balance", balpre2 - bal2, balpre2, bal2, balhol2, transactions[z].DateCreated.Value.AddMinutes(1));
                             }
                         }
-                        c.Balance = Secure.EncryptDB(bal2.ToString(CultureInfo.InvariantCulture));
-                        c.BalanceHold = Secure.EncryptDB(balhol2.ToString(CultureInfo.InvariantCulture));
-                        c.DateModified = a[z].DateCreated;
+                        recipientBackup.Balance = Secure.EncryptDB(bal2.ToString(CultureInfo.InvariantCulture));
+                        recipientBackup.BalanceHold = Secure.EncryptDB(balhol2.ToString(CultureInfo.InvariantCulture));
+                        recipientBackup.DateModified = transactions[z].DateCreated;
                         db.SaveChanges();
                     }
 
@@ -525,7 +525,7 @@ namespace Talberex.Int.Script.Service
                                     bal += balhol;
                                     balhol = 0;
                                 }
-                                adjustBalanceSettlement(uid, "Adjust Balance", require, balpre, bal, balhol, a[z].DateCreated.Value.AddMinutes(1));
+                                adjustBalanceSettlement(uid, "Adjust Balance", require, balpre, bal, balhol, transactions[z].DateCreated.Value.AddMinutes(1));
                             }
                         }
                     }
@@ -548,21 +548,21 @@ namespace Talberex.Int.Script.Service
                                     bal += balhol;
                                     balhol = 0;
                                 }
-                                adjustBalanceSettlement(uid, "Adjust Balance", require, balpre, bal, balhol, a[z].DateCreated.Value.AddMinutes(1));
+                                adjustBalanceSettlement(uid, "Adjust Balance", require, balpre, bal, balhol, transactions[z].DateCreated.Value.AddMinutes(1));
                             }
                         }
                     }
 
-                    if (a[z].Status == "failed" || a[z].Status == "rejected")
+                    if (transactions[z].Status == "failed" || transactions[z].Status == "rejected")
                     {
                         balpre = bal;
-                        bal += a[z].Amount.Value + a[z].AdminFee.Value + a[z].UniqCode.Value;
+                        bal += transactions[z].Amount.Value + transactions[z].AdminFee.Value + transactions[z].UniqCode.Value;
                         addSettlementRefund("Refund", tid, balpre, bal, balhol);
                     }
                     // Written back for every non-topup transaction, including refunded ones.
-                    b.Balance = Secure.EncryptDB(bal.ToString(CultureInfo.InvariantCulture));
-                    b.BalanceHold = Secure.EncryptDB(balhol.ToString(CultureInfo.InvariantCulture));
-                    b.DateModified = a[z].DateCreated;
+                    backup.Balance = Secure.EncryptDB(bal.ToString(CultureInfo.InvariantCulture));
+                    backup.BalanceHold = Secure.EncryptDB(balhol.ToString(CultureInfo.InvariantCulture));
+                    backup.DateModified = transactions[z].DateCreated;
                     db.SaveChanges();
                 }
             }
