@@ -140,69 +140,65 @@ namespace Talberex.Int.Script.Service
         /// <summary>
         /// Writes one balance history row, taking the transaction fields from vw_Transaction. An
         /// empty type falls back to the transaction's product name. A traid missing from the view
-        /// throws on c.
+        /// throws on transaction.
         /// </summary>
         public void addSettlement(string type, string traid, double balpre, double bal, double balhol)
         {
-            vw_Transaction c = new vw_Transaction();
-            c = db.vw_Transaction.Where(p => p.TransactionID == traid)
+            vw_Transaction transaction = db.vw_Transaction.Where(p => p.TransactionID == traid)
                                 .FirstOrDefault();
 
-            tblH_User_Balance d = new tblH_User_Balance();
-            d.ID = Guid.NewGuid().ToString();
-            d.TransactionID = c.TransactionID;
+            tblH_User_Balance history = new tblH_User_Balance();
+            history.ID = Guid.NewGuid().ToString();
+            history.TransactionID = transaction.TransactionID;
             if (type == "")
             {
-                d.Type = c.Product;
+                history.Type = transaction.Product;
             }
             else
             {
-                d.Type = type;
+                history.Type = type;
             }
-            d.UserID = c.UserID;
-            d.CreatedDate = d.CreatedDate;
-            d.Amount = c.Amount;
-            d.AdminFee = c.AdminFee;
-            d.UniqCode = c.UniqCode;
-            d.Balance = bal;
-            d.BalanceHold = balhol;
-            d.BalancePrevious = balpre;
+            history.UserID = transaction.UserID;
+            history.Amount = transaction.Amount;
+            history.AdminFee = transaction.AdminFee;
+            history.UniqCode = transaction.UniqCode;
+            history.Balance = bal;
+            history.BalanceHold = balhol;
+            history.BalancePrevious = balpre;
             // The history timestamp is the transaction's creation time, not the time of writing,
             // so rebuilt history keeps its original order.
-            d.CreatedDate = c.DateCreated;
-            db.tblH_User_Balance.Add(d);
+            history.CreatedDate = transaction.DateCreated;
+            db.tblH_User_Balance.Add(history);
             db.SaveChanges();
         }
 
         public void addSettlementRefund(string type, string traid, double balpre, double bal, double balhol)
         {
-            vw_Transaction c = new vw_Transaction();
-            c = db.vw_Transaction.Where(p => p.TransactionID == traid)
+            vw_Transaction transaction = db.vw_Transaction.Where(p => p.TransactionID == traid)
                                 .FirstOrDefault();
 
-            tblH_User_Balance d = new tblH_User_Balance();
-            d.ID = Guid.NewGuid().ToString();
-            d.TransactionID = c.TransactionID;
+            tblH_User_Balance history = new tblH_User_Balance();
+            history.ID = Guid.NewGuid().ToString();
+            history.TransactionID = transaction.TransactionID;
             if (type == "")
             {
-                d.Type = c.Product;
+                history.Type = transaction.Product;
             }
             else
             {
-                d.Type = type;
+                history.Type = type;
             }
-            d.UserID = c.UserID;
-            d.CreatedDate = d.CreatedDate;
-            d.Amount = c.Amount;
-            d.AdminFee = c.AdminFee;
-            d.UniqCode = c.UniqCode;
-            d.Balance = bal;
-            d.BalanceHold = balhol;
-            d.BalancePrevious = balpre;
+            history.UserID = transaction.UserID;
+            history.Amount = transaction.Amount;
+            history.AdminFee = transaction.AdminFee;
+            history.UniqCode = transaction.UniqCode;
+            history.Balance = bal;
+            history.BalanceHold = balhol;
+            history.BalancePrevious = balpre;
             // One second after the transaction's own time, so the refund row sorts after the debit
             // row for the same TransactionID.
-            d.CreatedDate = c.DateCreated.Value.AddSeconds(1);
-            db.tblH_User_Balance.Add(d);
+            history.CreatedDate = transaction.DateCreated.Value.AddSeconds(1);
+            db.tblH_User_Balance.Add(history);
             db.SaveChanges();
         }
 
@@ -212,19 +208,18 @@ namespace Talberex.Int.Script.Service
         /// </summary>
         public void adjustBalanceSettlement(string userid, string type, double amount, double balpre, double bal, double balhol, DateTime createdDate)
         {
-            tblH_User_Balance d = new tblH_User_Balance();
-            d.ID = Guid.NewGuid().ToString();
-            d.Type = type;
-            d.UserID = userid;
-            d.CreatedDate = d.CreatedDate;
-            d.Amount = amount;
-            d.AdminFee = 0;
-            d.UniqCode = 0;
-            d.Balance = bal;
-            d.BalanceHold = balhol;
-            d.BalancePrevious = balpre;
-            d.CreatedDate = createdDate;
-            db.tblH_User_Balance.Add(d);
+            tblH_User_Balance history = new tblH_User_Balance();
+            history.ID = Guid.NewGuid().ToString();
+            history.Type = type;
+            history.UserID = userid;
+            history.Amount = amount;
+            history.AdminFee = 0;
+            history.UniqCode = 0;
+            history.Balance = bal;
+            history.BalanceHold = balhol;
+            history.BalancePrevious = balpre;
+            history.CreatedDate = createdDate;
+            db.tblH_User_Balance.Add(history);
             db.SaveChanges();
         }
 
@@ -234,20 +229,19 @@ namespace Talberex.Int.Script.Service
         /// </summary>
         public void adjustBalanceSettlementTransaferAccount(string traid, string userid, string type, double amount, double balpre, double bal, double balhol, DateTime createdDate)
         {
-            tblH_User_Balance d = new tblH_User_Balance();
-            d.ID = Guid.NewGuid().ToString();
-            d.TransactionID = traid;
-            d.Type = type;
-            d.UserID = userid;
-            d.CreatedDate = d.CreatedDate;
-            d.Amount = amount;
-            d.AdminFee = 0;
-            d.UniqCode = 0;
-            d.Balance = bal;
-            d.BalanceHold = balhol;
-            d.BalancePrevious = balpre;
-            d.CreatedDate = createdDate;
-            db.tblH_User_Balance.Add(d);
+            tblH_User_Balance history = new tblH_User_Balance();
+            history.ID = Guid.NewGuid().ToString();
+            history.TransactionID = traid;
+            history.Type = type;
+            history.UserID = userid;
+            history.Amount = amount;
+            history.AdminFee = 0;
+            history.UniqCode = 0;
+            history.Balance = bal;
+            history.BalanceHold = balhol;
+            history.BalancePrevious = balpre;
+            history.CreatedDate = createdDate;
+            db.tblH_User_Balance.Add(history);
             db.SaveChanges();
         }
 
