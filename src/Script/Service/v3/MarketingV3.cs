@@ -20,12 +20,12 @@ namespace Talberex.Int.Script.Service.v3
         TalberexEntities db = new TalberexEntities(KeyModel.DB_CONNECTION_STRING);
         OutputModel op = new OutputModel();
 
-        public void promoBannerModel(vw_Promo_Banner r)
+        public void promoBannerModel(vw_Promo_Banner banner)
         {
 
         }
 
-        public void promoProductModel(vw_Promo_Product r)
+        public void promoProductModel(vw_Promo_Product product)
         {
 
         }
@@ -34,12 +34,12 @@ namespace Talberex.Int.Script.Service.v3
         {
             try
             {
-                List<vw_Promo_Banner> r = db.vw_Promo_Banner.Where(p => p.isActive == Flag.ACTIVE).Take(4).ToList();
+                List<vw_Promo_Banner> banners = db.vw_Promo_Banner.Where(p => p.isActive == Flag.ACTIVE).Take(4).ToList();
 
-                if (r.Count > 0)
+                if (banners.Count > 0)
                 {
                     op.Message = "Success get 4 active promo banners";
-                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(r, Newtonsoft.Json.Formatting.None));
+                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(banners, Newtonsoft.Json.Formatting.None));
                     op.Status = Message.SUCCESS;
                 }
                 else
@@ -63,12 +63,12 @@ namespace Talberex.Int.Script.Service.v3
         {
             try
             {
-                List<vw_Promo_Banner> r = db.vw_Promo_Banner.Where(p => p.isActive == Flag.ACTIVE).ToList();
+                List<vw_Promo_Banner> banners = db.vw_Promo_Banner.Where(p => p.isActive == Flag.ACTIVE).ToList();
 
-                if (r.Count > 0)
+                if (banners.Count > 0)
                 {
                     op.Message = "Success get all active promo banners";
-                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(r, Newtonsoft.Json.Formatting.None));
+                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(banners, Newtonsoft.Json.Formatting.None));
                     op.Status = Message.SUCCESS;
                 }
                 else
@@ -92,12 +92,12 @@ namespace Talberex.Int.Script.Service.v3
         {
             try
             {
-                List<vw_Promo_Banner> r = db.vw_Promo_Banner.ToList();
+                List<vw_Promo_Banner> banners = db.vw_Promo_Banner.ToList();
 
-                if (r.Count > 0)
+                if (banners.Count > 0)
                 {
                     op.Message = "Success get all promo banners";
-                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(r, Newtonsoft.Json.Formatting.None));
+                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(banners, Newtonsoft.Json.Formatting.None));
                     op.Status = Message.SUCCESS;
                 }
                 else
@@ -121,12 +121,12 @@ namespace Talberex.Int.Script.Service.v3
         {
             try
             {
-                List<vw_Promo_Product> r = db.vw_Promo_Product.Where(p => p.isActive == Flag.ACTIVE).Take(4).ToList();
+                List<vw_Promo_Product> products = db.vw_Promo_Product.Where(p => p.isActive == Flag.ACTIVE).Take(4).ToList();
 
-                if (r.Count > 0)
+                if (products.Count > 0)
                 {
                     op.Message = "Success get 4 active promo products";
-                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(r, Newtonsoft.Json.Formatting.None));
+                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(products, Newtonsoft.Json.Formatting.None));
                     op.Status = Message.SUCCESS;
                 }
                 else
@@ -150,12 +150,12 @@ namespace Talberex.Int.Script.Service.v3
         {
             try
             {
-                List<vw_Promo_Product> r = db.vw_Promo_Product.Where(p => p.isActive == Flag.ACTIVE).ToList();
+                List<vw_Promo_Product> products = db.vw_Promo_Product.Where(p => p.isActive == Flag.ACTIVE).ToList();
 
-                if (r.Count > 0)
+                if (products.Count > 0)
                 {
                     op.Message = "Success get all active promo products";
-                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(r, Newtonsoft.Json.Formatting.None));
+                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(products, Newtonsoft.Json.Formatting.None));
                     op.Status = Message.SUCCESS;
                 }
                 else
@@ -179,12 +179,12 @@ namespace Talberex.Int.Script.Service.v3
         {
             try
             {
-                List<vw_Promo_Product> r = db.vw_Promo_Product.ToList();
+                List<vw_Promo_Product> products = db.vw_Promo_Product.ToList();
 
-                if (r.Count > 0)
+                if (products.Count > 0)
                 {
                     op.Message = "Success get all promo products";
-                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(r, Newtonsoft.Json.Formatting.None));
+                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(products, Newtonsoft.Json.Formatting.None));
                     op.Status = Message.SUCCESS;
                 }
                 else
