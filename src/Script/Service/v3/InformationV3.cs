@@ -37,13 +37,13 @@ namespace Talberex.Int.Script.Service.v3
                 data = Secure.DecryptAPP(data);
 
                 // CONVERT TO OBJECT
-                tblM_User U = JsonConvert.DeserializeObject<tblM_User>(data);
+                tblM_User user = JsonConvert.DeserializeObject<tblM_User>(data);
 
                 tblT_Information Inf = db.tblT_Information.Where(p => p.isActive == Flag.ACTIVE).OrderByDescending(p => p.DateCreated).FirstOrDefault();
 
                 if (Inf != null)
                 {
-                    tblT_Information_Flag flag = db.tblT_Information_Flag.Where(p => p.UserID == U.UserID && p.InformationID == Inf.ID).FirstOrDefault();
+                    tblT_Information_Flag flag = db.tblT_Information_Flag.Where(p => p.UserID == user.UserID && p.InformationID == Inf.ID).FirstOrDefault();
 
                     if (flag != null)
                     {
@@ -99,9 +99,9 @@ namespace Talberex.Int.Script.Service.v3
                 data = Secure.DecryptAPP(data);
 
                 // CONVERT TO OBJECT
-                tblM_User U = JsonConvert.DeserializeObject<tblM_User>(data);
+                tblM_User user = JsonConvert.DeserializeObject<tblM_User>(data);
 
-                List<vw_Information> Inf = db.vw_Information.Where(p => p.isActive == Flag.ACTIVE && p.UserID == U.UserID).OrderByDescending(p => p.DateCreated).ToList();
+                List<vw_Information> Inf = db.vw_Information.Where(p => p.isActive == Flag.ACTIVE && p.UserID == user.UserID).OrderByDescending(p => p.DateCreated).ToList();
 
                 if (Inf.Count != 0)
                 {
