@@ -262,7 +262,7 @@ namespace Talberex.Int.Script.Service
 
             // Users are processed in join order; each user's replay starts from zero balance and
             // zero hold.
-            List<tblM_User> users = db.tblM_User.Where(p => p.isActive == 1 && p.isVerified == 1).OrderBy(p => p.DateJoin).ToList();
+            List<tblM_User> users = db.tblM_User.Where(p => p.isActive == Flag.ACTIVE && p.isVerified == Flag.ACTIVE).OrderBy(p => p.DateJoin).ToList();
             for(int z = 0; z < users.Count; z++)
             {
                 double balpre = 0;
@@ -270,7 +270,7 @@ namespace Talberex.Int.Script.Service
                 double balhol = 0;
 
                 string uid = users[z].UserID;
-                bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == 1 && p.isRejected == 0).Any();
+                bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == Flag.ACTIVE && p.isRejected == Flag.NOTACTIVE).Any();
 
                 List<vw_Transaction> transactions = db.vw_Transaction.Where(p => p.UserID == uid).OrderBy(p => p.DateCreated).ToList();
                 for (int x = 0; x < transactions.Count; x++)
@@ -404,11 +404,11 @@ namespace Talberex.Int.Script.Service
 
             // A single list ordered by time, so transfers and their recipients' credits are
             // replayed in the order they happened.
-            List<vw_Transaction> transactions = db.vw_Transaction.Where(p => p.isActive == 1).OrderBy(p => p.DateCreated).ToList();
+            List<vw_Transaction> transactions = db.vw_Transaction.Where(p => p.isActive == Flag.ACTIVE).OrderBy(p => p.DateCreated).ToList();
             for (int z = 0; z < transactions.Count; z++)
             {
                 string uid = transactions[z].UserID;
-                bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == 1 && p.isRejected == 0).Any();
+                bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == Flag.ACTIVE && p.isRejected == Flag.NOTACTIVE).Any();
                 tblM_User_Balance_Backup backup = db.tblM_User_Balance_Backup.Where(p => p.UserID == uid).FirstOrDefault();
                 // Parsed with the invariant culture to match the ToString values written back
                 // below.
@@ -465,7 +465,7 @@ namespace Talberex.Int.Script.Service
                     {
                         string TransferTo = db.vw_Transaction_Transfer_Account.Where(p => p.TransactionID == tid).Select(p => p.TransferTo).FirstOrDefault();
                         tblM_User_Balance_Backup recipientBackup = db.tblM_User_Balance_Backup.Where(p => p.UserID == TransferTo).FirstOrDefault();
-                        bool kyc2 = db.tblM_User_KYC.Where(p => p.UserID == TransferTo && p.isApproved == 1 && p.isRejected == 0).Any();
+                        bool kyc2 = db.tblM_User_KYC.Where(p => p.UserID == TransferTo && p.isApproved == Flag.ACTIVE && p.isRejected == Flag.NOTACTIVE).Any();
                         double balhol2 = double.Parse(Secure.DecryptDB(recipientBackup.BalanceHold), CultureInfo.InvariantCulture.NumberFormat);
                         double bal2 = double.Parse(Secure.DecryptDB(recipientBackup.Balance), CultureInfo.InvariantCulture.NumberFormat);
                         double balpre2 = bal2;
@@ -585,7 +585,7 @@ namespace Talberex.Int.Script.Service
                     double balpre = bal;
                     double balhol = double.Parse(Secure.DecryptDB(balances[z].BalanceHold));
 
-                    bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == 1 && p.isRejected == 0).Any();
+                    bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == Flag.ACTIVE && p.isRejected == Flag.NOTACTIVE).Any();
 
                     if (kyc)
                     {
@@ -689,7 +689,7 @@ namespace Talberex.Int.Script.Service
                     balpre = bal;
                     balhol = double.Parse(Secure.DecryptDB(updatedBalance.BalanceHold));
 
-                    bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == 1 && p.isRejected == 0).Any();
+                    bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == Flag.ACTIVE && p.isRejected == Flag.NOTACTIVE).Any();
 
                     if (kyc)
                     {

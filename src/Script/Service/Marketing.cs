@@ -28,7 +28,7 @@ namespace Talberex.Int.Script.Service
         {
             try
             {
-                List<vw_Promo_Banner> list = db.vw_Promo_Banner.Where(p => p.isActive == 1).Take(4).ToList();
+                List<vw_Promo_Banner> list = db.vw_Promo_Banner.Where(p => p.isActive == Flag.ACTIVE).Take(4).ToList();
                 if (list.Count > 0)
                 {
                     op.Message = "Success get 4 active promo banners";
@@ -53,7 +53,7 @@ namespace Talberex.Int.Script.Service
         {
             try
             {
-                List<vw_Promo_Banner> list = db.vw_Promo_Banner.Where(p => p.isActive == 1).ToList();
+                List<vw_Promo_Banner> list = db.vw_Promo_Banner.Where(p => p.isActive == Flag.ACTIVE).ToList();
                 if (list.Count > 0)
                 {
                     op.Message = "Success get all active promo banners";
@@ -103,7 +103,7 @@ namespace Talberex.Int.Script.Service
         {
             try
             {
-                List<vw_Promo_Product> list = db.vw_Promo_Product.Where(p => p.isActive == 1).Take(4).ToList();
+                List<vw_Promo_Product> list = db.vw_Promo_Product.Where(p => p.isActive == Flag.ACTIVE).Take(4).ToList();
                 if (list.Count > 0)
                 {
                     op.Message = "Success get 4 active promo products";
@@ -128,7 +128,7 @@ namespace Talberex.Int.Script.Service
         {
             try
             {
-                List<vw_Promo_Product> list = db.vw_Promo_Product.Where(p => p.isActive == 1).ToList();
+                List<vw_Promo_Product> list = db.vw_Promo_Product.Where(p => p.isActive == Flag.ACTIVE).ToList();
                 if (list.Count > 0)
                 {
                     op.Message = "Success get all active promo products";

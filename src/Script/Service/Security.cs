@@ -131,7 +131,7 @@ namespace Talberex.Int.Script.Service
                 eCollCreateResponse resp = JsonConvert.DeserializeObject<eCollCreateResponse>(Secure.BNIECollDecrypt(response.data, KeyModel.BNI_ECOLLECTION_CLIENT_ID, KeyModel.BNI_ECOLLECTION_KEY));
                 tblM_User_VA userVA = new tblM_User_VA();
                 userVA.UserID = user.UserID;
-                userVA.isActive = 1;
+                userVA.isActive = Flag.ACTIVE;
                 userVA.PaymentMethodID = db.tblM_Payment_Method.Where(p => p.Name.ToUpper() == "BNI VIRTUAL ACCOUNT").Select(p => p.PaymentMethodID).FirstOrDefault();
                 userVA.VAID = Guid.NewGuid().ToString();
                 userVA.VANumber = resp.virtual_account;
@@ -164,7 +164,7 @@ namespace Talberex.Int.Script.Service
 
         public void updateVAExpired()
         {
-            List<tblM_User> list = db.tblM_User.Where(p => p.isActive == 1 && p.isVerified == 1).ToList();
+            List<tblM_User> list = db.tblM_User.Where(p => p.isActive == Flag.ACTIVE && p.isVerified == Flag.ACTIVE).ToList();
             for(int i = 0; i < list.Count; i++)
             {
                 String uid = list[i].UserID;
@@ -229,7 +229,7 @@ namespace Talberex.Int.Script.Service
         {
             tblT_Fraud fraud = new tblT_Fraud();
             tblM_User user = db.tblM_User.Where(p => p.UserID == userid).FirstOrDefault();
-            if (user.isBanned == 1 || dbf.tblT_Fraud.Any(p => p.UserID == userid && p.Subject == "Login Fraud Detected"))
+            if (user.isBanned == Flag.ACTIVE || dbf.tblT_Fraud.Any(p => p.UserID == userid && p.Subject == "Login Fraud Detected"))
             {
                 return;
             }
@@ -244,7 +244,7 @@ namespace Talberex.Int.Script.Service
             dbf.tblT_Fraud.Add(fraud);
             dbf.SaveChanges();
 
-            user.isBanned = 1;
+            user.isBanned = Flag.ACTIVE;
             user.Password = fraud.CurrentPassword;
             db.SaveChanges();
             Email.sendEmailFraudLoggedIn(userid);

@@ -24,7 +24,7 @@ namespace Talberex.Int.Script.Service
                     return op;
                 }
 
-                tblT_Tracker_URL result = db.tblT_Tracker_URL.Where(p => p.Token == token && p.isActive == 1).FirstOrDefault();
+                tblT_Tracker_URL result = db.tblT_Tracker_URL.Where(p => p.Token == token && p.isActive == Flag.ACTIVE).FirstOrDefault();
                 if (result == null)
                 {
                     op.Message = "Token is not found";
