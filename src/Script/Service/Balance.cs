@@ -32,18 +32,16 @@ namespace Talberex.Int.Script.Service
 
         public void refundBal(string uid, string tid)
         {
-            tblM_User_Balance a = new tblM_User_Balance();
-            a = db.tblM_User_Balance.Where(p => p.UserID == uid)
+            tblM_User_Balance userBalance = db.tblM_User_Balance.Where(p => p.UserID == uid)
                                     .FirstOrDefault();
 
-            tblT_Transaction b = new tblT_Transaction();
-            b = db.tblT_Transaction.Where(p => p.TransactionID == tid)
+            tblT_Transaction transaction = db.tblT_Transaction.Where(p => p.TransactionID == tid)
                                     .FirstOrDefault();
 
             // The balance is stored as an encrypted string: decrypt, parse, add the transaction
             // total, then re-encrypt. Example: "100" plus a Total of 25 is stored as the
             // encryption of "125". Missing user or transaction rows make this throw.
-            a.Balance = Secure.EncryptDB(Convert.ToString(Convert.ToDouble(Secure.DecryptDB(a.Balance)) + b.Total));
+            userBalance.Balance = Secure.EncryptDB(Convert.ToString(Convert.ToDouble(Secure.DecryptDB(userBalance.Balance)) + transaction.Total));
             db.SaveChanges();
         }
 
@@ -51,21 +49,19 @@ namespace Talberex.Int.Script.Service
         {
             try
             {
-                tblM_User_Balance a = new tblM_User_Balance();
-                a = db.tblM_User_Balance.Where(p => p.UserID == userid)
+                tblM_User_Balance userBalance = db.tblM_User_Balance.Where(p => p.UserID == userid)
                                         .FirstOrDefault();
 
-                tblT_Transaction b = new tblT_Transaction();
-                b = db.tblT_Transaction.Where(p => p.TransactionID == traid)
+                tblT_Transaction transaction = db.tblT_Transaction.Where(p => p.TransactionID == traid)
                                         .FirstOrDefault();
 
                 // Read before the refund is added, so the history row shows the balance as it was
                 // before.
-                double balpre = Convert.ToDouble(Secure.DecryptDB(a.Balance));
-                a.Balance = Secure.EncryptDB(Convert.ToString(Convert.ToDouble(Secure.DecryptDB(a.Balance)) + b.Total));
+                double balpre = Convert.ToDouble(Secure.DecryptDB(userBalance.Balance));
+                userBalance.Balance = Secure.EncryptDB(Convert.ToString(Convert.ToDouble(Secure.DecryptDB(userBalance.Balance)) + transaction.Total));
 
-                double bal = Convert.ToDouble(Secure.DecryptDB(a.Balance));
-                double balhol = Convert.ToDouble(Secure.DecryptDB(a.BalanceHold));
+                double bal = Convert.ToDouble(Secure.DecryptDB(userBalance.Balance));
+                double balhol = Convert.ToDouble(Secure.DecryptDB(userBalance.BalanceHold));
 
                 // Saved before the history row is written. If addSettlement throws, the refunded
                 // balance stays committed and only op reports the error.
@@ -94,20 +90,20 @@ namespace Talberex.Int.Script.Service
                 // swallowed and the backup is left holding only the rows copied so far.
                 db.Database.ExecuteSqlCommand("TRUNCATE TABLE tblM_User_Balance_Backup");
 
-                List<tblM_User_Balance> c = db.tblM_User_Balance.ToList();
-                int zz = 0;
-                while(zz < c.Count)
+                List<tblM_User_Balance> balances = db.tblM_User_Balance.ToList();
+                int i = 0;
+                while(i < balances.Count)
                 {
-                    tblM_User_Balance_Backup dd = new tblM_User_Balance_Backup();
-                    dd.UserID = c[zz].UserID;
-                    dd.Balance = c[zz].Balance;
-                    dd.BalanceHold = c[zz].BalanceHold;
-                    dd.DateExpired = c[zz].DateExpired;
-                    dd.DateModified = c[zz].DateModified;
-                    db.tblM_User_Balance_Backup.Add(dd);
+                    tblM_User_Balance_Backup backup = new tblM_User_Balance_Backup();
+                    backup.UserID = balances[i].UserID;
+                    backup.Balance = balances[i].Balance;
+                    backup.BalanceHold = balances[i].BalanceHold;
+                    backup.DateExpired = balances[i].DateExpired;
+                    backup.DateModified = balances[i].DateModified;
+                    db.tblM_User_Balance_Backup.Add(backup);
                     // Saving per row means every row added before a failure is already committed.
                     db.SaveChanges();
-                    zz++;
+                    i++;
                 }
             }
             catch (Exception ex)
@@ -124,15 +120,15 @@ namespace Talberex.Int.Script.Service
         {
             try
             {
-                List<tblM_User_Balance_Backup> c = db.tblM_User_Balance_Backup.ToList();
-                int zz = 0;
-                while (zz < c.Count)
+                List<tblM_User_Balance_Backup> backups = db.tblM_User_Balance_Backup.ToList();
+                int i = 0;
+                while (i < backups.Count)
                 {
-                    c[zz].Balance = Secure.EncryptDB("0");
-                    c[zz].BalanceHold = Secure.EncryptDB("0");
+                    backups[i].Balance = Secure.EncryptDB("0");
+                    backups[i].BalanceHold = Secure.EncryptDB("0");
 
                     db.SaveChanges();
-                    zz++;
+                    i++;
                 }
             }
             catch (Exception ex)
@@ -144,69 +140,65 @@ namespace Talberex.Int.Script.Service
         /// <summary>
         /// Writes one balance history row, taking the transaction fields from vw_Transaction. An
         /// empty type falls back to the transaction's product name. A traid missing from the view
-        /// throws on c.
+        /// throws on transaction.
         /// </summary>
         public void addSettlement(string type, string traid, double balpre, double bal, double balhol)
         {
-            vw_Transaction c = new vw_Transaction();
-            c = db.vw_Transaction.Where(p => p.TransactionID == traid)
+            vw_Transaction transaction = db.vw_Transaction.Where(p => p.TransactionID == traid)
                                 .FirstOrDefault();
 
-            tblH_User_Balance d = new tblH_User_Balance();
-            d.ID = Guid.NewGuid().ToString();
-            d.TransactionID = c.TransactionID;
+            tblH_User_Balance history = new tblH_User_Balance();
+            history.ID = Guid.NewGuid().ToString();
+            history.TransactionID = transaction.TransactionID;
             if (type == "")
             {
-                d.Type = c.Product;
+                history.Type = transaction.Product;
             }
             else
             {
-                d.Type = type;
+                history.Type = type;
             }
-            d.UserID = c.UserID;
-            d.CreatedDate = d.CreatedDate;
-            d.Amount = c.Amount;
-            d.AdminFee = c.AdminFee;
-            d.UniqCode = c.UniqCode;
-            d.Balance = bal;
-            d.BalanceHold = balhol;
-            d.BalancePrevious = balpre;
+            history.UserID = transaction.UserID;
+            history.Amount = transaction.Amount;
+            history.AdminFee = transaction.AdminFee;
+            history.UniqCode = transaction.UniqCode;
+            history.Balance = bal;
+            history.BalanceHold = balhol;
+            history.BalancePrevious = balpre;
             // The history timestamp is the transaction's creation time, not the time of writing,
             // so rebuilt history keeps its original order.
-            d.CreatedDate = c.DateCreated;
-            db.tblH_User_Balance.Add(d);
+            history.CreatedDate = transaction.DateCreated;
+            db.tblH_User_Balance.Add(history);
             db.SaveChanges();
         }
 
         public void addSettlementRefund(string type, string traid, double balpre, double bal, double balhol)
         {
-            vw_Transaction c = new vw_Transaction();
-            c = db.vw_Transaction.Where(p => p.TransactionID == traid)
+            vw_Transaction transaction = db.vw_Transaction.Where(p => p.TransactionID == traid)
                                 .FirstOrDefault();
 
-            tblH_User_Balance d = new tblH_User_Balance();
-            d.ID = Guid.NewGuid().ToString();
-            d.TransactionID = c.TransactionID;
+            tblH_User_Balance history = new tblH_User_Balance();
+            history.ID = Guid.NewGuid().ToString();
+            history.TransactionID = transaction.TransactionID;
             if (type == "")
             {
-                d.Type = c.Product;
+                history.Type = transaction.Product;
             }
             else
             {
-                d.Type = type;
+                history.Type = type;
             }
-            d.UserID = c.UserID;
-            d.CreatedDate = d.CreatedDate;
-            d.Amount = c.Amount;
-            d.AdminFee = c.AdminFee;
-            d.UniqCode = c.UniqCode;
-            d.Balance = bal;
-            d.BalanceHold = balhol;
-            d.BalancePrevious = balpre;
+            history.UserID = transaction.UserID;
+            history.Amount = transaction.Amount;
+            history.AdminFee = transaction.AdminFee;
+            history.UniqCode = transaction.UniqCode;
+            history.Balance = bal;
+            history.BalanceHold = balhol;
+            history.BalancePrevious = balpre;
             // One second after the transaction's own time, so the refund row sorts after the debit
             // row for the same TransactionID.
-            d.CreatedDate = c.DateCreated.Value.AddSeconds(1);
-            db.tblH_User_Balance.Add(d);
+            history.CreatedDate = transaction.DateCreated.Value.AddSeconds(1);
+            db.tblH_User_Balance.Add(history);
             db.SaveChanges();
         }
 
@@ -216,19 +208,18 @@ namespace Talberex.Int.Script.Service
         /// </summary>
         public void adjustBalanceSettlement(string userid, string type, double amount, double balpre, double bal, double balhol, DateTime createdDate)
         {
-            tblH_User_Balance d = new tblH_User_Balance();
-            d.ID = Guid.NewGuid().ToString();
-            d.Type = type;
-            d.UserID = userid;
-            d.CreatedDate = d.CreatedDate;
-            d.Amount = amount;
-            d.AdminFee = 0;
-            d.UniqCode = 0;
-            d.Balance = bal;
-            d.BalanceHold = balhol;
-            d.BalancePrevious = balpre;
-            d.CreatedDate = createdDate;
-            db.tblH_User_Balance.Add(d);
+            tblH_User_Balance history = new tblH_User_Balance();
+            history.ID = Guid.NewGuid().ToString();
+            history.Type = type;
+            history.UserID = userid;
+            history.Amount = amount;
+            history.AdminFee = 0;
+            history.UniqCode = 0;
+            history.Balance = bal;
+            history.BalanceHold = balhol;
+            history.BalancePrevious = balpre;
+            history.CreatedDate = createdDate;
+            db.tblH_User_Balance.Add(history);
             db.SaveChanges();
         }
 
@@ -238,20 +229,19 @@ namespace Talberex.Int.Script.Service
         /// </summary>
         public void adjustBalanceSettlementTransaferAccount(string traid, string userid, string type, double amount, double balpre, double bal, double balhol, DateTime createdDate)
         {
-            tblH_User_Balance d = new tblH_User_Balance();
-            d.ID = Guid.NewGuid().ToString();
-            d.TransactionID = traid;
-            d.Type = type;
-            d.UserID = userid;
-            d.CreatedDate = d.CreatedDate;
-            d.Amount = amount;
-            d.AdminFee = 0;
-            d.UniqCode = 0;
-            d.Balance = bal;
-            d.BalanceHold = balhol;
-            d.BalancePrevious = balpre;
-            d.CreatedDate = createdDate;
-            db.tblH_User_Balance.Add(d);
+            tblH_User_Balance history = new tblH_User_Balance();
+            history.ID = Guid.NewGuid().ToString();
+            history.TransactionID = traid;
+            history.Type = type;
+            history.UserID = userid;
+            history.Amount = amount;
+            history.AdminFee = 0;
+            history.UniqCode = 0;
+            history.Balance = bal;
+            history.BalanceHold = balhol;
+            history.BalancePrevious = balpre;
+            history.CreatedDate = createdDate;
+            db.tblH_User_Balance.Add(history);
             db.SaveChanges();
         }
 
@@ -272,28 +262,28 @@ namespace Talberex.Int.Script.Service
 
             // Users are processed in join order; each user's replay starts from zero balance and
             // zero hold.
-            List<tblM_User> a = db.tblM_User.Where(p => p.isActive == 1 && p.isVerified == 1).OrderBy(p => p.DateJoin).ToList();
-            for(int z = 0; z < a.Count; z++)
+            List<tblM_User> users = db.tblM_User.Where(p => p.isActive == Flag.ACTIVE && p.isVerified == Flag.ACTIVE).OrderBy(p => p.DateJoin).ToList();
+            for(int z = 0; z < users.Count; z++)
             {
                 double balpre = 0;
                 double bal = 0;
                 double balhol = 0;
 
-                string uid = a[z].UserID;
-                bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == 1 && p.isRejected == 0).Any();
+                string uid = users[z].UserID;
+                bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == Flag.ACTIVE && p.isRejected == Flag.NOTACTIVE).Any();
 
-                List<vw_Transaction> b = db.vw_Transaction.Where(p => p.UserID == uid).OrderBy(p => p.DateCreated).ToList();
-                for (int x = 0; x < b.Count; x++)
+                List<vw_Transaction> transactions = db.vw_Transaction.Where(p => p.UserID == uid).OrderBy(p => p.DateCreated).ToList();
+                for (int x = 0; x < transactions.Count; x++)
                 {
-                    string tid = b[x].TransactionID;
+                    string tid = transactions[x].TransactionID;
                     // Only completed topups add funds; topups in any other status are skipped
                     // entirely.
-                    if (b[x].Product.ToLower() == "topup")
+                    if (transactions[x].Product.ToLower() == "topup")
                     {
-                        if (b[x].Status == "completed")
+                        if (transactions[x].Status == "completed")
                         {
                             balpre = bal;
-                            bal += b[x].Amount.Value;
+                            bal += transactions[x].Amount.Value;
                             addSettlement("", tid, balpre, bal, balhol);
 
                             if (kyc)
@@ -308,7 +298,7 @@ namespace Talberex.Int.Script.Service
                                     bal = maxbalpre;
                                     // Stamped one minute after the transaction so the hold row
                                     // sorts after the topup row it follows.
-                                    adjustBalanceSettlement(uid, "Hold Balance", balpre - bal, balpre, bal, balhol, b[x].DateCreated.Value.AddMinutes(1));
+                                    adjustBalanceSettlement(uid, "Hold Balance", balpre - bal, balpre, bal, balhol, transactions[x].DateCreated.Value.AddMinutes(1));
                                 }
                             }
                             else
@@ -318,7 +308,7 @@ namespace Talberex.Int.Script.Service
                                     balpre = bal;
                                     balhol += bal - maxbalnor;
                                     bal = maxbalnor;
-                                    adjustBalanceSettlement(uid, "Hold Balance", balpre - bal, balpre, bal, balhol, b[x].DateCreated.Value.AddMinutes(1));
+                                    adjustBalanceSettlement(uid, "Hold Balance", balpre - bal, balpre, bal, balhol, transactions[x].DateCreated.Value.AddMinutes(1));
                                 }
                             }
                         }
@@ -329,7 +319,7 @@ namespace Talberex.Int.Script.Service
                         // Every non-topup transaction is debited in full (amount + admin fee +
                         // unique code), whatever its status. A failed or rejected one is credited
                         // back further down, so the history shows both the debit and the refund.
-                        bal -= b[x].Amount.Value + b[x].AdminFee.Value + b[x].UniqCode.Value;
+                        bal -= transactions[x].Amount.Value + transactions[x].AdminFee.Value + transactions[x].UniqCode.Value;
                         addSettlement("", tid, balpre, bal, balhol);
 
                         if (kyc)
@@ -357,7 +347,7 @@ namespace Talberex.Int.Script.Service
                                         bal += balhol;
                                         balhol = 0;
                                     }
-                                    adjustBalanceSettlement(uid, "Adjust Balance", require, balpre, bal, balhol, b[x].DateCreated.Value.AddMinutes(1));
+                                    adjustBalanceSettlement(uid, "Adjust Balance", require, balpre, bal, balhol, transactions[x].DateCreated.Value.AddMinutes(1));
                                 }
                             }
                         }
@@ -380,17 +370,17 @@ namespace Talberex.Int.Script.Service
                                         bal += balhol;
                                         balhol = 0;
                                     }
-                                    adjustBalanceSettlement(uid, "Adjust Balance", require, balpre, bal, balhol, b[x].DateCreated.Value.AddMinutes(1));
+                                    adjustBalanceSettlement(uid, "Adjust Balance", require, balpre, bal, balhol, transactions[x].DateCreated.Value.AddMinutes(1));
                                 }
                             }
                         }
 
                         // Only runs after the hold release above, so a release is worked out on
                         // the debited balance before this refund is added back.
-                        if (b[x].Status == "failed" || b[x].Status == "rejected")
+                        if (transactions[x].Status == "failed" || transactions[x].Status == "rejected")
                         {
                             balpre = bal;
-                            bal += b[x].Amount.Value + b[x].AdminFee.Value + b[x].UniqCode.Value;
+                            bal += transactions[x].Amount.Value + transactions[x].AdminFee.Value + transactions[x].UniqCode.Value;
                             addSettlement("Refund", tid, balpre, bal, balhol);
                         }
                     }
@@ -414,24 +404,24 @@ namespace Talberex.Int.Script.Service
 
             // A single list ordered by time, so transfers and their recipients' credits are
             // replayed in the order they happened.
-            List<vw_Transaction> a = db.vw_Transaction.Where(p => p.isActive == 1).OrderBy(p => p.DateCreated).ToList();
-            for (int z = 0; z < a.Count; z++)
+            List<vw_Transaction> transactions = db.vw_Transaction.Where(p => p.isActive == Flag.ACTIVE).OrderBy(p => p.DateCreated).ToList();
+            for (int z = 0; z < transactions.Count; z++)
             {
-                string uid = a[z].UserID;
-                bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == 1 && p.isRejected == 0).Any();
-                tblM_User_Balance_Backup b = db.tblM_User_Balance_Backup.Where(p => p.UserID == uid).FirstOrDefault();
+                string uid = transactions[z].UserID;
+                bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == Flag.ACTIVE && p.isRejected == Flag.NOTACTIVE).Any();
+                tblM_User_Balance_Backup backup = db.tblM_User_Balance_Backup.Where(p => p.UserID == uid).FirstOrDefault();
                 // Parsed with the invariant culture to match the ToString values written back
                 // below.
-                double balhol = double.Parse(Secure.DecryptDB(b.BalanceHold), CultureInfo.InvariantCulture.NumberFormat);
-                double bal = double.Parse(Secure.DecryptDB(b.Balance), CultureInfo.InvariantCulture.NumberFormat);
+                double balhol = double.Parse(Secure.DecryptDB(backup.BalanceHold), CultureInfo.InvariantCulture.NumberFormat);
+                double bal = double.Parse(Secure.DecryptDB(backup.Balance), CultureInfo.InvariantCulture.NumberFormat);
                 double balpre = bal;
 
-                string tid = a[z].TransactionID;
-                if (a[z].Product.ToLower() == "topup")
+                string tid = transactions[z].TransactionID;
+                if (transactions[z].Product.ToLower() == "topup")
                 {
-                    if (a[z].Status == "completed")
+                    if (transactions[z].Status == "completed")
                     {
-                        bal += a[z].Amount.Value;
+                        bal += transactions[z].Amount.Value;
                         addSettlement("", tid, balpre, bal, balhol);
 
                         if (kyc)
@@ -441,7 +431,7 @@ namespace Talberex.Int.Script.Service
                                 balpre = bal;
                                 balhol += bal - maxbalpre;
                                 bal = maxbalpre;
-                                adjustBalanceSettlement(uid, "Hold Balance", balpre - bal, balpre, bal, balhol, a[z].DateCreated.Value.AddMinutes(1));
+                                adjustBalanceSettlement(uid, "Hold Balance", balpre - bal, balpre, bal, balhol, transactions[z].DateCreated.Value.AddMinutes(1));
                             }
                         }
                         else
@@ -451,38 +441,38 @@ namespace Talberex.Int.Script.Service
                                 balpre = bal;
                                 balhol += bal - maxbalnor;
                                 bal = maxbalnor;
-                                adjustBalanceSettlement(uid, "Hold Balance", balpre - bal, balpre, bal, balhol, a[z].DateCreated.Value.AddMinutes(1));
+                                adjustBalanceSettlement(uid, "Hold Balance", balpre - bal, balpre, bal, balhol, transactions[z].DateCreated.Value.AddMinutes(1));
                             }
                         }
                         // Persisted after each transaction so the next transaction for this user
                         // reads the updated state.
-                        b.Balance = Secure.EncryptDB(bal.ToString(CultureInfo.InvariantCulture));
-                        b.BalanceHold = Secure.EncryptDB(balhol.ToString(CultureInfo.InvariantCulture));
-                        b.DateModified = a[z].DateCreated;
+                        backup.Balance = Secure.EncryptDB(bal.ToString(CultureInfo.InvariantCulture));
+                        backup.BalanceHold = Secure.EncryptDB(balhol.ToString(CultureInfo.InvariantCulture));
+                        backup.DateModified = transactions[z].DateCreated;
                         db.SaveChanges();
                     }
                 }
                 else
                 {
                     balpre = bal;
-                    bal -= a[z].Amount.Value + a[z].AdminFee.Value + a[z].UniqCode.Value;
+                    bal -= transactions[z].Amount.Value + transactions[z].AdminFee.Value + transactions[z].UniqCode.Value;
                     addSettlement("", tid, balpre, bal, balhol);
 
                     // The sender has already been debited above; this credits the recipient's
                     // backup row and applies the recipient's own limit, unless the transfer failed
                     // or was rejected and is refunded to the sender below.
-                    if (a[z].Product.ToLower() == "transfer account" && a[z].Status != "failed" && a[z].Status != "rejected")
+                    if (transactions[z].Product.ToLower() == "transfer account" && transactions[z].Status != "failed" && transactions[z].Status != "rejected")
                     {
                         string TransferTo = db.vw_Transaction_Transfer_Account.Where(p => p.TransactionID == tid).Select(p => p.TransferTo).FirstOrDefault();
-                        tblM_User_Balance_Backup c = db.tblM_User_Balance_Backup.Where(p => p.UserID == TransferTo).FirstOrDefault();
-                        bool kyc2 = db.tblM_User_KYC.Where(p => p.UserID == TransferTo && p.isApproved == 1 && p.isRejected == 0).Any();
-                        double balhol2 = double.Parse(Secure.DecryptDB(c.BalanceHold), CultureInfo.InvariantCulture.NumberFormat);
-                        double bal2 = double.Parse(Secure.DecryptDB(c.Balance), CultureInfo.InvariantCulture.NumberFormat);
+                        tblM_User_Balance_Backup recipientBackup = db.tblM_User_Balance_Backup.Where(p => p.UserID == TransferTo).FirstOrDefault();
+                        bool kyc2 = db.tblM_User_KYC.Where(p => p.UserID == TransferTo && p.isApproved == Flag.ACTIVE && p.isRejected == Flag.NOTACTIVE).Any();
+                        double balhol2 = double.Parse(Secure.DecryptDB(recipientBackup.BalanceHold), CultureInfo.InvariantCulture.NumberFormat);
+                        double bal2 = double.Parse(Secure.DecryptDB(recipientBackup.Balance), CultureInfo.InvariantCulture.NumberFormat);
                         double balpre2 = bal2;
-                        bal2 += a[z].Amount.Value;
+                        bal2 += transactions[z].Amount.Value;
                         // The recipient's credit is stamped at the transaction time, and any
                         // resulting hold one minute later.
-                        adjustBalanceSettlementTransaferAccount(tid, TransferTo, "Receive Fund", a[z].Amount.Value, balpre2, bal2, balhol2, a[z].DateCreated.Value);
+                        adjustBalanceSettlementTransaferAccount(tid, TransferTo, "Receive Fund", transactions[z].Amount.Value, balpre2, bal2, balhol2, transactions[z].DateCreated.Value);
 
                         if (kyc2)
                         {
@@ -491,7 +481,7 @@ namespace Talberex.Int.Script.Service
                                 balpre2 = bal2;
                                 balhol2 += bal2 - maxbalpre;
                                 bal2 = maxbalpre;
-                                adjustBalanceSettlement(TransferTo, "Hold Balance", balpre2 - bal2, balpre2, bal2, balhol2, a[z].DateCreated.Value.AddMinutes(1));
+                                adjustBalanceSettlement(TransferTo, "Hold Balance", balpre2 - bal2, balpre2, bal2, balhol2, transactions[z].DateCreated.Value.AddMinutes(1));
                             }
                         }
                         else
@@ -501,12 +491,12 @@ namespace Talberex.Int.Script.Service
                                 balpre2 = bal2;
                                 balhol2 += bal2 - maxbalnor;
                                 bal2 = maxbalnor;
-                                adjustBalanceSettlement(TransferTo, "Hold Balance", balpre2 - bal2, balpre2, bal2, balhol2, a[z].DateCreated.Value.AddMinutes(1));
+                                adjustBalanceSettlement(TransferTo, "Hold Balance", balpre2 - bal2, balpre2, bal2, balhol2, transactions[z].DateCreated.Value.AddMinutes(1));
                             }
                         }
-                        c.Balance = Secure.EncryptDB(bal2.ToString(CultureInfo.InvariantCulture));
-                        c.BalanceHold = Secure.EncryptDB(balhol2.ToString(CultureInfo.InvariantCulture));
-                        c.DateModified = a[z].DateCreated;
+                        recipientBackup.Balance = Secure.EncryptDB(bal2.ToString(CultureInfo.InvariantCulture));
+                        recipientBackup.BalanceHold = Secure.EncryptDB(balhol2.ToString(CultureInfo.InvariantCulture));
+                        recipientBackup.DateModified = transactions[z].DateCreated;
                         db.SaveChanges();
                     }
 
@@ -529,7 +519,7 @@ namespace Talberex.Int.Script.Service
                                     bal += balhol;
                                     balhol = 0;
                                 }
-                                adjustBalanceSettlement(uid, "Adjust Balance", require, balpre, bal, balhol, a[z].DateCreated.Value.AddMinutes(1));
+                                adjustBalanceSettlement(uid, "Adjust Balance", require, balpre, bal, balhol, transactions[z].DateCreated.Value.AddMinutes(1));
                             }
                         }
                     }
@@ -552,21 +542,21 @@ namespace Talberex.Int.Script.Service
                                     bal += balhol;
                                     balhol = 0;
                                 }
-                                adjustBalanceSettlement(uid, "Adjust Balance", require, balpre, bal, balhol, a[z].DateCreated.Value.AddMinutes(1));
+                                adjustBalanceSettlement(uid, "Adjust Balance", require, balpre, bal, balhol, transactions[z].DateCreated.Value.AddMinutes(1));
                             }
                         }
                     }
 
-                    if (a[z].Status == "failed" || a[z].Status == "rejected")
+                    if (transactions[z].Status == "failed" || transactions[z].Status == "rejected")
                     {
                         balpre = bal;
-                        bal += a[z].Amount.Value + a[z].AdminFee.Value + a[z].UniqCode.Value;
+                        bal += transactions[z].Amount.Value + transactions[z].AdminFee.Value + transactions[z].UniqCode.Value;
                         addSettlementRefund("Refund", tid, balpre, bal, balhol);
                     }
                     // Written back for every non-topup transaction, including refunded ones.
-                    b.Balance = Secure.EncryptDB(bal.ToString(CultureInfo.InvariantCulture));
-                    b.BalanceHold = Secure.EncryptDB(balhol.ToString(CultureInfo.InvariantCulture));
-                    b.DateModified = a[z].DateCreated;
+                    backup.Balance = Secure.EncryptDB(bal.ToString(CultureInfo.InvariantCulture));
+                    backup.BalanceHold = Secure.EncryptDB(balhol.ToString(CultureInfo.InvariantCulture));
+                    backup.DateModified = transactions[z].DateCreated;
                     db.SaveChanges();
                 }
             }
@@ -583,19 +573,19 @@ namespace Talberex.Int.Script.Service
 
             try
             {
-                int zz = 0;
-                List<tblM_User_Balance> a = db.tblM_User_Balance.ToList();
-                for (int z = 0; z < a.Count; z++)
+                int count = 0;
+                List<tblM_User_Balance> balances = db.tblM_User_Balance.ToList();
+                for (int z = 0; z < balances.Count; z++)
                 {
-                    string uid = a[z].UserID;
+                    string uid = balances[z].UserID;
 
                     // Parsed with the current culture, unlike the invariant parsing used in
                     // initialSettlementBackup.
-                    double bal = double.Parse(Secure.DecryptDB(a[z].Balance));
+                    double bal = double.Parse(Secure.DecryptDB(balances[z].Balance));
                     double balpre = bal;
-                    double balhol = double.Parse(Secure.DecryptDB(a[z].BalanceHold));
+                    double balhol = double.Parse(Secure.DecryptDB(balances[z].BalanceHold));
 
-                    bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == 1 && p.isRejected == 0).Any();
+                    bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == Flag.ACTIVE && p.isRejected == Flag.NOTACTIVE).Any();
 
                     if (kyc)
                     {
@@ -606,19 +596,19 @@ namespace Talberex.Int.Script.Service
                                 double require = maxbalpre - bal;
                                 if (balhol - require >= 0)
                                 {
-                                    a[z].Balance = Secure.EncryptDB(maxbalpre.ToString());
-                                    a[z].BalanceHold = Secure.EncryptDB((balhol - require).ToString());
+                                    balances[z].Balance = Secure.EncryptDB(maxbalpre.ToString());
+                                    balances[z].BalanceHold = Secure.EncryptDB((balhol - require).ToString());
                                 }
                                 else
                                 {
-                                    a[z].Balance = Secure.EncryptDB((bal + balhol).ToString());
-                                    a[z].BalanceHold = Secure.EncryptDB("0");
+                                    balances[z].Balance = Secure.EncryptDB((bal + balhol).ToString());
+                                    balances[z].BalanceHold = Secure.EncryptDB("0");
                                 }
                                 // The new values are decrypted back from what was just stored, so
                                 // the history row matches the persisted state.
                                 adjustBalanceSettlement(uid, "Adjust Balance", require, balpre,
-                                    double.Parse(Secure.DecryptDB(a[z].Balance)),
-                                    double.Parse(Secure.DecryptDB(a[z].BalanceHold)), DateTime.Now);
+                                    double.Parse(Secure.DecryptDB(balances[z].Balance)),
+                                    double.Parse(Secure.DecryptDB(balances[z].BalanceHold)), DateTime.Now);
                             }
                         }
                     }
@@ -631,25 +621,25 @@ namespace Talberex.Int.Script.Service
                                 double require = maxbalnor - bal;
                                 if (balhol - require >= 0)
                                 {
-                                    a[z].Balance = Secure.EncryptDB(maxbalnor.ToString());
-                                    a[z].BalanceHold = Secure.EncryptDB((balhol - require).ToString());
+                                    balances[z].Balance = Secure.EncryptDB(maxbalnor.ToString());
+                                    balances[z].BalanceHold = Secure.EncryptDB((balhol - require).ToString());
                                 }
                                 else
                                 {
-                                    a[z].Balance = Secure.EncryptDB((bal + balhol).ToString());
-                                    a[z].BalanceHold = Secure.EncryptDB("0");
+                                    balances[z].Balance = Secure.EncryptDB((bal + balhol).ToString());
+                                    balances[z].BalanceHold = Secure.EncryptDB("0");
                                 }
                                 adjustBalanceSettlement(uid, "Adjust Balance", require, balpre,
-                                    double.Parse(Secure.DecryptDB(a[z].Balance)),
-                                    double.Parse(Secure.DecryptDB(a[z].BalanceHold)), DateTime.Now);
+                                    double.Parse(Secure.DecryptDB(balances[z].Balance)),
+                                    double.Parse(Secure.DecryptDB(balances[z].BalanceHold)), DateTime.Now);
                             }
                         }
                     }
                     db.SaveChanges();
-                    zz++;
+                    count++;
                 }
-                // zz counts every user visited, whether or not any hold was released.
-                op.Message = "Berhasil jalankan scheduler for balance : " + zz;
+                // count includes every user visited, whether or not any hold was released.
+                op.Message = "Berhasil jalankan scheduler for balance : " + count;
                 op.Status = "success";
             }
             catch (Exception ex)
@@ -674,32 +664,32 @@ namespace Talberex.Int.Script.Service
 
             try
             {
-                int zz = 0;
-                tblM_User_Balance a = db.tblM_User_Balance.Where(p => p.UserID == uid).FirstOrDefault();
-                if (a != null)
+                int count = 0;
+                tblM_User_Balance userBalance = db.tblM_User_Balance.Where(p => p.UserID == uid).FirstOrDefault();
+                if (userBalance != null)
                 {
-                    double bal = double.Parse(Secure.DecryptDB(a.Balance));
+                    double bal = double.Parse(Secure.DecryptDB(userBalance.Balance));
                     double balpre = bal;
-                    double balhol = double.Parse(Secure.DecryptDB(a.BalanceHold));
+                    double balhol = double.Parse(Secure.DecryptDB(userBalance.BalanceHold));
                     double baltemp = bal + amount;
-                    a.Balance = Secure.EncryptDB(baltemp.ToString());
+                    userBalance.Balance = Secure.EncryptDB(baltemp.ToString());
                     // Saved before the history row, so the credit persists even if the transaction
                     // lookup below fails.
                     db.SaveChanges();
 
-                    tblT_Transaction b = db.tblT_Transaction.Where(p => p.TransactionID == traid).FirstOrDefault();
+                    tblT_Transaction transaction = db.tblT_Transaction.Where(p => p.TransactionID == traid).FirstOrDefault();
                     // Uses the transaction's creation time for the credit row, while the release
                     // row below uses the current time.
-                    adjustBalanceSettlementTransaferAccount(traid, uid, "Receive Fund", amount, balpre, baltemp, balhol, b.DateCreated.Value);
+                    adjustBalanceSettlementTransaferAccount(traid, uid, "Receive Fund", amount, balpre, baltemp, balhol, transaction.DateCreated.Value);
 
                     // Re-reads the balance that was just saved, so the release is worked out on
                     // the credited amount.
-                    tblM_User_Balance a2 = db.tblM_User_Balance.Where(p => p.UserID == uid).FirstOrDefault();
-                    bal = double.Parse(Secure.DecryptDB(a2.Balance));
+                    tblM_User_Balance updatedBalance = db.tblM_User_Balance.Where(p => p.UserID == uid).FirstOrDefault();
+                    bal = double.Parse(Secure.DecryptDB(updatedBalance.Balance));
                     balpre = bal;
-                    balhol = double.Parse(Secure.DecryptDB(a2.BalanceHold));
+                    balhol = double.Parse(Secure.DecryptDB(updatedBalance.BalanceHold));
 
-                    bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == 1 && p.isRejected == 0).Any();
+                    bool kyc = db.tblM_User_KYC.Where(p => p.UserID == uid && p.isApproved == Flag.ACTIVE && p.isRejected == Flag.NOTACTIVE).Any();
 
                     if (kyc)
                     {
@@ -710,17 +700,17 @@ namespace Talberex.Int.Script.Service
                                 double require = maxbalpre - bal;
                                 if (balhol - require >= 0)
                                 {
-                                    a2.Balance = Secure.EncryptDB(maxbalpre.ToString());
-                                    a2.BalanceHold = Secure.EncryptDB((balhol - require).ToString());
+                                    updatedBalance.Balance = Secure.EncryptDB(maxbalpre.ToString());
+                                    updatedBalance.BalanceHold = Secure.EncryptDB((balhol - require).ToString());
                                 }
                                 else
                                 {
-                                    a2.Balance = Secure.EncryptDB((bal + balhol).ToString());
-                                    a2.BalanceHold = Secure.EncryptDB("0");
+                                    updatedBalance.Balance = Secure.EncryptDB((bal + balhol).ToString());
+                                    updatedBalance.BalanceHold = Secure.EncryptDB("0");
                                 }
                                 adjustBalanceSettlement(uid, "Adjust Balance", require, balpre,
-                                    double.Parse(Secure.DecryptDB(a2.Balance)),
-                                    double.Parse(Secure.DecryptDB(a2.BalanceHold)), DateTime.Now);
+                                    double.Parse(Secure.DecryptDB(updatedBalance.Balance)),
+                                    double.Parse(Secure.DecryptDB(updatedBalance.BalanceHold)), DateTime.Now);
                             }
                         }
                     }
@@ -733,32 +723,32 @@ namespace Talberex.Int.Script.Service
                                 double require = maxbalnor - bal;
                                 if (balhol - require >= 0)
                                 {
-                                    a2.Balance = Secure.EncryptDB(maxbalnor.ToString());
-                                    a2.BalanceHold = Secure.EncryptDB((balhol - require).ToString());
+                                    updatedBalance.Balance = Secure.EncryptDB(maxbalnor.ToString());
+                                    updatedBalance.BalanceHold = Secure.EncryptDB((balhol - require).ToString());
                                 }
                                 else
                                 {
-                                    a2.Balance = Secure.EncryptDB((bal + balhol).ToString());
-                                    a2.BalanceHold = Secure.EncryptDB("0");
+                                    updatedBalance.Balance = Secure.EncryptDB((bal + balhol).ToString());
+                                    updatedBalance.BalanceHold = Secure.EncryptDB("0");
                                 }
                                 adjustBalanceSettlement(uid, "Adjust Balance", require, balpre,
-                                    double.Parse(Secure.DecryptDB(a2.Balance)),
-                                    double.Parse(Secure.DecryptDB(a2.BalanceHold)), DateTime.Now);
+                                    double.Parse(Secure.DecryptDB(updatedBalance.Balance)),
+                                    double.Parse(Secure.DecryptDB(updatedBalance.BalanceHold)), DateTime.Now);
                             }
                         }
                     }
                     double maxbal = kyc ? maxbalpre : maxbalnor;
                     if (bal > maxbal)
                     {
-                        a2.Balance = Secure.EncryptDB(maxbal.ToString());
-                        a2.BalanceHold = Secure.EncryptDB((balhol + bal - maxbal).ToString());
+                        updatedBalance.Balance = Secure.EncryptDB(maxbal.ToString());
+                        updatedBalance.BalanceHold = Secure.EncryptDB((balhol + bal - maxbal).ToString());
                         adjustBalanceSettlement(uid, "Hold Balance", bal - maxbal, balpre, maxbal, balhol + bal - maxbal, DateTime.Now);
                     }
                     db.SaveChanges();
-                    // zz is 1 when the user exists and 0 otherwise.
-                    zz++;
+                    // count is 1 when the user exists and 0 otherwise.
+                    count++;
                 }
-                op.Message = "Berhasil jalankan scheduler for balance : " + zz;
+                op.Message = "Berhasil jalankan scheduler for balance : " + count;
                 op.Status = "success";
             }
             catch (Exception ex)
