@@ -63,9 +63,9 @@ namespace Talberex.Int.Script.Service
                 
                 if (tra[i].Product.ToUpper() == "TOPUP")
                 {
-                    var the = db.vw_Transaction_Topup.Where(p => p.TransactionID == id).FirstOrDefault();
-                    the.PaymentMethod = db.tblM_Payment_Method.Where(p => p.PaymentMethodID == the.PaymentMethodID).FirstOrDefault();
-                    tra[i].TransactionDetail = JsonConvert.SerializeObject(the);
+                    var topup = db.vw_Transaction_Topup.Where(p => p.TransactionID == id).FirstOrDefault();
+                    topup.PaymentMethod = db.tblM_Payment_Method.Where(p => p.PaymentMethodID == topup.PaymentMethodID).FirstOrDefault();
+                    tra[i].TransactionDetail = JsonConvert.SerializeObject(topup);
                 }
 
                 if (tra[i].Product.ToUpper() == "WITHDRAW")
@@ -146,11 +146,11 @@ namespace Talberex.Int.Script.Service
         private bool checkTransactionLimit(string userid)
         {
             var kyc = db.tblM_User_KYC.Where(p => p.UserID == userid && p.isApproved == 1).FirstOrDefault();
-            var de = db.vw_Transaction.Where(p => p.UserID == userid && p.Status == "completed" && p.Product != "Topup").Count();
-            var dc = db.tblM_User_Balance_Limit.Where(p => p.Type == "Normal").FirstOrDefault();
+            var completedCount = db.vw_Transaction.Where(p => p.UserID == userid && p.Status == "completed" && p.Product != "Topup").Count();
+            var normalLimit = db.tblM_User_Balance_Limit.Where(p => p.Type == "Normal").FirstOrDefault();
             if (kyc == null)
             {
-                if (de >= dc.MaxTransactionInTotal)
+                if (completedCount >= normalLimit.MaxTransactionInTotal)
                 {
                     return false;
                 }
