@@ -186,7 +186,7 @@ namespace Talberex.Int.Script.Service
                         tra = tra.OrderBy(x => x.Amount).ToList();
                     }
                 }
-                List<vw_Transaction> trap = tra.Skip(start).Take((int)pag.Pagination.Limit).ToList();
+                List<vw_Transaction> trap = tra.Skip(start).Take(pag.Pagination.Limit).ToList();
                 if (tra.Count > 0)
                 {
                     var pagination = new Model.Service.PaginationModel();
@@ -194,8 +194,7 @@ namespace Talberex.Int.Script.Service
                     pagination.Page = pag.Pagination.Page;
                     pagination.TotalPage = (int)Math.Ceiling(Convert.ToDecimal(tra.Count) / Convert.ToDecimal(pag.Pagination.Limit));
                     opg.Message = "Success get active transactions";
-                    var cc = getTransactionDetail(trap);
-                    opg.Data = JsonConvert.SerializeObject(cc);
+                    opg.Data = JsonConvert.SerializeObject(getTransactionDetail(trap));
                     opg.Pagination = JsonConvert.SerializeObject(pagination);
                     opg.Status = "success";
                 }
@@ -265,7 +264,7 @@ namespace Talberex.Int.Script.Service
                         tra = tra.OrderBy(x => x.Amount).ToList();
                     }
                 }
-                List<vw_Transaction> trap = tra.Skip(start).Take((int)pag.Pagination.Limit).ToList();
+                List<vw_Transaction> trap = tra.Skip(start).Take(pag.Pagination.Limit).ToList();
                 if (tra.Count > 0)
                 {
                     var pagination = new Model.Service.PaginationModel();
