@@ -407,10 +407,10 @@ namespace Talberex.Int.Script.Service
                             wit.DateModified = pay.DateModified;
                             db.SaveChanges();
                         }
-                        var wed = db.vw_Transaction_Withdraw.Where(p => p.WithdrawID == wit.WithdrawID).FirstOrDefault();
+                        var view = db.vw_Transaction_Withdraw.Where(p => p.WithdrawID == wit.WithdrawID).FirstOrDefault();
                         op.Status = "success";
                         op.Message = "Success created your withdrawal request to that account.";
-                        op.Data = JsonConvert.SerializeObject(wed);
+                        op.Data = JsonConvert.SerializeObject(view);
                     }
                     else
                     {
@@ -523,10 +523,10 @@ namespace Talberex.Int.Script.Service
                             trf.DateModified = pay.DateModified;
                             db.SaveChanges();
                         }
-                        var wed = db.vw_Transaction_Transfer.Where(p => p.TransferID == trf.TransferID).FirstOrDefault();
+                        var view = db.vw_Transaction_Transfer.Where(p => p.TransferID == trf.TransferID).FirstOrDefault();
                         op.Status = "success";
                         op.Message = "Success created your transfer request to that account.";
-                        op.Data = JsonConvert.SerializeObject(wed);
+                        op.Data = JsonConvert.SerializeObject(view);
                     }
                     else
                     {
@@ -634,10 +634,10 @@ namespace Talberex.Int.Script.Service
                         tra.Status = trf.Status;
                         trf.isPaid = 1;
                         db.SaveChanges();
-                        var wed = db.vw_Transaction_Transfer_Account.Where(p => p.TransferAccountID == trf.TransferAccountID).FirstOrDefault();
+                        var view = db.vw_Transaction_Transfer_Account.Where(p => p.TransferAccountID == trf.TransferAccountID).FirstOrDefault();
                         op.Status = "success";
                         op.Message = "Success created your transfer request to that account.";
-                        op.Data = JsonConvert.SerializeObject(wed);
+                        op.Data = JsonConvert.SerializeObject(view);
                     }
                     else
                     {
@@ -794,10 +794,10 @@ namespace Talberex.Int.Script.Service
 
 
 
-                        var wed = db.vw_Transaction_Transfer.Where(p => p.TransferID == trf.TransferID).FirstOrDefault();
+                        var view = db.vw_Transaction_Transfer.Where(p => p.TransferID == trf.TransferID).FirstOrDefault();
                         op.Status = "success";
                         op.Message = "Success created your transfer request to that account.";
-                        op.Data = JsonConvert.SerializeObject(wed);
+                        op.Data = JsonConvert.SerializeObject(view);
                     }
                     else
                     {
@@ -1151,9 +1151,9 @@ namespace Talberex.Int.Script.Service
                                 op.Message = "Success created your water transaction.";
                             }
 
-                            var wee = db.vw_Transaction_Water.Where(p => p.TransactionID == wat.TransactionID).FirstOrDefault();
+                            var view = db.vw_Transaction_Water.Where(p => p.TransactionID == wat.TransactionID).FirstOrDefault();
 
-                            op.Data = JsonConvert.SerializeObject(wee);
+                            op.Data = JsonConvert.SerializeObject(view);
                         }
                         else
                         {
@@ -1334,8 +1334,8 @@ namespace Talberex.Int.Script.Service
                             op.Message = "Success created your pulsa transaction.";
                         }
 
-                        var ppp = db.vw_Transaction_Pulsa.Where(p => p.TransactionID == pul.TransactionID).FirstOrDefault();
-                        op.Data = JsonConvert.SerializeObject(ppp);
+                        var view = db.vw_Transaction_Pulsa.Where(p => p.TransactionID == pul.TransactionID).FirstOrDefault();
+                        op.Data = JsonConvert.SerializeObject(view);
                     }
                     else
                     {
@@ -1517,9 +1517,9 @@ namespace Talberex.Int.Script.Service
                                 op.Message = "Success created your bpjs transaction.";
                             }
 
-                            var wee = db.vw_Transaction_BPJS.Where(p => p.TransactionID == bpj.TransactionID).FirstOrDefault();
+                            var view = db.vw_Transaction_BPJS.Where(p => p.TransactionID == bpj.TransactionID).FirstOrDefault();
 
-                            op.Data = JsonConvert.SerializeObject(wee);
+                            op.Data = JsonConvert.SerializeObject(view);
                         }
                         else
                         {
@@ -1700,8 +1700,8 @@ namespace Talberex.Int.Script.Service
                             op.Message = "Success created your paket data transaction.";
                         }
 
-                        var ppp = db.vw_Transaction_PaketData.Where(p => p.TransactionID == pak.TransactionID).FirstOrDefault();
-                        op.Data = JsonConvert.SerializeObject(ppp);
+                        var view = db.vw_Transaction_PaketData.Where(p => p.TransactionID == pak.TransactionID).FirstOrDefault();
+                        op.Data = JsonConvert.SerializeObject(view);
                     }
                     else
                     {
@@ -1877,8 +1877,8 @@ namespace Talberex.Int.Script.Service
                             op.Message = "Success created your voucher transaction.";
                         }
 
-                        var ppp = db.vw_Transaction_Voucher.Where(p => p.TransactionID == vou.TransactionID).FirstOrDefault();
-                        op.Data = JsonConvert.SerializeObject(ppp);
+                        var view = db.vw_Transaction_Voucher.Where(p => p.TransactionID == vou.TransactionID).FirstOrDefault();
+                        op.Data = JsonConvert.SerializeObject(view);
                     }
                     else
                     {
@@ -2279,9 +2279,9 @@ namespace Talberex.Int.Script.Service
                     tra.Status = "failed";
                     tra.DateModified = DateTime.Now;
                     db.SaveChanges();
-                    var kko = db.vw_Transaction_Transfer.Where(p => p.TransferID == trfid).FirstOrDefault();
+                    var view = db.vw_Transaction_Transfer.Where(p => p.TransferID == trfid).FirstOrDefault();
                     op.Status = "success";
-                    op.Data = JsonConvert.SerializeObject(kko);
+                    op.Data = JsonConvert.SerializeObject(view);
                     op.Message = "Success force failed for ftransfer id " + trfid;
                 }
 
