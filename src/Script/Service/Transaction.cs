@@ -848,12 +848,12 @@ namespace Talberex.Int.Script.Service
 
                     if (type.Type == "prepaid")
                     {
-                        tblM_Product_Electricity re = db.tblM_Product_Electricity.Where(p => p.Code == pln.Code).FirstOrDefault();
-                        pln.PricePartnerToCustomer = re.PricePartnerToCustomer;
-                        pln.AdminFee = re.AdminFee;
-                        pln.Price = re.Price;
+                        tblM_Product_Electricity product = db.tblM_Product_Electricity.Where(p => p.Code == pln.Code).FirstOrDefault();
+                        pln.PricePartnerToCustomer = product.PricePartnerToCustomer;
+                        pln.AdminFee = product.AdminFee;
+                        pln.Price = product.Price;
                         pln.UniqCode = 0;
-                        pln.Total = re.Price + re.AdminFee + pln.UniqCode;
+                        pln.Total = product.Price + product.AdminFee + pln.UniqCode;
                     }
                     else
                     {
@@ -1779,13 +1779,13 @@ namespace Talberex.Int.Script.Service
                 }
 
                 string voucher = db.tblM_Product.Where(p => p.Product.ToLower() == "voucher").Select(p => p.ProductID).FirstOrDefault();
-                tblM_Product_Voucher velg = db.tblM_Product_Voucher.Where(p => p.Code == vou.Code).FirstOrDefault();
+                tblM_Product_Voucher product = db.tblM_Product_Voucher.Where(p => p.Code == vou.Code).FirstOrDefault();
 
                 tblM_User_Balance ub = db.tblM_User_Balance.Where(p => p.UserID == vou.UserID).FirstOrDefault();
                 double beforeamount = double.Parse(Secure.DecryptDB(ub.Balance));
                 double beforehold = double.Parse(Secure.DecryptDB(ub.BalanceHold));
                 double am = double.Parse(Secure.DecryptDB(ub.Balance));
-                double tap = am - ((double)velg.Price + (double)velg.AdminFee);
+                double tap = am - ((double)product.Price + (double)product.AdminFee);
                 ub.Balance = Secure.EncryptDB(tap.ToString());
                 double afteramount = double.Parse(Secure.DecryptDB(ub.Balance));
                 ub.DateModified = DateTime.Now;
@@ -1805,12 +1805,12 @@ namespace Talberex.Int.Script.Service
                         vou.VoucherID = "VOU-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_VoucherID").Single().ToString("0000000");
                         vou.TransactionID = tra.TransactionID;
                         vou.Phone = vou.Phone;
-                        vou.PricePartnerToCustomer = velg.PricePartnerToCustomer;
-                        vou.Price = velg.Price;
-                        vou.PriceB2B = velg.PriceB2B;
-                        vou.AdminFeePartner = velg.AdminFeePartner;
-                        vou.AdminFee = velg.AdminFee;
-                        vou.Total = velg.Price + velg.AdminFee;
+                        vou.PricePartnerToCustomer = product.PricePartnerToCustomer;
+                        vou.Price = product.Price;
+                        vou.PriceB2B = product.PriceB2B;
+                        vou.AdminFeePartner = product.AdminFeePartner;
+                        vou.AdminFee = product.AdminFee;
+                        vou.Total = product.Price + product.AdminFee;
                         vou.UniqCode = 0;
                         vou.Status = "created";
                         vou.isPaid = 0;
@@ -1825,21 +1825,21 @@ namespace Talberex.Int.Script.Service
                         tra.PaymentMethodID = db.tblM_Payment_Method.Where(p => p.Name.ToUpper() == "BALANCE").Select(p => p.PaymentMethodID).FirstOrDefault();
                         db.SaveChanges();
                         ba.addSettlement("", tra.TransactionID, beforeamount, afteramount, beforehold);
-                        Model.Service.OutputModel velgg = vo.payVoucher(vou.Phone, vou.Code, vou.VoucherID.Replace("-", ""));
+                        Model.Service.OutputModel payment = vo.payVoucher(vou.Phone, vou.Code, vou.VoucherID.Replace("-", ""));
 
-                        if (velgg.Status == "success" || velgg.Status == "processing")
+                        if (payment.Status == "success" || payment.Status == "processing")
                         {
-                            PaymentBillingResponseModel pp = JsonConvert.DeserializeObject<PaymentBillingResponseModel>(velgg.Data.ToString());
+                            PaymentBillingResponseModel pp = JsonConvert.DeserializeObject<PaymentBillingResponseModel>(payment.Data.ToString());
                             vou.PaymentPayload = JsonConvert.SerializeObject(pp);
                             vou.PartnerTransactionID = pp.transaction_id;
                             vou.DateModified = DateTime.Now;
-                            if (velgg.Status == "processing")
+                            if (payment.Status == "processing")
                             {
                                 vou.Status = "processed";
                             }
                             else
                             {
-                                vou.Status = velgg.Status;
+                                vou.Status = payment.Status;
                             }
 
                             tra.Status = vou.Status;
@@ -1860,16 +1860,16 @@ namespace Talberex.Int.Script.Service
                                 op.Message = "Success processing your voucher transaction.";
                             }
                         }
-                        else if (velgg.Status == "failed")
+                        else if (payment.Status == "failed")
                         {
                             ba.refundBalance(vou.UserID, vou.TransactionID);
-                            vou.Status = velgg.Status;
+                            vou.Status = payment.Status;
                             tra.Status = vou.Status;
-                            vou.StatusMessage = velgg.Message;
+                            vou.StatusMessage = payment.Message;
                             tra.StatusMessage = vou.StatusMessage;
                             db.SaveChanges();
                             op.Status = "failed";
-                            op.Message = velgg.Message;
+                            op.Message = payment.Message;
                         }
                         else
                         {
