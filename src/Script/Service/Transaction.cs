@@ -2252,8 +2252,8 @@ namespace Talberex.Int.Script.Service
             try
             {
                 trfid = trfid.ToUpper();
-                var tra = db.tblT_Transaction_Transfer.Where(p => p.TransferID == trfid).FirstOrDefault();
-                if (tra == null)
+                var trf = db.tblT_Transaction_Transfer.Where(p => p.TransferID == trfid).FirstOrDefault();
+                if (trf == null)
                 {
                     op.Status = "failed";
                     op.Message = "no transfer id found";
@@ -2262,22 +2262,22 @@ namespace Talberex.Int.Script.Service
                 }
                 else
                 {
-                    if (tra.Status == "failed")
+                    if (trf.Status == "failed")
                     {
                         op.Status = "failed";
                         op.Message = "transfer id " + trfid + " is already failed";
                         op.Data = null;
                         return op;
                     }
-                    ba.refundBalance(tra.UserID, tra.TransactionID);
+                    ba.refundBalance(trf.UserID, trf.TransactionID);
                     //refund
-                    var traid = tra.TransactionID;
-                    var kkl = db.tblT_Transaction.Where(p => p.TransactionID == traid).FirstOrDefault();
-                    kkl.Status = "failed";
-                    kkl.StatusMessage = "force failed";
-                    tra.StatusMessage = "force failed";
-                    tra.Status = "failed";
-                    tra.DateModified = DateTime.Now;
+                    var traid = trf.TransactionID;
+                    var transaction = db.tblT_Transaction.Where(p => p.TransactionID == traid).FirstOrDefault();
+                    transaction.Status = "failed";
+                    transaction.StatusMessage = "force failed";
+                    trf.StatusMessage = "force failed";
+                    trf.Status = "failed";
+                    trf.DateModified = DateTime.Now;
                     db.SaveChanges();
                     var view = db.vw_Transaction_Transfer.Where(p => p.TransferID == trfid).FirstOrDefault();
                     op.Status = "success";
