@@ -2215,8 +2215,7 @@ namespace Talberex.Int.Script.Service
                     top.DateCreated = DateTime.Now;
                     top.DateModified = DateTime.Now;
                     top.DateExpired = DateTime.Now.AddHours(24);
-                    tblM_Payment_Method pm = null;
-                    pm = db.tblM_Payment_Method.Where(p => p.Name.ToUpper() == "BNI VIRTUAL ACCOUNT").FirstOrDefault();
+                    tblM_Payment_Method pm = db.tblM_Payment_Method.Where(p => p.Name.ToUpper() == "BNI VIRTUAL ACCOUNT").FirstOrDefault();
                     top.PaymentMethodID = pm.PaymentMethodID;
                     tra.PaymentMethodID = top.PaymentMethodID;
                     tblM_User_VA va = db.tblM_User_VA.Where(p => p.UserID == top.UserID).FirstOrDefault();
