@@ -857,12 +857,12 @@ namespace Talberex.Int.Script.Service
                     }
                     else
                     {
-                        pln.AdminFee = (double?)ini.admin_fee;
+                        pln.AdminFee = ini.admin_fee;
                         pln.Total = (double?)ini.total_price + (double?)ini.admin_fee;
                     }
-                    pln.Price = (double?)ini.transaction_amount;
-                    pln.PriceB2B = (double?)ini.partner_price;
-                    pln.AdminFeePartner = (double?)ini.admin_fee;
+                    pln.Price = ini.transaction_amount;
+                    pln.PriceB2B = ini.partner_price;
+                    pln.AdminFeePartner = ini.admin_fee;
                     pln.UniqCode = 0;
 
                     tblM_User_Balance ub = db.tblM_User_Balance.Where(p => p.UserID == pln.UserID).FirstOrDefault();
@@ -1079,11 +1079,11 @@ namespace Talberex.Int.Script.Service
                             wat.WaterID = "WAT-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_WaterID").Single().ToString("0000000");
                             wat.TransactionID = tra.TransactionID;
                             wat.CustomerID = wat.CustomerID;
-                            wat.PricePartnerToCustomer = (double?)ini.transaction_amount;
-                            wat.Price = (double?)ini.transaction_amount;
-                            wat.PriceB2B = (double?)ini.partner_price;
-                            wat.AdminFeePartner = (double?)ini.admin_fee;
-                            wat.AdminFee = (double?)ini.admin_fee;
+                            wat.PricePartnerToCustomer = ini.transaction_amount;
+                            wat.Price = ini.transaction_amount;
+                            wat.PriceB2B = ini.partner_price;
+                            wat.AdminFeePartner = ini.admin_fee;
+                            wat.AdminFee = ini.admin_fee;
                             wat.Total = (double?)ini.total_price + (double?)ini.admin_fee;
                             wat.UniqCode = 0;
                             wat.Status = "created";
@@ -1445,11 +1445,11 @@ namespace Talberex.Int.Script.Service
                             bpj.BPJSID = "BPJ-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_BPJSID").Single().ToString("0000000");
                             bpj.TransactionID = tra.TransactionID;
                             bpj.CustomerID = bpj.CustomerID;
-                            bpj.PricePartnerToCustomer = (double?)ini.transaction_amount;
-                            bpj.Price = (double?)ini.transaction_amount;
-                            bpj.PriceB2B = (double?)ini.partner_price;
-                            bpj.AdminFeePartner = (double?)ini.admin_fee;
-                            bpj.AdminFee = (double?)ini.admin_fee;
+                            bpj.PricePartnerToCustomer = ini.transaction_amount;
+                            bpj.Price = ini.transaction_amount;
+                            bpj.PriceB2B = ini.partner_price;
+                            bpj.AdminFeePartner = ini.admin_fee;
+                            bpj.AdminFee = ini.admin_fee;
                             bpj.Total = (double?)ini.total_price + (double?)ini.admin_fee;
                             bpj.UniqCode = 0;
                             bpj.Status = "created";
@@ -1961,8 +1961,8 @@ namespace Talberex.Int.Script.Service
                 {
                     pln.InquiryPayload = inqpln.Data.ToString();
                     InquiryModel ini = JsonConvert.DeserializeObject<InquiryModel>(inqpln.Data.ToString());
-                    pln.Amount = (double?)ini.partner_price;
-                    pln.AdminFee = (double?)ini.admin_fee;
+                    pln.Amount = ini.partner_price;
+                    pln.AdminFee = ini.admin_fee;
                     pln.UniqCode = 0;
                     pln.Total = pln.Amount + pln.AdminFee + pln.UniqCode;
 
@@ -2081,10 +2081,10 @@ namespace Talberex.Int.Script.Service
                     tblM_Product_Electricity ele = db.tblM_Product_Electricity.Where(p => p.Code == pln.PLNCode).FirstOrDefault();
                     pln.InquiryPayload = inqpln.Data.ToString();
                     InquiryModel ini = JsonConvert.DeserializeObject<InquiryModel>(inqpln.Data.ToString());
-                    pln.Amount = (double?)ini.partner_price;
-                    pln.AdminFee = (double?)ini.admin_fee;
+                    pln.Amount = ini.partner_price;
+                    pln.AdminFee = ini.admin_fee;
                     pln.UniqCode = 0;
-                    pln.Total = (double?)ini.total_price;
+                    pln.Total = ini.total_price;
 
                     tblM_User_Balance ub = db.tblM_User_Balance.Where(p => p.UserID == pln.UserID).FirstOrDefault();
                     double am = double.Parse(Talberex.Sec.Secure.DecryptDB(ub.Balance));
