@@ -63,12 +63,12 @@ namespace Talberex.Int.Script.Service.v2
 
         void holdTransaction(string userid)
         {
-            List<vw_Transaction> trf = db.vw_Transaction.Where(p => p.UserID == userid && (p.Status == "created" || p.Status == "on process")).ToList();
-            for (int i = 0; i < trf.Count; i++)
+            List<vw_Transaction> transactions = db.vw_Transaction.Where(p => p.UserID == userid && (p.Status == "created" || p.Status == "on process")).ToList();
+            for (int i = 0; i < transactions.Count; i++)
             {
-                string transactionid = trf[i].TransactionID;
-                trf[i].Status = "on hold";
-                if (trf[i].Product.ToUpper() == "WITHDRAW")
+                string transactionid = transactions[i].TransactionID;
+                transactions[i].Status = "on hold";
+                if (transactions[i].Product.ToUpper() == "WITHDRAW")
                 {
                     var ws = db.tblT_Transaction_Withdraw.Where(p => p.TransactionID == transactionid).FirstOrDefault();
                     if (ws != null)
@@ -77,7 +77,7 @@ namespace Talberex.Int.Script.Service.v2
                     }
                     db.SaveChanges();
                 }
-                if (trf[i].Product.ToUpper() == "TRANSFER")
+                if (transactions[i].Product.ToUpper() == "TRANSFER")
                 {
                     var ws = db.tblT_Transaction_Transfer.Where(p => p.TransactionID == transactionid).FirstOrDefault();
                     if (ws != null)
@@ -86,7 +86,7 @@ namespace Talberex.Int.Script.Service.v2
                     }
                     db.SaveChanges();
                 }
-                if (trf[i].Product.ToUpper() == "ELECTRICITY")
+                if (transactions[i].Product.ToUpper() == "ELECTRICITY")
                 {
                     var ws = db.tblT_Transaction_Electricity.Where(p => p.TransactionID == transactionid).FirstOrDefault();
                     if (ws != null)
@@ -95,7 +95,7 @@ namespace Talberex.Int.Script.Service.v2
                     }
                     db.SaveChanges();
                 }
-                if (trf[i].Product.ToUpper() == "WATER")
+                if (transactions[i].Product.ToUpper() == "WATER")
                 {
                     var ws = db.tblT_Transaction_Water.Where(p => p.TransactionID == transactionid).FirstOrDefault();
                     if (ws != null)
@@ -104,7 +104,7 @@ namespace Talberex.Int.Script.Service.v2
                     }
                     db.SaveChanges();
                 }
-                if (trf[i].Product.ToUpper() == "PULSA")
+                if (transactions[i].Product.ToUpper() == "PULSA")
                 {
                     var ws = db.tblT_Transaction_Pulsa.Where(p => p.TransactionID == transactionid).FirstOrDefault();
                     if (ws != null)
@@ -113,7 +113,7 @@ namespace Talberex.Int.Script.Service.v2
                     }
                     db.SaveChanges();
                 }
-                if (trf[i].Product.ToUpper() == "BPJS")
+                if (transactions[i].Product.ToUpper() == "BPJS")
                 {
                     var ws = db.tblT_Transaction_BPJS.Where(p => p.TransactionID == transactionid).FirstOrDefault();
                     if (ws != null)
@@ -122,7 +122,7 @@ namespace Talberex.Int.Script.Service.v2
                     }
                     db.SaveChanges();
                 }
-                if (trf[i].Product.ToUpper() == "PAKET DATA")
+                if (transactions[i].Product.ToUpper() == "PAKET DATA")
                 {
                     var ws = db.tblT_Transaction_PaketData.Where(p => p.TransactionID == transactionid).FirstOrDefault();
                     if (ws != null)
@@ -131,7 +131,7 @@ namespace Talberex.Int.Script.Service.v2
                     }
                     db.SaveChanges();
                 }
-                if (trf[i].Product.ToUpper() == "VOUCHER")
+                if (transactions[i].Product.ToUpper() == "VOUCHER")
                 {
                     var ws = db.tblT_Transaction_Voucher.Where(p => p.TransactionID == transactionid).FirstOrDefault();
                     if (ws != null)
