@@ -193,9 +193,9 @@ namespace Talberex.Int.Script.Service.v2
                     return op;
                 }
 
-                var productid = db.tblM_Product.Where(p => p.Product == "Topup").FirstOrDefault();
+                var product = db.tblM_Product.Where(p => p.Product == "Topup").FirstOrDefault();
 
-                tblT_Transaction transaction = createTransaction(top.UserID, productid.ProductID);
+                tblT_Transaction transaction = createTransaction(top.UserID, product.ProductID);
 
                 if (transaction != null)
                 {
