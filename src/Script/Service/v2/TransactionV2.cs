@@ -1511,19 +1511,19 @@ namespace Talberex.Int.Script.Service.v2
 
                 var types = db.tblM_Product_Electricity_Type.Where(p => p.ID == pln.TypeID).FirstOrDefault();
 
-                OutputModel prod = new OutputModel();
+                OutputModel inquiry;
                 if (types.Type == "postpaid")
                 {
-                    prod = li.inquiryPLNPostpaid(pln.CustomerID);
+                    inquiry = li.inquiryPLNPostpaid(pln.CustomerID);
                 }
                 else
                 {
-                    prod = li.inquiryPLNPrepaid(pln.CustomerID, pln.Code);
+                    inquiry = li.inquiryPLNPrepaid(pln.CustomerID, pln.Code);
                 }
 
-                if (prod.Status == "success")
+                if (inquiry.Status == "success")
                 {
-                    Talberex.Int.Model.PPOB.Kudo.InquiryModel inqResp = JsonConvert.DeserializeObject<Talberex.Int.Model.PPOB.Kudo.InquiryModel>(prod.Data.ToString());
+                    Talberex.Int.Model.PPOB.Kudo.InquiryModel inqResp = JsonConvert.DeserializeObject<Talberex.Int.Model.PPOB.Kudo.InquiryModel>(inquiry.Data.ToString());
                     pln.InquiryPayload = JsonConvert.SerializeObject(inqResp, Formatting.None);
 
                     if (types.Type == "prepaid")
@@ -1666,7 +1666,7 @@ namespace Talberex.Int.Script.Service.v2
                 }
                 else
                 {
-                    return prod;
+                    return inquiry;
                 }
             }
             catch (Exception e)
