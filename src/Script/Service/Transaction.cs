@@ -832,7 +832,7 @@ namespace Talberex.Int.Script.Service
                 }
 
                 tblM_Product_Electricity_Type type = db.tblM_Product_Electricity_Type.Where(p => p.ID == pln.TypeID).FirstOrDefault();
-                Model.Service.OutputModel inqplnt = new Model.Service.OutputModel();
+                Model.Service.OutputModel inqplnt;
                 if (type.Type == "postpaid")
                 {
                     inqplnt = li.inquiryPLNPostpaid(pln.CustomerID);
@@ -904,7 +904,7 @@ namespace Talberex.Int.Script.Service
                             tra.PaymentMethodID = db.tblM_Payment_Method.Where(p => p.Name.ToUpper() == "BALANCE").Select(p => p.PaymentMethodID).FirstOrDefault();
                             db.SaveChanges();
                             ba.addSettlement("", tra.TransactionID, beforeamount, afteramount, beforehold);
-                            Model.Service.OutputModel plnp = new Model.Service.OutputModel();
+                            Model.Service.OutputModel plnp;
                             if (type.Type == "postpaid")
                             {
                                 plnp = li.payPLNPostpaid(pln.CustomerID, pln.ElectricityID);

@@ -1593,7 +1593,7 @@ namespace Talberex.Int.Script.Service.v2
 
                             ba.addSettlement("", tr.TransactionID, origin_b, destin_b, origin_bh);
 
-                            OutputModel resp = new OutputModel();
+                            OutputModel resp;
                             if (types.Type == "postpaid")
                             {
                                 resp = li.payPLNPostpaid(pln.CustomerID, pln.ElectricityID);
