@@ -33,9 +33,7 @@ namespace Talberex.Int.Script.Service.v2
 
         tblT_Transaction_Geolocation decodeGeo(string hash)
         {
-            string hashdone = Secure.DecryptAPP(hash);
-            tblT_Transaction_Geolocation data = JsonConvert.DeserializeObject<tblT_Transaction_Geolocation>(hashdone);
-            return data;
+            return JsonConvert.DeserializeObject<tblT_Transaction_Geolocation>(Secure.DecryptAPP(hash));
         }
 
         bool checkPassword(string uid, string pass)
