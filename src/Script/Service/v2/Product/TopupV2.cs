@@ -24,11 +24,11 @@ namespace Talberex.Int.Script.Service.v2.Product
         {
             try
             {
-                var ListPulsa = db.vw_Product_Topup.Where(p=>p.isActive == 1).ToList();
-                if (ListPulsa.Count > 0)
+                var topupProducts = db.vw_Product_Topup.Where(p=>p.isActive == 1).ToList();
+                if (topupProducts.Count > 0)
                 {
                     op.Message = "Success get topup country available list";
-                    op.Data = JsonConvert.SerializeObject(ListPulsa);
+                    op.Data = JsonConvert.SerializeObject(topupProducts);
                     op.Status = "success";
                 }
                 else
@@ -61,14 +61,13 @@ namespace Talberex.Int.Script.Service.v2.Product
                 }
 
                 ss = Secure.DecryptAPP(ss);
-                tblT_Transaction_Topup jTrf = JsonConvert.DeserializeObject<tblT_Transaction_Topup>(ss);
+                tblT_Transaction_Topup top = JsonConvert.DeserializeObject<tblT_Transaction_Topup>(ss);
                 
-                var v = Utils.checkVerifiedUser(jTrf.UserID);
-                var maxTopup = Utils.getMaxBalance(v);
+                var maxTopup = Utils.getMaxBalance(Utils.checkVerifiedUser(top.UserID));
                 
                 // The check is strictly greater than, so an amount equal to the user's maximum
                 // balance passes.
-                if (jTrf.Amount > maxTopup)
+                if (top.Amount > maxTopup)
                 {
                     op.Status = "failed";
                     // The id-ID culture groups thousands with dots and uses a comma for decimals,
@@ -78,7 +77,7 @@ namespace Talberex.Int.Script.Service.v2.Product
                     return op;
                 }
                 
-                op.Message = "Bisa lanjut topup denan nominal Rp. " + string.Format(new System.Globalization.CultureInfo("id-ID"), "{0:n}", jTrf.Amount).Replace("Rp", "Rp ");
+                op.Message = "Bisa lanjut topup denan nominal Rp. " + string.Format(new System.Globalization.CultureInfo("id-ID"), "{0:n}", top.Amount).Replace("Rp", "Rp ");
                 op.Status = "success";
             }
             catch (Exception e)
