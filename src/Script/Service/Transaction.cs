@@ -63,9 +63,9 @@ namespace Talberex.Int.Script.Service
                 
                 if (tra[i].Product.ToUpper() == "TOPUP")
                 {
-                    var the = db.vw_Transaction_Topup.Where(p => p.TransactionID == id).FirstOrDefault();
-                    the.PaymentMethod = db.tblM_Payment_Method.Where(p => p.PaymentMethodID == the.PaymentMethodID).FirstOrDefault();
-                    tra[i].TransactionDetail = JsonConvert.SerializeObject(the);
+                    var topup = db.vw_Transaction_Topup.Where(p => p.TransactionID == id).FirstOrDefault();
+                    topup.PaymentMethod = db.tblM_Payment_Method.Where(p => p.PaymentMethodID == topup.PaymentMethodID).FirstOrDefault();
+                    tra[i].TransactionDetail = JsonConvert.SerializeObject(topup);
                 }
 
                 if (tra[i].Product.ToUpper() == "WITHDRAW")
@@ -146,11 +146,11 @@ namespace Talberex.Int.Script.Service
         private bool checkTransactionLimit(string userid)
         {
             var kyc = db.tblM_User_KYC.Where(p => p.UserID == userid && p.isApproved == 1).FirstOrDefault();
-            var de = db.vw_Transaction.Where(p => p.UserID == userid && p.Status == "completed" && p.Product != "Topup").Count();
-            var dc = db.tblM_User_Balance_Limit.Where(p => p.Type == "Normal").FirstOrDefault();
+            var completedCount = db.vw_Transaction.Where(p => p.UserID == userid && p.Status == "completed" && p.Product != "Topup").Count();
+            var normalLimit = db.tblM_User_Balance_Limit.Where(p => p.Type == "Normal").FirstOrDefault();
             if (kyc == null)
             {
-                if (de >= dc.MaxTransactionInTotal)
+                if (completedCount >= normalLimit.MaxTransactionInTotal)
                 {
                     return false;
                 }
@@ -186,7 +186,7 @@ namespace Talberex.Int.Script.Service
                         tra = tra.OrderBy(x => x.Amount).ToList();
                     }
                 }
-                List<vw_Transaction> trap = tra.Skip(start).Take((int)pag.Pagination.Limit).ToList();
+                List<vw_Transaction> trap = tra.Skip(start).Take(pag.Pagination.Limit).ToList();
                 if (tra.Count > 0)
                 {
                     var pagination = new Model.Service.PaginationModel();
@@ -194,8 +194,7 @@ namespace Talberex.Int.Script.Service
                     pagination.Page = pag.Pagination.Page;
                     pagination.TotalPage = (int)Math.Ceiling(Convert.ToDecimal(tra.Count) / Convert.ToDecimal(pag.Pagination.Limit));
                     opg.Message = "Success get active transactions";
-                    var cc = getTransactionDetail(trap);
-                    opg.Data = JsonConvert.SerializeObject(cc);
+                    opg.Data = JsonConvert.SerializeObject(getTransactionDetail(trap));
                     opg.Pagination = JsonConvert.SerializeObject(pagination);
                     opg.Status = "success";
                 }
@@ -265,7 +264,7 @@ namespace Talberex.Int.Script.Service
                         tra = tra.OrderBy(x => x.Amount).ToList();
                     }
                 }
-                List<vw_Transaction> trap = tra.Skip(start).Take((int)pag.Pagination.Limit).ToList();
+                List<vw_Transaction> trap = tra.Skip(start).Take(pag.Pagination.Limit).ToList();
                 if (tra.Count > 0)
                 {
                     var pagination = new Model.Service.PaginationModel();
@@ -408,10 +407,10 @@ namespace Talberex.Int.Script.Service
                             wit.DateModified = pay.DateModified;
                             db.SaveChanges();
                         }
-                        var wed = db.vw_Transaction_Withdraw.Where(p => p.WithdrawID == wit.WithdrawID).FirstOrDefault();
+                        var view = db.vw_Transaction_Withdraw.Where(p => p.WithdrawID == wit.WithdrawID).FirstOrDefault();
                         op.Status = "success";
                         op.Message = "Success created your withdrawal request to that account.";
-                        op.Data = JsonConvert.SerializeObject(wed);
+                        op.Data = JsonConvert.SerializeObject(view);
                     }
                     else
                     {
@@ -524,10 +523,10 @@ namespace Talberex.Int.Script.Service
                             trf.DateModified = pay.DateModified;
                             db.SaveChanges();
                         }
-                        var wed = db.vw_Transaction_Transfer.Where(p => p.TransferID == trf.TransferID).FirstOrDefault();
+                        var view = db.vw_Transaction_Transfer.Where(p => p.TransferID == trf.TransferID).FirstOrDefault();
                         op.Status = "success";
                         op.Message = "Success created your transfer request to that account.";
-                        op.Data = JsonConvert.SerializeObject(wed);
+                        op.Data = JsonConvert.SerializeObject(view);
                     }
                     else
                     {
@@ -635,10 +634,10 @@ namespace Talberex.Int.Script.Service
                         tra.Status = trf.Status;
                         trf.isPaid = 1;
                         db.SaveChanges();
-                        var wed = db.vw_Transaction_Transfer_Account.Where(p => p.TransferAccountID == trf.TransferAccountID).FirstOrDefault();
+                        var view = db.vw_Transaction_Transfer_Account.Where(p => p.TransferAccountID == trf.TransferAccountID).FirstOrDefault();
                         op.Status = "success";
                         op.Message = "Success created your transfer request to that account.";
-                        op.Data = JsonConvert.SerializeObject(wed);
+                        op.Data = JsonConvert.SerializeObject(view);
                     }
                     else
                     {
@@ -795,10 +794,10 @@ namespace Talberex.Int.Script.Service
 
 
 
-                        var wed = db.vw_Transaction_Transfer.Where(p => p.TransferID == trf.TransferID).FirstOrDefault();
+                        var view = db.vw_Transaction_Transfer.Where(p => p.TransferID == trf.TransferID).FirstOrDefault();
                         op.Status = "success";
                         op.Message = "Success created your transfer request to that account.";
-                        op.Data = JsonConvert.SerializeObject(wed);
+                        op.Data = JsonConvert.SerializeObject(view);
                     }
                     else
                     {
@@ -833,7 +832,7 @@ namespace Talberex.Int.Script.Service
                 }
 
                 tblM_Product_Electricity_Type type = db.tblM_Product_Electricity_Type.Where(p => p.ID == pln.TypeID).FirstOrDefault();
-                Model.Service.OutputModel inqplnt = new Model.Service.OutputModel();
+                Model.Service.OutputModel inqplnt;
                 if (type.Type == "postpaid")
                 {
                     inqplnt = li.inquiryPLNPostpaid(pln.CustomerID);
@@ -849,21 +848,21 @@ namespace Talberex.Int.Script.Service
 
                     if (type.Type == "prepaid")
                     {
-                        tblM_Product_Electricity re = db.tblM_Product_Electricity.Where(p => p.Code == pln.Code).FirstOrDefault();
-                        pln.PricePartnerToCustomer = re.PricePartnerToCustomer;
-                        pln.AdminFee = re.AdminFee;
-                        pln.Price = re.Price;
+                        tblM_Product_Electricity product = db.tblM_Product_Electricity.Where(p => p.Code == pln.Code).FirstOrDefault();
+                        pln.PricePartnerToCustomer = product.PricePartnerToCustomer;
+                        pln.AdminFee = product.AdminFee;
+                        pln.Price = product.Price;
                         pln.UniqCode = 0;
-                        pln.Total = re.Price + re.AdminFee + pln.UniqCode;
+                        pln.Total = product.Price + product.AdminFee + pln.UniqCode;
                     }
                     else
                     {
-                        pln.AdminFee = (double?)ini.admin_fee;
+                        pln.AdminFee = ini.admin_fee;
                         pln.Total = (double?)ini.total_price + (double?)ini.admin_fee;
                     }
-                    pln.Price = (double?)ini.transaction_amount;
-                    pln.PriceB2B = (double?)ini.partner_price;
-                    pln.AdminFeePartner = (double?)ini.admin_fee;
+                    pln.Price = ini.transaction_amount;
+                    pln.PriceB2B = ini.partner_price;
+                    pln.AdminFeePartner = ini.admin_fee;
                     pln.UniqCode = 0;
 
                     tblM_User_Balance ub = db.tblM_User_Balance.Where(p => p.UserID == pln.UserID).FirstOrDefault();
@@ -905,7 +904,7 @@ namespace Talberex.Int.Script.Service
                             tra.PaymentMethodID = db.tblM_Payment_Method.Where(p => p.Name.ToUpper() == "BALANCE").Select(p => p.PaymentMethodID).FirstOrDefault();
                             db.SaveChanges();
                             ba.addSettlement("", tra.TransactionID, beforeamount, afteramount, beforehold);
-                            Model.Service.OutputModel plnp = new Model.Service.OutputModel();
+                            Model.Service.OutputModel plnp;
                             if (type.Type == "postpaid")
                             {
                                 plnp = li.payPLNPostpaid(pln.CustomerID, pln.ElectricityID);
@@ -1080,11 +1079,11 @@ namespace Talberex.Int.Script.Service
                             wat.WaterID = "WAT-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_WaterID").Single().ToString("0000000");
                             wat.TransactionID = tra.TransactionID;
                             wat.CustomerID = wat.CustomerID;
-                            wat.PricePartnerToCustomer = (double?)ini.transaction_amount;
-                            wat.Price = (double?)ini.transaction_amount;
-                            wat.PriceB2B = (double?)ini.partner_price;
-                            wat.AdminFeePartner = (double?)ini.admin_fee;
-                            wat.AdminFee = (double?)ini.admin_fee;
+                            wat.PricePartnerToCustomer = ini.transaction_amount;
+                            wat.Price = ini.transaction_amount;
+                            wat.PriceB2B = ini.partner_price;
+                            wat.AdminFeePartner = ini.admin_fee;
+                            wat.AdminFee = ini.admin_fee;
                             wat.Total = (double?)ini.total_price + (double?)ini.admin_fee;
                             wat.UniqCode = 0;
                             wat.Status = "created";
@@ -1152,9 +1151,9 @@ namespace Talberex.Int.Script.Service
                                 op.Message = "Success created your water transaction.";
                             }
 
-                            var wee = db.vw_Transaction_Water.Where(p => p.TransactionID == wat.TransactionID).FirstOrDefault();
+                            var view = db.vw_Transaction_Water.Where(p => p.TransactionID == wat.TransactionID).FirstOrDefault();
 
-                            op.Data = JsonConvert.SerializeObject(wee);
+                            op.Data = JsonConvert.SerializeObject(view);
                         }
                         else
                         {
@@ -1335,8 +1334,8 @@ namespace Talberex.Int.Script.Service
                             op.Message = "Success created your pulsa transaction.";
                         }
 
-                        var ppp = db.vw_Transaction_Pulsa.Where(p => p.TransactionID == pul.TransactionID).FirstOrDefault();
-                        op.Data = JsonConvert.SerializeObject(ppp);
+                        var view = db.vw_Transaction_Pulsa.Where(p => p.TransactionID == pul.TransactionID).FirstOrDefault();
+                        op.Data = JsonConvert.SerializeObject(view);
                     }
                     else
                     {
@@ -1446,11 +1445,11 @@ namespace Talberex.Int.Script.Service
                             bpj.BPJSID = "BPJ-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_BPJSID").Single().ToString("0000000");
                             bpj.TransactionID = tra.TransactionID;
                             bpj.CustomerID = bpj.CustomerID;
-                            bpj.PricePartnerToCustomer = (double?)ini.transaction_amount;
-                            bpj.Price = (double?)ini.transaction_amount;
-                            bpj.PriceB2B = (double?)ini.partner_price;
-                            bpj.AdminFeePartner = (double?)ini.admin_fee;
-                            bpj.AdminFee = (double?)ini.admin_fee;
+                            bpj.PricePartnerToCustomer = ini.transaction_amount;
+                            bpj.Price = ini.transaction_amount;
+                            bpj.PriceB2B = ini.partner_price;
+                            bpj.AdminFeePartner = ini.admin_fee;
+                            bpj.AdminFee = ini.admin_fee;
                             bpj.Total = (double?)ini.total_price + (double?)ini.admin_fee;
                             bpj.UniqCode = 0;
                             bpj.Status = "created";
@@ -1518,9 +1517,9 @@ namespace Talberex.Int.Script.Service
                                 op.Message = "Success created your bpjs transaction.";
                             }
 
-                            var wee = db.vw_Transaction_BPJS.Where(p => p.TransactionID == bpj.TransactionID).FirstOrDefault();
+                            var view = db.vw_Transaction_BPJS.Where(p => p.TransactionID == bpj.TransactionID).FirstOrDefault();
 
-                            op.Data = JsonConvert.SerializeObject(wee);
+                            op.Data = JsonConvert.SerializeObject(view);
                         }
                         else
                         {
@@ -1701,8 +1700,8 @@ namespace Talberex.Int.Script.Service
                             op.Message = "Success created your paket data transaction.";
                         }
 
-                        var ppp = db.vw_Transaction_PaketData.Where(p => p.TransactionID == pak.TransactionID).FirstOrDefault();
-                        op.Data = JsonConvert.SerializeObject(ppp);
+                        var view = db.vw_Transaction_PaketData.Where(p => p.TransactionID == pak.TransactionID).FirstOrDefault();
+                        op.Data = JsonConvert.SerializeObject(view);
                     }
                     else
                     {
@@ -1780,13 +1779,13 @@ namespace Talberex.Int.Script.Service
                 }
 
                 string voucher = db.tblM_Product.Where(p => p.Product.ToLower() == "voucher").Select(p => p.ProductID).FirstOrDefault();
-                tblM_Product_Voucher velg = db.tblM_Product_Voucher.Where(p => p.Code == vou.Code).FirstOrDefault();
+                tblM_Product_Voucher product = db.tblM_Product_Voucher.Where(p => p.Code == vou.Code).FirstOrDefault();
 
                 tblM_User_Balance ub = db.tblM_User_Balance.Where(p => p.UserID == vou.UserID).FirstOrDefault();
                 double beforeamount = double.Parse(Secure.DecryptDB(ub.Balance));
                 double beforehold = double.Parse(Secure.DecryptDB(ub.BalanceHold));
                 double am = double.Parse(Secure.DecryptDB(ub.Balance));
-                double tap = am - ((double)velg.Price + (double)velg.AdminFee);
+                double tap = am - ((double)product.Price + (double)product.AdminFee);
                 ub.Balance = Secure.EncryptDB(tap.ToString());
                 double afteramount = double.Parse(Secure.DecryptDB(ub.Balance));
                 ub.DateModified = DateTime.Now;
@@ -1806,12 +1805,12 @@ namespace Talberex.Int.Script.Service
                         vou.VoucherID = "VOU-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_VoucherID").Single().ToString("0000000");
                         vou.TransactionID = tra.TransactionID;
                         vou.Phone = vou.Phone;
-                        vou.PricePartnerToCustomer = velg.PricePartnerToCustomer;
-                        vou.Price = velg.Price;
-                        vou.PriceB2B = velg.PriceB2B;
-                        vou.AdminFeePartner = velg.AdminFeePartner;
-                        vou.AdminFee = velg.AdminFee;
-                        vou.Total = velg.Price + velg.AdminFee;
+                        vou.PricePartnerToCustomer = product.PricePartnerToCustomer;
+                        vou.Price = product.Price;
+                        vou.PriceB2B = product.PriceB2B;
+                        vou.AdminFeePartner = product.AdminFeePartner;
+                        vou.AdminFee = product.AdminFee;
+                        vou.Total = product.Price + product.AdminFee;
                         vou.UniqCode = 0;
                         vou.Status = "created";
                         vou.isPaid = 0;
@@ -1826,21 +1825,21 @@ namespace Talberex.Int.Script.Service
                         tra.PaymentMethodID = db.tblM_Payment_Method.Where(p => p.Name.ToUpper() == "BALANCE").Select(p => p.PaymentMethodID).FirstOrDefault();
                         db.SaveChanges();
                         ba.addSettlement("", tra.TransactionID, beforeamount, afteramount, beforehold);
-                        Model.Service.OutputModel velgg = vo.payVoucher(vou.Phone, vou.Code, vou.VoucherID.Replace("-", ""));
+                        Model.Service.OutputModel payment = vo.payVoucher(vou.Phone, vou.Code, vou.VoucherID.Replace("-", ""));
 
-                        if (velgg.Status == "success" || velgg.Status == "processing")
+                        if (payment.Status == "success" || payment.Status == "processing")
                         {
-                            PaymentBillingResponseModel pp = JsonConvert.DeserializeObject<PaymentBillingResponseModel>(velgg.Data.ToString());
+                            PaymentBillingResponseModel pp = JsonConvert.DeserializeObject<PaymentBillingResponseModel>(payment.Data.ToString());
                             vou.PaymentPayload = JsonConvert.SerializeObject(pp);
                             vou.PartnerTransactionID = pp.transaction_id;
                             vou.DateModified = DateTime.Now;
-                            if (velgg.Status == "processing")
+                            if (payment.Status == "processing")
                             {
                                 vou.Status = "processed";
                             }
                             else
                             {
-                                vou.Status = velgg.Status;
+                                vou.Status = payment.Status;
                             }
 
                             tra.Status = vou.Status;
@@ -1861,16 +1860,16 @@ namespace Talberex.Int.Script.Service
                                 op.Message = "Success processing your voucher transaction.";
                             }
                         }
-                        else if (velgg.Status == "failed")
+                        else if (payment.Status == "failed")
                         {
                             ba.refundBalance(vou.UserID, vou.TransactionID);
-                            vou.Status = velgg.Status;
+                            vou.Status = payment.Status;
                             tra.Status = vou.Status;
-                            vou.StatusMessage = velgg.Message;
+                            vou.StatusMessage = payment.Message;
                             tra.StatusMessage = vou.StatusMessage;
                             db.SaveChanges();
                             op.Status = "failed";
-                            op.Message = velgg.Message;
+                            op.Message = payment.Message;
                         }
                         else
                         {
@@ -1878,8 +1877,8 @@ namespace Talberex.Int.Script.Service
                             op.Message = "Success created your voucher transaction.";
                         }
 
-                        var ppp = db.vw_Transaction_Voucher.Where(p => p.TransactionID == vou.TransactionID).FirstOrDefault();
-                        op.Data = JsonConvert.SerializeObject(ppp);
+                        var view = db.vw_Transaction_Voucher.Where(p => p.TransactionID == vou.TransactionID).FirstOrDefault();
+                        op.Data = JsonConvert.SerializeObject(view);
                     }
                     else
                     {
@@ -1962,8 +1961,8 @@ namespace Talberex.Int.Script.Service
                 {
                     pln.InquiryPayload = inqpln.Data.ToString();
                     InquiryModel ini = JsonConvert.DeserializeObject<InquiryModel>(inqpln.Data.ToString());
-                    pln.Amount = (double?)ini.partner_price;
-                    pln.AdminFee = (double?)ini.admin_fee;
+                    pln.Amount = ini.partner_price;
+                    pln.AdminFee = ini.admin_fee;
                     pln.UniqCode = 0;
                     pln.Total = pln.Amount + pln.AdminFee + pln.UniqCode;
 
@@ -2082,10 +2081,10 @@ namespace Talberex.Int.Script.Service
                     tblM_Product_Electricity ele = db.tblM_Product_Electricity.Where(p => p.Code == pln.PLNCode).FirstOrDefault();
                     pln.InquiryPayload = inqpln.Data.ToString();
                     InquiryModel ini = JsonConvert.DeserializeObject<InquiryModel>(inqpln.Data.ToString());
-                    pln.Amount = (double?)ini.partner_price;
-                    pln.AdminFee = (double?)ini.admin_fee;
+                    pln.Amount = ini.partner_price;
+                    pln.AdminFee = ini.admin_fee;
                     pln.UniqCode = 0;
-                    pln.Total = (double?)ini.total_price;
+                    pln.Total = ini.total_price;
 
                     tblM_User_Balance ub = db.tblM_User_Balance.Where(p => p.UserID == pln.UserID).FirstOrDefault();
                     double am = double.Parse(Talberex.Sec.Secure.DecryptDB(ub.Balance));
@@ -2216,8 +2215,7 @@ namespace Talberex.Int.Script.Service
                     top.DateCreated = DateTime.Now;
                     top.DateModified = DateTime.Now;
                     top.DateExpired = DateTime.Now.AddHours(24);
-                    tblM_Payment_Method pm = null;
-                    pm = db.tblM_Payment_Method.Where(p => p.Name.ToUpper() == "BNI VIRTUAL ACCOUNT").FirstOrDefault();
+                    tblM_Payment_Method pm = db.tblM_Payment_Method.Where(p => p.Name.ToUpper() == "BNI VIRTUAL ACCOUNT").FirstOrDefault();
                     top.PaymentMethodID = pm.PaymentMethodID;
                     tra.PaymentMethodID = top.PaymentMethodID;
                     tblM_User_VA va = db.tblM_User_VA.Where(p => p.UserID == top.UserID).FirstOrDefault();
@@ -2253,8 +2251,8 @@ namespace Talberex.Int.Script.Service
             try
             {
                 trfid = trfid.ToUpper();
-                var tra = db.tblT_Transaction_Transfer.Where(p => p.TransferID == trfid).FirstOrDefault();
-                if (tra == null)
+                var trf = db.tblT_Transaction_Transfer.Where(p => p.TransferID == trfid).FirstOrDefault();
+                if (trf == null)
                 {
                     op.Status = "failed";
                     op.Message = "no transfer id found";
@@ -2263,26 +2261,26 @@ namespace Talberex.Int.Script.Service
                 }
                 else
                 {
-                    if (tra.Status == "failed")
+                    if (trf.Status == "failed")
                     {
                         op.Status = "failed";
                         op.Message = "transfer id " + trfid + " is already failed";
                         op.Data = null;
                         return op;
                     }
-                    ba.refundBalance(tra.UserID, tra.TransactionID);
+                    ba.refundBalance(trf.UserID, trf.TransactionID);
                     //refund
-                    var traid = tra.TransactionID;
-                    var kkl = db.tblT_Transaction.Where(p => p.TransactionID == traid).FirstOrDefault();
-                    kkl.Status = "failed";
-                    kkl.StatusMessage = "force failed";
-                    tra.StatusMessage = "force failed";
-                    tra.Status = "failed";
-                    tra.DateModified = DateTime.Now;
+                    var traid = trf.TransactionID;
+                    var transaction = db.tblT_Transaction.Where(p => p.TransactionID == traid).FirstOrDefault();
+                    transaction.Status = "failed";
+                    transaction.StatusMessage = "force failed";
+                    trf.StatusMessage = "force failed";
+                    trf.Status = "failed";
+                    trf.DateModified = DateTime.Now;
                     db.SaveChanges();
-                    var kko = db.vw_Transaction_Transfer.Where(p => p.TransferID == trfid).FirstOrDefault();
+                    var view = db.vw_Transaction_Transfer.Where(p => p.TransferID == trfid).FirstOrDefault();
                     op.Status = "success";
-                    op.Data = JsonConvert.SerializeObject(kko);
+                    op.Data = JsonConvert.SerializeObject(view);
                     op.Message = "Success force failed for ftransfer id " + trfid;
                 }
 

@@ -33,9 +33,7 @@ namespace Talberex.Int.Script.Service.v2
 
         tblT_Transaction_Geolocation decodeGeo(string hash)
         {
-            string hashdone = Secure.DecryptAPP(hash);
-            tblT_Transaction_Geolocation data = JsonConvert.DeserializeObject<tblT_Transaction_Geolocation>(hashdone);
-            return data;
+            return JsonConvert.DeserializeObject<tblT_Transaction_Geolocation>(Secure.DecryptAPP(hash));
         }
 
         bool checkPassword(string uid, string pass)
@@ -63,12 +61,12 @@ namespace Talberex.Int.Script.Service.v2
 
         void holdTransaction(string userid)
         {
-            List<vw_Transaction> trf = db.vw_Transaction.Where(p => p.UserID == userid && (p.Status == "created" || p.Status == "on process")).ToList();
-            for (int i = 0; i < trf.Count; i++)
+            List<vw_Transaction> transactions = db.vw_Transaction.Where(p => p.UserID == userid && (p.Status == "created" || p.Status == "on process")).ToList();
+            for (int i = 0; i < transactions.Count; i++)
             {
-                string transactionid = trf[i].TransactionID;
-                trf[i].Status = "on hold";
-                if (trf[i].Product.ToUpper() == "WITHDRAW")
+                string transactionid = transactions[i].TransactionID;
+                transactions[i].Status = "on hold";
+                if (transactions[i].Product.ToUpper() == "WITHDRAW")
                 {
                     var ws = db.tblT_Transaction_Withdraw.Where(p => p.TransactionID == transactionid).FirstOrDefault();
                     if (ws != null)
@@ -77,7 +75,7 @@ namespace Talberex.Int.Script.Service.v2
                     }
                     db.SaveChanges();
                 }
-                if (trf[i].Product.ToUpper() == "TRANSFER")
+                if (transactions[i].Product.ToUpper() == "TRANSFER")
                 {
                     var ws = db.tblT_Transaction_Transfer.Where(p => p.TransactionID == transactionid).FirstOrDefault();
                     if (ws != null)
@@ -86,7 +84,7 @@ namespace Talberex.Int.Script.Service.v2
                     }
                     db.SaveChanges();
                 }
-                if (trf[i].Product.ToUpper() == "ELECTRICITY")
+                if (transactions[i].Product.ToUpper() == "ELECTRICITY")
                 {
                     var ws = db.tblT_Transaction_Electricity.Where(p => p.TransactionID == transactionid).FirstOrDefault();
                     if (ws != null)
@@ -95,7 +93,7 @@ namespace Talberex.Int.Script.Service.v2
                     }
                     db.SaveChanges();
                 }
-                if (trf[i].Product.ToUpper() == "WATER")
+                if (transactions[i].Product.ToUpper() == "WATER")
                 {
                     var ws = db.tblT_Transaction_Water.Where(p => p.TransactionID == transactionid).FirstOrDefault();
                     if (ws != null)
@@ -104,7 +102,7 @@ namespace Talberex.Int.Script.Service.v2
                     }
                     db.SaveChanges();
                 }
-                if (trf[i].Product.ToUpper() == "PULSA")
+                if (transactions[i].Product.ToUpper() == "PULSA")
                 {
                     var ws = db.tblT_Transaction_Pulsa.Where(p => p.TransactionID == transactionid).FirstOrDefault();
                     if (ws != null)
@@ -113,7 +111,7 @@ namespace Talberex.Int.Script.Service.v2
                     }
                     db.SaveChanges();
                 }
-                if (trf[i].Product.ToUpper() == "BPJS")
+                if (transactions[i].Product.ToUpper() == "BPJS")
                 {
                     var ws = db.tblT_Transaction_BPJS.Where(p => p.TransactionID == transactionid).FirstOrDefault();
                     if (ws != null)
@@ -122,7 +120,7 @@ namespace Talberex.Int.Script.Service.v2
                     }
                     db.SaveChanges();
                 }
-                if (trf[i].Product.ToUpper() == "PAKET DATA")
+                if (transactions[i].Product.ToUpper() == "PAKET DATA")
                 {
                     var ws = db.tblT_Transaction_PaketData.Where(p => p.TransactionID == transactionid).FirstOrDefault();
                     if (ws != null)
@@ -131,7 +129,7 @@ namespace Talberex.Int.Script.Service.v2
                     }
                     db.SaveChanges();
                 }
-                if (trf[i].Product.ToUpper() == "VOUCHER")
+                if (transactions[i].Product.ToUpper() == "VOUCHER")
                 {
                     var ws = db.tblT_Transaction_Voucher.Where(p => p.TransactionID == transactionid).FirstOrDefault();
                     if (ws != null)
@@ -193,9 +191,9 @@ namespace Talberex.Int.Script.Service.v2
                     return op;
                 }
 
-                var productid = db.tblM_Product.Where(p => p.Product == "Topup").FirstOrDefault();
+                var product = db.tblM_Product.Where(p => p.Product == "Topup").FirstOrDefault();
 
-                tblT_Transaction transaction = createTransaction(top.UserID, productid.ProductID);
+                tblT_Transaction transaction = createTransaction(top.UserID, product.ProductID);
 
                 if (transaction != null)
                 {
@@ -1511,19 +1509,19 @@ namespace Talberex.Int.Script.Service.v2
 
                 var types = db.tblM_Product_Electricity_Type.Where(p => p.ID == pln.TypeID).FirstOrDefault();
 
-                OutputModel prod = new OutputModel();
+                OutputModel inquiry;
                 if (types.Type == "postpaid")
                 {
-                    prod = li.inquiryPLNPostpaid(pln.CustomerID);
+                    inquiry = li.inquiryPLNPostpaid(pln.CustomerID);
                 }
                 else
                 {
-                    prod = li.inquiryPLNPrepaid(pln.CustomerID, pln.Code);
+                    inquiry = li.inquiryPLNPrepaid(pln.CustomerID, pln.Code);
                 }
 
-                if (prod.Status == "success")
+                if (inquiry.Status == "success")
                 {
-                    Talberex.Int.Model.PPOB.Kudo.InquiryModel inqResp = JsonConvert.DeserializeObject<Talberex.Int.Model.PPOB.Kudo.InquiryModel>(prod.Data.ToString());
+                    Talberex.Int.Model.PPOB.Kudo.InquiryModel inqResp = JsonConvert.DeserializeObject<Talberex.Int.Model.PPOB.Kudo.InquiryModel>(inquiry.Data.ToString());
                     pln.InquiryPayload = JsonConvert.SerializeObject(inqResp, Formatting.None);
 
                     if (types.Type == "prepaid")
@@ -1593,7 +1591,7 @@ namespace Talberex.Int.Script.Service.v2
 
                             ba.addSettlement("", tr.TransactionID, origin_b, destin_b, origin_bh);
 
-                            OutputModel resp = new OutputModel();
+                            OutputModel resp;
                             if (types.Type == "postpaid")
                             {
                                 resp = li.payPLNPostpaid(pln.CustomerID, pln.ElectricityID);
@@ -1666,7 +1664,7 @@ namespace Talberex.Int.Script.Service.v2
                 }
                 else
                 {
-                    return prod;
+                    return inquiry;
                 }
             }
             catch (Exception e)
