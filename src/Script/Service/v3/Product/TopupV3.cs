@@ -58,8 +58,8 @@ namespace Talberex.Int.Script.Service.v3.Product
                 if (ss != null && ss != "")
                 {
                     ss = Secure.DecryptAPP(ss);
-                    tblM_Country top = JsonConvert.DeserializeObject<tblM_Country>(ss);
-                    var data = db.tblM_Payment_Type.Where(p => p.isActive == 1 && ("," + p.CountryIDAvailable + ",").Contains("," + top.CountryID + ",")).ToList();
+                    tblM_Country country = JsonConvert.DeserializeObject<tblM_Country>(ss);
+                    var data = db.tblM_Payment_Type.Where(p => p.isActive == 1 && ("," + p.CountryIDAvailable + ",").Contains("," + country.CountryID + ",")).ToList();
                     if (data.Count > 0)
                     {
                         for (int x = 0; x < data.Count; x++)
@@ -132,8 +132,8 @@ namespace Talberex.Int.Script.Service.v3.Product
                 if (ss != null && ss != "")
                 {
                     ss = Secure.DecryptAPP(ss);
-                    tblM_Remittance_Company pay = JsonConvert.DeserializeObject<tblM_Remittance_Company>(ss);
-                    var data = db.tblM_Remittance_Company.Where(p => p.PaymentMethodID == pay.PaymentMethodID && p.CountryID == pay.CountryID && p.isActive == 1).ToList();
+                    tblM_Remittance_Company company = JsonConvert.DeserializeObject<tblM_Remittance_Company>(ss);
+                    var data = db.tblM_Remittance_Company.Where(p => p.PaymentMethodID == company.PaymentMethodID && p.CountryID == company.CountryID && p.isActive == 1).ToList();
                     if (data.Count > 0)
                     {
                         op.Message = "Success get payment method list";
@@ -169,8 +169,8 @@ namespace Talberex.Int.Script.Service.v3.Product
                 if (ss != null && ss != "")
                 {
                     ss = Secure.DecryptAPP(ss);
-                    tblM_Remittance_Company_Branch pay = JsonConvert.DeserializeObject<tblM_Remittance_Company_Branch>(ss);
-                    var data = db.tblM_Remittance_Company_Branch.Where(p => p.CompanyID == pay.CompanyID).ToList();
+                    tblM_Remittance_Company_Branch branch = JsonConvert.DeserializeObject<tblM_Remittance_Company_Branch>(ss);
+                    var data = db.tblM_Remittance_Company_Branch.Where(p => p.CompanyID == branch.CompanyID).ToList();
                     if (data != null)
                     {
                         op.Message = "Success get branch list";
@@ -206,8 +206,8 @@ namespace Talberex.Int.Script.Service.v3.Product
                 if (ss != null && ss != "")
                 {
                     ss = Secure.DecryptAPP(ss);
-                    tblM_Remittance_Company_Branch pay = JsonConvert.DeserializeObject<tblM_Remittance_Company_Branch>(ss);
-                    var data = db.tblM_Remittance_Company_Branch.Where(p => p.ID == pay.ID).FirstOrDefault();
+                    tblM_Remittance_Company_Branch branch = JsonConvert.DeserializeObject<tblM_Remittance_Company_Branch>(ss);
+                    var data = db.tblM_Remittance_Company_Branch.Where(p => p.ID == branch.ID).FirstOrDefault();
                     if (data != null)
                     {
                         op.Message = "Success get branch detail";
@@ -243,8 +243,8 @@ namespace Talberex.Int.Script.Service.v3.Product
                 if (ss != null && ss != "")
                 {
                     ss = Secure.DecryptAPP(ss);
-                    tblM_Country pay = JsonConvert.DeserializeObject<tblM_Country>(ss);
-                    var data = db.tblM_Remittance_Agent.Where(p => p.CountryID == pay.CountryID && p.isActive == 1).ToList();
+                    tblM_Country country = JsonConvert.DeserializeObject<tblM_Country>(ss);
+                    var data = db.tblM_Remittance_Agent.Where(p => p.CountryID == country.CountryID && p.isActive == 1).ToList();
                     if (data.Count > 0)
                     {
                         op.Message = "Success get agent list";
@@ -280,8 +280,8 @@ namespace Talberex.Int.Script.Service.v3.Product
                 if (ss != null && ss != "")
                 {
                     ss = Secure.DecryptAPP(ss);
-                    tblM_Remittance_Agent pay = JsonConvert.DeserializeObject<tblM_Remittance_Agent>(ss);
-                    var data = db.tblM_Remittance_Agent.Where(p => p.ID == pay.ID).FirstOrDefault();
+                    tblM_Remittance_Agent agent = JsonConvert.DeserializeObject<tblM_Remittance_Agent>(ss);
+                    var data = db.tblM_Remittance_Agent.Where(p => p.ID == agent.ID).FirstOrDefault();
                     if (data != null)
                     {
                         op.Message = "Success get agent detail";
@@ -317,8 +317,8 @@ namespace Talberex.Int.Script.Service.v3.Product
                     ss = Secure.DecryptAPP(ss);
                     tblT_Transaction_Topup top = JsonConvert.DeserializeObject<tblT_Transaction_Topup>(ss);
 
-                    var max = Utils.checkVerifiedUser(top.UserID);
-                    var maxAmount = Utils.getMaxBalance(max);
+                    var verified = Utils.checkVerifiedUser(top.UserID);
+                    var maxAmount = Utils.getMaxBalance(verified);
 
                     if (top.Amount > maxAmount)
                     {
@@ -353,8 +353,8 @@ namespace Talberex.Int.Script.Service.v3.Product
                 if (ss != null && ss != "")
                 {
                     ss = Secure.DecryptAPP(ss);
-                    tblM_Country pay = JsonConvert.DeserializeObject<tblM_Country>(ss);
-                    var remit = db.tblM_Remittance.Where(p => p.FromCountryID == pay.CountryID).FirstOrDefault();
+                    tblM_Country country = JsonConvert.DeserializeObject<tblM_Country>(ss);
+                    var remit = db.tblM_Remittance.Where(p => p.FromCountryID == country.CountryID).FirstOrDefault();
                     if (remit != null)
                     {
                         var rate = db.tblM_Remittance_Rate.Where(p => p.RemittanceID == remit.ID).FirstOrDefault();
@@ -370,7 +370,7 @@ namespace Talberex.Int.Script.Service.v3.Product
                             op.Status = "failed";
                         }
                     }else{
-                        op.Message = "There is no remittance service available from "+db.tblM_Country.Where(p => p.CountryID == pay.CountryID).Select(p => p.CountryName).FirstOrDefault();
+                        op.Message = "There is no remittance service available from "+db.tblM_Country.Where(p => p.CountryID == country.CountryID).Select(p => p.CountryName).FirstOrDefault();
                         op.Status = "failed";
                     }
                 }
@@ -397,15 +397,15 @@ namespace Talberex.Int.Script.Service.v3.Product
                 if (ss != null && ss != "")
                 {
                     ss = Secure.DecryptAPP(ss);
-                    tblM_Country pay = JsonConvert.DeserializeObject<tblM_Country>(ss);
-                    var remit = db.tblM_Remittance.Where(p => p.FromCountryID == pay.CountryID).FirstOrDefault();
+                    tblM_Country country = JsonConvert.DeserializeObject<tblM_Country>(ss);
+                    var remit = db.tblM_Remittance.Where(p => p.FromCountryID == country.CountryID).FirstOrDefault();
                     if (remit != null)
                     {
-                        var rate = db.tblM_Remittance_Fee.Where(p => p.RemittanceID == remit.ID).FirstOrDefault();
-                        if (rate != null)
+                        var fee = db.tblM_Remittance_Fee.Where(p => p.RemittanceID == remit.ID).FirstOrDefault();
+                        if (fee != null)
                         {
                             op.Message = "Success get fee detail";
-                            op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(rate, Formatting.None));
+                            op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(fee, Formatting.None));
                             op.Status = "success";
                         }
                         else
@@ -416,7 +416,7 @@ namespace Talberex.Int.Script.Service.v3.Product
                     }
                     else
                     {
-                        op.Message = "There is no remittance service available from " + db.tblM_Country.Where(p => p.CountryID == pay.CountryID).Select(p => p.CountryName).FirstOrDefault();
+                        op.Message = "There is no remittance service available from " + db.tblM_Country.Where(p => p.CountryID == country.CountryID).Select(p => p.CountryName).FirstOrDefault();
                         op.Status = "failed";
                     }
                 }
@@ -444,11 +444,11 @@ namespace Talberex.Int.Script.Service.v3.Product
                 {
                     ss = Secure.DecryptAPP(ss);
                     tblM_Payment_Method met = JsonConvert.DeserializeObject<tblM_Payment_Method>(ss);
-                    var paym = db.tblM_Payment_Method.Where(p => p.CountryID == met.CountryID && p.PaymentTypeID == met.PaymentTypeID).ToList();
+                    var paymentMethods = db.tblM_Payment_Method.Where(p => p.CountryID == met.CountryID && p.PaymentTypeID == met.PaymentTypeID).ToList();
                     var isHaveCurrencyExchange = false;
-                    for (int x = 0; x < paym.Count; x++)
+                    for (int x = 0; x < paymentMethods.Count; x++)
                     {
-                        if (paym[x].isHaveCurrencyExchange == 1)
+                        if (paymentMethods[x].isHaveCurrencyExchange == 1)
                         {
                             isHaveCurrencyExchange = true;
                         }
@@ -577,21 +577,21 @@ namespace Talberex.Int.Script.Service.v3.Product
                 if (ss != null && ss != "")
                 {
                     ss = Secure.DecryptAPP(ss);
-                    tblT_Transaction_Topup met = JsonConvert.DeserializeObject<tblT_Transaction_Topup>(ss);
-                    if (met.ReceiptURL == null || met.ReceiptURL == "")
+                    tblT_Transaction_Topup request = JsonConvert.DeserializeObject<tblT_Transaction_Topup>(ss);
+                    if (request.ReceiptURL == null || request.ReceiptURL == "")
                     {
                         op.Message = "Failed upload receipt. Receipt URL is empty";
                         op.Status = "failed";
                         return op;
                     }
-                    var data = db.tblT_Transaction_Topup.Where(p => p.TopupID == met.TopupID && p.UserID == met.UserID).FirstOrDefault();
+                    var data = db.tblT_Transaction_Topup.Where(p => p.TopupID == request.TopupID && p.UserID == request.UserID).FirstOrDefault();
                     if (data != null)
                     {
                         if(db.vw_Payment_Method.Where(p => p.PaymentMethodID == data.PaymentMethodID).FirstOrDefault().PaymentType.ToLower() == "cash deposit machine")
                         {
-                            data.Reference = met.Reference;
+                            data.Reference = request.Reference;
                         }
-                        data.ReceiptURL = met.ReceiptURL;
+                        data.ReceiptURL = request.ReceiptURL;
                         data.Status = "payment confirmation";
                         data.DateModified = DateTime.Now;
                         db.tblT_Transaction.Where(p => p.TransactionID == data.TransactionID).FirstOrDefault().Status = data.Status;
@@ -628,8 +628,8 @@ namespace Talberex.Int.Script.Service.v3.Product
                 if (ss != null && ss != "")
                 {
                     ss = Secure.DecryptAPP(ss);
-                    tblM_User_VA pay = JsonConvert.DeserializeObject<tblM_User_VA>(ss);
-                    var data = db.tblM_User_VA.Where(p => p.UserID == pay.UserID && p.isActive == 1).ToList();
+                    tblM_User_VA userVA = JsonConvert.DeserializeObject<tblM_User_VA>(ss);
+                    var data = db.tblM_User_VA.Where(p => p.UserID == userVA.UserID && p.isActive == 1).ToList();
                     if (data.Count > 0)
                     {
                         op.Message = "Success get VA list";
