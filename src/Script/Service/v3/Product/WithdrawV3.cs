@@ -92,11 +92,11 @@ namespace Talberex.Int.Script.Service.v3.Product
                 ss = Secure.DecryptAPP(ss);
                 vw_User_Bank dat = JsonConvert.DeserializeObject<vw_User_Bank>(ss);
 
-                var user = db.vw_User_Bank.Where(p => p.UserID == dat.UserID && p.isActive == 1).ToList();
-                if (user.Count > 0)
+                var userBanks = db.vw_User_Bank.Where(p => p.UserID == dat.UserID && p.isActive == 1).ToList();
+                if (userBanks.Count > 0)
                 {
                     op.Message = "Success get bank account list";
-                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(user, Formatting.None));
+                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(userBanks, Formatting.None));
                     op.Status = "success";
                 }
                 else
@@ -128,11 +128,11 @@ namespace Talberex.Int.Script.Service.v3.Product
                 ss = Secure.DecryptAPP(ss);
                 vw_User_Bank dat = JsonConvert.DeserializeObject<vw_User_Bank>(ss);
 
-                var user = db.vw_User_Bank.Where(p => p.UserID == dat.UserID && p.CountryID == dat.CountryID && p.isActive == 1 && p.isApproved == 1).ToList();
-                if (user.Count > 0)
+                var userBanks = db.vw_User_Bank.Where(p => p.UserID == dat.UserID && p.CountryID == dat.CountryID && p.isActive == 1 && p.isApproved == 1).ToList();
+                if (userBanks.Count > 0)
                 {
                     op.Message = "Success get user bank list";
-                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(user, Formatting.None));
+                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(userBanks, Formatting.None));
                     op.Status = "success";
                 }
                 else
@@ -164,11 +164,11 @@ namespace Talberex.Int.Script.Service.v3.Product
                 ss = Secure.DecryptAPP(ss);
                 vw_User_Bank dat = JsonConvert.DeserializeObject<vw_User_Bank>(ss);
 
-                var user = db.vw_User_Bank.Where(p => p.UserID == dat.UserID && p.CountryID == dat.CountryID && p.isActive == 1 && p.isApproved == 0 && p.isRejected == 0).ToList();
-                if (user.Count > 0)
+                var userBanks = db.vw_User_Bank.Where(p => p.UserID == dat.UserID && p.CountryID == dat.CountryID && p.isActive == 1 && p.isApproved == 0 && p.isRejected == 0).ToList();
+                if (userBanks.Count > 0)
                 {
                     op.Message = "Success get user bank list";
-                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(user, Formatting.None));
+                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(userBanks, Formatting.None));
                     op.Status = "success";
                 }
                 else
@@ -353,7 +353,7 @@ namespace Talberex.Int.Script.Service.v3.Product
             try
             {
                 var data = db.tblT_Transaction_Withdraw.Where(p => p.TransactionID == traid).FirstOrDefault();
-                var user = db.vw_User_Bank.Where(p => p.UserBankID == data.UserBankID).FirstOrDefault();
+                var userBank = db.vw_User_Bank.Where(p => p.UserBankID == data.UserBankID).FirstOrDefault();
 
                 PayoutRequestModel req = new PayoutRequestModel()
                 {
@@ -362,10 +362,10 @@ namespace Talberex.Int.Script.Service.v3.Product
                     Currency = "MYR",
                     AmountIDR = System.Convert.ToString(data.Amount),
                     Amount = System.Convert.ToString(data.Amount / 3450).Replace(",", "."),
-                    BeneficiaryName = user.Name,
-                    BeneficiaryBank = user.BankCode,
-                    BeneficiaryAccount = user.Account,
-                    BeneficiaryEmail = user.Email,
+                    BeneficiaryName = userBank.Name,
+                    BeneficiaryBank = userBank.BankCode,
+                    BeneficiaryAccount = userBank.Account,
+                    BeneficiaryEmail = userBank.Email,
                 };
 
                 if (data.Notes == null || data.Notes.Length < 7)
@@ -377,31 +377,31 @@ namespace Talberex.Int.Script.Service.v3.Product
                     req.Notes = Utils.deleteSymbols(data.Notes);
                 }
 
-                var beni = new BeneficiaryModel
+                var beneficiary = new BeneficiaryModel
                 {
-                    Name = user.Name,
+                    Name = userBank.Name,
                     Address = "Example Office",
                     Email = "support@company.example",
                     Phone = db.tblM_User.Where(p => p.UserID == data.UserID).Select(p => p.Phone).FirstOrDefault(),
-                    Identity = user.Account
+                    Identity = userBank.Account
                 };
 
 
-                req.Beneficiary = beni;
+                req.Beneficiary = beneficiary;
 
-                var virta = db.tblM_User.Where(p => p.UserID == data.UserID).FirstOrDefault();
-                var vika = db.tblM_User_KYC.Where(p => p.UserID == data.UserID && p.isApproved == 1).FirstOrDefault();
+                var user = db.tblM_User.Where(p => p.UserID == data.UserID).FirstOrDefault();
+                var userKYC = db.tblM_User_KYC.Where(p => p.UserID == data.UserID && p.isApproved == 1).FirstOrDefault();
 
-                var sendin = new SenderModel
+                var sender = new SenderModel
                 {
-                    Name = virta.Name,
+                    Name = user.Name,
                     Address = "Example Office",
-                    Email = virta.Email,
-                    Phone = virta.Phone,
-                    Identity = vika.KYCValue,
+                    Email = user.Email,
+                    Phone = user.Phone,
+                    Identity = userKYC.KYCValue,
                 };
 
-                req.Sender = sendin;
+                req.Sender = sender;
 
                 result = MM.createApprovePayout(req);
 
