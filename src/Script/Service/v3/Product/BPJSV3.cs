@@ -35,34 +35,34 @@ namespace Talberex.Int.Script.Service.v3.Product
                         for (int i = 0; i < data.product_list.Count; i++)
                         {
                             string code = data.product_list[i].product_code;
-                            tblM_Product_BPJS x = db.tblM_Product_BPJS.Where(p => p.Code == code).FirstOrDefault();
+                            tblM_Product_BPJS existing = db.tblM_Product_BPJS.Where(p => p.Code == code).FirstOrDefault();
 
-                            if (x == null)
+                            if (existing == null)
                             {
-                                tblM_Product_BPJS z = new tblM_Product_BPJS();
-                                z.BPJSID = Guid.NewGuid().ToString();
-                                z.ProductID = productID;
-                                z.CountryID = 103;
-                                z.Name = data.product_list[i].product_name;
-                                z.Description = data.product_list[i].product_description;
-                                z.Nominal = Convert.ToDouble(data.product_list[i].product_nominal);
-                                z.Code = data.product_list[i].product_code;
-                                z.Price = Convert.ToDouble(data.product_list[i].product_nominal);
-                                z.PriceB2B = Convert.ToDouble(data.product_list[i].product_b2b_price);
-                                z.PricePartnerToCustomer = Convert.ToDouble(data.product_list[i].product_price);
-                                z.AdminFee = Convert.ToDouble(data.product_list[i].product_price - data.product_list[i].product_nominal);
-                                z.AdminFeePartner = z.AdminFee;
+                                tblM_Product_BPJS product = new tblM_Product_BPJS();
+                                product.BPJSID = Guid.NewGuid().ToString();
+                                product.ProductID = productID;
+                                product.CountryID = 103;
+                                product.Name = data.product_list[i].product_name;
+                                product.Description = data.product_list[i].product_description;
+                                product.Nominal = Convert.ToDouble(data.product_list[i].product_nominal);
+                                product.Code = data.product_list[i].product_code;
+                                product.Price = Convert.ToDouble(data.product_list[i].product_nominal);
+                                product.PriceB2B = Convert.ToDouble(data.product_list[i].product_b2b_price);
+                                product.PricePartnerToCustomer = Convert.ToDouble(data.product_list[i].product_price);
+                                product.AdminFee = Convert.ToDouble(data.product_list[i].product_price - data.product_list[i].product_nominal);
+                                product.AdminFeePartner = product.AdminFee;
                                 if (data.product_list[i].product_status == "Active")
                                 {
-                                    z.isActive = 1;
+                                    product.isActive = 1;
                                 }
                                 else
                                 {
-                                    z.isActive = 0;
+                                    product.isActive = 0;
                                 }
-                                z.DateCreated = DateTime.Now;
+                                product.DateCreated = DateTime.Now;
 
-                                db.tblM_Product_BPJS.Add(z);
+                                db.tblM_Product_BPJS.Add(product);
                                 db.SaveChanges();
                                 count++;
                             }
@@ -89,10 +89,10 @@ namespace Talberex.Int.Script.Service.v3.Product
         {
             try
             {
-                var z = db.tblM_Product_BPJS.Where(p => p.isActive == 1).OrderBy(p => p.DateCreated).ToList();
+                var products = db.tblM_Product_BPJS.Where(p => p.isActive == 1).OrderBy(p => p.DateCreated).ToList();
 
                 op.Message = "Success get bpjs list";
-                op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(z));
+                op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(products));
                 op.Status = "success";
             }
             catch (Exception cc)
@@ -123,20 +123,20 @@ namespace Talberex.Int.Script.Service.v3.Product
                 ss = ss.DecryptAPP();
                 tblT_Transaction_BPJS pay = JsonConvert.DeserializeObject<tblT_Transaction_BPJS>(ss);
 
-                var r1 = new InquiryRequestModel();
-                r1.country_calling_code = 62;
-                r1.customer_id = pay.CustomerID;
-                r1.product_code = pay.Code;
+                var request = new InquiryRequestModel();
+                request.country_calling_code = 62;
+                request.customer_id = pay.CustomerID;
+                request.product_code = pay.Code;
 
-                KudoResponseModel km = Kudo.inquiry(r1);
+                KudoResponseModel km = Kudo.inquiry(request);
 
                 if (km.code == 9000)
                 {
-                    InquiryModel o = JsonConvert.DeserializeObject<InquiryModel>(km.data.ToString());
+                    InquiryModel inquiry = JsonConvert.DeserializeObject<InquiryModel>(km.data.ToString());
 
-                    if (o.status == "14")
+                    if (inquiry.status == "14")
                     {
-                        op.Message = o.message;
+                        op.Message = inquiry.message;
                         op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(km.data));
                         op.Status = "failed";
                     }
@@ -177,36 +177,36 @@ namespace Talberex.Int.Script.Service.v3.Product
                 ss = ss.DecryptAPP();
                 tblT_Transaction_BPJS pay = JsonConvert.DeserializeObject<tblT_Transaction_BPJS>(ss);
 
-                var r1 = new InquiryRequestModel();
-                r1.country_calling_code = 62;
-                r1.customer_id = pay.CustomerID;
-                r1.product_code = pay.Code;
+                var request = new InquiryRequestModel();
+                request.country_calling_code = 62;
+                request.customer_id = pay.CustomerID;
+                request.product_code = pay.Code;
 
-                KudoResponseModel km = Kudo.inquiry(r1);
+                KudoResponseModel km = Kudo.inquiry(request);
 
                 if (km.code == 9000)
                 {
-                    InquiryModel o = JsonConvert.DeserializeObject<InquiryModel>(km.data.ToString());
+                    InquiryModel inquiry = JsonConvert.DeserializeObject<InquiryModel>(km.data.ToString());
 
-                    if (o.status == "14")
+                    if (inquiry.status == "14")
                     {
-                        op.Message = o.message;
+                        op.Message = inquiry.message;
                         op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(km.data));
                         op.Status = "failed";
                     }
                     else
                     {
-                        if (o.additional_customer_data == null)
+                        if (inquiry.additional_customer_data == null)
                         {
-                            op.Message = o.message;
+                            op.Message = inquiry.message;
                             op.Status = "failed";
                         }
                         else
                         {
-                            tblM_Product_BPJS x = db.tblM_Product_BPJS.Where(p => p.Code == pay.Code).FirstOrDefault();
-                            x.Inquiry = o;
+                            tblM_Product_BPJS product = db.tblM_Product_BPJS.Where(p => p.Code == pay.Code).FirstOrDefault();
+                            product.Inquiry = inquiry;
                             op.Message = km.message;
-                            op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(x));
+                            op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(product));
                             op.Status = "success";
                         }
                     }
@@ -239,15 +239,15 @@ namespace Talberex.Int.Script.Service.v3.Product
                 }
 
                 ss = ss.DecryptAPP();
-                tblT_Transaction_BPJS a = JsonConvert.DeserializeObject<tblT_Transaction_BPJS>(ss);
+                tblT_Transaction_BPJS transaction = JsonConvert.DeserializeObject<tblT_Transaction_BPJS>(ss);
 
-                var r1 = new PaymentBillpayRequestModel();
-                r1.country_calling_code = 62;
-                r1.customer_id = a.CustomerID;
-                r1.product_code = a.Code;
-                r1.partner_transaction_id = a.BPJSID;
+                var request = new PaymentBillpayRequestModel();
+                request.country_calling_code = 62;
+                request.customer_id = transaction.CustomerID;
+                request.product_code = transaction.Code;
+                request.partner_transaction_id = transaction.BPJSID;
 
-                KudoResponseModel km = Kudo.paymentBillpay(r1);
+                KudoResponseModel km = Kudo.paymentBillpay(request);
 
                 if (km.code == 9000)
                 {
@@ -290,9 +290,9 @@ namespace Talberex.Int.Script.Service.v3.Product
 
                 ss = ss.DecryptAPP();
 
-                tblT_Transaction_BPJS a = JsonConvert.DeserializeObject<tblT_Transaction_BPJS>(ss);
+                tblT_Transaction_BPJS transaction = JsonConvert.DeserializeObject<tblT_Transaction_BPJS>(ss);
 
-                KudoResponseModel km = Kudo.checkStatusByTransactionID(a.BPJSID);
+                KudoResponseModel km = Kudo.checkStatusByTransactionID(transaction.BPJSID);
 
                 if (km.code == 9000)
                 {
@@ -327,23 +327,23 @@ namespace Talberex.Int.Script.Service.v3.Product
             {
                 int count = 0;
 
-                var x = db.tblT_Transaction_BPJS.Where(p => p.Status == "processed").ToList();
+                var bpjsTransactions = db.tblT_Transaction_BPJS.Where(p => p.Status == "processed").ToList();
 
-                for (int i = 0; i < x.Count; i++)
+                for (int i = 0; i < bpjsTransactions.Count; i++)
                 {
-                    var id = x[i].TransactionID;
+                    var id = bpjsTransactions[i].TransactionID;
 
-                    KudoResponseModel km = Kudo.checkStatusByTransactionID(x[i].PartnerTransactionID);
+                    KudoResponseModel km = Kudo.checkStatusByTransactionID(bpjsTransactions[i].PartnerTransactionID);
 
                     if (km.code == 9000)
                     {
                         StatusBPJSResponseModel response = JsonConvert.DeserializeObject<StatusBPJSResponseModel>(km.data.ToString());
 
-                        x[i].Status = "completed";
-                        x[i].StatusPayload = JsonConvert.SerializeObject(response);
+                        bpjsTransactions[i].Status = "completed";
+                        bpjsTransactions[i].StatusPayload = JsonConvert.SerializeObject(response);
 
-                        var X2 = db.tblT_Transaction.Where(p => p.TransactionID == id).FirstOrDefault();
-                        X2.Status = x[i].Status;
+                        var transaction = db.tblT_Transaction.Where(p => p.TransactionID == id).FirstOrDefault();
+                        transaction.Status = bpjsTransactions[i].Status;
                         db.SaveChanges();
 
                         count++;
@@ -351,29 +351,29 @@ namespace Talberex.Int.Script.Service.v3.Product
                     else if (km.code == 9301)
                     {
                         StatusBPJSResponseModel response = JsonConvert.DeserializeObject<StatusBPJSResponseModel>(km.data.ToString());
-                        x[i].Status = "processed";
-                        x[i].StatusPayload = JsonConvert.SerializeObject(response);
+                        bpjsTransactions[i].Status = "processed";
+                        bpjsTransactions[i].StatusPayload = JsonConvert.SerializeObject(response);
 
-                        var X2 = db.tblT_Transaction.Where(p => p.TransactionID == id).FirstOrDefault();
-                        X2.Status = x[i].Status;
+                        var transaction = db.tblT_Transaction.Where(p => p.TransactionID == id).FirstOrDefault();
+                        transaction.Status = bpjsTransactions[i].Status;
                         db.SaveChanges();
                     }
                     else
                     {
                         StatusBPJSResponseModel response = JsonConvert.DeserializeObject<StatusBPJSResponseModel>(Convert.ToString(km.data));
-                        x[i].Status = "failed";
-                        x[i].StatusPayload = JsonConvert.SerializeObject(response);
+                        bpjsTransactions[i].Status = "failed";
+                        bpjsTransactions[i].StatusPayload = JsonConvert.SerializeObject(response);
 
-                        var X2 = db.tblT_Transaction.Where(p => p.TransactionID == id).FirstOrDefault();
-                        X2.Status = x[i].Status;
+                        var transaction = db.tblT_Transaction.Where(p => p.TransactionID == id).FirstOrDefault();
+                        transaction.Status = bpjsTransactions[i].Status;
                         db.SaveChanges();
 
                         // return balance; if it fails, back to "processed" for the next run
                         Balance balance = new Balance();
-                        if (balance.refundBalance(X2.UserID, X2.TransactionID).Status == "error")
+                        if (balance.refundBalance(transaction.UserID, transaction.TransactionID).Status == "error")
                         {
-                            x[i].Status = "processed";
-                            X2.Status = x[i].Status;
+                            bpjsTransactions[i].Status = "processed";
+                            transaction.Status = bpjsTransactions[i].Status;
                             db.SaveChanges();
                         }
                         // end return balance
