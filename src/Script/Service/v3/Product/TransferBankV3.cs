@@ -25,11 +25,11 @@ namespace Talberex.Int.Script.Service.v3.Product
         {
             try
             {
-                var x = db.tblM_Product.Where(p => p.Product.ToUpper() == "TRANSFER" && p.isActive == 1).FirstOrDefault();
-                if (x != null)//OK
+                var product = db.tblM_Product.Where(p => p.Product.ToUpper() == "TRANSFER" && p.isActive == 1).FirstOrDefault();
+                if (product != null)//OK
                 {
                     op.Message = "Success get admin fee";
-                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(db.tblM_Product_AdminFee.Where(p => p.ProductID == x.ProductID).FirstOrDefault(), Newtonsoft.Json.Formatting.None));
+                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(db.tblM_Product_AdminFee.Where(p => p.ProductID == product.ProductID).FirstOrDefault(), Newtonsoft.Json.Formatting.None));
                     op.Status = "success";
                 }
                 else
@@ -50,11 +50,11 @@ namespace Talberex.Int.Script.Service.v3.Product
         {
             try
             {
-                var x = db.tblM_Product_Transfer_Category.Where(p => p.isActive == 1).OrderBy(p => p.DateCreated).ToList();
-                if (x != null)//OK
+                var categories = db.tblM_Product_Transfer_Category.Where(p => p.isActive == 1).OrderBy(p => p.DateCreated).ToList();
+                if (categories != null)//OK
                 {
                     op.Message = "Success get category";
-                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(x, Newtonsoft.Json.Formatting.None));
+                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(categories, Newtonsoft.Json.Formatting.None));
                     op.Status = "success";
                 }
                 else
@@ -75,12 +75,12 @@ namespace Talberex.Int.Script.Service.v3.Product
         {
             try
             {
-                List<vw_Product_Transfer> x = db.vw_Product_Transfer.Where(p => p.isActive == 1).ToList();
+                List<vw_Product_Transfer> countries = db.vw_Product_Transfer.Where(p => p.isActive == 1).ToList();
                 //EXISTS
-                if (x.Count > 0)
+                if (countries.Count > 0)
                 {
                     op.Message = "Success get transfer country available list";
-                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(x, Newtonsoft.Json.Formatting.None));
+                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(countries, Newtonsoft.Json.Formatting.None));
                     op.Status = "success";
                 }
                 else
@@ -110,12 +110,12 @@ namespace Talberex.Int.Script.Service.v3.Product
                 }
                 ss = Secure.DecryptAPP(ss);
                 vw_User us = JsonConvert.DeserializeObject<vw_User>(ss);
-                List<vw_User_Beneficiary> x = db.vw_User_Beneficiary.Where(p => p.UserID == us.UserID && p.isActive == 1).ToList();
+                List<vw_User_Beneficiary> beneficiaries = db.vw_User_Beneficiary.Where(p => p.UserID == us.UserID && p.isActive == 1).ToList();
                 //EXISTS
-                if (x.Count > 0)
+                if (beneficiaries.Count > 0)
                 {
                     op.Message = "Success get beneficiaries list";
-                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(x, Newtonsoft.Json.Formatting.None));
+                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(beneficiaries, Newtonsoft.Json.Formatting.None));
                     op.Status = "success";
                 }
                 else
@@ -145,9 +145,9 @@ namespace Talberex.Int.Script.Service.v3.Product
                 }
                 ss = Secure.DecryptAPP(ss);
                 vw_User us = JsonConvert.DeserializeObject<vw_User>(ss);
-                List<vw_User_Beneficiary> x = db.vw_User_Beneficiary.Where(p => p.UserID == us.UserID && p.CountryID == us.CountryID && p.isActive == 1).ToList();
+                List<vw_User_Beneficiary> beneficiaries = db.vw_User_Beneficiary.Where(p => p.UserID == us.UserID && p.CountryID == us.CountryID && p.isActive == 1).ToList();
                 op.Message = "Success get beneficiaries list";
-                op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(x, Newtonsoft.Json.Formatting.None));
+                op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(beneficiaries, Newtonsoft.Json.Formatting.None));
                 op.Status = "success";
             }
             catch (Exception ex)
@@ -205,19 +205,19 @@ namespace Talberex.Int.Script.Service.v3.Product
                     return op;
                 }
                 ss = Secure.DecryptAPP(ss);
-                BankAccountModel hd = JsonConvert.DeserializeObject<BankAccountModel>(ss);
+                BankAccountModel request = JsonConvert.DeserializeObject<BankAccountModel>(ss);
                 //bri
-                if (hd.BankCode == "bri")
+                if (request.BankCode == "bri")
                 {
-                        var result = checkAccountBRI(hd.AccountNo);
+                        var result = checkAccountBRI(request.AccountNo);
                         if (result.Status == "success")
                         {
-                            BankAccountModel b = new BankAccountModel();
-                            b.BankCode = hd.BankCode;
-                            b.AccountNo = hd.AccountNo;
-                            b.AccountName = result.Data.ToString();
+                            BankAccountModel account = new BankAccountModel();
+                            account.BankCode = request.BankCode;
+                            account.AccountNo = request.AccountNo;
+                            account.AccountName = result.Data.ToString();
                             op.Message = "Success retrieve account";
-                            op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(b, Newtonsoft.Json.Formatting.None));
+                            op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(account, Newtonsoft.Json.Formatting.None));
                             op.Status = "success";
                             return op;
                         }
@@ -229,15 +229,15 @@ namespace Talberex.Int.Script.Service.v3.Product
                         }
                 } else//non bri
                 {
-                    var result = checkAccountBRIOther(hd.BankCode, hd.AccountNo);
+                    var result = checkAccountBRIOther(request.BankCode, request.AccountNo);
                     if (result.Status == "success")
                         {
-                            BankAccountModel b = new BankAccountModel();
-                            b.BankCode = hd.BankCode;
-                            b.AccountNo = hd.AccountNo;
-                            b.AccountName = result.Data.ToString();
+                            BankAccountModel account = new BankAccountModel();
+                            account.BankCode = request.BankCode;
+                            account.AccountNo = request.AccountNo;
+                            account.AccountName = result.Data.ToString();
                             op.Message = "Success retrieve account";
-                            op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(b, Newtonsoft.Json.Formatting.None));
+                            op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(account, Newtonsoft.Json.Formatting.None));
                             op.Status = "success";
                             return op;
                         }
@@ -319,9 +319,9 @@ namespace Talberex.Int.Script.Service.v3.Product
                 }
                 ss = Secure.DecryptAPP(ss);
                 tblM_User_Beneficiary ben = JsonConvert.DeserializeObject<tblM_User_Beneficiary>(ss);
-                var b = db.tblM_User_Beneficiary.Where(p => p.UserID == ben.UserID && p.isActive == 1 && p.CountryID == ben.CountryID && p.BankID == ben.BankID && p.Account == ben.Account).FirstOrDefault();
+                var existing = db.tblM_User_Beneficiary.Where(p => p.UserID == ben.UserID && p.isActive == 1 && p.CountryID == ben.CountryID && p.BankID == ben.BankID && p.Account == ben.Account).FirstOrDefault();
                 //EXISTS
-                if (b != null)
+                if (existing != null)
                 {
                     op.Message = "Beneficiary is registered";
                     op.Status = "failed";
@@ -356,12 +356,12 @@ namespace Talberex.Int.Script.Service.v3.Product
                 }
                 ss = Secure.DecryptAPP(ss);
                 tblM_User_Beneficiary ben = JsonConvert.DeserializeObject<tblM_User_Beneficiary>(ss);
-                tblM_User_Beneficiary b = db.tblM_User_Beneficiary.Where(p => p.BeneficiaryID == ben.BeneficiaryID).FirstOrDefault();
-                if (b != null)
+                tblM_User_Beneficiary beneficiary = db.tblM_User_Beneficiary.Where(p => p.BeneficiaryID == ben.BeneficiaryID).FirstOrDefault();
+                if (beneficiary != null)
                 {
-                    if (b.isActive == 1)
+                    if (beneficiary.isActive == 1)
                     {
-                        b.isActive = 0;
+                        beneficiary.isActive = 0;
                         db.SaveChanges();
                         op.Message = "Success delete beneficiary";
                         op.Status = "success";
