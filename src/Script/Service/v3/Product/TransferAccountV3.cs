@@ -41,11 +41,11 @@ namespace Talberex.Int.Script.Service.v3.Product
         {
             try
             {
-                var opCat = db.tblM_Product_Transfer_Category.Where(p => p.isActive == 1).OrderBy(p => p.DateCreated).ToList();
-                if (opCat != null)
+                var categories = db.tblM_Product_Transfer_Category.Where(p => p.isActive == 1).OrderBy(p => p.DateCreated).ToList();
+                if (categories != null)
                 {
                     op.Message = "Success get category";
-                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(opCat));
+                    op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(categories));
                     op.Status = "success";
                 }
                 else
@@ -89,13 +89,13 @@ namespace Talberex.Int.Script.Service.v3.Product
                 }
                 ss = Secure.DecryptAPP(ss);
 
-                var oo = JsonConvert.DeserializeObject<vw_User>(ss);
-                var phone = formatPhone(oo.CallingCode, oo.Phone);
+                var request = JsonConvert.DeserializeObject<vw_User>(ss);
+                var phone = formatPhone(request.CallingCode, request.Phone);
 
                 var check = db.vw_User.Where(p => p.Phone == phone && p.isActive == 1 && p.isVerified == 1).FirstOrDefault();
                 if (check != null)
                 {
-                    if (check.UserID == oo.UserID)
+                    if (check.UserID == request.UserID)
                     {
                         op.Message = "Anda tidak bisa melakukan transfer ke akun Anda sendiri";
                         op.Data = null;
