@@ -32,14 +32,14 @@ namespace Talberex.Int.Script.Service.v3.Product
             try
             {
                 // The prepaid type ID is looked up by name with case ignored; if no type matches,
-                // pre is null and the product query simply returns an empty list.
-                string pre = db.tblM_Product_Electricity_Type.Where(p => p.Type.ToLower() == "prepaid").Select(p => p.ID).FirstOrDefault();
+                // prepaidTypeId is null and the product query simply returns an empty list.
+                string prepaidTypeId = db.tblM_Product_Electricity_Type.Where(p => p.Type.ToLower() == "prepaid").Select(p => p.ID).FirstOrDefault();
 
                 // Only active products of the prepaid type, oldest first by creation date.
-                List<tblM_Product_Electricity> arr = db.tblM_Product_Electricity.Where(p => p.isActive == 1 && p.TypeID == pre).OrderBy(p => p.DateCreated).ToList();
+                List<tblM_Product_Electricity> products = db.tblM_Product_Electricity.Where(p => p.isActive == 1 && p.TypeID == prepaidTypeId).OrderBy(p => p.DateCreated).ToList();
 
                 op.Message = "Success get prepaid list";
-                op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(arr));
+                op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(products));
                 op.Status = "success";
             }
             catch (Exception ex)
@@ -54,10 +54,10 @@ namespace Talberex.Int.Script.Service.v3.Product
         {
             try
             {
-                List<tblM_Product_Electricity_Type> arr = db.tblM_Product_Electricity_Type.ToList();
+                List<tblM_Product_Electricity_Type> types = db.tblM_Product_Electricity_Type.ToList();
 
                 op.Message = "Success get electricity type list";
-                op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(arr));
+                op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(types));
                 op.Status = "success";
             }
             catch (Exception ex)
