@@ -33,20 +33,20 @@ namespace Talberex.Int.Script.Service.v3.Product
         /// </summary>
         private string formatPrefix(string ph)
         {
-            string res = "0";
+            string prefix = "0";
             if(ph[0] != '0')
             {
-                ph = res + ph;
+                ph = prefix + ph;
             }
 
             // Characters 1 to 3 of the zero-led number follow the fixed "0", so the leading digit
             // is always '0'.
             for (int i = 1; i < 4; i++)
             {
-                res += ph[i];
+                prefix += ph[i];
             }
 
-            return res;
+            return prefix;
         }
         public OutputModel getListByPrefix(string ss)
         {
@@ -89,9 +89,9 @@ namespace Talberex.Int.Script.Service.v3.Product
 
                 // Active packages of that operator, cheapest nominal first, are attached to the
                 // operator object that is returned.
-                List<tblM_Product_PaketData> arr = db.tblM_Product_PaketData.Where(p => p.OperatorID == check.OperatorID && p.isActive == 1).OrderBy(p=>p.Nominal).ToList();
+                List<tblM_Product_PaketData> packages = db.tblM_Product_PaketData.Where(p => p.OperatorID == check.OperatorID && p.isActive == 1).OrderBy(p=>p.Nominal).ToList();
 
-                ope.NominalList = arr;
+                ope.NominalList = packages;
 
                 op.Message = "Success get operator list";
                 op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(ope));
