@@ -25,15 +25,15 @@ namespace Talberex.Int.Script.Service.v3.Product
         /// </summary>
         private string formatPrefix(string ph)
         {
-            string nph = "0";
+            string prefix = "0";
             if (ph[0] != '0')
             {
-                ph = nph + ph;
+                ph = prefix + ph;
             }
 
-            for (int i = 1; i < 4; i++) { nph += ph[i]; }
+            for (int i = 1; i < 4; i++) { prefix += ph[i]; }
 
-            return nph;
+            return prefix;
         }
 
         public Model.Service.OutputModel getPrepaidListByPrefix(string ss)
@@ -51,8 +51,8 @@ namespace Talberex.Int.Script.Service.v3.Product
                 // The input arrives encrypted with Secure.DecryptAPP, and the reply in op.Data is
                 // encrypted the same way, so both ends use the same scheme.
                 ss = Secure.DecryptAPP(ss);
-                var jsonin = JsonConvert.DeserializeObject<tblT_Transaction_Pulsa>(ss);
-                string ph = jsonin.Phone;
+                var request = JsonConvert.DeserializeObject<tblT_Transaction_Pulsa>(ss);
+                string ph = request.Phone;
 
                 if (ph.Length < 4)
                 {
@@ -74,14 +74,14 @@ namespace Talberex.Int.Script.Service.v3.Product
                     return op;
                 }
 
-                var temp = db.tblM_Product_Pulsa_Operator.Where(p => p.ID == check.OperatorID).FirstOrDefault();
+                var pulsaOperator = db.tblM_Product_Pulsa_Operator.Where(p => p.ID == check.OperatorID).FirstOrDefault();
                 // Only active products are listed, and they are sorted by Nominal so the amounts
                 // appear from smallest to largest.
                 var listProduct = db.tblM_Product_Pulsa.Where(p => p.OperatorID == check.OperatorID && p.isActive == 1).OrderBy(p => p.Nominal).ToList();
-                temp.NominalList = listProduct;
+                pulsaOperator.NominalList = listProduct;
 
                 op.Message = "Success get operator list";
-                op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(temp, Formatting.None));
+                op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(pulsaOperator, Formatting.None));
                 op.Status = "success";
 
             }
@@ -221,7 +221,7 @@ namespace Talberex.Int.Script.Service.v3.Product
             try
             {
                 // Counts only the rows that completed. That number is reported as "success : n".
-                int i = 0;
+                int counter = 0;
                 var res = db.tblT_Transaction_Pulsa.Where(p => p.Status == "processed").ToList();
                 for (int j = 0; j < res.Count; j++)
                 {
@@ -242,7 +242,7 @@ namespace Talberex.Int.Script.Service.v3.Product
                         // saved while the catch reports an error for the whole run.
                         db.SaveChanges();
 
-                        i++;
+                        counter++;
                     }
                     else if (response.code == 9301)
                     {
@@ -291,7 +291,7 @@ namespace Talberex.Int.Script.Service.v3.Product
                     }
                 }
 
-                op.Message = "success : " + i;
+                op.Message = "success : " + counter;
                 op.Status = "success";
 
             }
