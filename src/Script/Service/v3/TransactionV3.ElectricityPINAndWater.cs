@@ -66,21 +66,21 @@ namespace Talberex.Int.Script.Service.v3
                     }
 
                     tblM_Product_Electricity_Type type = db.tblM_Product_Electricity_Type.Where(p => p.ID == pln.TypeID).FirstOrDefault();
-                    OutputModel op4 = new OutputModel();
+                    OutputModel opInquiry = new OutputModel();
                     if (type.Type == "postpaid")
                     {
-                        op4 = li.inquiryPLNPostpaid(pln.CustomerID);
+                        opInquiry = li.inquiryPLNPostpaid(pln.CustomerID);
                     }
                     else
                     {
-                        op4 = li.inquiryPLNPrepaid(pln.CustomerID, pln.Code);
+                        opInquiry = li.inquiryPLNPrepaid(pln.CustomerID, pln.Code);
                     }
                     
                     
-                    if(op4.Status=="success")
+                    if(opInquiry.Status=="success")
                     {
-                        InquiryModel k = JsonConvert.DeserializeObject<InquiryModel>(op4.Data.ToString());
-                        pln.InquiryPayload = JsonConvert.SerializeObject(k);
+                        InquiryModel inquiry = JsonConvert.DeserializeObject<InquiryModel>(opInquiry.Data.ToString());
+                        pln.InquiryPayload = JsonConvert.SerializeObject(inquiry);
                         if (type.Type == "prepaid")
                         {
                             tblM_Product_Electricity product = db.tblM_Product_Electricity.Where(p => p.Code == pln.Code).FirstOrDefault();
@@ -92,12 +92,12 @@ namespace Talberex.Int.Script.Service.v3
                         }
                         else
                         {
-                            pln.AdminFee = k.admin_fee;
-                            pln.Total = k.total_price + k.admin_fee;
+                            pln.AdminFee = inquiry.admin_fee;
+                            pln.Total = inquiry.total_price + inquiry.admin_fee;
                         }
-                        pln.Price = k.transaction_amount;
-                        pln.PriceB2B = k.partner_price;
-                        pln.AdminFeePartner = k.admin_fee;
+                        pln.Price = inquiry.transaction_amount;
+                        pln.PriceB2B = inquiry.partner_price;
+                        pln.AdminFeePartner = inquiry.admin_fee;
                         pln.UniqCode = 0;
 
                         tblM_User_Balance userBalance = db.tblM_User_Balance.Where(p => p.UserID == pln.UserID).FirstOrDefault();
@@ -122,7 +122,7 @@ namespace Talberex.Int.Script.Service.v3
                                 pln.isActive = 1;
                                 pln.DateCreated = DateTime.Now;
                                 pln.DateModified = DateTime.Now;
-                                pln.InquiryPayload = JsonConvert.SerializeObject(k);
+                                pln.InquiryPayload = JsonConvert.SerializeObject(inquiry);
                                 db.tblT_Transaction_Electricity.Add(pln);
 
                                 tr.Amount = pln.Price;
@@ -138,41 +138,41 @@ namespace Talberex.Int.Script.Service.v3
                                 db.SaveChanges();
 
                                 ba.addSettlement("", tr.TransactionID, openingBalance, closingBalance, openingBalanceHold);
-                                OutputModel op5 = new OutputModel();
+                                OutputModel opPayment = new OutputModel();
                                 if (type.Type == "postpaid")
                                 {
-                                    op5 = li.payPLNPostpaid(pln.CustomerID, pln.ElectricityID);
+                                    opPayment = li.payPLNPostpaid(pln.CustomerID, pln.ElectricityID);
                                 }
                                 else
                                 {
-                                    op5 = li.payPLNPrepaid(pln.CustomerID, pln.Code, pln.ElectricityID.Replace("-", ""));
+                                    opPayment = li.payPLNPrepaid(pln.CustomerID, pln.Code, pln.ElectricityID.Replace("-", ""));
                                 }
 
                                 
 
 
-                                if (op5.Status == "success" || op5.Status == "processing")
+                                if (opPayment.Status == "success" || opPayment.Status == "processing")
                                 {
-                                    PaymentBillingResponseModel p = JsonConvert.DeserializeObject<PaymentBillingResponseModel>(op5.Data.ToString());
-                                    pln.PaymentPayload = JsonConvert.SerializeObject(p);
-                                    pln.PartnerTransactionID = p.transaction_id;
+                                    PaymentBillingResponseModel payment = JsonConvert.DeserializeObject<PaymentBillingResponseModel>(opPayment.Data.ToString());
+                                    pln.PaymentPayload = JsonConvert.SerializeObject(payment);
+                                    pln.PartnerTransactionID = payment.transaction_id;
                                     pln.DateModified = DateTime.Now;
-                                    if(op5.Status == "processing")
+                                    if(opPayment.Status == "processing")
                                     {
                                         pln.Status = "processed";
                                     }
                                     else
                                     {
-                                        pln.Status = op5.Status;
+                                        pln.Status = opPayment.Status;
                                     }
                                     tr.Status = pln.Status;
                                     db.SaveChanges();
 
-                                    OutputModel op3 = li.checkPLNPostpaidStatusByTransactionID(pln.PartnerTransactionID);
-                                    if (op3.Status == "success")
+                                    OutputModel opPaymentStatus = li.checkPLNPostpaidStatusByTransactionID(pln.PartnerTransactionID);
+                                    if (opPaymentStatus.Status == "success")
                                     {
-                                        StatusPLNPrepaidResponseModel s = JsonConvert.DeserializeObject<StatusPLNPrepaidResponseModel>(op3.Data.ToString());
-                                        pln.StatusPayload = JsonConvert.SerializeObject(s);
+                                        StatusPLNPrepaidResponseModel status = JsonConvert.DeserializeObject<StatusPLNPrepaidResponseModel>(opPaymentStatus.Data.ToString());
+                                        pln.StatusPayload = JsonConvert.SerializeObject(status);
 
                                         db.SaveChanges();
 
@@ -185,19 +185,19 @@ namespace Talberex.Int.Script.Service.v3
                                         op.Message = "Success processing your electricity transaction.";
                                     }
                                 }
-                                else if (op5.Status == "failed" || op5.Status == "error")
+                                else if (opPayment.Status == "failed" || opPayment.Status == "error")
                                 {
                                     ba.refundBalance(pln.UserID, pln.TransactionID);
 
                                     pln.Status = "failed";
                                     tr.Status = pln.Status;
-                                    pln.StatusMessage = op5.Message;
+                                    pln.StatusMessage = opPayment.Message;
                                     tr.StatusMessage = pln.StatusMessage;
 
                                     db.SaveChanges();
 
                                     op.Status = "failed";
-                                    op.Message = op5.Message;
+                                    op.Message = opPayment.Message;
                                 }
                                 else
                                 {
@@ -222,7 +222,7 @@ namespace Talberex.Int.Script.Service.v3
                     }
                     else
                     {
-                        return op4;
+                        return opInquiry;
                     }
                     
                 }
@@ -249,23 +249,23 @@ namespace Talberex.Int.Script.Service.v3
                 else
                 {
                     data = Secure.DecryptAPP(data);
-                    tblT_Transaction_Electricity entity = JsonConvert.DeserializeObject<tblT_Transaction_Electricity>(data);
-                    tblT_Transaction_Electricity e = db.tblT_Transaction_Electricity.Where(p => p.ElectricityID == entity.ID && p.UserID == entity.UserID).FirstOrDefault();
-                    if (e != null)
+                    tblT_Transaction_Electricity request = JsonConvert.DeserializeObject<tblT_Transaction_Electricity>(data);
+                    tblT_Transaction_Electricity electricity = db.tblT_Transaction_Electricity.Where(p => p.ElectricityID == request.ID && p.UserID == request.UserID).FirstOrDefault();
+                    if (electricity != null)
                     {
                         PayloadStatusModel res = new PayloadStatusModel();
-                        res.Status = e.Status;
-                        if(e.InquiryPayload!=null)
+                        res.Status = electricity.Status;
+                        if(electricity.InquiryPayload!=null)
                         {
-                            res.InquiryModel = JsonConvert.DeserializeObject<InquiryModel>(e.InquiryPayload);
+                            res.InquiryModel = JsonConvert.DeserializeObject<InquiryModel>(electricity.InquiryPayload);
                         }
-                        if (e.PaymentPayload != null)
+                        if (electricity.PaymentPayload != null)
                         {
-                            res.PaymentModel = JsonConvert.DeserializeObject<PaymentBillingResponseModel>(e.PaymentPayload);
+                            res.PaymentModel = JsonConvert.DeserializeObject<PaymentBillingResponseModel>(electricity.PaymentPayload);
                         }
-                        if (e.StatusPayload != null)
+                        if (electricity.StatusPayload != null)
                         {
-                            res.StatusPrepaidModel = JsonConvert.DeserializeObject<StatusPLNPrepaidResponseModel>(e.StatusPayload);
+                            res.StatusPrepaidModel = JsonConvert.DeserializeObject<StatusPLNPrepaidResponseModel>(electricity.StatusPayload);
                         }
                         op.Message = "Success get transaction detail";
                         op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(res));
@@ -339,42 +339,42 @@ namespace Talberex.Int.Script.Service.v3
                         return op;
                     }
 
-                    string type = db.tblM_Product.Where(p => p.Product.ToLower() == "water").Select(p => p.ProductID).FirstOrDefault();
-                    OutputModel op4 = pd.inquiryWaterInternal(wat.CustomerID, wat.Code);
-                    if(op4.Status=="success")
+                    string productID = db.tblM_Product.Where(p => p.Product.ToLower() == "water").Select(p => p.ProductID).FirstOrDefault();
+                    OutputModel opInquiry = pd.inquiryWaterInternal(wat.CustomerID, wat.Code);
+                    if(opInquiry.Status=="success")
                     {
-                        InquiryModel k = JsonConvert.DeserializeObject<InquiryModel>(op4.Data.ToString());
-                        wat.InquiryPayload = JsonConvert.SerializeObject(k);
+                        InquiryModel inquiry = JsonConvert.DeserializeObject<InquiryModel>(opInquiry.Data.ToString());
+                        wat.InquiryPayload = JsonConvert.SerializeObject(inquiry);
                         tblM_Product_Water product = db.tblM_Product_Water.Where(p => p.Code == wat.Code).FirstOrDefault();
                         tblM_User_Balance userBalance = db.tblM_User_Balance.Where(p => p.UserID == wat.UserID).FirstOrDefault();
                         double openingBalance = double.Parse(Secure.DecryptDB(userBalance.Balance));
                         double openingBalanceHold = double.Parse(Secure.DecryptDB(userBalance.BalanceHold));
-                        double balance = double.Parse(Secure.DecryptDB(userBalance.Balance)) - (k.total_price + k.admin_fee);
+                        double balance = double.Parse(Secure.DecryptDB(userBalance.Balance)) - (inquiry.total_price + inquiry.admin_fee);
                         userBalance.Balance = Secure.EncryptDB(balance.ToString());
                         double closingBalance = double.Parse(Secure.DecryptDB(userBalance.Balance));
                         userBalance.DateModified = DateTime.Now;
                         if (float.Parse(Secure.DecryptDB(userBalance.Balance)) >= 0)
                         {
-                            tblT_Transaction tr = createTransaction(wat.UserID, type);
+                            tblT_Transaction tr = createTransaction(wat.UserID, productID);
                             if (tr != null)
                             {
                                 wat.ID = Guid.NewGuid().ToString();
                                 wat.WaterID = "WAT-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_WaterID").Single().ToString("0000000");
                                 wat.TransactionID = tr.TransactionID;
                                 wat.CustomerID = wat.CustomerID;
-                                wat.PricePartnerToCustomer = k.transaction_amount;
-                                wat.Price = k.transaction_amount;
-                                wat.PriceB2B = k.partner_price;
-                                wat.AdminFeePartner = k.admin_fee;
-                                wat.AdminFee = k.admin_fee;
-                                wat.Total = k.total_price + k.admin_fee;
+                                wat.PricePartnerToCustomer = inquiry.transaction_amount;
+                                wat.Price = inquiry.transaction_amount;
+                                wat.PriceB2B = inquiry.partner_price;
+                                wat.AdminFeePartner = inquiry.admin_fee;
+                                wat.AdminFee = inquiry.admin_fee;
+                                wat.Total = inquiry.total_price + inquiry.admin_fee;
                                 wat.UniqCode = 0;
                                 wat.Status = "created";
                                 wat.isPaid = 0;
                                 wat.isActive = 1;
                                 wat.DateCreated = DateTime.Now;
                                 wat.DateModified = DateTime.Now;
-                                wat.InquiryPayload = JsonConvert.SerializeObject(k);
+                                wat.InquiryPayload = JsonConvert.SerializeObject(inquiry);
                                 db.tblT_Transaction_Water.Add(wat);
 
                                 tr.Amount = wat.Price;
@@ -390,30 +390,30 @@ namespace Talberex.Int.Script.Service.v3
                                 db.SaveChanges();
 
                                 ba.addSettlement("", tr.TransactionID, openingBalance, closingBalance, openingBalanceHold);
-                                OutputModel op5 = pd.payWater(wat.CustomerID, wat.Code, wat.WaterID.Replace("-", ""));
-                                if (op5.Status == "success" || op5.Status == "processing")
+                                OutputModel opPayment = pd.payWater(wat.CustomerID, wat.Code, wat.WaterID.Replace("-", ""));
+                                if (opPayment.Status == "success" || opPayment.Status == "processing")
                                 {
-                                    PaymentBillingResponseModel p = JsonConvert.DeserializeObject<PaymentBillingResponseModel>(op5.Data.ToString());
-                                    wat.PaymentPayload = JsonConvert.SerializeObject(p);
-                                    wat.PartnerTransactionID = p.transaction_id;
+                                    PaymentBillingResponseModel payment = JsonConvert.DeserializeObject<PaymentBillingResponseModel>(opPayment.Data.ToString());
+                                    wat.PaymentPayload = JsonConvert.SerializeObject(payment);
+                                    wat.PartnerTransactionID = payment.transaction_id;
                                     wat.DateModified = DateTime.Now;
-                                    if (op5.Status == "processing")
+                                    if (opPayment.Status == "processing")
                                     {
                                         wat.Status = "processed";
                                     }
                                     else
                                     {
-                                        wat.Status = op5.Status;
+                                        wat.Status = opPayment.Status;
                                     }
                                     
                                     tr.Status = wat.Status;
                                     db.SaveChanges();
 
-                                    OutputModel op3 = pd.checkWaterStatusByTransactionID(wat.PartnerTransactionID);
-                                    if (op3.Status == "success")
+                                    OutputModel opPaymentStatus = pd.checkWaterStatusByTransactionID(wat.PartnerTransactionID);
+                                    if (opPaymentStatus.Status == "success")
                                     {
-                                        StatusPDAMResponseModel s = JsonConvert.DeserializeObject<StatusPDAMResponseModel>(op3.Data.ToString());
-                                        wat.StatusPayload = JsonConvert.SerializeObject(s);
+                                        StatusPDAMResponseModel status = JsonConvert.DeserializeObject<StatusPDAMResponseModel>(opPaymentStatus.Data.ToString());
+                                        wat.StatusPayload = JsonConvert.SerializeObject(status);
 
                                         db.SaveChanges();
 
@@ -427,17 +427,17 @@ namespace Talberex.Int.Script.Service.v3
                                     }
                                     
                                 }
-                                else if (op5.Status == "failed" || op5.Status == "error")
+                                else if (opPayment.Status == "failed" || opPayment.Status == "error")
                                 {
                                     ba.refundBalance(wat.UserID, wat.TransactionID);
                                     wat.Status = "failed";
                                     tr.Status = wat.Status;
-                                    wat.StatusMessage = op5.Message;
+                                    wat.StatusMessage = opPayment.Message;
                                     tr.StatusMessage = wat.StatusMessage;
                                     db.SaveChanges();
 
                                     op.Status = "failed";
-                                    op.Message = op5.Message;
+                                    op.Message = opPayment.Message;
                                 }
                                 else
                                 {
@@ -464,7 +464,7 @@ namespace Talberex.Int.Script.Service.v3
                     }
                     else
                     {
-                        return op4;
+                        return opInquiry;
                     }
                     
 
