@@ -69,25 +69,25 @@ namespace Talberex.Int.Script.Service.v3
                         return op;
                     }
                     string productID = db.tblM_Product.Where(p => p.Product.ToLower() == "bpjs").Select(p => p.ProductID).FirstOrDefault();
-                    OutputModel asd = bp.inquiryBPJSInternal(bpj.CustomerID,bpj.Code);
-                    if(asd.Status == "success")
+                    OutputModel opInquiry = bp.inquiryBPJSInternal(bpj.CustomerID,bpj.Code);
+                    if(opInquiry.Status == "success")
                     {
-                        InquiryModel inq = JsonConvert.DeserializeObject<InquiryModel>(asd.Data.ToString());
+                        InquiryModel inq = JsonConvert.DeserializeObject<InquiryModel>(opInquiry.Data.ToString());
                         bpj.InquiryPayload = JsonConvert.SerializeObject(inq);
 
-                        tblM_Product_BPJS k = db.tblM_Product_BPJS.Where(p => p.Code == bpj.Code).FirstOrDefault();
+                        tblM_Product_BPJS product = db.tblM_Product_BPJS.Where(p => p.Code == bpj.Code).FirstOrDefault();
 
-                        tblM_User_Balance a = db.tblM_User_Balance.Where(p => p.UserID == bpj.UserID).FirstOrDefault();
+                        tblM_User_Balance userBalance = db.tblM_User_Balance.Where(p => p.UserID == bpj.UserID).FirstOrDefault();
 
-                        double bb1 = double.Parse(Secure.DecryptDB(a.Balance));
-                        double hold = double.Parse(Secure.DecryptDB(a.BalanceHold));
+                        double balanceBefore = double.Parse(Secure.DecryptDB(userBalance.Balance));
+                        double hold = double.Parse(Secure.DecryptDB(userBalance.BalanceHold));
 
-                        double newBalance = double.Parse(Secure.DecryptDB(a.Balance)) - (inq.total_price + inq.admin_fee);
-                        a.Balance = Secure.EncryptDB(newBalance.ToString());
-                        double bb2 = double.Parse(Secure.DecryptDB(a.Balance));
-                        a.DateModified = DateTime.Now;
+                        double newBalance = double.Parse(Secure.DecryptDB(userBalance.Balance)) - (inq.total_price + inq.admin_fee);
+                        userBalance.Balance = Secure.EncryptDB(newBalance.ToString());
+                        double balanceAfter = double.Parse(Secure.DecryptDB(userBalance.Balance));
+                        userBalance.DateModified = DateTime.Now;
 
-                        if (float.Parse(Secure.DecryptDB(a.Balance))  >= 0)
+                        if (float.Parse(Secure.DecryptDB(userBalance.Balance))  >= 0)
                         {
                             tblT_Transaction trans = createTransaction(bpj.UserID, productID);
                             if (trans != null)
@@ -127,7 +127,7 @@ namespace Talberex.Int.Script.Service.v3
 
                                 db.SaveChanges();
 
-                                ba.addSettlement("", trans.TransactionID, bb1,bb2,hold);
+                                ba.addSettlement("", trans.TransactionID, balanceBefore,balanceAfter,hold);
 
                                 OutputModel pay = bp.payBPJS(bpj.CustomerID,bpj.Code, bpj.BPJSID.Replace("-", ""));
                                 if(pay.Status == "success" || pay.Status == "processing")
@@ -189,8 +189,8 @@ namespace Talberex.Int.Script.Service.v3
                                     op.Message = "Success created your bpjs transaction.";
                                 }
 
-                                vw_Transaction_BPJS pkt = db.vw_Transaction_BPJS.Where(p => p.TransactionID == bpj.TransactionID).FirstOrDefault();
-                                op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(pkt));
+                                vw_Transaction_BPJS bpjsView = db.vw_Transaction_BPJS.Where(p => p.TransactionID == bpj.TransactionID).FirstOrDefault();
+                                op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(bpjsView));
                             }
                             else
                             {
@@ -209,7 +209,7 @@ namespace Talberex.Int.Script.Service.v3
                     }
                     else
                     {
-                        return asd;
+                        return opInquiry;
                     }
 
                 }
@@ -237,28 +237,28 @@ namespace Talberex.Int.Script.Service.v3
                 else
                 {
                     data = Secure.DecryptAPP(data);
-                    tblT_Transaction_BPJS a = JsonConvert.DeserializeObject<tblT_Transaction_BPJS>(data);
-                    tblT_Transaction_BPJS detail = db.tblT_Transaction_BPJS.Where(p => p.BPJSID == a.ID && p.UserID == a.UserID).FirstOrDefault();
+                    tblT_Transaction_BPJS request = JsonConvert.DeserializeObject<tblT_Transaction_BPJS>(data);
+                    tblT_Transaction_BPJS detail = db.tblT_Transaction_BPJS.Where(p => p.BPJSID == request.ID && p.UserID == request.UserID).FirstOrDefault();
                     if(detail != null)
                     {
-                        PayloadStatusModel nw = new PayloadStatusModel();
-                        nw.Status = detail.Status;
+                        PayloadStatusModel payload = new PayloadStatusModel();
+                        payload.Status = detail.Status;
                         if(detail.InquiryPayload != null)
                         {
-                            nw.InquiryModel = JsonConvert.DeserializeObject<InquiryModel>(detail.InquiryPayload);
+                            payload.InquiryModel = JsonConvert.DeserializeObject<InquiryModel>(detail.InquiryPayload);
                         }
                         if (detail.PaymentPayload != null)
                         {
-                            nw.PaymentModel = JsonConvert.DeserializeObject<PaymentBillingResponseModel>(detail.PaymentPayload);
+                            payload.PaymentModel = JsonConvert.DeserializeObject<PaymentBillingResponseModel>(detail.PaymentPayload);
                         }
                         if(detail.StatusPayload != null)
                         {
-                            nw.StatusReceiptModel = JsonConvert.DeserializeObject<StatusBPJSResponseModel>(detail.StatusPayload);
+                            payload.StatusReceiptModel = JsonConvert.DeserializeObject<StatusBPJSResponseModel>(detail.StatusPayload);
                         }
                         
 
                         op.Message = "Success get transaction detail";
-                        op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(nw));
+                        op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(payload));
                         op.Status = "success";
                     }
                     else
@@ -331,19 +331,19 @@ namespace Talberex.Int.Script.Service.v3
                         return op;
                     }
                     string productID = db.tblM_Product.Where(p => p.Product.ToLower() == "paket data").Select(p => p.ProductID).FirstOrDefault();
-                    tblM_Product_PaketData k = db.tblM_Product_PaketData.Where(p => p.Code == pak.Code).FirstOrDefault();
+                    tblM_Product_PaketData product = db.tblM_Product_PaketData.Where(p => p.Code == pak.Code).FirstOrDefault();
 
-                    tblM_User_Balance a = db.tblM_User_Balance.Where(p => p.UserID == pak.UserID).FirstOrDefault();
+                    tblM_User_Balance userBalance = db.tblM_User_Balance.Where(p => p.UserID == pak.UserID).FirstOrDefault();
 
-                    double bb1 = double.Parse(Secure.DecryptDB(a.Balance));
-                    double hold = double.Parse(Secure.DecryptDB(a.BalanceHold));
+                    double balanceBefore = double.Parse(Secure.DecryptDB(userBalance.Balance));
+                    double hold = double.Parse(Secure.DecryptDB(userBalance.BalanceHold));
 
-                    double newBalance = double.Parse(Secure.DecryptDB(a.Balance)) - (k.Price.Value + k.AdminFee.Value);
-                    a.Balance = Secure.EncryptDB(newBalance.ToString());
-                    double bb2 = double.Parse(Secure.DecryptDB(a.Balance));
-                    a.DateModified = DateTime.Now;
+                    double newBalance = double.Parse(Secure.DecryptDB(userBalance.Balance)) - (product.Price.Value + product.AdminFee.Value);
+                    userBalance.Balance = Secure.EncryptDB(newBalance.ToString());
+                    double balanceAfter = double.Parse(Secure.DecryptDB(userBalance.Balance));
+                    userBalance.DateModified = DateTime.Now;
 
-                    if (float.Parse(Secure.DecryptDB(a.Balance)) >= 0)
+                    if (float.Parse(Secure.DecryptDB(userBalance.Balance)) >= 0)
                     {
                         tblT_Transaction trans = createTransaction(pak.UserID, productID);
                         if (trans != null)
@@ -354,14 +354,14 @@ namespace Talberex.Int.Script.Service.v3
 
                             pak.Phone = pak.Phone;
 
-                            pak.PricePartnerToCustomer = k.PricePartnerToCustomer;
-                            pak.Price = k.Price;
-                            pak.PriceB2B = k.PriceB2B;
-                            pak.AdminFeePartner = k.AdminFeePartner;
+                            pak.PricePartnerToCustomer = product.PricePartnerToCustomer;
+                            pak.Price = product.Price;
+                            pak.PriceB2B = product.PriceB2B;
+                            pak.AdminFeePartner = product.AdminFeePartner;
                             pak.UniqCode = 0;
-                            pak.AdminFee = k.AdminFee;
+                            pak.AdminFee = product.AdminFee;
 
-                            pak.Total = k.Price + k.AdminFee;
+                            pak.Total = product.Price + product.AdminFee;
 
                             pak.Status = "created";
                             pak.isPaid = 0;
@@ -383,7 +383,7 @@ namespace Talberex.Int.Script.Service.v3
 
                             db.SaveChanges();
 
-                            ba.addSettlement("", trans.TransactionID, bb1, bb2, hold);
+                            ba.addSettlement("", trans.TransactionID, balanceBefore, balanceAfter, hold);
 
                             OutputModel pay = pa.payPaketData(pak.Phone, pak.Code, pak.PaketDataID.Replace("-", ""));
                             if (pay.Status == "success" || pay.Status == "processing")
