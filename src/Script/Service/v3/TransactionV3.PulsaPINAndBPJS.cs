@@ -52,19 +52,19 @@ namespace Talberex.Int.Script.Service.v3
 
                 if (!checkTransactionLimit(trx.UserID))
                 {
-                    var nrmTR = db.tblM_User_Balance_Limit.Where(p => p.Type == "Normal").FirstOrDefault();
-                    var prmTR = db.tblM_User_Balance_Limit.Where(p => p.Type == "Premium").FirstOrDefault();
+                    var normal = db.tblM_User_Balance_Limit.Where(p => p.Type == "Normal").FirstOrDefault();
+                    var premium = db.tblM_User_Balance_Limit.Where(p => p.Type == "Premium").FirstOrDefault();
 
                     if(db.tblM_User_KYC.Where(p => p.UserID == trx.UserID && p.isApproved == 1).FirstOrDefault() == null)
                     {
                         op.Status = "failed";
-                        op.Message = "Anda hanya diperbolehkan melakukan " + nrmTR.MaxTransactionInTotal + " transaksi atau tidak lebih dari IDR " + String.Format(new System.Globalization.CultureInfo("id-ID"), "{0:n}", nrmTR.MaxTransaction).Replace("Rp", "") + " per bulan. Silahkan selesaikan KYC terlebih dahulu umtuk melanjutkan transaksi";
+                        op.Message = "Anda hanya diperbolehkan melakukan " + normal.MaxTransactionInTotal + " transaksi atau tidak lebih dari IDR " + String.Format(new System.Globalization.CultureInfo("id-ID"), "{0:n}", normal.MaxTransaction).Replace("Rp", "") + " per bulan. Silahkan selesaikan KYC terlebih dahulu umtuk melanjutkan transaksi";
                         op.Data = null;
                     }
                     else
                     {
                         op.Status = "failed";
-                        op.Message = "Anda sudah melebihi limit transaksi IDR " + String.Format(new System.Globalization.CultureInfo("id-ID"), "{0:n}", prmTR.MaxTransaction).Replace("Rp", "") + " di bulan ini. Silahkan transaksi kembali di bulan berikutnya";
+                        op.Message = "Anda sudah melebihi limit transaksi IDR " + String.Format(new System.Globalization.CultureInfo("id-ID"), "{0:n}", premium.MaxTransaction).Replace("Rp", "") + " di bulan ini. Silahkan transaksi kembali di bulan berikutnya";
                         op.Data = null;
                     }
 
@@ -80,8 +80,8 @@ namespace Talberex.Int.Script.Service.v3
                 double prev = double.Parse(Secure.DecryptDB(mb.Balance));
                 double prevHold = double.Parse(Secure.DecryptDB(mb.BalanceHold));
 
-                double SumPulsa = double.Parse(Secure.DecryptDB(mb.Balance)) - (double)(prd.Price + prd.AdminFee);
-                mb.Balance = Secure.EncryptDB(SumPulsa.ToString());
+                double newBalance = double.Parse(Secure.DecryptDB(mb.Balance)) - (double)(prd.Price + prd.AdminFee);
+                mb.Balance = Secure.EncryptDB(newBalance.ToString());
                 double cur = double.Parse(Secure.DecryptDB(mb.Balance));
                 
                 mb.DateModified = DateTime.Now;
@@ -131,27 +131,27 @@ namespace Talberex.Int.Script.Service.v3
 
                         ba.addSettlement("", t.TransactionID, prev, cur, prevHold);
 
-                        var ov = pu.payPulsa(trx.Phone, trx.Code, trx.PulsaID.Replace("-", ""));
-                        if (ov.Status == "success" || ov.Status == "processing")
+                        var opPayment = pu.payPulsa(trx.Phone, trx.Code, trx.PulsaID.Replace("-", ""));
+                        if (opPayment.Status == "success" || opPayment.Status == "processing")
                         {
-                            PaymentBillingResponseModel pbr = JsonConvert.DeserializeObject<PaymentBillingResponseModel>(ov.Data.ToString());
+                            PaymentBillingResponseModel pbr = JsonConvert.DeserializeObject<PaymentBillingResponseModel>(opPayment.Data.ToString());
                             trx.PaymentPayload = JsonConvert.SerializeObject(pbr);
                             trx.PartnerTransactionID = pbr.transaction_id;
                             trx.DateModified = DateTime.Now;
                             
-                            if(ov.Status == "processing")
+                            if(opPayment.Status == "processing")
                                 trx.Status = "processed";
                             else
-                                trx.Status = ov.Status;
+                                trx.Status = opPayment.Status;
 
                             t.Status = trx.Status;
 
                             db.SaveChanges();
 
-                            var ob = pu.checkPulsaStatusByTransactionID(trx.PartnerTransactionID);
-                            if(ob.Status == "success")
+                            var opPaymentStatus = pu.checkPulsaStatusByTransactionID(trx.PartnerTransactionID);
+                            if(opPaymentStatus.Status == "success")
                             {
-                                StatusAirtimeResponseModel sap = JsonConvert.DeserializeObject<StatusAirtimeResponseModel>(ob.Data.ToString());
+                                StatusAirtimeResponseModel sap = JsonConvert.DeserializeObject<StatusAirtimeResponseModel>(opPaymentStatus.Data.ToString());
                                 trx.StatusPayload = JsonConvert.SerializeObject(sap);
                                 db.SaveChanges();
 
@@ -165,19 +165,19 @@ namespace Talberex.Int.Script.Service.v3
                             }
                            
                         }
-                        else if(ov.Status == "failed" || ov.Status == "error")
+                        else if(opPayment.Status == "failed" || opPayment.Status == "error")
                         {
                             ba.refundBalance(trx.UserID, trx.TransactionID);
 
                             trx.Status = "failed";
                             t.Status = trx.Status;
-                            trx.StatusMessage = ov.Message;
+                            trx.StatusMessage = opPayment.Message;
                             t.StatusMessage = trx.StatusMessage;
                             
                             db.SaveChanges();
                             
                             op.Status = "failed";
-                            op.Message = ov.Message;
+                            op.Message = opPayment.Message;
                         }
                         else
                         {
@@ -303,19 +303,19 @@ namespace Talberex.Int.Script.Service.v3
 
                 if (!checkTransactionLimit(trx.UserID))
                 {
-                    var nrmTR = db.tblM_User_Balance_Limit.Where(p => p.Type == "Normal").FirstOrDefault();
-                    var prmTR = db.tblM_User_Balance_Limit.Where(p => p.Type == "Premium").FirstOrDefault();
+                    var normal = db.tblM_User_Balance_Limit.Where(p => p.Type == "Normal").FirstOrDefault();
+                    var premium = db.tblM_User_Balance_Limit.Where(p => p.Type == "Premium").FirstOrDefault();
 
                     if (db.tblM_User_KYC.Where(p => p.UserID == trx.UserID && p.isApproved == 1).FirstOrDefault() == null)
                     {
                         op.Status = "failed";
-                        op.Message = "Anda hanya diperbolehkan melakukan " + nrmTR.MaxTransactionInTotal + " transaksi atau tidak lebih dari IDR " + String.Format(new System.Globalization.CultureInfo("id-ID"), "{0:n}", nrmTR.MaxTransaction).Replace("Rp", "") + " per bulan. Silahkan selesaikan KYC terlebih dahulu umtuk melanjutkan transaksi";
+                        op.Message = "Anda hanya diperbolehkan melakukan " + normal.MaxTransactionInTotal + " transaksi atau tidak lebih dari IDR " + String.Format(new System.Globalization.CultureInfo("id-ID"), "{0:n}", normal.MaxTransaction).Replace("Rp", "") + " per bulan. Silahkan selesaikan KYC terlebih dahulu umtuk melanjutkan transaksi";
                         op.Data = null;
                     }
                     else
                     {
                         op.Status = "failed";
-                        op.Message = "Anda sudah melebihi limit transaksi IDR " + String.Format(new System.Globalization.CultureInfo("id-ID"), "{0:n}", prmTR.MaxTransaction).Replace("Rp", "") + " di bulan ini. Silahkan transaksi kembali di bulan berikutnya";
+                        op.Message = "Anda sudah melebihi limit transaksi IDR " + String.Format(new System.Globalization.CultureInfo("id-ID"), "{0:n}", premium.MaxTransaction).Replace("Rp", "") + " di bulan ini. Silahkan transaksi kembali di bulan berikutnya";
                         op.Data = null;
                     }
 
@@ -324,10 +324,10 @@ namespace Talberex.Int.Script.Service.v3
 
                 var pid = db.tblM_Product.Where(p => p.Product.ToLower() == "bpjs").Select(p => p.ProductID).FirstOrDefault();
 
-                OutputModel ovi = bp.inquiryBPJSInternal(trx.CustomerID, trx.Code);
-                if(ovi.Status == "success")
+                OutputModel opInquiry = bp.inquiryBPJSInternal(trx.CustomerID, trx.Code);
+                if(opInquiry.Status == "success")
                 {
-                    InquiryModel ivm = JsonConvert.DeserializeObject<InquiryModel>(ovi.Data.ToString());
+                    InquiryModel ivm = JsonConvert.DeserializeObject<InquiryModel>(opInquiry.Data.ToString());
                     trx.InquiryPayload = JsonConvert.SerializeObject(ivm);
 
                     tblM_Product_BPJS prd = db.tblM_Product_BPJS.Where(p => p.Code == trx.Code).FirstOrDefault();
@@ -337,8 +337,8 @@ namespace Talberex.Int.Script.Service.v3
                     double prev = double.Parse(Secure.DecryptDB(mb.Balance));
                     double prevHold = double.Parse(Secure.DecryptDB(mb.BalanceHold));
 
-                    double SumPulsa = double.Parse(Secure.DecryptDB(mb.Balance)) - (ivm.total_price + ivm.admin_fee);
-                    mb.Balance = Secure.EncryptDB(SumPulsa.ToString());
+                    double newBalance = double.Parse(Secure.DecryptDB(mb.Balance)) - (ivm.total_price + ivm.admin_fee);
+                    mb.Balance = Secure.EncryptDB(newBalance.ToString());
                     double cur = double.Parse(Secure.DecryptDB(mb.Balance));
 
                     mb.DateModified = DateTime.Now;
@@ -358,11 +358,11 @@ namespace Talberex.Int.Script.Service.v3
                             trx.BPJSID = "BPJ-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_BPJSID").Single().ToString("0000000");
                             trx.TransactionID = t.TransactionID;
                             trx.CustomerID = trx.CustomerID;
-                            trx.PricePartnerToCustomer = (double?)ivm.transaction_amount;
-                            trx.Price = (double?)ivm.transaction_amount;
-                            trx.PriceB2B = (double?)ivm.partner_price;
-                            trx.AdminFeePartner = (double?)ivm.admin_fee;
-                            trx.AdminFee = (double?)ivm.admin_fee;
+                            trx.PricePartnerToCustomer = ivm.transaction_amount;
+                            trx.Price = ivm.transaction_amount;
+                            trx.PriceB2B = ivm.partner_price;
+                            trx.AdminFeePartner = ivm.admin_fee;
+                            trx.AdminFee = ivm.admin_fee;
                             trx.Total = (double?)ivm.total_price + (double?)ivm.admin_fee;
                             trx.UniqCode = 0;
                             trx.Status = "created";
@@ -388,27 +388,27 @@ namespace Talberex.Int.Script.Service.v3
 
                             ba.addSettlement("", t.TransactionID, prev, cur, prevHold);
 
-                            var ov = bp.payBPJS(trx.CustomerID, trx.Code, trx.BPJSID.Replace("-", ""));
-                            if (ov.Status == "success" || ov.Status == "processing")
+                            var opPayment = bp.payBPJS(trx.CustomerID, trx.Code, trx.BPJSID.Replace("-", ""));
+                            if (opPayment.Status == "success" || opPayment.Status == "processing")
                             {
-                                PaymentBillingResponseModel pbr = JsonConvert.DeserializeObject<PaymentBillingResponseModel>(ov.Data.ToString());
+                                PaymentBillingResponseModel pbr = JsonConvert.DeserializeObject<PaymentBillingResponseModel>(opPayment.Data.ToString());
                                 trx.PaymentPayload = JsonConvert.SerializeObject(pbr);
                                 trx.PartnerTransactionID = pbr.transaction_id;
                                 trx.DateModified = DateTime.Now;
 
-                                if (ov.Status == "processing")
+                                if (opPayment.Status == "processing")
                                     trx.Status = "processed";
                                 else
-                                    trx.Status = ov.Status;
+                                    trx.Status = opPayment.Status;
 
                                 t.Status = trx.Status;
 
                                 db.SaveChanges();
 
-                                var ob = bp.checkBPJSStatusByTransactionID(trx.PartnerTransactionID);
-                                if (ob.Status == "success")
+                                var opPaymentStatus = bp.checkBPJSStatusByTransactionID(trx.PartnerTransactionID);
+                                if (opPaymentStatus.Status == "success")
                                 {
-                                    StatusBPJSResponseModel spr = JsonConvert.DeserializeObject<StatusBPJSResponseModel>(ob.Data.ToString());
+                                    StatusBPJSResponseModel spr = JsonConvert.DeserializeObject<StatusBPJSResponseModel>(opPaymentStatus.Data.ToString());
                                     trx.StatusPayload = JsonConvert.SerializeObject(spr);
                                     db.SaveChanges();
 
@@ -422,19 +422,19 @@ namespace Talberex.Int.Script.Service.v3
                                 }
 
                             }
-                            else if (ov.Status == "failed" || ov.Status == "error")
+                            else if (opPayment.Status == "failed" || opPayment.Status == "error")
                             {
                                 ba.refundBalance(trx.UserID, trx.TransactionID);
 
                                 trx.Status = "failed";
                                 t.Status = trx.Status;
-                                trx.StatusMessage = ov.Message;
+                                trx.StatusMessage = opPayment.Message;
                                 t.StatusMessage = trx.StatusMessage;
 
                                 db.SaveChanges();
 
                                 op.Status = "failed";
-                                op.Message = ov.Message;
+                                op.Message = opPayment.Message;
                             }
                             else
                             {
@@ -456,7 +456,7 @@ namespace Talberex.Int.Script.Service.v3
                 }
                 else
                 {
-                    return ovi;
+                    return opInquiry;
                 }
             }
             catch (Exception ex)
