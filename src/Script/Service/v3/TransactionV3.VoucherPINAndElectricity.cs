@@ -70,7 +70,7 @@ namespace Talberex.Int.Script.Service.v3
                     return op;
                 }
 
-                String prod = db.tblM_Product.Where(p => p.Product.ToLower() == "voucher").Select(p => p.ProductID).FirstOrDefault();
+                String productID = db.tblM_Product.Where(p => p.Product.ToLower() == "voucher").Select(p => p.ProductID).FirstOrDefault();
                 tblM_Product_Voucher voucher = db.tblM_Product_Voucher.Where(p => p.Code == vou.Code).FirstOrDefault();
 
                 tblM_User_Balance userB = db.tblM_User_Balance.Where(p => p.UserID == vou.UserID).FirstOrDefault();
@@ -78,12 +78,12 @@ namespace Talberex.Int.Script.Service.v3
                 double bBeforeHold = Double.Parse(Secure.DecryptDB(userB.BalanceHold));
                 double bNow = Double.Parse(Secure.DecryptDB(userB.Balance)) - (voucher.Price.Value + voucher.AdminFee.Value);
                 userB.Balance = Secure.EncryptDB(bNow.ToString());
-                double bAfterHold = Double.Parse(Secure.DecryptDB(userB.Balance));
+                double bAfter = Double.Parse(Secure.DecryptDB(userB.Balance));
                 userB.DateModified = DateTime.Now;
 
                 if (float.Parse(Secure.DecryptDB(userB.Balance)) >= 0)
                 {
-                    tblT_Transaction transaction = createTransaction(vou.UserID, prod);
+                    tblT_Transaction transaction = createTransaction(vou.UserID, productID);
 
                     if (transaction != null)
                     {
@@ -118,7 +118,7 @@ namespace Talberex.Int.Script.Service.v3
 
                         db.SaveChanges();
 
-                        ba.addSettlement("", transaction.TransactionID, bBefore, bAfterHold, bBeforeHold);
+                        ba.addSettlement("", transaction.TransactionID, bBefore, bAfter, bBeforeHold);
 
                         OutputModel pay = vo.payVoucher(vou.Phone, vou.Code, vou.VoucherID.Replace("-", ""));
 
@@ -140,11 +140,11 @@ namespace Talberex.Int.Script.Service.v3
                             transaction.Status = vou.Status;
                             db.SaveChanges();
 
-                            OutputModel trx = vo.checkVoucherStatusByTransactionID(vou.PartnerTransactionID);
+                            OutputModel opPaymentStatus = vo.checkVoucherStatusByTransactionID(vou.PartnerTransactionID);
 
-                            if (trx.Status == "success")
+                            if (opPaymentStatus.Status == "success")
                             {
-                                StatusGameVoucherResponseModel sModel = JsonConvert.DeserializeObject<StatusGameVoucherResponseModel>(trx.Data.ToString());
+                                StatusGameVoucherResponseModel sModel = JsonConvert.DeserializeObject<StatusGameVoucherResponseModel>(opPaymentStatus.Data.ToString());
                                 vou.StatusPayload = JsonConvert.SerializeObject(sModel, Formatting.None);
                                 db.SaveChanges();
 
@@ -177,9 +177,9 @@ namespace Talberex.Int.Script.Service.v3
                             op.Message = "Success created your voucher transaction.";
                         }
 
-                        vw_Transaction_Voucher trxx = db.vw_Transaction_Voucher.Where(p => p.TransactionID == vou.TransactionID).FirstOrDefault();
+                        vw_Transaction_Voucher voucherView = db.vw_Transaction_Voucher.Where(p => p.TransactionID == vou.TransactionID).FirstOrDefault();
 
-                        op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(trxx, Formatting.None));
+                        op.Data = Secure.EncryptAPP(JsonConvert.SerializeObject(voucherView, Formatting.None));
                     }
                     else
                     {
@@ -218,9 +218,9 @@ namespace Talberex.Int.Script.Service.v3
                 }
 
                 data = Secure.DecryptAPP(data);
-                tblT_Transaction_Voucher vo = JsonConvert.DeserializeObject<tblT_Transaction_Voucher>(data);
+                tblT_Transaction_Voucher request = JsonConvert.DeserializeObject<tblT_Transaction_Voucher>(data);
 
-                tblT_Transaction_Voucher his = db.tblT_Transaction_Voucher.Where(p => p.VoucherID == vo.ID && p.UserID == vo.UserID).FirstOrDefault();
+                tblT_Transaction_Voucher his = db.tblT_Transaction_Voucher.Where(p => p.VoucherID == request.ID && p.UserID == request.UserID).FirstOrDefault();
 
                 if (his != null)
                 {
@@ -370,7 +370,7 @@ namespace Talberex.Int.Script.Service.v3
                     double bBeforeHold = Double.Parse(Secure.DecryptDB(userB.BalanceHold));
                     double bNow = Double.Parse(Secure.DecryptDB(userB.Balance)) - pln.Total.Value;
                     userB.Balance = Secure.EncryptDB(bNow.ToString());
-                    double bAfterHold = Double.Parse(Secure.DecryptDB(userB.Balance));
+                    double bAfter = Double.Parse(Secure.DecryptDB(userB.Balance));
                     userB.DateModified = DateTime.Now;
 
                     if (float.Parse(Secure.DecryptDB(userB.Balance)) >= 0)
@@ -406,7 +406,7 @@ namespace Talberex.Int.Script.Service.v3
 
                             db.SaveChanges();
 
-                            ba.addSettlement("", trx.TransactionID, bBefore, bAfterHold, bBeforeHold);
+                            ba.addSettlement("", trx.TransactionID, bBefore, bAfter, bBeforeHold);
 
                             OutputModel pay = new OutputModel();
 
@@ -437,11 +437,11 @@ namespace Talberex.Int.Script.Service.v3
                                 trx.Status = pln.Status;
                                 db.SaveChanges();
 
-                                OutputModel trx2 = li.checkPLNPostpaidStatusByTransactionID(pln.PartnerTransactionID);
+                                OutputModel opPaymentStatus = li.checkPLNPostpaidStatusByTransactionID(pln.PartnerTransactionID);
 
-                                if (trx2.Status == "success")
+                                if (opPaymentStatus.Status == "success")
                                 {
-                                    StatusPLNPrepaidResponseModel stModel = JsonConvert.DeserializeObject<StatusPLNPrepaidResponseModel>(trx2.Data.ToString());
+                                    StatusPLNPrepaidResponseModel stModel = JsonConvert.DeserializeObject<StatusPLNPrepaidResponseModel>(opPaymentStatus.Data.ToString());
                                     pln.StatusPayload = JsonConvert.SerializeObject(stModel, Formatting.None);
                                     db.SaveChanges();
 
