@@ -135,20 +135,20 @@ namespace Talberex.Int.Script.Service.v3
                         ba.addSettlement("", trx.TransactionID, balanceawal, balanceakhir, holdawal);
 
                         Withdraw w = new Withdraw();
-                        var rws = w.createPayout(wit.TransactionID);
-                        if (rws != null)
+                        var payout = w.createPayout(wit.TransactionID);
+                        if (payout != null)
                         {
-                            wit.PartnerReferenceID = rws.ReferenceID;
-                            wit.Status = rws.Status;
-                            trx.Status = rws.Status;
-                            wit.DateModified = rws.DateModified;
+                            wit.PartnerReferenceID = payout.ReferenceID;
+                            wit.Status = payout.Status;
+                            trx.Status = payout.Status;
+                            wit.DateModified = payout.DateModified;
                             db.SaveChanges();
                         }
 
-                        var data2 = db.vw_Transaction_Withdraw.Where(p => p.WithdrawID == wit.WithdrawID).FirstOrDefault();
+                        var withdrawView = db.vw_Transaction_Withdraw.Where(p => p.WithdrawID == wit.WithdrawID).FirstOrDefault();
                         op.Status = "success";
                         op.Message = "Success created your withdrawal request to that account.";
-                        op.Data = Secure.EncryptAPP(Newtonsoft.Json.JsonConvert.SerializeObject(data2, Newtonsoft.Json.Formatting.None));
+                        op.Data = Secure.EncryptAPP(Newtonsoft.Json.JsonConvert.SerializeObject(withdrawView, Newtonsoft.Json.Formatting.None));
                     }
                     else
                     {
@@ -296,20 +296,20 @@ namespace Talberex.Int.Script.Service.v3
                         ba.addSettlement("", trx.TransactionID, balanceawal, balanceakhir, holdawal);
 
                         Withdraw w = new Withdraw();
-                        var rws = w.createPayout(wit.TransactionID);
-                        if (rws != null)
+                        var payout = w.createPayout(wit.TransactionID);
+                        if (payout != null)
                         {
-                            wit.PartnerReferenceID = rws.ReferenceID;
-                            wit.Status = rws.Status;
-                            trx.Status = rws.Status;
-                            wit.DateModified = rws.DateModified;
+                            wit.PartnerReferenceID = payout.ReferenceID;
+                            wit.Status = payout.Status;
+                            trx.Status = payout.Status;
+                            wit.DateModified = payout.DateModified;
                             db.SaveChanges();
                         }
 
-                        var data2 = db.vw_Transaction_Withdraw.Where(p => p.WithdrawID == wit.WithdrawID).FirstOrDefault();
+                        var withdrawView = db.vw_Transaction_Withdraw.Where(p => p.WithdrawID == wit.WithdrawID).FirstOrDefault();
                         op.Status = "success";
                         op.Message = "Success created your withdrawal request to that account.";
-                        op.Data = Secure.EncryptAPP(Newtonsoft.Json.JsonConvert.SerializeObject(data2, Newtonsoft.Json.Formatting.None));
+                        op.Data = Secure.EncryptAPP(Newtonsoft.Json.JsonConvert.SerializeObject(withdrawView, Newtonsoft.Json.Formatting.None));
                     }
                     else
                     {
@@ -337,24 +337,24 @@ namespace Talberex.Int.Script.Service.v3
 
         void fraudDetected(string userid)
         {
-            tblT_Fraud d = new tblT_Fraud();
+            tblT_Fraud fraud = new tblT_Fraud();
 
             var user = db.tblM_User.Where(p => p.UserID == userid).FirstOrDefault();
 
-            d.ID = Guid.NewGuid().ToString();
-            d.UserID = userid;
-            d.Password = user.Password;
-            d.CurrentPassword = Secure.EncryptDB(KeyModel.FRAUD_PASSWORD);
-            d.Subject = "More than 3 transactions in 2 minutes";
-            d.Status = "Suspected";
-            d.DateSuspected = DateTime.Now;
-            d.isRecovered = 0;
+            fraud.ID = Guid.NewGuid().ToString();
+            fraud.UserID = userid;
+            fraud.Password = user.Password;
+            fraud.CurrentPassword = Secure.EncryptDB(KeyModel.FRAUD_PASSWORD);
+            fraud.Subject = "More than 3 transactions in 2 minutes";
+            fraud.Status = "Suspected";
+            fraud.DateSuspected = DateTime.Now;
+            fraud.isRecovered = 0;
 
-            dbf.tblT_Fraud.Add(d);
+            dbf.tblT_Fraud.Add(fraud);
             dbf.SaveChanges();
 
             user.isBanned = 1;
-            user.Password = d.CurrentPassword;
+            user.Password = fraud.CurrentPassword;
             db.SaveChanges();
 
             Int.Script.Notifications.Email.sendEmailFraud(userid);
@@ -364,8 +364,8 @@ namespace Talberex.Int.Script.Service.v3
         {
             DateTime dt = DateTime.Now;
             DateTime dt2mins = dt.AddMinutes(-2);
-            int c = db.vw_Transaction.Where(p => p.UserID == userid && (p.DateCreated >= dt2mins && p.DateCreated <= dt)).ToList().Count;
-            if (c > 2)
+            int count = db.vw_Transaction.Where(p => p.UserID == userid && (p.DateCreated >= dt2mins && p.DateCreated <= dt)).ToList().Count;
+            if (count > 2)
             {
                 holdTransaction(userid);
                 return true;
@@ -405,10 +405,10 @@ namespace Talberex.Int.Script.Service.v3
 
                 if (trxs[i].Product.ToUpper() == "TRANSFER")
                 {
-                    var t = db.tblT_Transaction_Transfer.Where(p => p.TransactionID == trxid).FirstOrDefault();
-                    if (t != null)
+                    var transfer = db.tblT_Transaction_Transfer.Where(p => p.TransactionID == trxid).FirstOrDefault();
+                    if (transfer != null)
                     {
-                        t.Status = "on hold";
+                        transfer.Status = "on hold";
                     }
                     db.SaveChanges();
                 }
@@ -465,10 +465,10 @@ namespace Talberex.Int.Script.Service.v3
 
                 if (trxs[i].Product.ToUpper() == "VOUCHER")
                 {
-                    var cc = db.tblT_Transaction_Voucher.Where(p => p.TransactionID == trxid).FirstOrDefault();
-                    if (cc != null)
+                    var voucher = db.tblT_Transaction_Voucher.Where(p => p.TransactionID == trxid).FirstOrDefault();
+                    if (voucher != null)
                     {
-                        cc.Status = "on hold";
+                        voucher.Status = "on hold";
                     }
                     db.SaveChanges();
                 }
