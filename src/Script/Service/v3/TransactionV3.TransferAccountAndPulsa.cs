@@ -29,7 +29,7 @@ namespace Talberex.Int.Script.Service.v3
 
                 data = Secure.DecryptAPP(data);
 
-                tblT_Transaction_Transfer_Account trf = (tblT_Transaction_Transfer_Account)JsonConvert.DeserializeObject<tblT_Transaction_Transfer_Account>(data);
+                tblT_Transaction_Transfer_Account trf = JsonConvert.DeserializeObject<tblT_Transaction_Transfer_Account>(data);
                 var geolocation = decodeGeo(trf.Hash);
 
                 //PasswordCheck
@@ -109,17 +109,15 @@ namespace Talberex.Int.Script.Service.v3
                     .Where(p => p.ProductID == transferAccountProduct.ProductID)
                     .FirstOrDefault();
 
-                double temp1 = double.Parse(Secure.DecryptDB(user.Balance));
-                double temp2 = (double)(temp1 - trf.Amount);
-                double temp3 = (double)(temp2 - (transferAccountFee.isPromo == 1 ? transferAccountFee.PromoAdminFee : transferAccountFee.AdminFee));
+                double currentBalance = double.Parse(Secure.DecryptDB(user.Balance));
+                double balanceAfterAmount = (double)(currentBalance - trf.Amount);
+                double balanceAfterFee = (double)(balanceAfterAmount - (transferAccountFee.isPromo == 1 ? transferAccountFee.PromoAdminFee : transferAccountFee.AdminFee));
 
-                user.Balance = Secure.EncryptDB(temp3.ToString());
+                user.Balance = Secure.EncryptDB(balanceAfterFee.ToString());
                 double newB = double.Parse(Secure.DecryptDB(user.Balance));
                 user.DateModified = DateTime.Now;
 
-                var amount = float.Parse(Secure.DecryptDB(user.Balance));
-
-                if (amount < 0)
+                if (float.Parse(Secure.DecryptDB(user.Balance)) < 0)
                 {
                     op.Status = "failed";
                     op.Message = "Your amount is not enough to do transfer";
@@ -236,7 +234,7 @@ namespace Talberex.Int.Script.Service.v3
 
                 data = Secure.DecryptAPP(data);
 
-                tblT_Transaction_Pulsa pul = (tblT_Transaction_Pulsa)JsonConvert.DeserializeObject<tblT_Transaction_Pulsa>(data);
+                tblT_Transaction_Pulsa pul = JsonConvert.DeserializeObject<tblT_Transaction_Pulsa>(data);
                 var geolocation = decodeGeo(pul.Hash);
 
                 //PasswordCheck
@@ -285,7 +283,7 @@ namespace Talberex.Int.Script.Service.v3
                     return op;
                 }
 
-                var pulsaTransID = db.tblM_Product
+                var pulsaProductID = db.tblM_Product
                     .Where(p => p.Product.ToLower() == "pulsa")
                     .Select(p => p.ProductID)
                     .FirstOrDefault();
@@ -303,17 +301,15 @@ namespace Talberex.Int.Script.Service.v3
 
                 double holdBalance = double.Parse(Secure.DecryptDB(user.BalanceHold));
 
-                double temp1 = double.Parse(Secure.DecryptDB(user.Balance));
-                double temp2 = (double)(temp1 - ((double)pulsaPrice.Price + (double)pulsaPrice.AdminFee));
+                double currentBalance = double.Parse(Secure.DecryptDB(user.Balance));
+                double balanceAfterPayment = currentBalance - ((double)pulsaPrice.Price + (double)pulsaPrice.AdminFee);
 
-                user.Balance = Secure.EncryptDB(temp2.ToString());
+                user.Balance = Secure.EncryptDB(balanceAfterPayment.ToString());
                 double newBalance = double.Parse(Secure.DecryptDB(user.Balance));
 
                 user.DateModified = DateTime.Now;
 
-                var amount = float.Parse(Secure.DecryptDB(user.Balance));
-
-                if (amount < 0)
+                if (float.Parse(Secure.DecryptDB(user.Balance)) < 0)
                 {
                     op.Status = "failed";
                     op.Message = "Your amount is not enough to pay";
@@ -321,7 +317,7 @@ namespace Talberex.Int.Script.Service.v3
                 }
                 else
                 {
-                    var transaction = createTransaction(pul.UserID, pulsaTransID);
+                    var transaction = createTransaction(pul.UserID, pulsaProductID);
                     if (transaction == null)
                     {
                         op.Status = "failed";
@@ -379,7 +375,7 @@ namespace Talberex.Int.Script.Service.v3
                         //if has response
                         if (responsePulsa.Status == "success" || responsePulsa.Status == "processing")
                         {
-                            PaymentBillingResponseModel PayPulsaResponse = (PaymentBillingResponseModel)JsonConvert.DeserializeObject<PaymentBillingResponseModel>(responsePulsa.Data.ToString());
+                            PaymentBillingResponseModel PayPulsaResponse = JsonConvert.DeserializeObject<PaymentBillingResponseModel>(responsePulsa.Data.ToString());
                             pul.PaymentPayload = JsonConvert.SerializeObject(PayPulsaResponse);
                             pul.PartnerTransactionID = PayPulsaResponse.transaction_id;
                             pul.DateModified = DateTime.Now;
@@ -402,7 +398,7 @@ namespace Talberex.Int.Script.Service.v3
 
                             if (responseCheckStatusPulsa.Status == "success")
                             {
-                                StatusAirtimeResponseModel CheckStatusPulsaResponse = (StatusAirtimeResponseModel)JsonConvert.DeserializeObject<StatusAirtimeResponseModel>(responseCheckStatusPulsa.Data.ToString());
+                                StatusAirtimeResponseModel CheckStatusPulsaResponse = JsonConvert.DeserializeObject<StatusAirtimeResponseModel>(responseCheckStatusPulsa.Data.ToString());
                                 pul.StatusPayload = JsonConvert.SerializeObject(CheckStatusPulsaResponse);
 
                                 db.SaveChanges();
