@@ -82,20 +82,20 @@ namespace Talberex.Int.Script.Service.v3
                 //Check Transaction Limit
                 if (checkTransactionLimit(trf.UserID) == false)
                 {
-                    var lo = db.tblM_User_Balance_Limit.Where(p => p.Type == "Normal").FirstOrDefault();
-                    var lo2 = db.tblM_User_Balance_Limit.Where(p => p.Type == "Premium").FirstOrDefault();
+                    var limitNormal = db.tblM_User_Balance_Limit.Where(p => p.Type == "Normal").FirstOrDefault();
+                    var limitPremium = db.tblM_User_Balance_Limit.Where(p => p.Type == "Premium").FirstOrDefault();
                     var kyc = db.tblM_User_KYC.Where(p => p.UserID == trf.UserID && p.isApproved==1).FirstOrDefault();
 
                     if (kyc == null)
                     {
                         op.Status = "failed";
-                        op.Message = "Anda hanya diperbolehkan melakukan "+lo.MaxTransactionInTotal+" transaksi atau tidak lebih dari IDR " + string.Format(new System.Globalization.CultureInfo("id-ID"), "{0:n}", lo.MaxTransaction).Replace("Rp","") + " per bulan. Silahkan selesaikan KYC terlebih dahulu umtuk melanjutkan transaksi";
+                        op.Message = "Anda hanya diperbolehkan melakukan "+limitNormal.MaxTransactionInTotal+" transaksi atau tidak lebih dari IDR " + string.Format(new System.Globalization.CultureInfo("id-ID"), "{0:n}", limitNormal.MaxTransaction).Replace("Rp","") + " per bulan. Silahkan selesaikan KYC terlebih dahulu umtuk melanjutkan transaksi";
                         op.Data = null;
                     }
                     else
                     {
                         op.Status = "failed";
-                        op.Message = "Anda sudah melebihi limit transaksi IDR " + string.Format(new System.Globalization.CultureInfo("id-ID"), "{0:n}", lo2.MaxTransaction).Replace("Rp", "") + " di bulan ini. Silahkan transaksi kembali di bulan berikutnya";
+                        op.Message = "Anda sudah melebihi limit transaksi IDR " + string.Format(new System.Globalization.CultureInfo("id-ID"), "{0:n}", limitPremium.MaxTransaction).Replace("Rp", "") + " di bulan ini. Silahkan transaksi kembali di bulan berikutnya";
                         op.Data = null;
                     }
 
@@ -296,20 +296,20 @@ namespace Talberex.Int.Script.Service.v3
                 //Check Transaction Limit
                 if (checkTransactionLimit(trf.UserID) == false)
                 {
-                    var lo = db.tblM_User_Balance_Limit.Where(p => p.Type == "Normal").FirstOrDefault();
-                    var lo2 = db.tblM_User_Balance_Limit.Where(p => p.Type == "Premium").FirstOrDefault();
+                    var limitNormal = db.tblM_User_Balance_Limit.Where(p => p.Type == "Normal").FirstOrDefault();
+                    var limitPremium = db.tblM_User_Balance_Limit.Where(p => p.Type == "Premium").FirstOrDefault();
                     var kyc = db.tblM_User_KYC.Where(p => p.UserID == trf.UserID && p.isApproved == 1).FirstOrDefault();
 
                     if (kyc == null)
                     {
                         op.Status = "failed";
-                        op.Message = "Anda hanya diperbolehkan melakukan " + lo.MaxTransactionInTotal + " transaksi atau tidak lebih dari IDR " + string.Format(new System.Globalization.CultureInfo("id-ID"), "{0:n}", lo.MaxTransaction).Replace("Rp", "") + " per bulan. Silahkan selesaikan KYC terlebih dahulu umtuk melanjutkan transaksi";
+                        op.Message = "Anda hanya diperbolehkan melakukan " + limitNormal.MaxTransactionInTotal + " transaksi atau tidak lebih dari IDR " + string.Format(new System.Globalization.CultureInfo("id-ID"), "{0:n}", limitNormal.MaxTransaction).Replace("Rp", "") + " per bulan. Silahkan selesaikan KYC terlebih dahulu umtuk melanjutkan transaksi";
                         op.Data = null;
                     }
                     else
                     {
                         op.Status = "failed";
-                        op.Message = "Anda sudah melebihi limit transaksi IDR " + string.Format(new System.Globalization.CultureInfo("id-ID"), "{0:n}", lo2.MaxTransaction).Replace("Rp", "") + " di bulan ini. Silahkan transaksi kembali di bulan berikutnya";
+                        op.Message = "Anda sudah melebihi limit transaksi IDR " + string.Format(new System.Globalization.CultureInfo("id-ID"), "{0:n}", limitPremium.MaxTransaction).Replace("Rp", "") + " di bulan ini. Silahkan transaksi kembali di bulan berikutnya";
                         op.Data = null;
                     }
 
