@@ -256,14 +256,14 @@ namespace Talberex.Int.Script.Service.v3
             return op;
         }
 
-        private DateTime getExpirationBankTransfer(DateTime a)
+        private DateTime getExpirationBankTransfer(DateTime dateCreated)
         {
             DateTime dateExpired = new DateTime();
-            if (a.Hour >= 9 && a.Hour < 16)
+            if (dateCreated.Hour >= 9 && dateCreated.Hour < 16)
             {
                 dateExpired = DateTime.Today.AddHours(16);
             }
-            else if (a.Hour < 9)
+            else if (dateCreated.Hour < 9)
             {
                 dateExpired = DateTime.Today.AddHours(9);
             }

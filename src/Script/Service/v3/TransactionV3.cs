@@ -17,7 +17,7 @@ namespace Talberex.Int.Script.Service.v3
             DateTime today = DateTime.Today;
             sd = new DateTime(today.Year, today.Month, 1);
             ed = new DateTime(today.Year, today.Month, DateTime.DaysInMonth(today.Year, today.Month)).AddHours(23).AddMinutes(59).AddSeconds(59);
-            var checker = db.tblM_User_KYC.Where(p => p.UserID == userid && p.isApproved == 1).FirstOrDefault();
+            var approvedKyc = db.tblM_User_KYC.Where(p => p.UserID == userid && p.isApproved == 1).FirstOrDefault();
             var checkTransactionAmountInMonth = db.vw_Transaction.Where(p => p.UserID == userid && p.Status == "completed" && p.Product != "Topup" && p.DateCreated >= sd && p.DateCreated <= ed).ToList();
             double totalAmountInMonth = 0;
             if (checkTransactionAmountInMonth.Count == 0)
@@ -32,7 +32,7 @@ namespace Talberex.Int.Script.Service.v3
                 }
                 var limitNormal = db.tblM_User_Balance_Limit.Where(p => p.Type == "Normal").FirstOrDefault();
                 var limitPremium = db.tblM_User_Balance_Limit.Where(p => p.Type == "Premium").FirstOrDefault();
-                if (checker == null)
+                if (approvedKyc == null)
                 {
                     if (totalAmountInMonth >= limitNormal.MaxTransaction && limitNormal.MaxTransaction != null)
                     {
@@ -93,10 +93,10 @@ namespace Talberex.Int.Script.Service.v3
         {
             for (int i = 0; i < tra.Count; i++)
             {
-                var uid = tra[i].TransactionID;
+                var transactionID = tra[i].TransactionID;
                 if (tra[i].Product.ToUpper() == "TOPUP")
                 {
-                    vw_Transaction_Topup data = db.vw_Transaction_Topup.Where(p => p.TransactionID == uid).FirstOrDefault();
+                    vw_Transaction_Topup data = db.vw_Transaction_Topup.Where(p => p.TransactionID == transactionID).FirstOrDefault();
                     if (data == null)
                     {
                         continue;
@@ -125,47 +125,47 @@ namespace Talberex.Int.Script.Service.v3
                 }
                 if (tra[i].Product.ToUpper() == "WITHDRAW")
                 {
-                    vw_Transaction_Withdraw data = db.vw_Transaction_Withdraw.Where(p => p.TransactionID == uid).FirstOrDefault();
+                    vw_Transaction_Withdraw data = db.vw_Transaction_Withdraw.Where(p => p.TransactionID == transactionID).FirstOrDefault();
                     tra[i].TransactionDetail = JsonConvert.SerializeObject(data);
                 }
                 if (tra[i].Product.ToUpper() == "TRANSFER")
                 {
-                    vw_Transaction_Transfer data = db.vw_Transaction_Transfer.Where(p => p.TransactionID == uid).FirstOrDefault();
+                    vw_Transaction_Transfer data = db.vw_Transaction_Transfer.Where(p => p.TransactionID == transactionID).FirstOrDefault();
                     tra[i].TransactionDetail = JsonConvert.SerializeObject(data);
                 }
                 if (tra[i].Product.ToUpper() == "TRANSFER ACCOUNT")
                 {
-                    vw_Transaction_Transfer_Account data = db.vw_Transaction_Transfer_Account.Where(p => p.TransactionID == uid).FirstOrDefault();
+                    vw_Transaction_Transfer_Account data = db.vw_Transaction_Transfer_Account.Where(p => p.TransactionID == transactionID).FirstOrDefault();
                     tra[i].TransactionDetail = JsonConvert.SerializeObject(data);
                 }
                 if (tra[i].Product.ToUpper() == "ELECTRICITY")
                 {
-                    vw_Transaction_Electricity data = db.vw_Transaction_Electricity.Where(p => p.TransactionID == uid).FirstOrDefault();
+                    vw_Transaction_Electricity data = db.vw_Transaction_Electricity.Where(p => p.TransactionID == transactionID).FirstOrDefault();
                     tra[i].TransactionDetail = JsonConvert.SerializeObject(data);
                 }
                 if (tra[i].Product.ToUpper() == "WATER")
                 {
-                    vw_Transaction_Water data = db.vw_Transaction_Water.Where(p => p.TransactionID == uid).FirstOrDefault();
+                    vw_Transaction_Water data = db.vw_Transaction_Water.Where(p => p.TransactionID == transactionID).FirstOrDefault();
                     tra[i].TransactionDetail = JsonConvert.SerializeObject(data);
                 }
                 if (tra[i].Product.ToUpper() == "PULSA")
                 {
-                    vw_Transaction_Pulsa data = db.vw_Transaction_Pulsa.Where(p => p.TransactionID == uid).FirstOrDefault();
+                    vw_Transaction_Pulsa data = db.vw_Transaction_Pulsa.Where(p => p.TransactionID == transactionID).FirstOrDefault();
                     tra[i].TransactionDetail = JsonConvert.SerializeObject(data);
                 }
                 if (tra[i].Product.ToUpper() == "BPJS")
                 {
-                    vw_Transaction_BPJS data = db.vw_Transaction_BPJS.Where(p => p.TransactionID == uid).FirstOrDefault();
+                    vw_Transaction_BPJS data = db.vw_Transaction_BPJS.Where(p => p.TransactionID == transactionID).FirstOrDefault();
                     tra[i].TransactionDetail = JsonConvert.SerializeObject(data);
                 }
                 if (tra[i].Product.ToUpper() == "PAKET DATA")
                 {
-                    vw_Transaction_PaketData data = db.vw_Transaction_PaketData.Where(p => p.TransactionID == uid).FirstOrDefault();
+                    vw_Transaction_PaketData data = db.vw_Transaction_PaketData.Where(p => p.TransactionID == transactionID).FirstOrDefault();
                     tra[i].TransactionDetail = JsonConvert.SerializeObject(data);
                 }
                 if (tra[i].Product.ToUpper() == "VOUCHER")
                 {
-                    vw_Transaction_Voucher data = db.vw_Transaction_Voucher.Where(p => p.TransactionID == uid).FirstOrDefault();
+                    vw_Transaction_Voucher data = db.vw_Transaction_Voucher.Where(p => p.TransactionID == transactionID).FirstOrDefault();
                     tra[i].TransactionDetail = JsonConvert.SerializeObject(data);
                 }
             }
