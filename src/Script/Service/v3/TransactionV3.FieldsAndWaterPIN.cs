@@ -29,7 +29,7 @@ namespace Talberex.Int.Script.Service.v3
         {
         }
 
-        #region Balance
+        #region Water
         public OutputModel createTransactionWaterPIN(string data)
         {
             try
@@ -298,6 +298,6 @@ namespace Talberex.Int.Script.Service.v3
             return op;
         }
 
-        #endregion Balance
+        #endregion Water
     }
 }
