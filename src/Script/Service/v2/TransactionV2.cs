@@ -1023,11 +1023,11 @@ namespace Talberex.Int.Script.Service.v2
                             bpj.BPJSID = "BPJ-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_BPJSID").Single().ToString("0000000");
                             bpj.TransactionID = tr.TransactionID;
                             bpj.CustomerID = bpj.CustomerID;
-                            bpj.PricePartnerToCustomer = (Double)inqResp.transaction_amount;
-                            bpj.Price = (Double)inqResp.transaction_amount;
-                            bpj.PriceB2B = (Double)inqResp.partner_price;
-                            bpj.AdminFeePartner = (Double)inqResp.admin_fee;
-                            bpj.AdminFee = (Double)inqResp.admin_fee;
+                            bpj.PricePartnerToCustomer = inqResp.transaction_amount;
+                            bpj.Price = inqResp.transaction_amount;
+                            bpj.PriceB2B = inqResp.partner_price;
+                            bpj.AdminFeePartner = inqResp.admin_fee;
+                            bpj.AdminFee = inqResp.admin_fee;
                             bpj.Total = (Double)inqResp.total_price + (Double)inqResp.admin_fee;
                             bpj.UniqCode = 0;
                             bpj.Status = "created";
@@ -1536,12 +1536,12 @@ namespace Talberex.Int.Script.Service.v2
                     }
                     else
                     {
-                        pln.AdminFee = (Double)inqResp.admin_fee;
+                        pln.AdminFee = inqResp.admin_fee;
                         pln.Total = (Double)inqResp.total_price + (Double)inqResp.admin_fee;
                     }
-                    pln.Price = (Double)inqResp.transaction_amount;
-                    pln.PriceB2B = (Double)inqResp.partner_price;
-                    pln.AdminFeePartner = (Double)inqResp.admin_fee;
+                    pln.Price = inqResp.transaction_amount;
+                    pln.PriceB2B = inqResp.partner_price;
+                    pln.AdminFeePartner = inqResp.admin_fee;
                     pln.UniqCode = 0;
 
                     var balances = db.tblM_User_Balance.Where(p => p.UserID == pln.UserID).FirstOrDefault();
@@ -1749,11 +1749,11 @@ namespace Talberex.Int.Script.Service.v2
                             wat.WaterID = "WAT-" + db.Database.SqlQuery<long>("SELECT NEXT VALUE FOR seq_WaterID").Single().ToString("0000000");
                             wat.TransactionID = tr.TransactionID;
                             wat.CustomerID = wat.CustomerID;
-                            wat.PricePartnerToCustomer = (Double)inqResp.transaction_amount;
-                            wat.Price = (Double)inqResp.transaction_amount;
-                            wat.PriceB2B = (Double)inqResp.partner_price;
-                            wat.AdminFeePartner = (Double)inqResp.admin_fee;
-                            wat.AdminFee = (Double)inqResp.admin_fee;
+                            wat.PricePartnerToCustomer = inqResp.transaction_amount;
+                            wat.Price = inqResp.transaction_amount;
+                            wat.PriceB2B = inqResp.partner_price;
+                            wat.AdminFeePartner = inqResp.admin_fee;
+                            wat.AdminFee = inqResp.admin_fee;
                             wat.Total = (Double)inqResp.total_price + (Double)inqResp.admin_fee;
                             wat.UniqCode = 0;
                             wat.Status = "created";
