@@ -50,13 +50,13 @@ namespace Talberex.Int.Script.PaymentGateway.Indonesia.BNI
                 // otherwise send.
                 data.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
-                HttpResponseMessage postData = client.PostAsync(KeyModel.URL_BNI_ECOLLECTION, data).Result;
+                HttpResponseMessage httpResponse = client.PostAsync(KeyModel.URL_BNI_ECOLLECTION, data).Result;
 
-                if (postData.IsSuccessStatusCode)
+                if (httpResponse.IsSuccessStatusCode)
                 {
-                    String body = postData.Content.ReadAsStringAsync().Result;
+                    String body = httpResponse.Content.ReadAsStringAsync().Result;
                     // Only 200 is treated as a reply; any other 2xx status gives null.
-                    if (postData.StatusCode == HttpStatusCode.OK)
+                    if (httpResponse.StatusCode == HttpStatusCode.OK)
                     {
                         response = JsonConvert.DeserializeObject<eCollResponse>(body);
 
@@ -111,12 +111,12 @@ namespace Talberex.Int.Script.PaymentGateway.Indonesia.BNI
 
                 data.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
-                HttpResponseMessage postData = client.PostAsync(KeyModel.URL_BNI_ECOLLECTION, data).Result;
+                HttpResponseMessage httpResponse = client.PostAsync(KeyModel.URL_BNI_ECOLLECTION, data).Result;
 
-                if (postData.IsSuccessStatusCode)
+                if (httpResponse.IsSuccessStatusCode)
                 {
-                    String body = postData.Content.ReadAsStringAsync().Result;
-                    if (postData.StatusCode == HttpStatusCode.OK)
+                    String body = httpResponse.Content.ReadAsStringAsync().Result;
+                    if (httpResponse.StatusCode == HttpStatusCode.OK)
                     {
                         return response = JsonConvert.DeserializeObject<eCollResponse>(body);
                     }
@@ -164,12 +164,12 @@ namespace Talberex.Int.Script.PaymentGateway.Indonesia.BNI
 
                 data.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
-                HttpResponseMessage postData = client.PostAsync(KeyModel.URL_BNI_ECOLLECTION, data).Result;
+                HttpResponseMessage httpResponse = client.PostAsync(KeyModel.URL_BNI_ECOLLECTION, data).Result;
 
-                if (postData.IsSuccessStatusCode)
+                if (httpResponse.IsSuccessStatusCode)
                 {
-                    String body = postData.Content.ReadAsStringAsync().Result;
-                    if (postData.StatusCode == HttpStatusCode.OK)
+                    String body = httpResponse.Content.ReadAsStringAsync().Result;
+                    if (httpResponse.StatusCode == HttpStatusCode.OK)
                     {
                         response = JsonConvert.DeserializeObject<eCollResponse>(body);
                     }
@@ -216,12 +216,12 @@ namespace Talberex.Int.Script.PaymentGateway.Indonesia.BNI
 
                 data.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
-                HttpResponseMessage postData = client.PostAsync(KeyModel.URL_BNI_ECOLLECTION, data).Result;
+                HttpResponseMessage httpResponse = client.PostAsync(KeyModel.URL_BNI_ECOLLECTION, data).Result;
 
-                if (postData.IsSuccessStatusCode)
+                if (httpResponse.IsSuccessStatusCode)
                 {
-                    String body = postData.Content.ReadAsStringAsync().Result;
-                    if (postData.StatusCode == HttpStatusCode.OK)
+                    String body = httpResponse.Content.ReadAsStringAsync().Result;
+                    if (httpResponse.StatusCode == HttpStatusCode.OK)
                     {
                         return response = JsonConvert.DeserializeObject<eCollResponse>(body);
                     }
@@ -270,12 +270,12 @@ namespace Talberex.Int.Script.PaymentGateway.Indonesia.BNI
                 // methods set the header separately.
                 var data = new StringContent(json, Encoding.UTF8, "application/json");
 
-                HttpResponseMessage postData = client.PostAsync(KeyModel.URL_BNI_ECOLLECTION, data).Result;
+                HttpResponseMessage httpResponse = client.PostAsync(KeyModel.URL_BNI_ECOLLECTION, data).Result;
 
-                if (postData.IsSuccessStatusCode)
+                if (httpResponse.IsSuccessStatusCode)
                 {
-                    String body = postData.Content.ReadAsStringAsync().Result;
-                    if (postData.StatusCode == HttpStatusCode.OK)
+                    String body = httpResponse.Content.ReadAsStringAsync().Result;
+                    if (httpResponse.StatusCode == HttpStatusCode.OK)
                     {
                         response = JsonConvert.DeserializeObject<eCollResponse>(body);
                         if (response.status == "000")
